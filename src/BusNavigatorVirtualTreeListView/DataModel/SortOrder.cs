@@ -1,0 +1,5 @@
+namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel
+{
+		public enum SortOrder
+		{ Ascending, Descending, None }
+}

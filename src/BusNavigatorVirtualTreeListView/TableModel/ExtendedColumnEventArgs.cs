@@ -1,0 +1,21 @@
+namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.TableModel
+{
+    /// <summary>
+    /// Carries two column indexes; for ColumnMoved the first is the source and the second is the
+    /// target.
+    /// </summary>
+    public struct ExtendedColumnEventArgs
+    {
+        public ExtendedColumnEventArgs(int a, int b)
+        {
+            firstIndex = a;
+            secondIndex = b;
+        }
+
+        private int firstIndex;
+        private int secondIndex;
+
+        public int FirstIndex { get { return firstIndex; } }
+        public int SecondIndex { get { return secondIndex; } }
+    }
+}

@@ -1,0 +1,10 @@
+namespace torneTec.BusNavigator.DataStructures.Common
+{
+    /// <summary>
+    /// Supplies the keys that ISorter can sort with their values.
+    /// </summary>
+    interface IKeyGenerator<T>
+    {
+        T[] GetKeys();
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+
+namespace torneTec.BusNavigator.Monitoring.DataService.Comparers
+{
+    /// <summary>
+    /// Optimized by JIT case for where T is IComparable<T>.
+    /// </summary>
+    /// <typeparam name="T"></typeparam>
+    public partial class GenericComparableIndirectComparer<T> : IIndirectComparer, IComparer<int>
+        where T : IComparable<T>
+    { 
+        private T[] index;
+
+        public void Initialize(T[] index)
+        {
+            this.index = index;
+        }
+
+        #region Implementation of IIndirectComparer
+
+        public object Data
+        {
+            set { index = (T[])value; }
+        }
+
+        public IComparer<int> Inverse
+        {
+            get
+            {
+                // The descending version uses the same backing array.
+                var res = new GenericInverseComparableIndirectComparer<T>();
+                res.Data = index;
+                return res;
+            }
+        }
+
+        public void Accept(IIndirectComparerVisitor visitor)
+        {
+            visitor.Visit<T>(this);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,3 @@
+namespace torneTec.BusNavigator.Monitoring.DataService.Exceptions
+{
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Linq;
+using System.Text;
+
+using torneTec.BusNavigator.Monitoring.DataService.Data;
+
+namespace torneTec.BusNavigator.Monitoring.DataService.Generated
+{
+	/// <summary>
+	/// Builds a String column by asking the decoder for each message's blockset type.
+	/// </summary>
+	public class CANBlocksetTypeVirtualVerticalArrayGenerator<Decoder> : IArrayGenerator where Decoder : ICANDatagramDecoder
+	{
+		private CANDatagram[] array;
+        private Decoder dataInfo;
+
+        public CANBlocksetTypeVirtualVerticalArrayGenerator(CANDatagram[] array, Decoder dataInfo)
+		{
+			this.array = array;
+			this.dataInfo = dataInfo;
+		}
+
+        public object CreateIndex(int cap, int count)
+		{
+            var result = new String[cap];
+
+            var blockSize = 1 << 13;
+            // Ceiling division over 8192 rows. Slots from count up to cap remain null.
+            var blockCount = count / blockSize + (count % blockSize > 0 ? 1 : 0);
+            System.Threading.Tasks.Parallel.For(0, blockCount, i =>
+            {
+                var localstart = i * blockSize;
+                var localend = Math.Min(count, localstart + blockSize);
+                for (var k = localstart; k < localend; k++)
+                {
+                    // The decoder is invoked from parallel tasks, so it must handle concurrent
+                    // calls.
+                    result[k] = dataInfo.GetBlocksetType(ref array[k]);
+                }
+            });
+
+            return result;
+        }
+	}
+}

@@ -1,0 +1,42 @@
+using System;
+using System.Linq;
+
+using torneTec.BusNavigator.Monitoring.DataService.Data;
+
+namespace torneTec.BusNavigator.Monitoring.DataService.Generated
+{
+    /// <summary>
+    /// Copies direction into an enum column. This class has no UpdateValue, unlike the other direct
+    /// generators shown.
+    /// </summary>
+    public class CANDirectionDirectVerticalArrayGenerator : IArrayGenerator
+    {
+        private CANDatagram[] array;
+        public CANDirectionDirectVerticalArrayGenerator(CANDatagram[] array)
+		{
+            this.array = array;
+        }
+
+        public object CreateIndex(int cap, int count)
+		{
+            var result = new torneTec.BusNavigator.Monitoring.DataService.Data.Direction[cap];
+
+            var blockSize = 1 << 13;
+            // Rounds up so a trailing partial block is included. For example, count 100 gives 1
+            // block.
+            var blockCount = count / blockSize + (count % blockSize > 0 ? 1 : 0);
+            System.Threading.Tasks.Parallel.For(0, blockCount, i =>
+            {
+                var localstart = i * blockSize;
+                var localend = Math.Min(count, localstart + blockSize);
+                for (var k = localstart; k < localend; k++)
+                {
+                    // Each parallel block writes a separate range of indices.
+                    result[k] = array[k].direction;
+                }
+            });
+
+            return result;
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Linq;
+using System.Text;
+using torneTec.BusNavigator.Monitoring.DataService.Data;
+using System.Threading.Tasks;
+
+namespace torneTec.BusNavigator.Monitoring.DataService.Generated
+{
+    public class CANIconNameVirtualVerticalArrayGenerator<Decoder> : IArrayGenerator
+        where Decoder : ICANDatagramDecoder
+    {
+        CANDatagram[] array;
+        Decoder dataInfo;
+
+        public CANIconNameVirtualVerticalArrayGenerator(CANDatagram[] array, Decoder dataInfo)
+        {
+            this.array = array;
+            this.dataInfo = dataInfo;
+        }
+
+        public object CreateIndex(int cap, int count)
+        {
+            var array2 = new string[cap];
+            int blockSize = 8192;
+            // Ceiling division over 8192-row blocks; zero rows runs nothing and leaves all entries
+            // null.
+            int numBlocks = count / blockSize + (count % blockSize > 0 ? 1 : 0);
+            Parallel.For(0, numBlocks, (i) =>
+            {
+                int start = i * blockSize;
+                // Disjoint per-block ranges keep threads from sharing slots.
+                for (int y = start, end = Math.Min(count, start + blockSize); y < end; ++y)
+                {
+                    CANDatagram item = array[y];
+                    {
+                        // GetIconName runs on several threads at once and must allow concurrent
+                        // calls.
+                        array2[y] = dataInfo.GetIconName(item);
+                    }
+                }
+            });
+            return array2;
+        }
+    }
+}

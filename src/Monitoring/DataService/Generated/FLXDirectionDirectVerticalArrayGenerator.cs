@@ -1,0 +1,40 @@
+using System;
+using System.Linq;
+
+using torneTec.BusNavigator.Monitoring.DataService.Data;
+
+namespace torneTec.BusNavigator.Monitoring.DataService.Generated
+{
+    /// <summary>
+    /// Copies direction into an enum column. No UpdateValue is defined here.
+    /// </summary>
+    public class FLXDirectionDirectVerticalArrayGenerator : IArrayGenerator
+    {
+        private FLXDatagram[] array;
+        public FLXDirectionDirectVerticalArrayGenerator(FLXDatagram[] array)
+		{
+            this.array = array;
+        }
+
+        public object CreateIndex(int cap, int count)
+		{
+            var result = new torneTec.BusNavigator.Monitoring.DataService.Data.Direction[cap];
+
+            var blockSize = 1 << 13;
+            // Ceiling division over 8192-row blocks. When count is 0, no blocks run.
+            var blockCount = count / blockSize + (count % blockSize > 0 ? 1 : 0);
+            System.Threading.Tasks.Parallel.For(0, blockCount, i =>
+            {
+                var localstart = i * blockSize;
+                var localend = Math.Min(count, localstart + blockSize);
+                for (var k = localstart; k < localend; k++)
+                {
+                    // Each parallel block writes only its own index range.
+                    result[k] = array[k].direction;
+                }
+            });
+
+            return result;
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Linq;
+using System.Text;
+using torneTec.BusNavigator.Monitoring.DataService.Data;
+using System.Threading.Tasks;
+
+namespace torneTec.BusNavigator.Monitoring.DataService.Generated
+{
+    public class FLXMonitorTimestampVirtualVerticalArrayGenerator<Decoder> : IArrayGenerator
+        where Decoder : IFLXDatagramDecoder
+    {
+        FLXDatagram[] array;
+        Decoder dataInfo;
+
+        public FLXMonitorTimestampVirtualVerticalArrayGenerator(FLXDatagram[] array, Decoder dataInfo)
+        {
+            this.array = array;
+            this.dataInfo = dataInfo;
+        }
+
+        public object CreateIndex(int cap, int count)
+        {
+            var array2 = new double[cap];
+            int blockSize = 8192;
+            // Rounded-up count of 8192-row blocks; zero rows does nothing and leaves every entry
+            // 0.0.
+            int numBlocks = count / blockSize + (count % blockSize > 0 ? 1 : 0);
+            Parallel.For(0, numBlocks, (i) =>
+            {
+                int start = i * blockSize;
+                // Disjoint slices per block; entries from count to cap remain 0.0.
+                for (int y = start, end = Math.Min(count, start + blockSize); y < end; ++y)
+                {
+                    FLXDatagram item = array[y];
+                    {
+                        // Reads the timestamp straight from the datagram; the decoder is not
+                        // consulted here.
+                        array2[y] = item.monitorTimestamp;
+                    }
+                }
+            });
+            return array2;
+        }
+    }
+}

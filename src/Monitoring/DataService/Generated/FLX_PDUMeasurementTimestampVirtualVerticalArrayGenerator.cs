@@ -1,0 +1,44 @@
+using System;
+using System.Linq;
+using System.Text;
+using torneTec.BusNavigator.Monitoring.DataService.Data;
+using System.Threading.Tasks;
+
+namespace torneTec.BusNavigator.Monitoring.DataService.Generated
+{
+    public class FLX_PDUMeasurementTimestampVirtualVerticalArrayGenerator<Decoder> : IArrayGenerator
+        where Decoder : IFLX_PDUDatagramDecoder
+    {
+        FLX_PDUDatagram[] array;
+        Decoder dataInfo;
+
+        public FLX_PDUMeasurementTimestampVirtualVerticalArrayGenerator(FLX_PDUDatagram[] array, Decoder dataInfo)
+        {
+            this.array = array;
+            this.dataInfo = dataInfo;
+        }
+
+        public object CreateIndex(int cap, int count)
+        {
+            var array2 = new double[cap];
+            int blockSize = 8192;
+            // Rounded-up block count: 24577 rows need 4 blocks, the last holding one row.
+            int numBlocks = count / blockSize + (count % blockSize > 0 ? 1 : 0);
+            Parallel.For(0, numBlocks, (i) =>
+            {
+                int start = i * blockSize;
+                // Disjoint per-block slices allow lock-free writes; slots past count stay 0.0.
+                for (int y = start, end = Math.Min(count, start + blockSize); y < end; ++y)
+                {
+                    FLX_PDUDatagram item = array[y];
+                    {
+                        // Taken directly from the datagram; the decoder is not used in this
+                        // column.
+                        array2[y] = item.measurementTimestamp;
+                    }
+                }
+            });
+            return array2;
+        }
+    }
+}

@@ -1,0 +1,46 @@
+using System;
+using System.Linq;
+using System.Text;
+
+using torneTec.BusNavigator.Monitoring.DataService.Data;
+
+namespace torneTec.BusNavigator.Monitoring.DataService.Generated
+{
+    /// <summary>
+    /// Column index of database IDs decoded from each LIN datagram's raw bytes.
+    /// </summary>
+    public class LINDatabaseIDVirtualVerticalArrayGenerator<Decoder> : IArrayGenerator where Decoder : ILINDatagramDecoder
+    {
+        private LINDatagram[] array;
+        private Decoder dataInfo;
+        public LINDatabaseIDVirtualVerticalArrayGenerator(LINDatagram[] array, Decoder dataInfo)
+        {
+            this.array = array;
+            this.dataInfo = dataInfo;
+        }
+
+        public object CreateIndex(int cap, int count)
+        {
+            // Sized to capacity; slots at count and above stay 0 until they are filled.
+            var arr = new Int32[cap];
+
+            int blockSize = 1024 * 8;
+            // Rounds up to whole blocks of 8192 so the last, partial block is included.
+            int blocks = (count / blockSize) + (count % blockSize > 0 ? 1 : 0);
+
+            System.Threading.Tasks.Parallel.For(0, blocks, i =>
+            {
+                var startIndex = (i * blockSize);
+                var end = Math.Min(count, startIndex + blockSize);
+                for (int j = startIndex; j < end; j++)
+                {
+                    // The decoder is called from several threads at once, so it must tolerate
+                    // concurrent calls.
+                    arr[j] = dataInfo.GetDatabaseIDFromRawBytes(array[j].rawBytes);
+                }
+            });
+
+            return arr;
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Linq;
+using System.Text;
+using torneTec.BusNavigator.Monitoring.DataService.Data;
+using System.Threading.Tasks;
+
+namespace torneTec.BusNavigator.Monitoring.DataService.Generated
+{
+    public class LINIdentifierVirtualVerticalArrayGenerator<Decoder> : IArrayGenerator
+        where Decoder : ILINDatagramDecoder
+    {
+        LINDatagram[] array;
+        Decoder dataInfo;
+
+        public LINIdentifierVirtualVerticalArrayGenerator(LINDatagram[] array, Decoder dataInfo)
+        {
+            this.array = array;
+            this.dataInfo = dataInfo;
+        }
+
+        public object CreateIndex(int cap, int count)
+        {
+            LIN_Identifier[] array2 = new LIN_Identifier[cap];
+            int blockSize = 8192;
+            // Rounded-up block count: 20000 rows give 3 blocks, the last with 3616 rows.
+            int numBlocks = count / blockSize + (count % blockSize > 0 ? 1 : 0);
+            Parallel.For(0, numBlocks, (i) =>
+            {
+                int start = i * blockSize;
+                // Blocks write disjoint ranges, so parallel writes need no locking; rows past
+                // count keep default values.
+                for (int y = start, end = Math.Min(count, start + blockSize); y < end; ++y)
+                {
+                    LINDatagram item = array[y];
+                    {
+                        // The decoder is called concurrently from several threads, so
+                        // GetLIN_Identifier must allow that.
+                        array2[y] = dataInfo.GetLIN_Identifier(item);
+                    }
+                }
+            });
+            return array2;
+        }
+    }
+}

@@ -1,0 +1,19 @@
+namespace torneTec.BusNavigator.Monitoring.DataService
+{
+    using torneTec.BusNavigator.Monitoring.DataService.Comparers;
+
+    /// <summary>
+    /// Pairs a column's comparer with the generator that builds the array it compares.
+    /// </summary>
+    public struct VerticalSupport
+    {
+        public IIndirectComparer comparer;
+        public IArrayGenerator generator;
+
+        public VerticalSupport(IIndirectComparer a, IArrayGenerator b)
+        {
+            this.comparer = a;
+            this.generator = b;
+        }
+    }
+}

@@ -1,0 +1,37 @@
+namespace torneTec.BusNavigator.MonitoringControl
+{
+	using torneTec.BusNavigator.BusMonitoringControl.Forms;
+	using torneTec.BusNavigator.BusMonitoringControl.Kernels;
+	using torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated;
+	using torneTec.BusNavigator.Monitoring.DataService.CAN;
+	using torneTec.BusNavigator.Monitoring.DataService.FLX;
+	using torneTec.BusNavigator.Monitoring.DataService;
+	using torneTec.BusNavigator.Monitoring.DataService.LIN;
+	using System;
+	using System.Security.Permissions;
+	
+	internal static class SubSystemBuilderFactoryMethod
+	{
+		/// <summary>
+		/// Picks the builder for the bus type; only CAN receives the J1939 flag, and any other bus
+		/// type returns null.
+		/// </summary>
+		public static ISubSystemBuilder CreateSubSystemBuilder(BusType bt, int size, IServiceProvider serviceProvider, object parentNode, bool j1939Decoding)
+		{
+			if (bt == BusType.CAN)
+			{
+				return new CANSubSystemBuilder(size, serviceProvider, parentNode, j1939Decoding);
+			}
+			if (bt == BusType.FLX)
+			{
+				return new FLXSubSystemBuilder(size, serviceProvider, parentNode);
+			}
+			if (bt == BusType.LIN)
+			{
+				return new LINSubSystemBuilder(size, serviceProvider, parentNode);
+			}
+			// Callers get null for a bus type other than CAN, FLX or LIN and must check for it.
+			return null;
+		}
+	}
+}
