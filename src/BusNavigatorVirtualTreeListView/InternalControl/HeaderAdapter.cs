@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Exp;
 using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.TableModel;
 using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel;
+using SortOrder = torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel.SortOrder;
 using VirtualTreeListViewInterfaces;
 using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal;
 
