@@ -50,7 +50,8 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Data
         }
 
         /// <summary>
-        /// Slot first, then the cycle (cycle count or base cycle), the repetition and the channel.
+        /// Slot first, then the cycle (cycle count or base cycle), the repetition and the channel;
+        /// the last step keeps the order consistent with Equals.
         /// </summary>
         public int CompareTo(FLX_Identifier other)
         {
@@ -61,6 +62,8 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Data
                 result = cycleRepetition.CompareTo(other.cycleRepetition);
             if (result == 0)
                 result = channel.CompareTo(other.channel);
+            if (result == 0)
+                result = (cycleCount | (baseCycle << 8)).CompareTo(other.cycleCount | (other.baseCycle << 8));
             return result;
         }
 
