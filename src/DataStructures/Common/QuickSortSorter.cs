@@ -48,5 +48,19 @@ namespace torneTec.BusNavigator.DataStructures.Common
             // start+length elements.
             QuickSortImplementation.QuickSort(keys, values, start, start + length - 1, c);
         }
+
+        /// <summary>
+        /// Throws an ArgumentException at the first neighbour pair that is out of order under c.
+        /// </summary>
+        public void Check<T>(T[] values, IComparer<T> c)
+        {
+            for (int i = 1; i < values.Length; i++)
+            {
+                if (c.Compare(values[i - 1], values[i]) > 0)
+                {
+                    throw new System.ArgumentException("values are not sorted at index " + i);
+                }
+            }
+        }
     }
 }
