@@ -3,7 +3,6 @@ using System.Collections;
 using System.Threading;
 using torneTec.BusNavigator.BusNavigatorCommonTypes;
 using torneTec.BusNavigator.BusNavigatorCommonTypes.Services;
-using torneTec.BusNavigator.BusNavigatorCommonTypes.Utility;
 using torneTec.BusNavigator.Internal;
 using torneTec.BusNavigator.Monitoring;
 using torneTec.BusNavigator.Monitoring.DataService;
@@ -11,7 +10,7 @@ using System.Collections.Generic;
 
 namespace torneTec.BusNavigator.Logger
 {
-    public class Logger : INewLogger
+    public class Logger : INewLogger, IBnMonitoringClient
     {
         /// <summary>
         /// Each instance takes the next value of the shared counter, so the first logger gets 0.

@@ -1,4 +1,4 @@
-using torneTec.BusNavigator.BusNavigatorCommonTypes.LogFileCookie;
+using LogFileCookieErrorEnum = torneTec.BusNavigator.Internal.LogFileCookie.LogFileCookieErrorEnum;
 using torneTec.BusNavigator.BusNavigatorCommonTypes.Services.ResourceService;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
 using System;
@@ -138,34 +138,34 @@ namespace torneTec.BusNavigator.MonitoringControl
         /// Both direction conversions are one-to-one by name and throw for values outside the four
         /// listed members.
         /// </summary>
-        public static Data.Direction Convert(this torneTec.BusNavigator.Automation.Direction direction)
+        public static Direction Convert(this torneTec.BusNavigator.Automation.Direction direction)
         {
             switch (direction)
             {
                 case global::torneTec.BusNavigator.Automation.Direction.NotInit:
-                    return Data.Direction.NotInit;
+                    return Direction.NotInit;
                 case global::torneTec.BusNavigator.Automation.Direction.RX:
-                    return Data.Direction.RX;
+                    return Direction.RX;
                 case global::torneTec.BusNavigator.Automation.Direction.TX:
-                    return Data.Direction.TX;
+                    return Direction.TX;
                 case global::torneTec.BusNavigator.Automation.Direction.TX_TRIGGER:
-                    return Data.Direction.TX_TRIGGER;
+                    return Direction.TX_TRIGGER;
                 default:
                     throw new IndexOutOfRangeException();
             }
         }
 
-        public static torneTec.BusNavigator.Automation.Direction Convert(this Data.Direction direction)
+        public static torneTec.BusNavigator.Automation.Direction Convert(this Direction direction)
         {
             switch (direction)
             {
-                case Data.Direction.NotInit:
+                case Direction.NotInit:
                     return global::torneTec.BusNavigator.Automation.Direction.NotInit;
-                case Data.Direction.RX:
+                case Direction.RX:
                     return global::torneTec.BusNavigator.Automation.Direction.RX;
-                case Data.Direction.TX:
+                case Direction.TX:
                     return global::torneTec.BusNavigator.Automation.Direction.TX;
-                case Data.Direction.TX_TRIGGER:
+                case Direction.TX_TRIGGER:
                     return global::torneTec.BusNavigator.Automation.Direction.TX_TRIGGER;
                 default:
                     throw new IndexOutOfRangeException();

@@ -3,8 +3,6 @@ using System.Linq;
 using System.Text;
 using torneTec.BusNavigator.BusMonitoringControl;
 using torneTec.BusNavigator.BusConfigurationDocument;
-using torneTec.BusNavigator.Log;
-using torneTec.BusNavigator.BusRegistration;
 using torneTec.BusNavigator.BusNavigatorCommonTypes;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
 using torneTec.BusNavigator.Monitoring.DataService;
@@ -63,7 +61,7 @@ namespace torneTec.BusNavigator.MonitoringControl
         {
             switch (mode)
             {
-                case KernelViewMode.SimpleHistoryView:
+                case KernelViewMode.StaticView:
                     return new CANStaticView<CANDatagramDecoder> (service, inverseComparer);
 
                 case KernelViewMode.FreeView:
@@ -83,7 +81,7 @@ namespace torneTec.BusNavigator.MonitoringControl
         {
             switch (mode)
             {
-                case KernelViewMode.SimpleHistoryView:
+                case KernelViewMode.StaticView:
                     return new CANStaticView<CANDatagramDecoder> (service, initialValuesStart, initialValuesEnd, inverseComparer);
 
                 case KernelViewMode.FreeView:

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 
-using BusNavigatorVirtualTreeListView;
+using torneTec.BusNavigator.Monitoring.DataService.Common;
 using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel;
 using VirtualTreeListViewInterfaces;
 using torneTec.BusNavigator.MonitoringControl.Decoder;

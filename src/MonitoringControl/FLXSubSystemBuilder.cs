@@ -9,7 +9,6 @@ namespace torneTec.BusNavigator.MonitoringControl
     using torneTec.BusNavigator.Monitoring.DataService.Submarine;
     using torneTec.BusNavigator.MonitoringControl.Decoder;
     using torneTec.BusNavigator.MonitoringControl.SubSystem;
-    using torneTec.BusNavigator.Signature.BusNavigator.General.Sharing;
 
     /// <summary>
     /// Builds the FlexRay frame and PDU decoding chain and owns a live frame buffer and a PDU
@@ -86,7 +85,7 @@ namespace torneTec.BusNavigator.MonitoringControl
             FLXDatagramDecoder datagramDecoder = new FLXDatagramDecoder(ref flxDatagramInternalDecoder, ref flxPduDatagramInternalDecoder, processor);
 
             // PDU part
-            FLX_PDUDatagramDecoder<FLXDatagramDecoder> datagramPduDecoder = new FLX_PDUDatagramDecoder<FLXDatagramDecoder>(ref datagramDecoder, ref flxDatagramInternalDecoder, ref flxPduDatagramInternalDecoder, processor);
+            FLX_PDUDatagramDecoder<FLXDatagramDecoder> datagramPduDecoder = new FLX_PDUDatagramDecoder<FLXDatagramDecoder>(ref datagramDecoder, ref flxDatagramInternalDecoder, ref flxPduDatagramInternalDecoder, ref signalDecoder, processor);
 
             // These are registered before the kernel builders are created, and the kernel builders
             // receive this same service provider.

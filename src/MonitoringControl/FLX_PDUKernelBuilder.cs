@@ -7,7 +7,6 @@ using torneTec.BusNavigator.MonitoringControl.Decoder;
 using torneTec.BusNavigator.MonitoringControl.SubSystem;
 using torneTec.BusNavigator.BusMonitoringControl.Data;
 using torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated;
-using torneTec.BusNavigator.MonitoringControl.Kernels.Generated;
 using torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated;
 
 namespace torneTec.BusNavigator.MonitoringControl
@@ -41,7 +40,7 @@ namespace torneTec.BusNavigator.MonitoringControl
     {
       switch(mode)
       {
-        case KernelViewMode.ContinouosView:
+        case KernelViewMode.StaticView:
           return new FLX_PDUStaticView<FLX_PDUDatagramDecoder<FLXDatagramDecoder>>(Service, inverseComparer);
         case KernelViewMode.FreeView:
           return new FLX_PDUFreeView<FLX_PDUDatagramDecoder<FLXDatagramDecoder>>(Service, inverseComparer);
@@ -56,7 +55,7 @@ namespace torneTec.BusNavigator.MonitoringControl
     {
       switch (mode)
       {
-        case KernelViewMode.ContinouosView:
+        case KernelViewMode.StaticView:
           return new FLX_PDUStaticView<FLX_PDUDatagramDecoder<FLXDatagramDecoder>>(Service, initialValuesStart, initialValuesEnd, inverseComparer);
         case KernelViewMode.FreeView:
           return new FLX_PDUFreeView<FLX_PDUDatagramDecoder<FLXDatagramDecoder>>(Service, initialValuesStart, initialValuesEnd, inverseComparer);

@@ -3,7 +3,6 @@ using torneTec.BusNavigator.BusNavigatorCommonTypes.Interfaces;
 using torneTec.BusNavigator.Internal;
 using System;
 using torneTec.BusNavigator.BusNavigatorCommonTypes;
-using torneTec.BusNavigator.BusNavigatorCommonTypes.Messages;
 
 namespace torneTec.BusNavigator.MonitoringControl
 {

@@ -17,7 +17,7 @@ namespace torneTec.BusNavigator.MonitoringControl
 	/// Builds LIN views over one StaticBuffer and a shared data service; every kernel it creates
 	/// shares that service and its sort key.
 	/// </summary>
-	internal class LINKernelBuilder : IKernelBuilder
+	internal partial class LINKernelBuilder : IKernelBuilder
 	{
         private readonly LINDatagramDecoder decoder;
         private StaticBuffer<LINDatagram> dataBufferIndexedValue;

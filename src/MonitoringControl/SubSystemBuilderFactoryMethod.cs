@@ -1,12 +1,8 @@
 namespace torneTec.BusNavigator.MonitoringControl
 {
-	using torneTec.BusNavigator.BusMonitoringControl.Forms;
 	using torneTec.BusNavigator.BusMonitoringControl.Kernels;
 	using torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated;
-	using torneTec.BusNavigator.Monitoring.DataService.CAN;
-	using torneTec.BusNavigator.Monitoring.DataService.FLX;
 	using torneTec.BusNavigator.Monitoring.DataService;
-	using torneTec.BusNavigator.Monitoring.DataService.LIN;
 	using System;
 	using System.Security.Permissions;
 	

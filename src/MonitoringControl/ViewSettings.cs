@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using torneTec.BusNavigator.BusNavigatorCommonTypes.Services.ResourceService;
-using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.VirtualTreeListView;
-using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.VirtualTreeListView.Kernel;
-using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.VirtualTreeListView.Services;
+using static torneTec.BusNavigator.BusNavigatorVirtualTreeListView.VirtualTreeListView;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
 using torneTec.BusNavigator.MonitoringControl.Decoder;
 

@@ -100,6 +100,43 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
             return messages.OverallSize;
         }
 
+        /// <summary>
+        /// Static views keep one row per identifier: the row moves to the newest buffer index and
+        /// keeps its expansion, also when the identifier comes back after its frame was overwritten.
+        /// </summary>
+        public static void AddLatest<TId>(IValueSupport vs, IIndexedSorted<int> messages, IDictionary<TId, int> currentIDs,
+            IDictionary<TId, int> exChildCounts, TId id, int index)
+        {
+            int old, size;
+            if (currentIDs.TryGetValue(id, out old))
+            {
+                size = messages.GetSize(old);
+                messages.Delete(old);
+            }
+            else if (exChildCounts.TryGetValue(id, out size))
+                exChildCounts.Remove(id);
+            else
+                size = 1;
+            currentIDs[id] = index;
+            messages.Add(index, size > 1 ? 1 + GetNestedLineCount(vs.GetNestedValueSupport(index)) : 1);
+        }
+
+        /// <summary>
+        /// Drops the row of an identifier whose latest frame is about to be overwritten; the slot
+        /// still holds that frame, so the tree can find it.
+        /// </summary>
+        public static void RemoveReplaced<TId>(IIndexedSorted<int> messages, IDictionary<TId, int> currentIDs,
+            IDictionary<TId, int> exChildCounts, TId id, int index)
+        {
+            int current;
+            if (currentIDs.TryGetValue(id, out current) && current == index)
+            {
+                exChildCounts[id] = messages.GetSize(index);
+                messages.Delete(index);
+                currentIDs.Remove(id);
+            }
+        }
+
         static IDictionary<DisplayColor, Color> colorMapping = new Dictionary<DisplayColor, Color>
         {
             { DisplayColor.Blue, Color.Blue },
@@ -283,18 +320,18 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
         /// Format strings per property; IDs are shown in hex with at least three digits, so 0x1f
         /// shows as 0x01f.
         /// </summary>
-        static IDictionary<DataService.Generated.Property, string> formats = new Dictionary<DataService.Generated.Property, string>
+        static IDictionary<Property, string> formats = new Dictionary<Property, string>
         {
-            { DataService.Generated.Property.Id, "0x{0:x3}" },
-            { DataService.Generated.Property.DatabaseID, "0x{0:x2}" },
-            { DataService.Generated.Property.Deltatime, "{0:0.000000}" },
-            { DataService.Generated.Property.OnlineTimestamp, "{0:0.000000}" },
-            { DataService.Generated.Property.ApplicationTimestamp, "{0:0.000000}" },            
-            { DataService.Generated.Property.MonitorTimestamp, "{0:0.000000}" },
-            { DataService.Generated.Property.MeasurementTimestamp, "{0:0.000000}" },            
-            { DataService.Generated.Property.RawBytes, "{0:x2}" },
-            { DataService.Generated.Property.Date, "{0:" + CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern + "}" },
-            { DataService.Generated.Property.Time, "{0:hh:mm:ss.fff}" },
+            { Property.Id, "0x{0:x3}" },
+            { Property.DatabaseID, "0x{0:x2}" },
+            { Property.Deltatime, "{0:0.000000}" },
+            { Property.OnlineTimestamp, "{0:0.000000}" },
+            { Property.ApplicationTimestamp, "{0:0.000000}" },            
+            { Property.MonitorTimestamp, "{0:0.000000}" },
+            { Property.MeasurementTimestamp, "{0:0.000000}" },            
+            { Property.RawBytes, "{0:x2}" },
+            { Property.Date, "{0:" + CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern + "}" },
+            { Property.Time, "{0:hh:mm:ss.fff}" },
         };
 
         class TimeStampPropertyFormatter : IPropertyFormatter

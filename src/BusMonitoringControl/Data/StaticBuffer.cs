@@ -132,7 +132,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
             {
                 // Static mode stops at the first full pass. Only Continuous mode reaches the
                 // overwrite branch below.
-                if (mode == BufferMode.Static)
+                if (mode == BufferMode.Fix)
                 {
                     // In static mode the buffer does not shift ...
                     if (count == items.Length)

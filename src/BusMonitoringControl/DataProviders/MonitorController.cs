@@ -6,7 +6,6 @@ using torneTec.BusNavigator.Monitoring.DataService.Common;
 using torneTec.BusNavigator.BusMonitoringControl.Data;
 using torneTec.BusNavigator.MonitoringControl.Loader;
 
-using torneTec.BusNavigator.Monitoring.DataService.BusMessages;
 using torneTec.BusNavigator.Monitoring.DataService.Generated;
 using torneTec.BusNavigator.MonitoringControl;
 using torneTec.BusNavigator.Internal;
@@ -30,8 +29,8 @@ namespace torneTec.BusNavigator.BusMonitoringControl.DataProviders
             ///Implicitly inject the formatter into the service provider.  Enable to use the formatter in a dynamical manner
             ///See the CustomPropertyColumn implementation
             DynamicFormatters formatters = new DynamicFormatters();
-            formatters.Formatters.Add(Property.DataHandlerResponseTime, new TimeOffsetPropertyFormatter(() => {return subSystemBuilder.SessionInfo.DAQOffset;}));
-            formatters.Formatters.Add(Property.ReceivingTime, new TimeOffsetPropertyFormatter(() => { return subSystemBuilder.SessionInfo.MonitorOffset; }));
+            formatters.Formatters.Add(Property.MeasurementTimestamp, new TimeOffsetPropertyFormatter(() => {return subSystemBuilder.SessionInfo.DAQOffset;}));
+            formatters.Formatters.Add(Property.MonitorTimestamp, new TimeOffsetPropertyFormatter(() => { return subSystemBuilder.SessionInfo.MonitorOffset; }));
             provider.PutService(formatters);
 
             this.subSystemBuilder = subSystemBuilder;

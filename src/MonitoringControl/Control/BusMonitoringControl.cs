@@ -118,7 +118,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
 
       switch (monitorState)
       {
-        case MonitorState.Paused:
+        case MonitorState.Frozen:
           playButton.Enabled = controllable;
           pauseButton.Enabled = false;
           stopButton.Enabled = true;
@@ -477,7 +477,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
         case MonitorState.Stopped: // Stop
           monitorController.StopInternal();
           break;
-        case MonitorState.Paused:
+        case MonitorState.Frozen:
           monitorController.PauseInternal();
           break;
       }

@@ -3,7 +3,6 @@ using System.Text;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
 using torneTec.BusNavigator.Monitoring.DataService.Common;
 using torneTec.BusNavigator.Automation;
-using torneTec.BusNavigator.Monitoring.DataService.L3;
 using torneTec.BusNavigator.DataStructures.HashTable;
 using torneTec.BusCodingLib.FlexRay;
 using torneTec.BusNavigator.BusNavigatorCommonTypes;

@@ -1,14 +1,10 @@
 using System.Text;
 using torneTec.BusNavigator.Monitoring.DataService.Submarine;
-using torneTec.BusNavigator.BusNavigatorCommonTypes.Submarine;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
 using torneTec.BusNavigator.Monitoring.DataService;
-using torneTec.BusNavigator.Monitoring.DataService.Collector;
 using torneTec.BusCodingLib.FlexRay;
-using torneTec.BusNavigator.Monitoring.DataService.Submarine.Collector;
 using torneTec.BusNavigator.BusNavigatorCommonTypes.Data;
 using torneTec.BusCodingLib;
-using torneTec.BusConfigurationApi;
 
 
 namespace torneTec.BusNavigator.MonitoringControl.Decoder

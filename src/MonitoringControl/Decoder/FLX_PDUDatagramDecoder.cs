@@ -21,6 +21,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
         private readonly FrameDecoder flexrayDecoder;
         private readonly FLXDatagramInternalDecoder internalDecoder;
         private readonly FLX_PDUDatagramInternalDecoder internalPDUDecoder;
+        private readonly FLX_PDUSignalDecoder signalDecoder;
         private readonly ITimeInfo timeInfo;
 
         /// <summary>
@@ -41,9 +42,10 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
         /// Ref parameters avoid copying the decoders during the call, but the fields keep their own
         /// copies because they are assigned by value.
         /// </summary>
-        public FLX_PDUDatagramDecoder(ref FrameDecoder flexrayDecoder, ref FLXDatagramInternalDecoder internalDecoder, ref FLX_PDUDatagramInternalDecoder internalPduDecoder, ITimeInfo timeInfo)
+        public FLX_PDUDatagramDecoder(ref FrameDecoder flexrayDecoder, ref FLXDatagramInternalDecoder internalDecoder, ref FLX_PDUDatagramInternalDecoder internalPduDecoder, ref FLX_PDUSignalDecoder signalDecoder, ITimeInfo timeInfo)
         {
             this.internalPDUDecoder = internalPduDecoder;
+            this.signalDecoder = signalDecoder;
             this.timeInfo = timeInfo;
             this.internalDecoder = internalDecoder;
             this.flexrayDecoder = flexrayDecoder;
@@ -83,7 +85,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
             return name;
         }
 
-        public Data.Direction GetDirection(ref FLX_PDUDatagram datagram)
+        public Direction GetDirection(ref FLX_PDUDatagram datagram)
         {
             return datagram.source.value.direction;
         }
@@ -180,6 +182,21 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
             var frameIdentifier = flexrayDecoder.GetInternalIdentifier(ref datagram.source.value);
             var pduIdentifier = new FLX_PDU_InternalIdentifier(frameIdentifier, datagram);
             return pduIdentifier;
+        }
+
+        /// <summary>
+        /// Decodes the PDU's own bytes against the PDU the configuration describes.
+        /// </summary>
+        public Signal[] GetSignals(ref FLX_PDUDatagram datagram)
+        {
+            FLX_PDU_InternalIdentifier identifier = GetInternalIdentifier(ref datagram);
+            return signalDecoder.GetSignals(ref identifier, ref datagram.source.value, datagram.rawBytes, internalPDUDecoder.GetPDU(ref identifier), GetColor(ref datagram));
+        }
+
+        public int GetSignalCount(ref FLX_PDUDatagram datagram)
+        {
+            FLX_PDU_InternalIdentifier identifier = GetInternalIdentifier(ref datagram);
+            return signalDecoder.GetSignalCount(ref identifier);
         }
 
         public FLXChannel GetChannel(ref FLX_PDUDatagram datagram)

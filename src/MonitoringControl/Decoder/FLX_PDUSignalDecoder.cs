@@ -3,7 +3,7 @@ using System.Text;
 using torneTec.BusCodingLib;
 using torneTec.BusCodingLib.FlexRay;
 using torneTec.BusNavigator.BusNavigatorCommonTypes.Data;
-using torneTec.BusNavigator.BusNavigatorCommonTypes.Services;
+using torneTec.BusNavigator.BusNavigatorCommonTypes.Services.ResourceService;
 using torneTec.BusNavigator.Monitoring.DataService;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
 

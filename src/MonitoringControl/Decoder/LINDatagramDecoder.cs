@@ -1,15 +1,9 @@
 using System;
 using System.Text;
 using torneTec.BusNavigator.BusConfigurationDocument;
-using torneTec.BusNavigator.BusRegistration;
-using torneTec.BusNavigator.BusConfigurationDocument.DataStructures;
-using torneTec.BusNavigator.BusConfigurationDocument.SubSystem;
-using torneTec.BusNavigator.BusConfigurationDocument.Services.Setting;
-using torneTec.BusNavigator.Log;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
 using torneTec.BusNavigator.BusNavigatorCommonTypes.Data;
 using Bl = torneTec.BusNavigator.BusNavigatorCommonTypes.Services.ResourceService;
-using torneTec.BusNavigator.BusNavigatorCommonTypes.Settings;
 using torneTec.BusNavigator.Monitoring.DataService.Generated;
 using torneTec.BusNavigator.Automation;
 using torneTec.BusNavigator.Monitoring.DataService;

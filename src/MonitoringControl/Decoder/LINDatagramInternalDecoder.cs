@@ -2,13 +2,10 @@ using System.Text;
 using System.Windows.Forms;
 
 using torneTec.BusNavigator;
-using torneTec.BusNavigator.Event;
-using torneTec.BusNavigator.Signals;
 using torneTec.BusNavigator.Monitoring;
 using torneTec.BusNavigator.MonitoringControl;
 using torneTec.BusNavigator.BusConfigurationDocument;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
-using torneTec.BusNavigator.BusMonitoringControl.Properties;
 using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel;
 using torneTec.BusNavigator.Monitoring.DataService.Common;
 using torneTec.BusNavigator.Automation;

@@ -9,7 +9,6 @@ using torneTec.BusNavigator.DataStructures.Common;
 using torneTec.BusNavigator.DataStructures.OrderStatisticTree;
 using torneTec.BusNavigator.DataStructures.Interface;
 using torneTec.BusNavigator.Monitoring.DataService;
-using torneTec.BusNavigator.BusNavigatorBaseControl.Interface;
 using torneTec.BusNavigator.BusMonitoringControl.Data;
 
 namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated {

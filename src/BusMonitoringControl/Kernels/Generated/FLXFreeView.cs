@@ -8,7 +8,6 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated {
   using torneTec.BusNavigator.DataStructures.OrderStatisticTree;
   using torneTec.BusNavigator.Monitoring.DataService;
   using torneTec.BusNavigator.Monitoring.DataService.Common;
-  using torneTec.BusNavigator.Monitoring.DataService.Decoder;
   using torneTec.BusNavigator.Monitoring.DataService.Generated;
   using torneTec.BusNavigator.Monitoring.DataService.Data;
   using torneTec.BusNavigator.MonitoringControl;

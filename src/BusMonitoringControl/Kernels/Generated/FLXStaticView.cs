@@ -7,7 +7,6 @@ using torneTec.BusNavigator.MonitoringControl;
 using torneTec.BusNavigator.Monitoring.DataService;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
 using torneTec.BusNavigator.Monitoring.DataService.Generated;
-using BusNavigatorVirtualTreeListView;
 using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel;
 using torneTec.BusNavigator.DataStructures.Common;
 using torneTec.BusNavigator.DataStructures.Interface;

@@ -5,8 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using torneTec.BusNavigator;
-using torneTec.BusNavigator.Event;
-using torneTec.BusNavigator.Signals;
 using torneTec.BusNavigator.Monitoring;
 using torneTec.BusNavigator.MonitoringControl;
 
@@ -15,7 +13,6 @@ using torneTec.BusNavigator.Monitoring.DataService.Data;
 using torneTec.BusNavigator.BusMonitoringControl.Data;
 using torneTec.BusNavigator.Monitoring.DataService.Common;
 
-using torneTec.BusNavigator.BusMonitoringControl.Properties;
 using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel;
 
 using torneTec.BusNavigator.Monitoring.DataService.Generated;
