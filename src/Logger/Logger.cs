@@ -194,10 +194,10 @@ namespace torneTec.BusNavigator.Logger
 
                 switch (busType)
                 {
-                    case BusType.Can:
+                    case BusType.CAN:
                         _logfileBusType = LogFileBusType.CAN;
                         break;
-                    case BusType.Lin:
+                    case BusType.D2XX:
                         _logfileBusType = LogFileBusType.LIN;
                         break;
                     case BusType.FlexRay:

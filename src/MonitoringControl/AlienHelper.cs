@@ -93,7 +93,7 @@ namespace torneTec.BusNavigator.MonitoringControl
         }
 
         /// <summary>
-        /// Unknown automation bus kinds become NotInit instead of throwing, unlike the conversions
+        /// Unknown automation bus kinds become None instead of throwing, unlike the conversions
         /// below.
         /// </summary>
         public static DotNetBusType Convert(this torneTec.BusNavigator.Automation.BusType alienType)
@@ -101,30 +101,30 @@ namespace torneTec.BusNavigator.MonitoringControl
             switch (alienType)
             {
                 case Automation.BusType.LIN:
-                    return DotNetBusType.LIN;
+                    return DotNetBusType.D2XX;
                 case Automation.BusType.CAN:
                     return DotNetBusType.CAN;
                 case Automation.BusType.FLEXRAY:
-                    return DotNetBusType.FLX;
+                    return DotNetBusType.FlexRay;
                 default:
-                    return DotNetBusType.NotInit;
+                    return DotNetBusType.None;
             }
         }
 
         /// <summary>
-        /// Only LIN, CAN and FLX have a log-file bus kind; NotInit or any other value throws.
+        /// Only LIN, CAN and FLX have a log-file bus kind; None or any other value throws.
         /// </summary>
         public static DNetBusType Convert(this DotNetBusType alienType)
         {
             switch (alienType)
             {
-                case DotNetBusType.LIN:
+                case DotNetBusType.D2XX:
                     return DNetBusType.LIN;
 
                 case DotNetBusType.CAN:
                     return DNetBusType.CAN;
 
-                case DotNetBusType.FLX:
+                case DotNetBusType.FlexRay:
                     return DNetBusType.FLX;
 
                 default:

@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using torneTec.BusNavigator.Monitoring.DataService;
 using torneTec.BusNavigator.Monitoring.DataService.Common;
 using torneTec.BusNavigator.Monitoring.DataService.Generated;
 using torneTec.BusNavigator.MonitoringControl.Decoder;

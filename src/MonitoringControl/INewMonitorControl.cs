@@ -1,5 +1,4 @@
 using torneTec.BusNavigator.BusMonitoringControl.DataProviders;
-using torneTec.BusNavigator.BusNavigatorCommonTypes.Interfaces;
 using torneTec.BusNavigator.Internal;
 using System;
 using torneTec.BusNavigator.BusNavigatorCommonTypes;

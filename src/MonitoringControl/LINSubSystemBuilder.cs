@@ -44,7 +44,7 @@ namespace torneTec.BusNavigator.MonitoringControl
 
         public torneTec.BusNavigator.Monitoring.DataService.BusType BusType
         {
-            get { return torneTec.BusNavigator.Monitoring.DataService.BusType.LIN; }
+            get { return torneTec.BusNavigator.Monitoring.DataService.BusType.D2XX; }
         }
 
         public void SwitchSubViewMode(KernelSubViewMode mode)

@@ -3,6 +3,7 @@ namespace torneTec.BusNavigator.MonitoringControl
 	using torneTec.BusNavigator.BusMonitoringControl.Kernels;
 	using torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated;
 	using torneTec.BusNavigator.Monitoring.DataService;
+	using torneTec.BusNavigator.MonitoringControl.SubSystem;
 	using System;
 	using System.Security.Permissions;
 	
@@ -18,11 +19,11 @@ namespace torneTec.BusNavigator.MonitoringControl
 			{
 				return new CANSubSystemBuilder(size, serviceProvider, parentNode, j1939Decoding);
 			}
-			if (bt == BusType.FLX)
+			if (bt == BusType.FlexRay)
 			{
 				return new FLXSubSystemBuilder(size, serviceProvider, parentNode);
 			}
-			if (bt == BusType.LIN)
+			if (bt == BusType.D2XX)
 			{
 				return new LINSubSystemBuilder(size, serviceProvider, parentNode);
 			}

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows.Forms;
 using torneTec.BusNavigator.BusMonitoringControl.DataProviders;
 using torneTec.BusNavigator.BusNavigatorCommonTypes;
-using torneTec.BusNavigator.BusNavigatorCommonTypes.Interfaces;
 using torneTec.BusNavigator.BusNavigatorCommonTypes.Services;
 using torneTec.BusNavigator.BusNavigatorCommonTypes.Services.ResourceService;
 using torneTec.BusNavigator.BusNavigatorVirtualTreeListView;
@@ -511,7 +510,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
                        };
         // Sub view mode is meaningful only for Flx buses. For other bus types it is stored as
         // null.
-        if (monitorController.SubSystemBuilder.BusType == BusType.Flx)
+        if (monitorController.SubSystemBuilder.BusType == BusType.FlexRay)
         {
           result.SubViewMode = monitorController.SubSystemBuilder.SubViewMode;
         }
@@ -550,7 +549,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
       
       // The client handle is pointed at the new data processor only after the controller exists.
       handle.DelegateClient = monitorController.DataProcessor;
-      subViewModeButton.Visible = c.BusType == BusType.Flx;
+      subViewModeButton.Visible = c.BusType == BusType.FlexRay;
 
       toolStripStatusLabel5.Text = c.BufferSize.ToString();
       InitViewModeButton(viewMode);
@@ -564,7 +563,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
       invisibleColumnsToConfigure = settings1.ConfiguredColumns.Where(a => a.IsConfigured == false).Select(a => new Tuple<int, int>(((ColumnSettings)a).ID, a.Width));
       treeView.ScrollModeFlag = settings1.ScrollMode;
       InitScrollMode(settings1.ScrollMode);
-      if (c.BusType == BusType.Flx)
+      if (c.BusType == BusType.FlexRay)
       {
         InitSubViewModeButton(settings1.SubViewMode.HasValue ? settings1.SubViewMode.Value : KernelSubViewMode.FrameSignals);
         // A missing sub view mode falls back to FrameSignals, the same as the button text set in
@@ -615,7 +614,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
       
       toolStripStatusLabel5.Text = c.BufferSize.ToString();
 
-      if (c.BusType == BusType.Flx)
+      if (c.BusType == BusType.FlexRay)
       {
         monitorController.SwitchKernelInternal(mode, subViewMode);
       }
@@ -644,11 +643,11 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
 
     private void SetBusTypeIcon(ViewConfiguration c)
     {
-      if (c.BusType == BusType.Can)
+      if (c.BusType == BusType.CAN)
       {
         busIcon.BackgroundImage = Resources.canSymbol;
       }
-      else if (c.BusType == BusType.Lin)
+      else if (c.BusType == BusType.D2XX)
       {
         busIcon.BackgroundImage = Resources.linSymbol;
       }

@@ -12,7 +12,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
     /// </summary>
     public struct CANDatagramInternalDecoder
     {
-        private const BusType MyBusType = BusType.Can;
+        private const BusType MyBusType = BusType.CAN;
 
         /// <summary>
         /// The parent

@@ -186,7 +186,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
     /// </summary>
     public struct FLXDatagramInternalDecoder
     {
-        const BusType MyBusType = BusType.btFlexRay;
+        const Automation.BusType MyBusType = Automation.BusType.FLEXRAY;
         private IFlxDecoding decoder;
 
         private ConcurrentHashMap<FLX_InternalIdentifier, string> keys;

@@ -57,7 +57,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
                 // type.
                 MessageType msgDynFlag =  internalDecoder.IsDynamic(ref idtf.frameIdentifier) 
                     ?  MessageType.DynamicFlexRay : MessageType.StaticFlexRay;
-                array[i++] = SignalDecoder.Decode(signal, BusType.FLX, msgDynFlag, frameDatagram.direction, flags, color);
+                array[i++] = SignalDecoder.Decode(signal, BusType.FlexRay, msgDynFlag, frameDatagram.direction, flags, color);
             }
 
             return array;

@@ -24,7 +24,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
 
         private DataStructures.HashTable.ConcurrentHashMap<LIN_Identifier,IBnMessage> messages;
 
-        private const torneTec.BusNavigator.Automation.BusType MyBusType = torneTec.BusNavigator.Automation.BusType.Lin;
+        private const torneTec.BusNavigator.Automation.BusType MyBusType = torneTec.BusNavigator.Automation.BusType.LIN;
 
         public LINDatagramInternalDecoder(object parent)
         {

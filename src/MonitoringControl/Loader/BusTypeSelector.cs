@@ -11,9 +11,9 @@ namespace torneTec.BusNavigator.MonitoringControl.Loader
         public static BusType SelectBusType<T> ()
         {
             return typeof (T).Equals (typeof (CANDatagram)) ? BusType.CAN
-                : typeof (T).Equals (typeof (LINDatagram)) ? BusType.LIN
-                    : typeof (T).Equals (typeof (FLXDatagram)) ? BusType.FLX
-                        : typeof (T).Equals (typeof (FLX_PDUDatagram)) ? BusType.FLX_PDU
+                : typeof (T).Equals (typeof (LINDatagram)) ? BusType.D2XX
+                    : typeof (T).Equals (typeof (FLXDatagram)) ? BusType.FlexRay
+                        : typeof (T).Equals (typeof (FLX_PDUDatagram)) ? BusType.Analyzer
                         : BusType.None;
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using torneTec.BusNavigator.Monitoring.DataService;
 using torneTec.BusNavigator.Monitoring.DataService.Common;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
 using torneTec.BusNavigator.Monitoring.DataService.Generated;
