@@ -141,6 +141,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
         {
             { DisplayColor.Blue, Color.Blue },
             { DisplayColor.Red, Color.Red },            
+            { DisplayColor.Green, Color.Green },
             { DisplayColor.Normal, Color.Empty }
         };
 

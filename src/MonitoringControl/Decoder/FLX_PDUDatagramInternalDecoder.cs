@@ -83,10 +83,10 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
         {
             switch (pduType)
             {
-                // PLAIN falls through to NM, so both look up the PDU directly in the frame and
+                // Static falls through to NM, so both look up the PDU directly in the frame and
                 // ignore subPDUIndex. Every other type is treated as a sub-PDU inside a
                 // multiplexed PDU.
-                case PDUType.PLAIN:
+                case PDUType.Static:
 
                 case PDUType.NM:
                     // The uint indices are cast to int unchecked, so a value above int.MaxValue

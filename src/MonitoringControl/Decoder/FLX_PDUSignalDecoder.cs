@@ -42,8 +42,8 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
             flags |= frameDatagram.syncBit ? SignalIconFlags.SyncFrame : 0;
             // Static and dynamic sub-units of a multiplexed unit are both marked as dynamic
             // signals.
-            flags |= idtf.pduType == PDUType.dynamic
-                     || idtf.pduType == PDUType.static_ ? SignalIconFlags.DynamicSignal : 0;
+            flags |= idtf.pduType == PDUType.Dynamic
+                     || idtf.pduType == PDUType.MuxStatic ? SignalIconFlags.DynamicSignal : 0;
 
             var signalCount = GetSignalCount(ref idtf);
             // Sized from the external signal count; if the unit yields more signals than that, the

@@ -22,17 +22,17 @@ namespace torneTec.BusNavigator.MonitoringControl.SubSystem
         /// </summary>
         public static readonly IFilterRule<torneTec.BusNavigator.Monitoring.DataService.Data.CANDatagram> CANErrorFrameRule =
             new NegativeFilterRule<torneTec.BusNavigator.Monitoring.DataService.Data.CANDatagram>((ref torneTec.BusNavigator.Monitoring.DataService.Data.CANDatagram d) => {
-                return d.frameType == torneTec.BusNavigator.Monitoring.DataService.Data.CANFrameType.ErrorFrame;
+                return d.frameType == torneTec.BusNavigator.Monitoring.DataService.Data.CANFrameType.CAN_ERROR;
             }, new HashSet<Property>() { Property.Id,Property.Identifier,Property.DatabaseID,Property.DatabaseName,Property.IdFormat});
         public static readonly IFilterRule<torneTec.BusNavigator.Monitoring.DataService.Data.CANDatagram> CANStatusFrameRule =
             new NegativeFilterRule<torneTec.BusNavigator.Monitoring.DataService.Data.CANDatagram>((ref torneTec.BusNavigator.Monitoring.DataService.Data.CANDatagram d) =>
             {
-                return d.frameType == torneTec.BusNavigator.Monitoring.DataService.Data.CANFrameType.StatusEvent;
+                return d.frameType == torneTec.BusNavigator.Monitoring.DataService.Data.CANFrameType.CAN_STATUS;
             }, new HashSet<Property>() { Property.Id, Property.Identifier, Property.DatabaseID, Property.DatabaseName, Property.IdFormat });
         public static readonly IFilterRule<torneTec.BusNavigator.Monitoring.DataService.Data.LINDatagram> LINEventFrameRule =
             new NegativeFilterRule<torneTec.BusNavigator.Monitoring.DataService.Data.LINDatagram>((ref torneTec.BusNavigator.Monitoring.DataService.Data.LINDatagram d) =>
             {
-                return d.frameType == torneTec.BusNavigator.Monitoring.DataService.Data.LINFrameType.EventFrame;
+                return d.frameType == torneTec.BusNavigator.Monitoring.DataService.Data.LINFrameType.Event;
             }, new HashSet<Property>() { Property.Id, Property.Identifier, Property.DatabaseID, Property.DatabaseName, Property.IdFormat});
         /// <summary>
         /// Always matches, so every PDU datagram shows only the listed properties.
