@@ -7,6 +7,7 @@ using torneTec.BusNavigator.DataStructures.HashTable;
 using torneTec.BusCodingLib.FlexRay;
 using torneTec.BusNavigator.BusNavigatorCommonTypes;
 using torneTec.BusNavigator.BusNavigatorCommonTypes.Services;
+using ResourceService = torneTec.BusNavigator.BusNavigatorCommonTypes.Services.ResourceService;
 using torneTec.BusNavigator.Monitoring.DataService.Generated;
 using torneTec.BusNavigator.Monitoring.DataService;
 using torneTec.BusNavigator.BusNavigatorCommonTypes.Data;

@@ -17,12 +17,12 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
 		#region -- members
 
 
-		FLX_PDUSignalDecoder signalDecoder = null;
+		FLX_PDUSignalDecoder signalDecoder;
 
-		FLXDatagramInternalDecoder internalFLXDecoder = null;//Der Decoder Service
+		FLXDatagramInternalDecoder internalFLXDecoder;//Der Decoder Service
 		IFlxDecoding externalDecoding = null; //CodingLib
 
-		FLX_PDUDatagramInternalDecoder internalPDUDecoder = null;
+		FLX_PDUDatagramInternalDecoder internalPDUDecoder;
 
 		public FLX_PDUBridge(ref FLX_PDUSignalDecoder signalDecoder, IFlxDecoding externalDecoding, ref FLXDatagramInternalDecoder internalFlxDecoder,ref FLX_PDUDatagramInternalDecoder internalPduDecoder)
         {

@@ -140,7 +140,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
 					var sigMessageType
 						= AlienHelper.Convert<MessageType, Bl.MessageType> (msg.MessageType);
 
-                    v[i] = SignalDecoder.Decode (s, BusType.CAN, sigMessageType,
+                    v[i] = SignalDecoder.Decode (s, Monitoring.DataService.BusType.CAN, sigMessageType,
                         datagram.direction, Bl.SignalIconFlags.None, this.GetColor (ref datagram));
                 }
 

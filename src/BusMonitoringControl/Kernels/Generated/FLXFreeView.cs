@@ -223,9 +223,9 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated {
     	Property? ownIndex = index.Indexee;
     	if (ownIndex.HasValue) {
     		// Only the column that currently sorts reports a direction; inverse order reads as
-    		// Down, normal order as Up.
+    		// Descending, normal order as Ascending.
     		if (p == index.Indexee.Value) {
-	    		return (hasInverseComparer == true) ? SortOrder.Down : SortOrder.Up;
+	    		return (hasInverseComparer == true) ? SortOrder.Descending : SortOrder.Ascending;
     	    }
     	}
         return SortOrder.None;
