@@ -68,10 +68,18 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.InternalControl
             this.host = host;
         }
 
+        /// <summary>
+        /// A new model starts without selection and focus, as its positions name other rows.
+        /// </summary>
         public ITableModel TableModel
         {
             get { return tableModel; }
-            set { tableModel = value; }
+            set
+            {
+                tableModel = value;
+                ClearSelection();
+                focusedIndex = -1;
+            }
         }
 
         /// <summary>
@@ -334,12 +342,17 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.InternalControl
         /// </summary>
         private void Toggle(ILineData line, int position)
         {
-            int oldCount = tableModel.Count;
-            if (line.Expanded)
-                tableModel.Collapse(position);
-            else
-                tableModel.Expand(position);
-            int delta = tableModel.Count - oldCount;
+            int delta;
+            // Held so rows added by another thread meanwhile are not taken for the toggled ones.
+            lock (tableModel.SyncRoot)
+            {
+                int oldCount = tableModel.Count;
+                if (line.Expanded)
+                    tableModel.Collapse(position);
+                else
+                    tableModel.Expand(position);
+                delta = tableModel.Count - oldCount;
+            }
 
             if (delta != 0)
             {
