@@ -204,7 +204,7 @@ namespace torneTec.BusNavigator.BusConfigurationDocument
     {
         protected Message()
         {
-            this.Signals = new List<Signal>();
+            this.Signals = new List<PhysicalSignal>();
             this.IdText = "0";
         }
 
@@ -225,7 +225,7 @@ namespace torneTec.BusNavigator.BusConfigurationDocument
         public MessageType MessageType { get; set; }
 
         [XmlElement("Signal")]
-        public List<Signal> Signals { get; set; }
+        public List<PhysicalSignal> Signals { get; set; }
 
         IBnPhysicalSignals IBnMessage.PhysicalSignals
         {
@@ -274,9 +274,9 @@ namespace torneTec.BusNavigator.BusConfigurationDocument
     /// A signal: start bit and length in the payload, byte layout, signedness, factor and offset,
     /// value names, LIN compu scales, CAN multiplexor or mode (valid only while the multiplexor holds that value).
     /// </summary>
-    public class Signal : ConfigurationNode, IBnPhysicalSignal, IBnCANPhysicalSignal, IBnLINPhysicalSignal
+    public class PhysicalSignal : ConfigurationNode, IBnPhysicalSignal, IBnCANPhysicalSignal, IBnLINPhysicalSignal
     {
-        public Signal()
+        public PhysicalSignal()
         {
             this.Factor = 1;
             this.Unit = string.Empty;
@@ -492,7 +492,7 @@ namespace torneTec.BusNavigator.BusConfigurationDocument
     {
         public Pdu()
         {
-            this.Signals = new List<Signal>();
+            this.Signals = new List<PhysicalSignal>();
         }
 
         [XmlAttribute("name")]
@@ -505,7 +505,7 @@ namespace torneTec.BusNavigator.BusConfigurationDocument
         public int Length { get; set; }
 
         [XmlElement("Signal")]
-        public List<Signal> Signals { get; set; }
+        public List<PhysicalSignal> Signals { get; set; }
 
         internal override IEnumerable<ConfigurationNode> Children
         {
@@ -525,7 +525,7 @@ namespace torneTec.BusNavigator.BusConfigurationDocument
         }
 
         [XmlElement("Selector")]
-        public Signal Selector { get; set; }
+        public PhysicalSignal Selector { get; set; }
 
         [XmlElement("StaticPart")]
         public Pdu StaticPart { get; set; }

@@ -269,7 +269,7 @@ namespace torneTec.BusNavigator.BusConfigurationDocument
             }
         }
 
-        private static void AddSignal(BusLPDU lpdu, Signal definition, bool isSelector)
+        private static void AddSignal(BusLPDU lpdu, PhysicalSignal definition, bool isSelector)
         {
             var length = (uint)definition.Length;
             var signal = lpdu.NewSignal(definition.Name, definition.Unit, (uint)definition.StartBit, (byte)definition.Length,
