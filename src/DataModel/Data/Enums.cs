@@ -116,7 +116,8 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Data
 
     /// <summary>
     /// Kind of a PDU in a FlexRay frame: Static and Mux are placed directly in the frame,
-    /// MuxStatic and Dynamic are the static and dynamic parts of a multiplexed PDU.
+    /// MuxStatic and Dynamic are the static and dynamic parts of a multiplexed PDU; NM and
+    /// NM_PENDING are network-management PDUs.
     /// </summary>
     public enum PDUType
     {
