@@ -22,16 +22,16 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Submarine.Flexray
         public PDUSignalsSupport(FLX_PDUDatagram pdu, IFLX_PDUBridge bridge)
         {
             signals = new List<IHorizontalPropertyGetter>();
-            // Only Basic, MultiplexedContainer, Dynamic and Static PDUs get signals; any other
+            // Only Static, Mux, Dynamic and MuxStatic PDUs get signals; any other
             // type leaves the list empty, so Count is 0.
-            if (pdu.type == PDUType.Basic)
+            if (pdu.type == PDUType.Static)
             {
                 // The lambdas capture the pdu parameter, so the bridge reads the source by ref
                 // from this instance and not from the caller's buffer slot.
                 signals.AddRange(new SignalsValueSupport(() => bridge.GetSignalsForPDU(ref pdu.source.value, pdu.pduIndex),
                     () => bridge.GetSignalCountForPDU(ref pdu.source.value, pdu.pduIndex)));
             }
-            else if (pdu.type == PDUType.MultiplexedContainer)
+            else if (pdu.type == PDUType.Mux)
             {
                 signals.AddRange(new SignalsValueSupport(() => bridge.GetSignalsForMuxPDU(ref pdu.source.value, pdu.pduIndex),
                     () => bridge.GetSignalCountForMuxPDU(ref pdu.source.value, pdu.pduIndex)));
@@ -43,7 +43,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Submarine.Flexray
                 signals.AddRange(new SignalsValueSupport(() => bridge.GetSignalsForDynamicPDU(ref pdu.source.value, pdu.pduIndex, pdu.subPDUIndex),
                     () => bridge.GetSignalCountForDynamicPDU(ref pdu.source.value, pdu.pduIndex, pdu.subPDUIndex)));
             }
-            else if (pdu.type == PDUType.Static)
+            else if (pdu.type == PDUType.MuxStatic)
             {
                 signals.AddRange(new SignalsValueSupport(() => bridge.GetSignalsForStaticPDU(ref pdu.source.value, pdu.pduIndex),
                     () => bridge.GetSignalCountForStaticPDU(ref pdu.source.value, pdu.pduIndex)));
