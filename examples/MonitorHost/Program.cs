@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using torneTec.BusNavigator.BusConfigurationDocument;
+using torneTec.BusNavigator.BusMonitoringControl.DataProviders;
+using torneTec.BusNavigator.BusNavigatorCommonTypes;
+using torneTec.BusNavigator.BusNavigatorCommonTypes.Services;
+using torneTec.BusNavigator.BusNavigatorCommonTypes.Services.ResourceService;
+using torneTec.BusNavigator.Internal;
+using torneTec.BusNavigator.Monitoring.DataService;
+using torneTec.BusNavigator.Monitoring.DataService.Data;
+using torneTec.BusNavigator.MonitoringControl;
+using torneTec.BusNavigator.MonitoringControl.Control;
+using torneTec.BusNavigator.Stubs.Device;
+using torneTec.BusNavigator.Stubs.Services;
+using ErrorEnum = torneTec.BusNavigator.Internal.LogFileCookie.LogFileCookieErrorEnum;
+
+namespace torneTec.BusNavigator.MonitorHost
+{
+    /// <summary>
+    /// The host's part: one window with a monitoring control fed by the bus device stand-in, which
+    /// replays the frames of a traffic file while monitoring runs.
+    /// </summary>
+    internal static class Program
+    {
+        private const string Usage = "MonitorHost CAN|LIN|FLX <configuration.xml> <traffic file> [-size <frames>] [-noncyclic] [-j1939] [-load <log file> [<section>]]";
+
+        private const int DevicePeriodMilliseconds = 50;
+
+        [STAThread]
+        private static int Main(string[] args)
+        {
+            var c = new ViewConfiguration { BufferSize = 10000, IsCyclic = true };
+            LogFileBusType fileBusType;
+            ViewSettings initialDefaults;
+            switch (args.Length < 3 ? null : args[0].ToUpperInvariant())
+            {
+                case "CAN":
+                    c.BusType = BusType.CAN;
+                    fileBusType = LogFileBusType.CAN;
+                    initialDefaults = ViewSettings.CANIntitialDefaultConfiguration;
+                    break;
+                case "LIN":
+                    c.BusType = BusType.D2XX;
+                    fileBusType = LogFileBusType.LIN;
+                    initialDefaults = ViewSettings.LINIntitialDefaultConfiguration;
+                    break;
+                case "FLX":
+                    c.BusType = BusType.FlexRay;
+                    fileBusType = LogFileBusType.FLX;
+                    initialDefaults = ViewSettings.FLXIntitialDefaultConfiguration;
+                    break;
+                default:
+                    Console.Error.WriteLine(Usage);
+                    return 1;
+            }
+
+            string loadFile = null;
+            int loadSection = -1;
+            for (int i = 3; i < args.Length; i++)
+            {
+                if (args[i] == "-size" && i + 1 < args.Length)
+                    c.BufferSize = int.Parse(args[++i], CultureInfo.InvariantCulture);
+                else if (args[i] == "-noncyclic")
+                    c.IsCyclic = false;
+                else if (args[i] == "-j1939")
+                    c.J1939Decoding = true;
+                else if (args[i] == "-load" && i + 1 < args.Length)
+                {
+                    loadFile = args[++i];
+                    if (i + 1 < args.Length && int.TryParse(args[i + 1], NumberStyles.Integer, CultureInfo.InvariantCulture, out loadSection))
+                        i++;
+                }
+                else
+                {
+                    Console.Error.WriteLine(Usage);
+                    return 1;
+                }
+            }
+
+            BusNavigatorServiceProvider.Register<IResourceService>(new PlaceholderResourceService());
+            BusNavigatorServiceProvider.Register<IErrorMessageService>(new ErrorMessageService());
+
+            c.ParentNode = BusConfiguration.Load(args[1]);
+            var defaultSettings = new DefaultSettingsFile(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(args[1])), "defaults.xml"), initialDefaults);
+
+            var cookie = LogFileHelper.CreateReadCookie(args[2]);
+            var datagrams = LogFileHelper.LineIterator(cookie, 0, double.MinValue)
+                .Where(l => !l.ContainsEventData).Select(l => l.AsDatagram()).ToList();
+            var error = cookie.State == LogFileCookie.LogFileCookieStateEnum.lfcsError ? cookie.LastError
+                : cookie.BusType != fileBusType ? ErrorEnum.INCONSISTENT_DATA : ErrorEnum.NO_ERROR;
+            if (error != ErrorEnum.NO_ERROR)
+            {
+                BusNavigatorServiceProvider.GetService<IErrorMessageService>().ShowError((int)error, DialogFormat.File, args[2]);
+                return 1;
+            }
+
+            Application.EnableVisualStyles();
+            var control = new BusMonitoringControl();
+            Action startDevice, stopDevice;
+            if (c.BusType == BusType.CAN)
+                CreateDevice<CANDatagram>(datagrams, control.MonitoringClient, out startDevice, out stopDevice);
+            else if (c.BusType == BusType.D2XX)
+                CreateDevice<LINDatagram>(datagrams, control.MonitoringClient, out startDevice, out stopDevice);
+            else
+                CreateDevice<FLXDatagram>(datagrams, control.MonitoringClient, out startDevice, out stopDevice);
+
+            // Play, Freeze and Stop only ask; the host moves its traffic source and answers. Traffic
+            // keeps flowing while frozen. Monitoring starts before the device, so its first frames
+            // land in the cleared buffer.
+            control.StateChangedRequest += (sender, e) =>
+            {
+                if (e.NewState == MonitorState.Stopped)
+                    stopDevice();
+                control.ExternalStateChanged(e.NewState);
+                if (e.NewState == MonitorState.Running)
+                    startDevice();
+            };
+
+            var form = new Form { Text = "MonitorHost - " + args[0].ToUpperInvariant() + " - " + Path.GetFileName(args[2]), Width = 1280, Height = 720 };
+            form.Controls.Add(control);
+            control.Configure(c, new PropertyValue<bool>(true), defaultSettings);
+            if (loadFile != null)
+                control.LoadData(loadFile, loadSection);
+
+            // The control's Dispose is declared new: the form would reach only Dispose(bool), which
+            // leaves its controller (and the foreground consumer thread) running.
+            form.FormClosed += (sender, e) =>
+            {
+                stopDevice();
+                control.Dispose();
+            };
+            Application.Run(form);
+            return 0;
+        }
+
+        private static void CreateDevice<T>(IEnumerable<object> datagrams, IBnMonitoringClient client, out Action start, out Action stop)
+            where T : struct
+        {
+            var device = new BusInterfaceDevice<T>(datagrams.Cast<T>(), DevicePeriodMilliseconds, client);
+            start = device.Start;
+            stop = device.Stop;
+        }
+    }
+}
