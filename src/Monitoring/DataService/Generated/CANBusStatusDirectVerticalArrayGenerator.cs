@@ -46,5 +46,10 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 
             return array2;
         }
+
+        public void UpdateValue(int index, object array) {
+            var array2 = (BusStatus[])array;
+            array2[index] = this.array[index].busStatus;
+        }
     }
 }

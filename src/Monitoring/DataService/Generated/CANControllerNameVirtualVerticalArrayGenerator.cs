@@ -39,5 +39,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             });
             return array2;
         }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (string[])array;
+            array2[index] = dataInfo.GetControllerName(ref this.array[index]);
+        }
     }
 }

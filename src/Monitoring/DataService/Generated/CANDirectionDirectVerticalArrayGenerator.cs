@@ -6,8 +6,7 @@ using torneTec.BusNavigator.Monitoring.DataService.Data;
 namespace torneTec.BusNavigator.Monitoring.DataService.Generated
 {
     /// <summary>
-    /// Copies direction into an enum column. This class has no UpdateValue, unlike the other direct
-    /// generators shown.
+    /// Copies direction into an enum column.
     /// </summary>
     public class CANDirectionDirectVerticalArrayGenerator : IArrayGenerator
     {
@@ -37,6 +36,12 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             });
 
             return result;
+        }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (torneTec.BusNavigator.Monitoring.DataService.Data.Direction[])array;
+            array2[index] = this.array[index].direction;
         }
     }
 }

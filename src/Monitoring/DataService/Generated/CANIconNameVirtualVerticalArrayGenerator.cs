@@ -35,11 +35,17 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                     {
                         // GetIconName runs on several threads at once and must allow concurrent
                         // calls.
-                        array2[y] = dataInfo.GetIconName(item);
+                        array2[y] = dataInfo.GetIconName(ref item);
                     }
                 }
             });
             return array2;
+        }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (string[])array;
+            array2[index] = dataInfo.GetIconName(ref this.array[index]);
         }
     }
 }

@@ -52,5 +52,10 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 
             return array2;
         }
+
+        public void UpdateValue(int index, object array) {
+            var array2 = (double[])array;
+            array2[index] = dataInfo.GetMeasurementTimestamp(ref this.array[index]);
+        }
     }
 }

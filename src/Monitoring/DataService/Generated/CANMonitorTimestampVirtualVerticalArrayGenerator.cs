@@ -41,5 +41,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             });
             return array2;
         }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (double[])array;
+            array2[index] = dataInfo.GetMonitorTimestamp(ref this.array[index]);
+        }
     }
 }

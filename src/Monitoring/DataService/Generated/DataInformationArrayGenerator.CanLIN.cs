@@ -40,7 +40,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 	}
 
 	/// <summary>
-	/// Frame status column. It has no UpdateValue, so changes require a full rebuild.
+	/// Frame status column.
 	/// </summary>
 	public class LINFrameStatusDirectVerticalArrayGenerator: IArrayGenerator {
 		LINDatagram[] array;
@@ -61,6 +61,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 				}
 			});	
 			return array2;
+		}
+
+		public void UpdateValue( int index, System.Object array) {
+			var array2 = (FrameStatus[]) array;
+			array2[ index] = this.array[index].frameStatus;
 		}
 	}
 }

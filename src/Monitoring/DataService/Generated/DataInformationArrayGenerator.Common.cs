@@ -7,7 +7,7 @@ using torneTec.BusNavigator.BusNavigatorCommonTypes.Data;
 
 namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 	/// <summary>
-	/// PDU message status, read through the decoder after Prepare loads each datagram.
+	/// PDU message status, read through the decoder for each datagram.
 	/// </summary>
 	public class FLX_PDUMessageStatusVirtualVerticalArrayGenerator<Decoder>: IArrayGenerator where Decoder: IFLX_PDUDatagramDecoder {
 		FLX_PDUDatagram[] array;
@@ -22,17 +22,20 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 			var array2 = new FLXMessageStatus[ cap];
 			int blockSize = 8192;
 			var blockcount = count / blockSize + ((count % blockSize) > 0 ? 1 : 0); 
-			// All blocks share the single dataInfo instance, with Prepare and then the getter
-			// called for each element.
+			// All blocks share the single dataInfo instance, with the getter called for each element.
 			Parallel.For(0, blockcount, i => {
 				int i0 = i * blockSize;
 				int ie = System.Math.Min(count,i0 + blockSize );
 				for( int j = i0; j < ie; j++) {
-					array[j].Prepare( dataInfo);
-					array2[j] = dataInfo.GetMessageStatusValue();
+					array2[j] = dataInfo.GetMessageStatus(ref array[j]);
 				}
 			});	
 			return array2;
+		}
+
+		public void UpdateValue( int index, System.Object array) {
+			var array2 = (FLXMessageStatus[]) array;
+			array2[ index] = dataInfo.GetMessageStatus(ref this.array[index]);
 		}
 	}
 
@@ -56,11 +59,15 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 				int i0 = i * blockSize;
 				int ie = System.Math.Min(count,i0 + blockSize );
 				for( int j = i0; j < ie; j++) {
-					array[j].Prepare( dataInfo);
-					array2[j] = dataInfo.GetDataLengthCodeValue();
+					array2[j] = dataInfo.GetDataLengthCode(ref array[j]);
 				}
 			});	
 			return array2;
+		}
+
+		public void UpdateValue( int index, System.Object array) {
+			var array2 = (Byte[]) array;
+			array2[ index] = dataInfo.GetDataLengthCode(ref this.array[index]);
 		}
 	}
 
@@ -84,11 +91,15 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 				int i0 = i * blockSize;
 				int ie = System.Math.Min(count,i0 + blockSize );
 				for( int j = i0; j < ie; j++) {
-					array[j].Prepare( dataInfo);
-					array2[j] = dataInfo.GetColorValue();
+					array2[j] = dataInfo.GetColor(ref array[j]);
 				}
 			});	
 			return array2;
+		}
+
+		public void UpdateValue( int index, System.Object array) {
+			var array2 = (DisplayColor[]) array;
+			array2[ index] = dataInfo.GetColor(ref this.array[index]);
 		}
 	}
 
@@ -113,11 +124,15 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 				int i0 = i * blockSize;
 				int ie = System.Math.Min(count,i0 + blockSize );
 				for( int j = i0; j < ie; j++) {
-					array[j].Prepare( dataInfo);
-					array2[j] = dataInfo.GetChannelValue();
+					array2[j] = dataInfo.GetChannel(ref array[j]);
 				}
 			});	
 			return array2;
+		}
+
+		public void UpdateValue( int index, System.Object array) {
+			var array2 = (FLXChannel[]) array;
+			array2[ index] = dataInfo.GetChannel(ref this.array[index]);
 		}
 	}	
 }

@@ -7,8 +7,7 @@ using torneTec.BusNavigator.BusNavigatorCommonTypes.Data;
 
 namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 	/// <summary>
-	/// UTC timestamp column read through the shared decoder, with Prepare called right before the
-	/// getter for each datagram.
+	/// UTC timestamp column read through the shared decoder for each datagram.
 	/// </summary>
 	public class FLX_PDUTimeVirtualVerticalArrayGenerator<Decoder>: IArrayGenerator where Decoder: IFLX_PDUDatagramDecoder {
 		FLX_PDUDatagram[] array;
@@ -23,21 +22,25 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 			var array2 = new DateTime[ cap];
 			int blockSize = 8192;
 			var blockcount = count / blockSize + ((count % blockSize) > 0 ? 1 : 0); 
-			// Blocks run concurrently, and every block calls Prepare on the same dataInfo.
+			// Blocks run concurrently, and every block calls the same dataInfo.
 			Parallel.For(0, blockcount, i => {
 				int i0 = i * blockSize;
 				int ie = System.Math.Min(count,i0 + blockSize );
 				for( int j = i0; j < ie; j++) {
-					array[j].Prepare( dataInfo);
-					array2[j] = dataInfo.GetTimeStampUtcValue();
+					array2[j] = dataInfo.GetTime(ref array[j]);
 				}
 			});	
 			return array2;
 		}
+
+		public void UpdateValue( int index, System.Object array) {
+			var array2 = (DateTime[]) array;
+			array2[ index] = dataInfo.GetTime(ref this.array[index]);
+		}
 	}
 
 	/// <summary>
-	/// Application timestamp as a Double, read through the decoder after Prepare.
+	/// Application timestamp as a Double, read through the decoder.
 	/// </summary>
 	public class FLX_PDUApplicationTimestampVirtualVerticalArrayGenerator<Decoder>: IArrayGenerator where Decoder: IFLX_PDUDatagramDecoder {
 		FLX_PDUDatagram[] array;
@@ -56,11 +59,15 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 				int i0 = i * blockSize;
 				int ie = System.Math.Min(count,i0 + blockSize );
 				for( int j = i0; j < ie; j++) {
-					array[j].Prepare( dataInfo);
-					array2[j] = dataInfo.GetApplicationTimestampValue();
+					array2[j] = dataInfo.GetApplicationTimestamp(ref array[j]);
 				}
 			});	
 			return array2;
+		}
+
+		public void UpdateValue( int index, System.Object array) {
+			var array2 = (Double[]) array;
+			array2[ index] = dataInfo.GetApplicationTimestamp(ref this.array[index]);
 		}
 	}
 
@@ -98,7 +105,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 	}
 
 	/// <summary>
-	/// Message status column, read directly. It has no per-index update.
+	/// Message status column, read directly.
 	/// </summary>
 	public class FLXMessageStatusDirectVerticalArrayGenerator: IArrayGenerator {
 		FLXDatagram[] array;
@@ -120,10 +127,15 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 			});	
 			return array2;
 		}
+
+		public void UpdateValue( int index, System.Object array) {
+			var array2 = (FLXMessageStatus[]) array;
+			array2[ index] = this.array[index].messageStatus;
+		}
 	}
 
 	/// <summary>
-	/// Identifier column, decoded after Prepare for each datagram.
+	/// Identifier column, decoded for each datagram.
 	/// </summary>
 	public class FLXIdentifierVirtualVerticalArrayGenerator<Decoder>: IArrayGenerator where Decoder: IFLXDatagramDecoder {
 		FLXDatagram[] array;
@@ -142,11 +154,15 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 				int i0 = i * blockSize;
 				int ie = System.Math.Min(count,i0 + blockSize );
 				for( int j = i0; j < ie; j++) {
-					array[j].Prepare( dataInfo);
-					array2[j] = dataInfo.GetIdValue();
+					array2[j] = dataInfo.GetIdentifier(ref array[j]);
 				}
 			});	
 			return array2;
+		}
+
+		public void UpdateValue( int index, System.Object array) {
+			var array2 = (FLX_Identifier[]) array;
+			array2[ index] = dataInfo.GetIdentifier(ref this.array[index]);
 		}
 	}
 

@@ -39,8 +39,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 
 
 	/// <summary>
-	/// Checksum mode column. It has no UpdateValue, so a datagram that changes here means
-	/// rebuilding the whole column.
+	/// Checksum mode column.
 	/// </summary>
 	public class LINChecksumModeDirectVerticalArrayGenerator: IArrayGenerator {
 		LINDatagram[] array;
@@ -61,6 +60,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 				}
 			});	
 			return array2;
+		}
+
+		public void UpdateValue( int index, System.Object array) {
+			var array2 = (ChecksumMode[]) array;
+			array2[ index] = this.array[index].checksumMode;
 		}
 	}
 }

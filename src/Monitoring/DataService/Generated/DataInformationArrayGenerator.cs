@@ -34,14 +34,16 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 				// datagrams that were not requested.
 				int ie = System.Math.Min(count,i0 + blockSize );
 				for( int j = i0; j < ie; j++) {
-					// Prepare loads datagram j into the shared dataInfo, and the getter on the
-					// next line reads from it. The two calls must stay paired in this order. All
-					// parallel blocks use the same dataInfo instance.
-					array[j].Prepare( dataInfo);
-					array2[j] = dataInfo.GetIDValue();
+					// All parallel blocks use the same dataInfo instance.
+					array2[j] = dataInfo.GetId(ref array[j]);
 				}
 			});	
 			return array2;
+		}
+
+		public void UpdateValue( int index, System.Object array) {
+			var array2 = (UInt16[]) array;
+			array2[ index] = dataInfo.GetId(ref this.array[index]);
 		}
 	}
 
@@ -65,11 +67,15 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 				int i0 = i * blockSize;
 				int ie = System.Math.Min(count,i0 + blockSize );
 				for( int j = i0; j < ie; j++) {
-					array[j].Prepare( dataInfo);
-					array2[j] = dataInfo.GetCRCHeaderValue();
+					array2[j] = dataInfo.GetCrcHeader(ref array[j]);
 				}
 			});	
 			return array2;
+		}
+
+		public void UpdateValue( int index, System.Object array) {
+			var array2 = (UInt16[]) array;
+			array2[ index] = dataInfo.GetCrcHeader(ref this.array[index]);
 		}
 	}
 
@@ -128,11 +134,15 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 				int i0 = i * blockSize;
 				int ie = System.Math.Min(count,i0 + blockSize );
 				for( int j = i0; j < ie; j++) {
-					array[j].Prepare( dataInfo);
-					array2[j] = dataInfo.GetNameValue();
+					array2[j] = dataInfo.GetName(ref array[j]);
 				}
 			});	
 			return array2;
+		}
+
+		public void UpdateValue( int index, System.Object array) {
+			var array2 = (string[]) array;
+			array2[ index] = dataInfo.GetName(ref this.array[index]);
 		}
 	}
 

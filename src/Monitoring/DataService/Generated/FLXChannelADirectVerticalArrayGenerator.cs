@@ -28,7 +28,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 int end = System.Math.Min(count, startidx + blocksize);
                 for (int k = startidx; k < end; k++)
                 {
-                    arr[k] = array[k].channelA;
+                    arr[k] = array[k].channel == FLXChannel.flxChannelA;
                 }
 
             });
@@ -41,7 +41,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public void UpdateValue(int index, object array)
         {
             bool[] arr = (bool[])array;
-            arr[index] = this.array[index].channelA;
+            arr[index] = this.array[index].channel == FLXChannel.flxChannelA;
         }
     }
 }

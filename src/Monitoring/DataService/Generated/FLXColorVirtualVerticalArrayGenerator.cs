@@ -38,11 +38,17 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                     {
                         // The decoder is called from several threads at once, so GetColor must
                         // tolerate concurrent calls.
-                        array2[y] = dataInfo.GetColor(item);
+                        array2[y] = dataInfo.GetColor(ref item);
                     }
                 }
             });
             return array2;
+        }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (DisplayColor[])array;
+            array2[index] = dataInfo.GetColor(ref this.array[index]);
         }
     }
 }

@@ -230,6 +230,12 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             });
             return array2;
         }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (String[])array;
+            array2[index] = dataInfo.GetIconName(ref this.array[index]);
+        }
     }
 
     /// <summary>
@@ -262,6 +268,12 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             });
             return array2;
         }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (String[])array;
+            array2[index] = dataInfo.GetClusterName(ref this.array[index]);
+        }
     }
 
     /// <summary>
@@ -292,6 +304,12 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 }
             });
             return array2;
+        }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (CAN_Identifier[])array;
+            array2[index] = dataInfo.GetIdentifier(ref this.array[index]);
         }
     }
 
@@ -362,6 +380,12 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             });
             return array2;
         }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (String[])array;
+            array2[index] = dataInfo.GetIconName(ref this.array[index]);
+        }
     }
 
     public class FLX_PDUIdentifierVirtualVerticalArrayGenerator<Decoder> : IArrayGenerator where Decoder : IFLX_PDUDatagramDecoder
@@ -388,6 +412,12 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 }
             });
             return array2;
+        }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (FLX_PDU_Identifier[])array;
+            array2[index] = dataInfo.GetIdentifier(ref this.array[index]);
         }
     }
 
@@ -420,6 +450,12 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             });
             return array2;
         }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (Direction[])array;
+            array2[index] = dataInfo.GetDirection(ref this.array[index]);
+        }
     }
 
     public class CANDatabaseIDVirtualVerticalArrayGenerator<Decoder> : IArrayGenerator where Decoder : ICANDatagramDecoder
@@ -449,6 +485,12 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             });
             return array2;
         }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (int[])array;
+            array2[index] = (int)dataInfo.GetDatabaseID(ref this.array[index]);
+        }
     }
 
     public class LINNameVirtualVerticalArrayGenerator<Decoder> : IArrayGenerator where Decoder : ILINDatagramDecoder
@@ -475,6 +517,12 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 }
             });
             return array2;
+        }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (String[])array;
+            array2[index] = dataInfo.GetName(ref this.array[index]);
         }
     }
 
@@ -535,6 +583,12 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 }
             });
             return array2;
+        }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (FLXChannel[])array;
+            array2[index] = this.array[index].channel;
         }
     }
 
@@ -598,6 +652,12 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             });
             return array2;
         }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (String[])array;
+            array2[index] = dataInfo.GetName(ref this.array[index]);
+        }
     }
 
     /// <summary>
@@ -625,6 +685,12 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 }
             });
             return array2;
+        }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (IdFormat[])array;
+            array2[index] = this.array[index].idFormat;
         }
     }
 }

@@ -16,7 +16,7 @@ using System.Threading.Tasks;
 namespace torneTec.BusNavigator.Monitoring.DataService.Generated
 {
     /// <summary>
-    /// Derives the date of each datagram from its online timestamp through the decoder.
+    /// Derives the date of each datagram through the decoder.
     /// </summary>
     public class FLXDateVirtualVerticalArrayGenerator<Decoder> : IArrayGenerator where Decoder : IFLXDatagramDecoder
     {
@@ -42,10 +42,16 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 int endi = Math.Min(count, starti + blockSize);
                 for (int j = starti; j < endi; j++)
                 {
-                    array[j] = dataInfo.GetDate(this.array[j].onlineTimestamp);
+                    array[j] = dataInfo.GetDate(ref this.array[j]);
                 }
             });
             return array;
+        }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (System.DateTime[])array;
+            array2[index] = dataInfo.GetDate(ref this.array[index]);
         }
     }
 

@@ -6,7 +6,7 @@ using torneTec.BusNavigator.Monitoring.DataService.Data;
 namespace torneTec.BusNavigator.Monitoring.DataService.Generated
 {
     /// <summary>
-    /// Copies direction into an enum column. No UpdateValue is defined here.
+    /// Copies direction into an enum column.
     /// </summary>
     public class FLXDirectionDirectVerticalArrayGenerator : IArrayGenerator
     {
@@ -35,6 +35,12 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             });
 
             return result;
+        }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (torneTec.BusNavigator.Monitoring.DataService.Data.Direction[])array;
+            array2[index] = this.array[index].direction;
         }
     }
 }

@@ -36,11 +36,17 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 {
                     // Passes the element by reference to avoid copying the struct; blocks write
                     // disjoint ranges.
-                    arr[j] = dataInfo.GetMeasurementTimestampFromRawBytes(ref array[j]);
+                    arr[j] = dataInfo.GetMeasurementTimestamp(ref array[j]);
                 }
             });
 
             return arr;
+        }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (double[])array;
+            array2[index] = dataInfo.GetMeasurementTimestamp(ref this.array[index]);
         }
     }
 }

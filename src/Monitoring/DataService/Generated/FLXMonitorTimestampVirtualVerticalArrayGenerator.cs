@@ -33,13 +33,17 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 {
                     FLXDatagram item = array[y];
                     {
-                        // Reads the timestamp straight from the datagram; the decoder is not
-                        // consulted here.
-                        array2[y] = item.monitorTimestamp;
+                        array2[y] = dataInfo.GetMonitorTimestamp(ref item);
                     }
                 }
             });
             return array2;
+        }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (double[])array;
+            array2[index] = dataInfo.GetMonitorTimestamp(ref this.array[index]);
         }
     }
 }

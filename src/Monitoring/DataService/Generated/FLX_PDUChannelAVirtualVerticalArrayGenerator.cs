@@ -4,8 +4,7 @@ using System.Threading.Tasks;
 namespace torneTec.BusNavigator.Monitoring.DataService.Generated
 {
     /// <summary>
-    /// Like the direct generator, but the channel flag is read through getChannelA on each PDU
-    /// frame.
+    /// Like the direct generator, but the channel flag is read through the decoder for each PDU.
     /// </summary>
     public class FLX_PDUChannelAVirtualVerticalArrayGenerator<Decoder> : IArrayGenerator where Decoder : IFLX_PDUDatagramDecoder
     {
@@ -32,11 +31,17 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 int end = System.Math.Min(count, startidx + blocksize);
                 for (int k = startidx; k < end; k++)
                 {
-                    arr[k] = array[k].getChannelA();
+                    arr[k] = dataInfo.GetChannel(ref array[k]) == FLXChannel.flxChannelA;
                 }
 
             });
             return arr;
+        }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (bool[])array;
+            array2[index] = dataInfo.GetChannel(ref this.array[index]) == FLXChannel.flxChannelA;
         }
     }
 }

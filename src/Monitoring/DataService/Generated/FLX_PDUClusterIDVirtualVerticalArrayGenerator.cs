@@ -40,5 +40,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
 
             return result;
         }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (Byte[])array;
+            array2[index] = dataInfo.GetClusterID(ref this.array[index]);
+        }
 	}
 }

@@ -16,7 +16,7 @@ using System.Threading.Tasks;
 namespace torneTec.BusNavigator.Monitoring.DataService.Generated
 {
     /// <summary>
-    /// Derives the delta time of each PDU from its online timestamp through the decoder.
+    /// Derives the delta time of each PDU through the decoder.
     /// </summary>
     public class FLX_PDUDeltatimeVirtualVerticalArrayGenerator<Decoder> : IArrayGenerator where Decoder : IFLX_PDUDatagramDecoder
     {
@@ -41,15 +41,21 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 int endi = Math.Min(count, starti + blockSize);
                 for (int j = starti; j < endi; j++)
                 {
-                    array[j] = dataInfo.GetDeltatime(this.array[j].onlineTimestamp);
+                    array[j] = dataInfo.GetDeltatime(ref this.array[j]);
                 }
             });
             return array;
         }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (double[])array;
+            array2[index] = dataInfo.GetDeltatime(ref this.array[index]);
+        }
     }
 
     /// <summary>
-    /// Derives the payload preamble bit of each PDU from its online timestamp through the decoder.
+    /// Derives the payload preamble bit of each PDU through the decoder.
     /// </summary>
     public class FLX_PDUPayloadPreambleBitVirtualVerticalArrayGenerator<Decoder> : IArrayGenerator where Decoder : IFLX_PDUDatagramDecoder
     {
@@ -74,10 +80,16 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 int endi = Math.Min(count, starti + blockSize);
                 for (int j = starti; j < endi; j++)
                 {
-                    array[j] = dataInfo.GetPayloadPreambleBit(this.array[j].onlineTimestamp);
+                    array[j] = dataInfo.GetPayloadPreambleBit(ref this.array[j]);
                 }
             });
             return array;
+        }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (bool[])array;
+            array2[index] = dataInfo.GetPayloadPreambleBit(ref this.array[index]);
         }
     }
 }

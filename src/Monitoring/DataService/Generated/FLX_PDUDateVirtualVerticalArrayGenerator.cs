@@ -40,5 +40,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             });
             return array2;
         }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (DateTime[])array;
+            array2[index] = dataInfo.GetDate(ref this.array[index]);
+        }
     }
 }

@@ -40,5 +40,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             });
             return array2;
         }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (string[])array;
+            array2[index] = dataInfo.GetIconName(ref this.array[index]);
+        }
     }
 }

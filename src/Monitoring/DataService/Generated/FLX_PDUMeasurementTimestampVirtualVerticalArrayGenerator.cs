@@ -32,13 +32,17 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 {
                     FLX_PDUDatagram item = array[y];
                     {
-                        // Taken directly from the datagram; the decoder is not used in this
-                        // column.
-                        array2[y] = item.measurementTimestamp;
+                        array2[y] = dataInfo.GetMeasurementTimestamp(ref item);
                     }
                 }
             });
             return array2;
+        }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (double[])array;
+            array2[index] = dataInfo.GetMeasurementTimestamp(ref this.array[index]);
         }
     }
 }

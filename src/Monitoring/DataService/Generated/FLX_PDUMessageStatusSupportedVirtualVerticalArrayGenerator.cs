@@ -36,11 +36,17 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 {
                     // Passes the array element by reference so the struct is not copied; the
                     // decoder runs on several threads at once.
-                    arr[j] = dataInfo.IsMessageStatusSupported_(ref array[j]);
+                    arr[j] = dataInfo.GetMessageStatusSupported(ref array[j]);
                 }
             });
 
             return arr;
+        }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (bool[])array;
+            array2[index] = dataInfo.GetMessageStatusSupported(ref this.array[index]);
         }
     }
 }

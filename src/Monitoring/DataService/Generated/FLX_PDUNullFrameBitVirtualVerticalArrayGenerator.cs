@@ -44,5 +44,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
 
             return result;
         }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (bool[])array;
+            array2[index] = dataInfo.GetNullFrameBit(ref this.array[index]);
+        }
 	}
 }

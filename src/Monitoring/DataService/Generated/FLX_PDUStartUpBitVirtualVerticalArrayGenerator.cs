@@ -50,5 +50,10 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 
             return array2;
         }
+
+        public void UpdateValue(int index, object array) {
+            var array2 = (bool[])array;
+            array2[index] = dataInfo.GetStartUpBit(ref this.array[index]);
+        }
     }
 }

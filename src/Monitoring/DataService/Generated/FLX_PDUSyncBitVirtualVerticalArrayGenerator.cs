@@ -35,11 +35,17 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                     {
                         // GetSyncBit is invoked concurrently from multiple threads and must be
                         // safe for that.
-                        array2[y] = dataInfo.GetSyncBit(item);
+                        array2[y] = dataInfo.GetSyncBit(ref item);
                     }
                 }
             });
             return array2;
+        }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (bool[])array;
+            array2[index] = dataInfo.GetSyncBit(ref this.array[index]);
         }
     }
 }

@@ -34,5 +34,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             });
             return array2;
         }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (PDUType[])array;
+            array2[index] = this.array[index].type;
+        }
     }
 }

@@ -41,5 +41,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
 
             return result;
         }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (String[])array;
+            array2[index] = dataInfo.GetBlocksetType(ref this.array[index]);
+        }
 	}
 }

@@ -50,5 +50,10 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 
             return array2;
         }
+
+        public void UpdateValue(int index, object array) {
+            var array2 = (DisplayColor[])array;
+            array2[index] = dataInfo.GetColor(ref this.array[index]);
+        }
     }
 }

@@ -34,11 +34,17 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                     {
                         // GetControllerName is called from several threads at once and must
                         // tolerate that.
-                        array2[y] = dataInfo.GetControllerName(item);
+                        array2[y] = dataInfo.GetControllerName(ref item);
                     }
                 }
             });
             return array2;
+        }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (string[])array;
+            array2[index] = dataInfo.GetControllerName(ref this.array[index]);
         }
     }
 }

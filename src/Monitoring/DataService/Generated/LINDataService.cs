@@ -292,6 +292,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             });
             return array2;
         }
+
+        public void UpdateValue(int index, object array) {
+            var array2 = (string[])array;
+            array2[index] = dataInfo.GetDatabaseName(ref this.array[index]);
+        }
     }
 
 
@@ -325,6 +330,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             });
             return array2;
         }
+
+        public void UpdateValue(int index, object array) {
+            var array2 = (double[])array;
+            array2[index] = dataInfo.GetOnlineTimestamp(ref this.array[index]);
+        }
     }
 
 
@@ -354,6 +364,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 }
             });
             return array2;
+        }
+
+        public void UpdateValue(int index, object array) {
+            var array2 = (string[])array;
+            array2[index] = dataInfo.GetName(ref this.array[index]);
         }
     }
 
@@ -386,6 +401,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             });
             return array2;
         }
+
+        public void UpdateValue(int index, object array) {
+            var array2 = (byte[])array;
+            array2[index] = dataInfo.GetCycleCount(ref this.array[index]);
+        }
     }
 
 
@@ -415,6 +435,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 }
             });
             return array2;
+        }
+
+        public void UpdateValue(int index, object array) {
+            var array2 = (string[])array;
+            array2[index] = dataInfo.GetClusterName(ref this.array[index]);
         }
     }
  
@@ -446,6 +471,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             });
             return array2;
         }
+
+        public void UpdateValue(int index, object array) {
+            var array2 = (System.DateTime[])array;
+            array2[index] = dataInfo.GetTime(ref this.array[index]);
+        }
     }
 
     /// <summary>
@@ -473,6 +503,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 }
             });
             return array2;
+        }
+
+        public void UpdateValue(int index, object array) {
+            var array2 = (string[])array;
+            array2[index] = dataInfo.GetDatabaseName(ref this.array[index]);
         }
     }
 
@@ -502,6 +537,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             });
             return array2;
         }
+
+        public void UpdateValue(int index, object array) {
+            var array2 = (DisplayColor[])array;
+            array2[index] = dataInfo.GetColor(ref this.array[index]);
+        }
     }
     
     /// <summary>
@@ -529,6 +569,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 }
             });
             return array2;
+        }
+
+        public void UpdateValue(int index, object array) {
+            var array2 = (System.DateTime[])array;
+            array2[index] = dataInfo.GetTime(ref this.array[index]);
         }
     }
 
@@ -564,6 +609,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 }
             });
             return array2;
+        }
+
+        public void UpdateValue(int index, object array) {
+            var array2 = (torneTec.BusNavigator.Monitoring.DataService.Data.EventIDDetail[])array;
+            array2[index] = this.array[index].eventSubID;
         }
     }
 
@@ -636,6 +686,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 }
             });
             return array2;
+        }
+
+        public void UpdateValue(int index, object array) {
+            var array2 = (double[])array;
+            array2[index] = dataInfo.GetMonitorTimestamp(ref this.array[index]);
         }
     }
 }

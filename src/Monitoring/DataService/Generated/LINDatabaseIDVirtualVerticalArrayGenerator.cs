@@ -7,7 +7,7 @@ using torneTec.BusNavigator.Monitoring.DataService.Data;
 namespace torneTec.BusNavigator.Monitoring.DataService.Generated
 {
     /// <summary>
-    /// Column index of database IDs decoded from each LIN datagram's raw bytes.
+    /// Column index of database IDs decoded from each LIN datagram.
     /// </summary>
     public class LINDatabaseIDVirtualVerticalArrayGenerator<Decoder> : IArrayGenerator where Decoder : ILINDatagramDecoder
     {
@@ -36,11 +36,17 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 {
                     // The decoder is called from several threads at once, so it must tolerate
                     // concurrent calls.
-                    arr[j] = dataInfo.GetDatabaseIDFromRawBytes(array[j].rawBytes);
+                    arr[j] = dataInfo.GetDatabaseID(ref array[j]);
                 }
             });
 
             return arr;
+        }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (Int32[])array;
+            array2[index] = dataInfo.GetDatabaseID(ref this.array[index]);
         }
     }
 }

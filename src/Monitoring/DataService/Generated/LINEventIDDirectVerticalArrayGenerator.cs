@@ -35,5 +35,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             });
             return array2;
         }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (EventID[])array;
+            array2[index] = this.array[index].eventID;
+        }
     }
 }

@@ -34,12 +34,18 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                     LINDatagram item = array[y];
                     {
                         // The decoder is called concurrently from several threads, so
-                        // GetLIN_Identifier must allow that.
-                        array2[y] = dataInfo.GetLIN_Identifier(item);
+                        // GetIdentifier must allow that.
+                        array2[y] = dataInfo.GetIdentifier(ref item);
                     }
                 }
             });
             return array2;
+        }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (LIN_Identifier[])array;
+            array2[index] = dataInfo.GetIdentifier(ref this.array[index]);
         }
     }
 }

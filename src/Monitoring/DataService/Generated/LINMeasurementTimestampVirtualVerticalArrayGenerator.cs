@@ -35,5 +35,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
 
             return result;
         }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (Double[])array;
+            array2[index] = dataInfo.GetMeasurementTimestamp(ref this.array[index]);
+        }
 	}
 }

@@ -42,5 +42,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
 
             return result;
         }
+
+        public void UpdateValue(int index, object array)
+        {
+            var array2 = (Double[])array;
+            array2[index] = dataInfo.GetMonitorTimestamp(ref this.array[index]);
+        }
 	}
 }

@@ -1,14 +1,13 @@
 using System;
 using torneTec.BusNavigator.BusNavigatorCommonTypes.Data;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
-using torneTec.BusNavigator.Monitoring.DataService.XmlProcessing;
 
 namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
     /// <summary>
     /// Builds the LIN Type column from the decoder in 8192-entry blocks run in parallel. Only the
     /// first count entries are filled. Slots from count up to cap keep the LINType zero value.
     /// </summary>
-    public class LINTypeVirtualVerticalArrayGenerator<Decoder> : IArrayGenerator where Decoder: ILINDatagramDecoder {
+    public partial class LINTypeVirtualVerticalArrayGenerator<Decoder> : IArrayGenerator where Decoder: ILINDatagramDecoder {
          
         private LINDatagram[] array;
         private Decoder dataInfo;
@@ -34,6 +33,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
                 }
             });
             return array2;
+        }
+
+        public void UpdateValue(int index, object array) {
+            var array2 = (torneTec.BusNavigator.Monitoring.DataService.Data.LINType[])array;
+            array2[index] = dataInfo.GetType(ref this.array[index]);
         }
     }
   
