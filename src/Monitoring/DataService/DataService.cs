@@ -5,7 +5,6 @@ using torneTec.BusNavigator.MonitoringControl;
 using torneTec.BusNavigator.DataStructures.Common;
 using torneTec.BusNavigator.DataStructures.RedBlackTree;
 using torneTec.BusNavigator.Monitoring.DataService.Generated;
-using torneTec.BusNavigator.CommonTypes;
 using torneTec.BusNavigator.Monitoring.DataService.Common;
 
 using Property = torneTec.BusNavigator.Monitoring.DataService.Generated.Property;

@@ -19,6 +19,16 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Comparers
 
         #region Implementation of IIndirectComparer
 
+        public int Compare(int x, int y)
+        {
+            int cmpResult = index[x].CompareTo(index[y]);
+            if (cmpResult != 0)
+                return cmpResult;
+
+            // Ties are broken by row index to make the sort stable.
+            return x - y;
+        }
+
         public object Data
         {
             set { index = (T[])value; }

@@ -16,6 +16,16 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Comparers
 
         #region Implementation of IIndirectComparer
 
+        public int Compare(int x, int y)
+        {
+            int cmpResult = index[y].CompareTo(index[x]);
+            if (cmpResult != 0)
+                return cmpResult;
+
+            // Ties are broken by descending row index, the inverse of the ascending order.
+            return y - x;
+        }
+
         public object Data
         {
             set { index = (T[])value; }

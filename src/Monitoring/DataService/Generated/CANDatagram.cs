@@ -1,13 +1,9 @@
-using torneTec.BusNavigator.Monitoring.DataService.NodeData;
-using torneTec.BusNavigator.Interfaces.Common.Monitoring.CAN;
-using torneTec.BusNavigator.Monitoring.DataService.NodeImpl;
 using torneTec.BusNavigator.BusNavigatorDataStructures.Common;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
 using System;
 using System.Linq;
 using torneTec.BusNavigator.Monitoring.DataService.Formatter;
 using torneTec.BusNavigator.Monitoring.DataService.Generated;
-using torneTec.BusNavigator.DataStructures.Impl;
 using System.Threading.Tasks;
 // This is generated code. Do not modify directly
 

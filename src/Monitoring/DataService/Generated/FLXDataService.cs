@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using torneTec.BusNavigator.Monitoring.DataService.Comparers;
 using torneTec.BusNavigator.Monitoring.DataService.Common;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
-using torneTec.BusNavigator.Monitoring.DataService.Index;
 using IServiceProvider = torneTec.BusNavigator.MonitoringControl.IServiceProvider;
 
 namespace torneTec.BusNavigator.Monitoring.DataService.Generated

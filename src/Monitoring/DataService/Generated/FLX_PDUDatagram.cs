@@ -1,15 +1,9 @@
-using torneTec.BusNavigator.Monitoring.DataService.NodeData;
-using torneTec.BusNavigator.Interfaces.Common.Monitoring.FLX.PDU;
-using torneTec.BusNavigator.Monitoring.DataService.NodeImpl;
 using torneTec.BusNavigator.BusNavigatorDataStructures.Common;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
 using System;
 using torneTec.BusNavigator.Monitoring.DataService.Formatter;
 using torneTec.BusNavigator.Monitoring.DataService.Generated;
 using System.Linq;
-using torneTec.BusNavigator.Monitoring.DataService.Internal;
-using torneTec.BusNavigator.Monitoring.DataService.FLX;
-using torneTec.BusNavigator.Monitoring.DataService.FLX.PDU;
 using System.Threading.Tasks;
 // This is generated code. Do not modify directly
 

@@ -41,4 +41,24 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels
         }
 
     }
+
+    /// <summary>
+    /// The reverse order of <see cref="PairComparer{A, B}"/>: compares first components only,
+    /// from the greatest to the smallest.
+    /// </summary>
+    public struct InversePairComparer<A, B> : IComparer<Pair<A, B>>, IPairComparer<A, B> where A : IComparable
+    {
+        public int Compare(Pair<A, B> x, Pair<A, B> y)
+        {
+            return y.a.CompareTo(x.a);
+        }
+
+        public IComparer<Pair<A, B>> Inverse
+        {
+            get
+            {
+                return new PairComparer<A, B>();
+            }
+        }
+    }
 }

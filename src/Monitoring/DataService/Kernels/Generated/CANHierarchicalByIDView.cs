@@ -2,11 +2,7 @@ using System;
 using System.Collections.Generic;
 using torneTec.BusNavigator.BusMonitoringControl.Data;
 using torneTec.BusNavigator.BusNavigatorVirtualTreeListView;
-using torneTec.BusNavigator.CmnMsgBusMonitoringInterfaces;
-using torneTec.BusNavigator.CommonConstructs;
-using torneTec.BusNavigator.Diagnostics;
 using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel;
-using torneTec.BusNavigator.Common;
 using torneTec.BusNavigator.DataStructures.Common;
 using torneTec.BusNavigator.DataStructures.Interface;
 using torneTec.BusNavigator.DataStructures.OrderStatisticTree;
@@ -16,7 +12,6 @@ using torneTec.BusNavigator.Monitoring.DataService.Generated;
 using torneTec.BusNavigator.MonitoringControl;
 using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.NewTableModel;
 using torneTec.BusNavigator.BusNavigatorDataStructures.Common;
-using torneTec.BusNavigator.BusNavigatorDataStructures.OrderStatisticArray;
 using VirtualTreeListViewInterfaces;
 
 namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated

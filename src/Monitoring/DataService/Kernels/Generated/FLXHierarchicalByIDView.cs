@@ -10,7 +10,6 @@ using System.Linq;
 using torneTec.BusNavigator.DataStructures.Common;
 using torneTec.BusNavigator.DataStructures.OrderStatisticTree;
 using torneTec.BusNavigator.DataStructures.Interface;
-using torneTec.BusNavigator.BusNavigatorBaseControl.Interface;
 using torneTec.BusNavigator.BusMonitoringControl.Data;
 using torneTec.BusNavigator.BusNavigatorDataStructures.Common;
 

@@ -11,7 +11,6 @@ using torneTec.BusNavigator.Monitoring.DataService.Common;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
 using torneTec.BusNavigator.Monitoring.DataService.Generated;
 using torneTec.BusNavigator.MonitoringControl;
-using torneTec.BusNavigator.MonitoringControl.Data;
 using VirtualTreeListViewInterfaces;
 // ReSharper disable once CheckNamespace
 namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated

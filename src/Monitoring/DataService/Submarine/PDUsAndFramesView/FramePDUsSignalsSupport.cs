@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using torneTec.BusNavigator.Monitoring.MonitoringData;
-using torneTec.BusNavigator.Monitoring.MonitoringData.Generated;
-using torneTec.BusNavigator.Monitoring.MonitoringData.Data;
 using torneTec.BusNavigator.Monitoring.DataService;
 using torneTec.BusNavigator.MonitoringControl.SubSystem;
 using torneTec.BusNavigator.Monitoring.DataService.Generated;
