@@ -32,11 +32,11 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal
             foreach (var busType in busTypes)
             {
                 //Check image and text for the tabpage
-                if (busType.Item1 == BusType.BUSTYPE_CAN)
+                if (busType.Item1 == BusType.CAN)
                     tabImages.Images.Add(Resources.canSymbol);
-                else if (busType.Item1 == BusType.BUSTYPE_LIN)
+                else if (busType.Item1 == BusType.D2XX)
                     tabImages.Images.Add(Resources.linSymbol);
-                else if (busType.Item1 == BusType.BUSTYPE_FLEXRAY)
+                else if (busType.Item1 == BusType.FlexRay)
                     tabImages.Images.Add(Resources.flxSymbol);
 
                 string tabPageText = busType.Item1.ToString();
@@ -51,7 +51,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal
                 currentTabPage.ImageIndex = imageIndex;
 
                 //Create the user control for each tabpage
-                if (busType.Item1 == BusType.BUSTYPE_FLEXRAY)
+                if (busType.Item1 == BusType.FlexRay)
                     busType.Item2.SubViewMode = KernelSubViewMode.FrameSignals;
                 else
                     busType.Item2.SubViewMode = null;
