@@ -180,7 +180,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
                 // Matches only the column currently used as sort key.
                 if (p != null && (prop == service.Indexee.Value))
                 {
-                    return hasInverseComparer ? SortOrder.Ascending : SortOrder.Descending;
+                    return hasInverseComparer ? SortOrder.Descending : SortOrder.Ascending;
                 }
 
                 return SortOrder.None;

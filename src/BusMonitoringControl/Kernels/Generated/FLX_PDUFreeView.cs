@@ -228,8 +228,8 @@ where  DecoderType : IFLX_PDUDatagramDecoder
                 var p = index.Indexee;
                 if (p != null && (prop == index.Indexee.Value))
                 {
-                    // Direction flag true reports Ascending, false reports Descending.
-                    return hasInverseComparer ? SortOrder.Ascending : SortOrder.Descending;
+                    // Direction flag true reports Descending, false reports Ascending.
+                    return hasInverseComparer ? SortOrder.Descending : SortOrder.Ascending;
                 }
 
                 // Columns other than the current sort property report None.
