@@ -147,16 +147,16 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
 				{
 					// Opening a group shows every child row. For example, a group with OverallSize
 					// 5 grows to size 6.
-					current.Size = 1 + current.Value.Second.OverallSize;
+					current.Size = 1 + current.Value.b.OverallSize;
 				}
 				else
 				{					
 					// The change in the child tree's OverallSize across the nested expand is added
 					// to the group size. For example, 5 before and 8 after makes the group 3 rows
 					// larger.
-					int pythonIsBeautiful = current.Value.Second.OverallSize;
-					KernelHelper.Expand(this.service, current.Value.Second, position - 1);
-					int lol = current.Value.Second.OverallSize;
+					int pythonIsBeautiful = current.Value.b.OverallSize;
+					KernelHelper.Expand(this.service, current.Value.b, position - 1);
+					int lol = current.Value.b.OverallSize;
 
 					current.Size += (lol - pythonIsBeautiful);
 				}
@@ -177,9 +177,9 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
 				else
 				{
 
-					int pythonIsBeautiful = current.Value.Second.OverallSize;
-					KernelHelper.Collapse(current.Value.Second, position - 1);
-					int lol = current.Value.Second.OverallSize;
+					int pythonIsBeautiful = current.Value.b.OverallSize;
+					KernelHelper.Collapse(current.Value.b, position - 1);
+					int lol = current.Value.b.OverallSize;
 
 					// The nested collapse shrinks the group by as many rows as the child tree
 					// lost.
@@ -232,7 +232,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
 					// share one child order.
 					foreach (var current in this.currentIDs.All)
 					{
-						current.Second.Resort(comparer, sorter);
+						current.b.Resort(comparer, sorter);
 					}
 				}
 			}				
@@ -310,7 +310,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
 		private void HandleMainLines(IList<Property?> subProperties, IIterator<SizedValue<Pair<GroupValue, IIndexedSorted<int>>>> it, int position, ref int totalPosition, int maxTotalPosition, SizedValue<Pair<GroupValue, IIndexedSorted<int>>> current, List<BusNavigatorVirtualTreeListView.DataModel.ILineData> result)
 		{
 			// The 1 passed here is taken as the nesting depth below the group line.
-			List<BusNavigatorVirtualTreeListView.DataModel.ILineData> lines = KernelHelper.GetLineData(current.Value.Second, service, position, maxTotalPosition, subProperties, 1, service.ServiceProvider);
+			List<BusNavigatorVirtualTreeListView.DataModel.ILineData> lines = KernelHelper.GetLineData(current.Value.b, service, position, maxTotalPosition, subProperties, 1, service.ServiceProvider);
 			totalPosition += lines.Count;
 			foreach (BusNavigatorVirtualTreeListView.DataModel.ILineData linedata in lines)
 			{
@@ -338,7 +338,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
 			{
 				// The identifier is written only when the group is marked visible; otherwise the
 				// cell stays empty.
-				propertyValues[properties.IndexOf(Property.Identifier)] = current.Value.First.visible? current.Value.First.ToString() : string.Empty;
+				propertyValues[properties.IndexOf(Property.Identifier)] = current.Value.a.visible? current.Value.a.ToString() : string.Empty;
 			}
 			// The group line is expandable only when it currently shows children. Its single
 			// ancestor flag says whether another group follows.
@@ -405,7 +405,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
 			IComparer<int> comparer = service.GetCurrentComparer(this.hasInverseComparer);
 			foreach (var current in this.currentIDs.All)
 			{
-				current.Second.Resort(comparer, sorter);
+				current.b.Resort(comparer, sorter);
 			}		
 		}
 
