@@ -111,7 +111,7 @@ namespace torneTec.BusNavigator.Logger
                         case LogFileCookie.LogFileCookieErrorEnum.FileAccessWasDenied:
                             errorCode = (int)MonitoringErrorMessageEnum.OperationFailedFileAccessWasDenied;
                             break;
-                        case LogFileCookie.LogFileCookieErrorEnum.None:
+                        case LogFileCookie.LogFileCookieErrorEnum.NO_ERROR:
                             break;
                         default:
                             errorCode = (int)MonitoringErrorMessageEnum.OperationFailedUnexpectedError;
@@ -203,7 +203,7 @@ namespace torneTec.BusNavigator.Logger
                     case BusType.FlexRay:
                     // E1Bus is written in the same log format as FlexRay.
                     case BusType.E1Bus:
-                        _logfileBusType = LogFileBusType.Flx;
+                        _logfileBusType = LogFileBusType.FLX;
                         break;
                     default:
                         // Leaves the earlier state unchanged, since the throw comes before the
@@ -456,7 +456,7 @@ namespace torneTec.BusNavigator.Logger
 
                                         break;
                                     }
-                                case LogFileBusType.Flx:
+                                case LogFileBusType.FLX:
                                     {
                                         var o = new GenericLogFileLineContainer(
                                             ((IFlxMonitoringFrame)frame).AsDatagram);
@@ -522,7 +522,7 @@ namespace torneTec.BusNavigator.Logger
                 case LogFileCookie.LogFileCookieErrorEnum.CouldNotCreateLogFile:
                     errorCode = (int)MonitoringErrorMessageEnum.OperationFailedOpenDatFile;
                     break;
-                case LogFileCookie.LogFileCookieErrorEnum.None:
+                case LogFileCookie.LogFileCookieErrorEnum.NO_ERROR:
                     break;
                 default:
                     errorCode = (int)MonitoringErrorMessageEnum.UnexpectedError;

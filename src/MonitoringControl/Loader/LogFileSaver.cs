@@ -27,7 +27,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Loader
             // The bus type is set after creation, so it is assigned even when the cookie ends up
             // in the error state and the call throws.
             cookie.BusType = AlienHelper.GetLogFileBustype<T>();
-            if (cookie.State == LogFileCookie.LogFileCookieStateEnum.LOGFILECOOKIE_ERROR)
+            if (cookie.State == LogFileCookie.LogFileCookieStateEnum.lfcsError)
             {
                 throw new LogFileException(AlienHelper.GetSaveErrorCode(cookie.LastError));
             }
@@ -54,7 +54,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Loader
                 datagrams.ConvertAny(converter.Convert).Take(count).Merge(events.ConvertAny(e => new GenericLogFileLineContainer(e, logfileBusType)), (a, b) => a.OnlineTime > b.OnlineTime ? 1: -1));
             // Write reports failure only through the cookie state, so the state is checked after
             // writing and turned into an exception.
-            if (cookie.State == LogFileCookie.LogFileCookieStateEnum.LOGFILECOOKIE_ERROR)
+            if (cookie.State == LogFileCookie.LogFileCookieStateEnum.lfcsError)
             {
                 throw new LogFileException(AlienHelper.GetSaveErrorCode(cookie.LastError));
             }
