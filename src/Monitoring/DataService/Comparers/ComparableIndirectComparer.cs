@@ -30,9 +30,12 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Comparers
         /// </remarks>
         public int Compare(int x, int y)
         {
-            // There is no index tie-break here, so equal values are not guaranteed to keep their
-            // order under Array.Sort.
-            return index[x].CompareTo(index[y]);
+            int cmpResult = index[x].CompareTo(index[y]);
+            if (cmpResult != 0)
+                return cmpResult;
+
+            // Ties are broken by row index to make the sort stable.
+            return x - y;
         }
 
         public object Data
