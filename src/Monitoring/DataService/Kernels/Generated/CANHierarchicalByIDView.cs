@@ -289,8 +289,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
                 }
 
                // Further groups are emitted until the requested last row is reached. totalPosition
-               // counts rows already produced, so a message block may push it past
-               // toTotalPosition.
+               // counts rows already produced.
                while (totalPosition <= toTotalPosition && outerIt.HasNext)
                 {
                     current = outerIt.Next;
@@ -308,7 +307,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
 
         private void HandleMainLines(IList<Property?> subProperties, IIterator<SizedValue<Pair<GroupValue, IIndexedSorted<int>>>> it, int position, ref int totalPosition, int maxTotalPosition, SizedValue<Pair<GroupValue, IIndexedSorted<int>>> current, List<ILineData> result)
         {
-            List<ILineData> subLines = KernelHelper.GetLineData(current.Value.b, service, position, maxTotalPosition, subProperties, 1, service.ServiceProvider);
+            List<ILineData> subLines = KernelHelper.GetLineData(current.Value.b, service, position, position + maxTotalPosition - totalPosition, subProperties, 1, service.ServiceProvider);
             totalPosition += subLines.Count;
 
             foreach (ILineData it1 in subLines)

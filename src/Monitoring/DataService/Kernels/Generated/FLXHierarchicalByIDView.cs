@@ -248,8 +248,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated {
 
                 }
 
-                // Each pass emits a whole group, so the result can run past toTotalPosition
-                // whenever the helper's limit lets message lines through.
+                // Each pass emits a group line and its message lines up to toTotalPosition.
                 while (totalPosition <= toTotalPosition && it.HasNext) {
                     current = it.Next;
                     
@@ -272,7 +271,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated {
             ) {
             // The final argument 1 is passed as the nesting depth because message rows sit one
             // level below their group header.
-            var data = KernelHelper.GetLineData(current.Value.b, service, position, maxTotalPosition, subProperties, 1, service.ServiceProvider);
+            var data = KernelHelper.GetLineData(current.Value.b, service, position, position + maxTotalPosition - totalPosition, subProperties, 1, service.ServiceProvider);
             totalPosition += data.Count;
             foreach (LineData line in data) {
                 // A flag is put in front of each line's ancestor list to mark whether another

@@ -291,8 +291,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
                         HandleMainLines(list, it, 0, ref totalPosition, toTotalPosition, current, result);
                     }
                 }
-                // Lines may overrun toTotalPosition, because a group line and its child block are
-                // always added as a whole.
+                // Each pass adds a group line and its child lines up to toTotalPosition.
                 while (totalPosition <= toTotalPosition && it.HasNext)
                 {
                     current = it.Next;
@@ -309,7 +308,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
         private void HandleMainLines(IList<Property?> subProperties, IIterator<SizedValue<Pair<GroupValue, IIndexedSorted<int>>>> it, int position, ref int totalPosition, int maxTotalPosition, SizedValue<Pair<GroupValue, IIndexedSorted<int>>> current, List<ILineData> result)
         {
             // Child rows are nested one level deep, which is why depth 1 is passed.
-            List<ILineData> resTmp = KernelHelper.GetLineData(current.Value.b, service, position, maxTotalPosition, subProperties, 1, service.ServiceProvider);
+            List<ILineData> resTmp = KernelHelper.GetLineData(current.Value.b, service, position, position + maxTotalPosition - totalPosition, subProperties, 1, service.ServiceProvider);
             totalPosition += resTmp.Count;
             foreach (ILineData line in resTmp)
             {

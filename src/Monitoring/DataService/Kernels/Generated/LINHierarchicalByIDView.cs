@@ -292,8 +292,8 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
 						HandleMainLines(subProperties, it, 0, ref totalPosition, toTotalPosition, currentID, result);
 					}
 				}
-				// Rows are added in whole groups up to toTotalPosition. The last group's child
-				// rows are bounded by maxTotalPosition in the helper.
+				// Rows are added group by group up to toTotalPosition; the child rows are bounded
+				// by the rows left to toTotalPosition.
 				while (totalPosition <= toTotalPosition && it.HasNext)
 				{
 					currentID = it.Next;
@@ -310,7 +310,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
 		private void HandleMainLines(IList<Property?> subProperties, IIterator<SizedValue<Pair<GroupValue, IIndexedSorted<int>>>> it, int position, ref int totalPosition, int maxTotalPosition, SizedValue<Pair<GroupValue, IIndexedSorted<int>>> current, List<BusNavigatorVirtualTreeListView.DataModel.ILineData> result)
 		{
 			// The 1 passed here is taken as the nesting depth below the group line.
-			List<BusNavigatorVirtualTreeListView.DataModel.ILineData> lines = KernelHelper.GetLineData(current.Value.b, service, position, maxTotalPosition, subProperties, 1, service.ServiceProvider);
+			List<BusNavigatorVirtualTreeListView.DataModel.ILineData> lines = KernelHelper.GetLineData(current.Value.b, service, position, position + maxTotalPosition - totalPosition, subProperties, 1, service.ServiceProvider);
 			totalPosition += lines.Count;
 			foreach (BusNavigatorVirtualTreeListView.DataModel.ILineData linedata in lines)
 			{
