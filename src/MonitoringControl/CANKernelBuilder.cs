@@ -134,6 +134,8 @@ namespace torneTec.BusNavigator.MonitoringControl
                 // outside the LogFileException handling.
                 CommonKernelBuilder.LoadLogFile<CANDatagram> (CurrentBuffer, (ISessionInfo)CurrentBuffer,
                     service.DirectAccess, fileName, sectionIndex);
+                // The file was written straight into the array: the sort index is built anew.
+                service.Clear ();
             }
             catch (LogFileException ex)
             {

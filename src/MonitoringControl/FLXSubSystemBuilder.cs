@@ -255,6 +255,9 @@ namespace torneTec.BusNavigator.MonitoringControl
                 // Loading fills both the frame and PDU buffers. It also receives the FlexRay
                 // converter and the section index to read.
                 SubSystem.CommonKernelBuilder.LoadLogFile(this.frameKernelBuilder.CurrentBuffer, this.pduKernelBuilder.CurrentBuffer, this.frameKernelBuilder.CurrentBuffer, this.frameKernelBuilder.Service.DirectAccess, this.pduKernelBuilder.Service.DirectAccess, fileName, converter, sectionIndex);
+                // The files were written straight into the arrays: the sort indexes are built anew.
+                this.frameKernelBuilder.Service.Clear();
+                this.pduKernelBuilder.Service.Clear();
             }
             catch (torneTec.BusNavigator.MonitoringControl.Loader.LogFileException ex)
             {

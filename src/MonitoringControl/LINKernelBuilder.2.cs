@@ -112,6 +112,8 @@ namespace torneTec.BusNavigator.MonitoringControl
             {
                 // The buffer must also implement ISessionInfo, or the cast throws.
                 CommonKernelBuilder.LoadLogFile(CurrentBuffer, (ISessionInfo)CurrentBuffer, service.DirectAccess, fileName, sectionIndex);
+                // The file was written straight into the array: the sort index is built anew.
+                service.Clear();
             }
             catch (LogFileException e)
             {
