@@ -94,12 +94,9 @@ namespace torneTec.BusNavigator.Monitoring.DataService
 
         void eventSupport_ElementReplaced(object sender, int index)
         {
-            if (currentIndex != null)
-            {
-                // The index entry is refreshed before subscribers are notified, so comparisons
-                // made inside their handlers see the new value.
-                verticalSupport[currentIndex.Value].generator.UpdateValue(index, this.index);
-            }
+            // The index entry is refreshed before subscribers are notified, so comparisons
+            // made inside their handlers see the new value.
+            verticalSupport[currentIndex ?? Property.OnlineTimestamp].generator.UpdateValue(index, this.index);
 
             IndexValueEventHandler elementReplaced = ElementReplaced;
             if (elementReplaced != null)
@@ -110,10 +107,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService
 
         void eventSupport_ElementAdded(object sender, int index)
         {
-            if (currentIndex != null)
-            {
-                verticalSupport[currentIndex.Value].generator.UpdateValue(index, this.index);
-            }
+            verticalSupport[currentIndex ?? Property.OnlineTimestamp].generator.UpdateValue(index, this.index);
 
             IndexValueEventHandler elementAdded = ElementAdded;
             if (elementAdded != null)
@@ -156,8 +150,9 @@ namespace torneTec.BusNavigator.Monitoring.DataService
 
         public void Reset()
         {
-            if (Indexee != null)
-                SetIndex(Indexee.Value);
+            var p = Indexee;
+            SetIndex(p ?? Property.OnlineTimestamp);
+            currentIndex = p;
         }
 
         public abstract IHorizontalPropertyGetter GetValueInformation(int index);
@@ -178,8 +173,8 @@ namespace torneTec.BusNavigator.Monitoring.DataService
                         // Detaches the old comparer from the old index array before switching to
                         // another column.
                         verticalSupport[currentIndex.Value].comparer.Data = null;
-                        // With no column selected, a timestamp index still backs the comparer, but
-                        // currentIndex is cleared afterwards, so later events no longer update it.
+                        // With no column selected, the timestamp index backs the comparer; the
+                        // buffer events keep updating it.
                         SetIndex(Property.OnlineTimestamp);
                         currentIndex = null;
                     }
@@ -256,10 +251,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService
             // Indexes built over the old buffer are stale after the switch, so the active column
             // is rebuilt from the new buffer.
             SwitchBuffer(buffer, indexedValueEventSupport);
-            if (currentIndex != null)
-            {
-                SetIndex(currentIndex.Value);
-            }
+            Reset();
         }
 
         public void SwitchBuffer(DatagramType[] buffer, IBufferIndexedValueEventSupport indexedValueEventSupport)
