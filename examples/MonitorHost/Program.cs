@@ -13,7 +13,6 @@ using torneTec.BusNavigator.Internal;
 using torneTec.BusNavigator.Monitoring.DataService;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
 using torneTec.BusNavigator.MonitoringControl;
-using torneTec.BusNavigator.MonitoringControl.Control;
 using torneTec.BusNavigator.Stubs.Device;
 using torneTec.BusNavigator.Stubs.Services;
 using ErrorEnum = torneTec.BusNavigator.Internal.LogFileCookie.LogFileCookieErrorEnum;
@@ -99,7 +98,7 @@ namespace torneTec.BusNavigator.MonitorHost
             }
 
             Application.EnableVisualStyles();
-            var control = new BusMonitoringControl();
+            var control = new MonitoringControl.Control.BusMonitoringControl();
             Action startDevice, stopDevice;
             if (c.BusType == BusType.CAN)
                 CreateDevice<CANDatagram>(datagrams, control.MonitoringClient, out startDevice, out stopDevice);
