@@ -109,14 +109,15 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
         }
 
         /// <summary>
-        /// Sets count directly, with no change to the cursor or the items, so the caller must keep
-        /// count within [0, Capacity].
+        /// Sets count and the next write position directly, with no change to the items, so the
+        /// caller must keep count within [0, Capacity] and cursor within [0, Capacity).
         /// </summary>
-        public void AdjustCount(int count)
+        public void AdjustCount(int count, int cursor)
         {
             lock(SyncRoot)
             {
                 this.count = count;
+                this.cursor = cursor;
             }
         }
 

@@ -22,12 +22,12 @@ namespace torneTec.BusNavigator.MonitoringControl.Loader
         public bool ParseLogFile(string logFilePath)
         {
             cookie = LogFileHelper.CreateReadCookie(logFilePath);
-            // Rejects a file whose bus type differs from the one mapped for T before checking the
-            // read state.
-            if (AlienHelper.GetLogFileBustype<T>() != (cookie.BusType))
-                throw new LogFileException(2013);
+            // A file that cannot be read reports its read error; a readable file of another bus
+            // type than the one mapped for T is rejected with 2013.
             if (cookie.State == LogFileCookie.LogFileCookieStateEnum.lfcsError)
                 throw new LogFileException(AlienHelper.GetLoadErrorCode(cookie.LastError));
+            if (AlienHelper.GetLogFileBustype<T>() != (cookie.BusType))
+                throw new LogFileException(2013);
             return true;
         }
 

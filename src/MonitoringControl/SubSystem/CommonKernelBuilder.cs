@@ -82,7 +82,7 @@ namespace torneTec.BusNavigator.MonitoringControl.SubSystem
                 }
                 finally
                 {
-                    ((StaticBuffer<T>)buffer).AdjustCount((isCircled ? maySaveCount : counter));
+                    ((StaticBuffer<T>)buffer).AdjustCount((isCircled ? maySaveCount : counter), counter);
                     info.SetEvents(events);
                 }
             }
@@ -133,8 +133,8 @@ namespace torneTec.BusNavigator.MonitoringControl.SubSystem
                 }
                 finally
                 {
-                    ((StaticBuffer<A>)buffer).AdjustCount((isCircled ? maySaveCount : counter));
-                    ((StaticBuffer<B>)buffer2).AdjustCount((isCircled2?maySaveCount2:counter2));
+                    ((StaticBuffer<A>)buffer).AdjustCount((isCircled ? maySaveCount : counter), counter);
+                    ((StaticBuffer<B>)buffer2).AdjustCount((isCircled2?maySaveCount2:counter2), counter2);
                     info.SetEvents(events);
                 }
             }
