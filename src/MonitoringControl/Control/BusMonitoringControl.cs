@@ -682,7 +682,12 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
     {
       if (monitorController != null)
       {
-        monitorController.LoadIntoBuffer(fileName, sectionIndex);
+        // A result greater than zero is an error code, reported as the Load button reports it.
+        int result = monitorController.LoadIntoBuffer(fileName, sectionIndex);
+        if (result > 0)
+        {
+          BusNavigatorServiceProvider.GetService<IErrorMessageService>().ShowError(result, DialogFormat.File, fileName);
+        }
       }
     }
 
