@@ -3,8 +3,9 @@ using System;
 namespace torneTec.BusNavigator.Monitoring.DataService.Data
 {
     /// <summary>
-    /// Identifies a CAN message: identifier, its format, controller and direction. Ordered by
-    /// identifier first, so the Identifier column sorts like the ID column.
+    /// Identifies a CAN message: identifier, its format, controller, direction and frame type (error
+    /// and bus status frames carry no identifier of their own). Ordered by identifier first, so the
+    /// Identifier column sorts like the ID column.
     /// </summary>
     public struct CAN_Identifier : IEquatable<CAN_Identifier>, IComparable<CAN_Identifier>, IComparable
     {
@@ -12,10 +13,12 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Data
         public uint id;
         public byte controllerID;
         public IdFormat idFormat;
+        public CANFrameType frameType;
 
         public CAN_Identifier(ref CANDatagram datagram)
             : this(datagram.direction, datagram.id, datagram.controllerID, datagram.idFormat)
         {
+            frameType = datagram.frameType;
         }
 
         public CAN_Identifier(Direction direction, uint id, byte controllerID, IdFormat idFormat)
@@ -24,11 +27,12 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Data
             this.id = id;
             this.controllerID = controllerID;
             this.idFormat = idFormat;
+            this.frameType = CANFrameType.CAN_DATA;
         }
 
         public bool Equals(CAN_Identifier other)
         {
-            return id == other.id && idFormat == other.idFormat && controllerID == other.controllerID && direction == other.direction;
+            return id == other.id && idFormat == other.idFormat && controllerID == other.controllerID && direction == other.direction && frameType == other.frameType;
         }
 
         public override bool Equals(object obj)
@@ -38,7 +42,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Data
 
         public override int GetHashCode()
         {
-            return (int)id ^ ((int)idFormat << 29) ^ (controllerID << 21) ^ ((int)direction << 30);
+            return (int)id ^ ((int)idFormat << 29) ^ (controllerID << 21) ^ ((int)direction << 30) ^ ((int)frameType << 26);
         }
 
         public int CompareTo(CAN_Identifier other)
@@ -50,6 +54,8 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Data
                 result = controllerID.CompareTo(other.controllerID);
             if (result == 0)
                 result = direction.CompareTo(other.direction);
+            if (result == 0)
+                result = frameType.CompareTo(other.frameType);
             return result;
         }
 
