@@ -14,7 +14,8 @@ namespace torneTec.BusNavigator.Stubs.Device
     /// time-sorted batches, every period, as their time comes: the frames keep their spacing and get
     /// timestamps of the present session (seconds since this device went online). After the last
     /// frame it starts over with the first, one period later, until stopped.
-    /// The first batch after Start carries the ServerOnlineStart and ServerMonitoringStart events,
+    /// The first batch after Start carries the ServerOnlineStart, ServerMonitoringStart and
+    /// ServerDaqStart events (the device measures from monitoring start),
     /// the batch sent by Stop the MonitorStopped event.
     /// </summary>
     public class BusInterfaceDevice<T> : IDisposable where T : struct
@@ -76,6 +77,7 @@ namespace torneTec.BusNavigator.Stubs.Device
                 events.Clear();
                 events.Add(new MonitoringEvent(MonitoringEventType.ServerOnlineStart, 0.0, onlineStart));
                 events.Add(new MonitoringEvent(MonitoringEventType.ServerMonitoringStart, now, new DateTime(monitoringStart)));
+                events.Add(new MonitoringEvent(MonitoringEventType.ServerDaqStart, now, new DateTime(monitoringStart)));
                 pendingEvents.Clear();
                 pendingEvents.AddRange(events);
 
@@ -159,7 +161,7 @@ namespace torneTec.BusNavigator.Stubs.Device
         private void Send(TimeSortedList batch)
         {
             var conversions = new MonitoringTimestampConversions(onlineStart.Ticks, monitoringStart, monitoringStop,
-                new List<long>(), events.ToList());
+                new List<long> { monitoringStart }, events.ToList());
             foreach (var client in clients)
                 client.OnNewMessages(batch, conversions);
         }
