@@ -243,7 +243,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView
 
         private void ResetView()
         {
-            verticalScroll.Value = 0;
+            verticalScroll.Value = scrollMode == ScrollMode.Tail ? Math.Max(0, VerticalScrollMaximum) : 0;
             InternalRefresh();
         }
 
@@ -288,7 +288,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView
 
             columnModel.ResumeEvents();
             columnModel.UpdateSorting();
-            // Scrolls to the top and refreshes after the columns and sorting are in place.
+            // Scrolls to the top (the end in tail mode) and refreshes after the columns and sorting are in place.
             ResetView();
         }
 
