@@ -48,6 +48,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.DataProviders
             // oldest datagrams.
             if (isCyclic == false)
             {
+                this.subSystemBuilder.CurrentLifeBuffer.Mode = torneTec.BusNavigator.MonitoringControl.Common.BufferMode.Fix;
                 this.subSystemBuilder.CurrentLifeBuffer.Full += LifeDatagramBuffer_Full;
             }
         }

@@ -45,6 +45,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Common
         int Count { get; } //number of usable elements currently in the buffer
         int Capacity { get; } //number of usable elements in the buffer overall = physical size
         int StartPosition { get; }
+        torneTec.BusNavigator.MonitoringControl.Common.BufferMode Mode { get; set; }
 
         /// <summary>
         /// Raised when Count reaches Capacity.
