@@ -60,10 +60,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Data
     }
 
     /// <summary>
-    /// Event reported by the LIN controller in an event record.
+    /// Event reported by the LIN controller in an event record (None in a data frame).
     /// </summary>
     public enum EventID
     {
+        None,
         Go2Sleep,
         SleepMode,
         GoToSleepTimeout,
