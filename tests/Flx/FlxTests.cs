@@ -1,0 +1,361 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+using torneTec.BusNavigator.BusConfigurationDocument;
+using torneTec.BusNavigator.BusMonitoringControl.DataProviders;
+using torneTec.BusNavigator.BusNavigatorCommonTypes;
+using torneTec.BusNavigator.BusNavigatorCommonTypes.Services;
+using torneTec.BusNavigator.BusNavigatorCommonTypes.Services.ResourceService;
+using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel;
+using torneTec.BusNavigator.Internal;
+using torneTec.BusNavigator.Monitoring.DataService;
+using torneTec.BusNavigator.Monitoring.DataService.Data;
+using torneTec.BusNavigator.Monitoring.DataService.Generated;
+using torneTec.BusNavigator.MonitoringControl;
+using torneTec.BusNavigator.MonitoringControl.Control;
+using torneTec.BusNavigator.Stubs.Device;
+using torneTec.BusNavigator.Stubs.Services;
+using Xunit;
+
+namespace Tests.Flx
+{
+    /// <summary>
+    /// FlexRay monitoring through the control as the example host joins it: Configure for FlexRay
+    /// with samples/flx/config.xml, frames into MonitoringClient, rows and their children read back
+    /// from the control's kernel in each sub view.
+    /// </summary>
+    public class FlxTests : IDisposable
+    {
+        private static readonly Property[] Columns =
+            { Property.Id, Property.Name, Property.CycleCount, Property.Channel, Property.RawBytes, Property.DataLengthCode };
+
+        private const int Name = 1;
+        private const int Data = 4;
+
+        private readonly long onlineStart = new DateTime(2026, 12, 14, 8, 0, 0).Ticks;
+        private readonly List<IMonitoringEvent> events = new List<IMonitoringEvent>();
+        private readonly List<BusMonitoringControl> controls = new List<BusMonitoringControl>();
+        private readonly Form form = new Form();
+        private BusMonitoringControl control;
+        private double time;
+
+        public FlxTests()
+        {
+            BusNavigatorServiceProvider.Register<IResourceService>(new PlaceholderResourceService());
+            BusNavigatorServiceProvider.Register<IErrorMessageService>(new ErrorMessageService());
+            events.Add(new MonitoringEvent(MonitoringEventType.ServerOnlineStart, 0.0, new DateTime(onlineStart)));
+            events.Add(new MonitoringEvent(MonitoringEventType.ServerMonitoringStart, 0.0, new DateTime(onlineStart)));
+        }
+
+        public void Dispose()
+        {
+            foreach (var c in controls)
+                c.Dispose();
+            form.Dispose();
+        }
+
+        [Fact]
+        public void FrameSignalsShowsTheSignalsOfAllPDUsOfAFrame()
+        {
+            Start(KernelSubViewMode.FrameSignals);
+            Send(Brake(0), Steering(1, 1), Unknown(2));
+            WaitForRows(3);
+
+            var rows = Rows();
+            Assert.Equal(new[] { "BrakeFrame", "SteeringFrame", "---" }, rows.Select(r => r[Name]).ToArray());
+            Assert.False(Lines()[2].IsExpandable);
+
+            Kernel.Expand(1);
+            Kernel.Expand(0);
+            var lines = Lines();
+            Assert.Equal(new[] { "BrakeFrame", "BrakePressure", "BrakeLight", "WheelSpeedFL", "WheelSpeedFR",
+                "SteeringFrame", "SteeringSelector", "SteeringAngle", "Rate", "---" }, lines.Select(l => l[Name]).ToArray());
+            Assert.Equal(new[] { 0, 1, 1, 1, 1, 0, 1, 1, 1, 0 }, lines.Select(l => l.Level).ToArray());
+            Assert.Equal(new[] { "50 bar", "1 , On", "50.12 km/h", "50.1 km/h" }, lines.Skip(1).Take(4).Select(Value).ToArray());
+            Assert.Equal(new[] { "1", "-11 deg", "21 deg/s" }, lines.Skip(6).Take(3).Select(Value).ToArray());
+        }
+
+        [Fact]
+        public void FramePDUsSignalsShowsPDUsWithTheirSignalsAndTheActiveMuxPart()
+        {
+            Start(KernelSubViewMode.FrameSubFramesSignals);
+            Send(Brake(0), Steering(1, 2));
+            WaitForRows(2);
+
+            // A frame opens with all its levels: PDUs, their signals, the parts of a multiplexed PDU.
+            Kernel.Expand(1);
+            Kernel.Expand(0);
+            var lines = Lines();
+            Assert.Equal(new[] { "BrakeFrame", "BrakePdu", "BrakePressure", "BrakeLight", "WheelPdu", "WheelSpeedFL", "WheelSpeedFR",
+                "SteeringFrame", "SteeringMux", "SteeringSelector", "SteeringStatic", "SteeringAngle", "SteeringTorque", "Torque" },
+                lines.Select(l => l[Name]).ToArray());
+            Assert.Equal(new[] { 0, 1, 2, 2, 1, 2, 2, 0, 1, 2, 2, 3, 2, 3 }, lines.Select(l => l.Level).ToArray());
+            Assert.Equal(new[] { "2", "-11 deg", "-2.5 Nm" }, new[] { Value(lines[9]), Value(lines[11]), Value(lines[13]) });
+        }
+
+        [Fact]
+        public void PDUsSignalsShowsOneRowAPDUFilledFromTheFrames()
+        {
+            Start(KernelSubViewMode.SubFramesSignals);
+            Send(Brake(0), Steering(1, 1), Unknown(2), Steering(3, 7));
+            WaitForRows(7);
+
+            var rows = Rows();
+            Assert.Equal(new[] { "BrakePdu", "WheelPdu", "SteeringMux", "SteeringStatic", "SteeringRate", "SteeringMux", "SteeringStatic" },
+                rows.Select(r => r[Name]).ToArray());
+
+            Kernel.Expand(4);
+            Kernel.Expand(0);
+            var lines = Lines();
+            Assert.Equal(new[] { "BrakePdu", "BrakePressure", "BrakeLight", "WheelPdu", "SteeringMux", "SteeringStatic", "SteeringRate", "Rate" },
+                lines.Take(8).Select(l => l[Name]).ToArray());
+            Assert.Equal("21 deg/s", Value(lines[7]));
+        }
+
+        [Fact]
+        public void MultiplexedPDUDecodesItsStaticPartAndTheDynamicPartTheSelectorChooses()
+        {
+            Start(KernelSubViewMode.FrameSignals);
+            Send(Steering(1, 1), Steering(3, 2), Steering(5, 7));
+            WaitForRows(3);
+
+            Kernel.Expand(2);
+            Kernel.Expand(1);
+            Kernel.Expand(0);
+            var lines = Lines();
+            Assert.Equal(new[] { "SteeringFrame", "SteeringSelector", "SteeringAngle", "Rate",
+                "SteeringFrame", "SteeringSelector", "SteeringAngle", "Torque",
+                "SteeringFrame", "SteeringSelector", "SteeringAngle" }, lines.Select(l => l[Name]).ToArray());
+            Assert.Equal(new[] { "1", "-11 deg", "21 deg/s", "2", "-9 deg", "-2.25 Nm", "7", "-7 deg" },
+                lines.Where(l => l.Level == 1).Select(Value).ToArray());
+        }
+
+        [Fact]
+        public void RepetitionScheduledFramesShareOneStaticRow()
+        {
+            Start(KernelSubViewMode.FrameSignals);
+            Send(Brake(0), Steering(1, 1), Unknown(2), Brake(2), Steering(3, 2), Unknown(4), Steering(5, 1));
+            WaitForRows(7);
+
+            Controller.SwitchKernel(KernelViewMode.StaticView);
+            var rows = Rows();
+            // One row an identifier with its latest frame, oldest first.
+            Assert.Equal(new[] { "---", "BrakeFrame", "---", "SteeringFrame" }, rows.Select(r => r[Name]).ToArray());
+            Assert.Equal(new[] { "2", "2", "4", "5" }, rows.Select(r => r[2]).ToArray());
+            Assert.Equal(new[] { "0x021 2 flxChannelA", "0x005 0/1 flxChannelA", "0x021 4 flxChannelA", "0x00a 1/2 flxChannelA" },
+                Lines(Property.Identifier).Select(l => l[0]).ToArray());
+        }
+
+        [Fact]
+        public void SortingByNameInThePDUView()
+        {
+            Start(KernelSubViewMode.SubFramesSignals);
+            Send(Brake(0), Steering(1, 1));
+            WaitForRows(5);
+
+            Kernel.IncrementSorting((int)Property.Name);
+            Assert.Equal(new[] { "BrakePdu", "SteeringMux", "SteeringRate", "SteeringStatic", "WheelPdu" }, Rows().Select(r => r[Name]).ToArray());
+            Kernel.IncrementSorting((int)Property.Name);
+            Assert.Equal(new[] { "WheelPdu", "SteeringStatic", "SteeringRate", "SteeringMux", "BrakePdu" }, Rows().Select(r => r[Name]).ToArray());
+        }
+
+        [Theory]
+        [InlineData(".csv")]
+        [InlineData(".asc")]
+        public void SavedFramesLoadBackAndTheirPDUsAreRebuilt(string extension)
+        {
+            var file = Path.Combine(Path.GetTempPath(), "flxtests-" + Guid.NewGuid().ToString("N") + extension);
+            try
+            {
+                Start(KernelSubViewMode.FrameSignals);
+                Send(Brake(0), Steering(1, 2), Unknown(2));
+                WaitForRows(3);
+                var saved = Rows();
+                control.SaveData(file);
+                Assert.Equal(3, File.ReadLines(file).Count(l => l.StartsWith("frame")));
+
+                Start(KernelSubViewMode.SubFramesSignals);
+                control.LoadData(file, 0);
+                Assert.Equal(new[] { "BrakePdu", "WheelPdu", "SteeringMux", "SteeringStatic", "SteeringTorque" }, Rows().Select(r => r[Name]).ToArray());
+
+                Controller.SwitchSubView(KernelSubViewMode.FrameSignals);
+                Assert.Equal(saved.Select(r => string.Join("|", r)), Rows().Select(r => string.Join("|", r)));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        private void Start(KernelSubViewMode subView)
+        {
+            var c = new ViewConfiguration
+            {
+                BusType = BusType.FlexRay,
+                BufferSize = 100,
+                IsCyclic = true,
+                ParentNode = BusConfiguration.Load(Sample("flx", "config.xml"))
+            };
+            control = new BusMonitoringControl();
+            controls.Add(control);
+            control.StateChangedRequest += (sender, e) => ((BusMonitoringControl)sender).ExternalStateChanged(e.NewState);
+            form.Controls.Clear();
+            form.Controls.Add(control);
+            control.Configure(c, new PropertyValue<bool>(true), new Defaults(subView));
+            form.Show();
+            Pump(50);
+            Controller.Start();
+        }
+
+        private void Send(params FLXDatagram[] frames)
+        {
+            var batch = new TimeSortedList();
+            foreach (var frame in frames)
+                batch.Add(new TimeStampEntry(frame.onlineTimestamp, new FlxMonitoringFrame(frame)));
+            control.MonitoringClient.OnNewMessages(batch,
+                new MonitoringTimestampConversions(onlineStart, onlineStart, -1, new List<long>(), events));
+        }
+
+        /// <summary>BrakeFrame: BrakePressure 50 bar, BrakeLight on, wheel speeds 50.12 and 50.1 km/h.</summary>
+        private FLXDatagram Brake(byte cycle)
+        {
+            return Frame(5, cycle, 0xF4, 0x01, 0x01, 0x00, 0x13, 0x94, 0x13, 0x92);
+        }
+
+        /// <summary>SteeringFrame: the selector, SteeringAngle -11 deg - 2 deg a step, then Rate 21 deg/s or Torque -2.5 Nm + 0.25 a step.</summary>
+        private FLXDatagram Steering(byte cycle, byte selector)
+        {
+            int step = cycle / 2;
+            short angle = (short)(-110 + 20 * step);
+            short dynamic = (short)(selector == 1 ? 210 : -250 + 25 * step);
+            return Frame(10, cycle, selector, (byte)angle, (byte)(angle >> 8), (byte)dynamic, (byte)(dynamic >> 8), 0, 0, 0);
+        }
+
+        private FLXDatagram Unknown(byte cycle)
+        {
+            return Frame(33, cycle, 0xDE, 0xAD, 0xBE, 0xEF);
+        }
+
+        private FLXDatagram Frame(ushort slot, byte cycle, params byte[] data)
+        {
+            time += 0.01;
+            return new FLXDatagram
+            {
+                id = slot,
+                channel = FLXChannel.flxChannelA,
+                cycleCount = cycle,
+                direction = Direction.RX,
+                dataLengthCode = (byte)data.Length,
+                onlineTimestamp = time,
+                applicationTimestamp = time,
+                messageStatusSupported = true,
+                messageStatus = FLXMessageStatus.Active,
+                rawBytes = data
+            };
+        }
+
+        /// <summary>A signal's value and unit as shown in the Data column.</summary>
+        private static string Value(ILineData line)
+        {
+            return line[Data].Trim();
+        }
+
+        private MonitorController Controller
+        {
+            get
+            {
+                return (MonitorController)typeof(BusMonitoringControl)
+                    .GetField("monitorController", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(control);
+            }
+        }
+
+        private IKernel Kernel
+        {
+            get { return Controller.Kernel; }
+        }
+
+        private List<string[]> Rows()
+        {
+            return Lines().Where(l => l.Level == 0).Select(l => l.Values).ToList();
+        }
+
+        private List<ILineData> Lines(params Property[] columns)
+        {
+            var kernel = Kernel;
+            lock (kernel.SyncRoot)
+            {
+                int count = kernel.Count;
+                if (count == 0)
+                    return new List<ILineData>();
+                return kernel.GetLineData(0, count - 1, (columns.Length > 0 ? columns : Columns).Select(p => (int)p).ToList());
+            }
+        }
+
+        private void WaitForRows(int count)
+        {
+            var watch = Stopwatch.StartNew();
+            while (Kernel.Count != count)
+            {
+                Assert.True(watch.ElapsedMilliseconds < 5000, "timed out at " + Kernel.Count + " rows");
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+        }
+
+        private static void Pump(int milliseconds)
+        {
+            var watch = Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < milliseconds)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+        }
+
+        private static string Sample(string bus, string file, [CallerFilePath] string source = "")
+        {
+            return Path.Combine(Path.GetDirectoryName(source), "..", "..", "samples", bus, file);
+        }
+
+        /// <summary>The host's default view: free view, the columns read back, the given sub view.</summary>
+        private class Defaults : IDefaultSettings
+        {
+            private readonly KernelSubViewMode subView;
+
+            public Defaults(KernelSubViewMode subView)
+            {
+                this.subView = subView;
+            }
+
+            public ViewSettings DefaultSettings
+            {
+                get
+                {
+                    return new ViewSettings
+                    {
+                        Version = 1,
+                        ViewMode = KernelViewMode.FreeView,
+                        SubViewMode = subView,
+                        ScrollMode = torneTec.BusNavigator.BusNavigatorVirtualTreeListView.VirtualTreeListView.ScrollMode.Tail,
+                        ConfiguredColumns = Columns.Select(p => new ExternalColumnSettings
+                        {
+                            ID = p.ToString(),
+                            SortOrder = torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel.SortOrder.None,
+                            Width = 80,
+                            IsConfigured = true
+                        }).ToList()
+                    };
+                }
+            }
+
+            public void SetDefaultSettings(ViewSettings defaultSettings)
+            {
+            }
+        }
+    }
+}
