@@ -140,7 +140,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
 					var sigMessageType
 						= AlienHelper.Convert<MessageType, Bl.MessageType> (msg.MessageType);
 
-                    v[i] = SignalDecoder.Decode (s, Monitoring.DataService.BusType.CAN, sigMessageType,
+                    v[i] = SignalDecoder.Decode (s, Monitoring.DataService.BusType.D2XX, sigMessageType,
                         datagram.direction, Bl.SignalIconFlags.None, this.GetColor (ref datagram));
                 }
 
