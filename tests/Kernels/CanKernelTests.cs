@@ -1,0 +1,271 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using torneTec.BusNavigator.BusConfigurationDocument;
+using torneTec.BusNavigator.BusMonitoringControl.Data;
+using torneTec.BusNavigator.BusMonitoringControl.DataProviders;
+using torneTec.BusNavigator.BusNavigatorCommonTypes;
+using torneTec.BusNavigator.BusNavigatorCommonTypes.Services;
+using torneTec.BusNavigator.BusNavigatorCommonTypes.Services.ResourceService;
+using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel;
+using torneTec.BusNavigator.Monitoring.DataService;
+using torneTec.BusNavigator.Monitoring.DataService.Data;
+using torneTec.BusNavigator.Monitoring.DataService.Generated;
+using torneTec.BusNavigator.MonitoringControl;
+using torneTec.BusNavigator.MonitoringControl.SubSystem;
+using torneTec.BusNavigator.Stubs.Services;
+using Xunit;
+
+namespace Tests.Kernels
+{
+    /// <summary>
+    /// The CAN views as the control joins them: the subsystem builder's processor fills the ring
+    /// buffer, the monitor controller creates the kernels through the kernel builder, and the rows
+    /// are read from the kernel like the list view reads them.
+    /// </summary>
+    public class CanKernelTests : IDisposable
+    {
+        // EngineData, Chassis, BatteryData in samples/can/config.xml.
+        static readonly uint[] Ids = { 0x100, 0x200, 0x300 };
+        static readonly string[] Names = { "EngineData", "Chassis", "BatteryData" };
+
+        readonly ISubSystemBuilder builder;
+        readonly MonitorController controller;
+        readonly DataProcessor<CANDatagram> processor;
+        readonly SemaphoreSlim batches = new SemaphoreSlim(0);
+        int frames;
+
+        public CanKernelTests()
+        {
+            BusNavigatorServiceProvider.Register<IResourceService>(new PlaceholderResourceService());
+            BusNavigatorServiceProvider.Register<IErrorMessageService>(new ErrorMessageService());
+            var config = BusConfiguration.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "samples", "can", "config.xml"));
+            var provider = new ServiceProvider();
+            builder = SubSystemBuilderFactoryMethod.CreateSubSystemBuilder(BusType.CAN, 6, provider, config, false);
+            controller = new MonitorController(builder, true, provider, null, false, () => null);
+            processor = (DataProcessor<CANDatagram>)builder.DataProcessor;
+            processor.NewMessages += (s, e) => batches.Release();
+        }
+
+        public void Dispose()
+        {
+            controller.Dispose();
+        }
+
+        IKernel Kernel { get { return controller.Kernel; } }
+
+        /// <summary>
+        /// Frame n: identifier Ids[n % 3] unless given, DLC (n * 5) % 9, online time n / 10.
+        /// </summary>
+        static CANDatagram Frame(int n, uint? id = null, Direction direction = Direction.RX)
+        {
+            byte dlc = (byte)(n * 5 % 9);
+            return new CANDatagram
+            {
+                id = id ?? Ids[n % 3], idFormat = IdFormat.Standard, direction = direction, dataLengthCode = dlc,
+                rawBytes = new byte[dlc], onlineTimestamp = n / 10.0, applicationTimestamp = n / 10.0, frameType = CANFrameType.CAN_DATA
+            };
+        }
+
+        static string Time(CANDatagram d)
+        {
+            return string.Format("{0:0.000000}", d.onlineTimestamp);
+        }
+
+        /// <summary>
+        /// Hands the frames to the processor in one batch, as the monitoring client does, and waits
+        /// until its consumer thread has put them into the buffer.
+        /// </summary>
+        void Feed(IEnumerable<CANDatagram> datagrams)
+        {
+            var batch = datagrams.ToArray();
+            processor.OnNewMessages(batch, batch.Length);
+            Assert.True(batches.Wait(5000));
+            frames += batch.Length;
+        }
+
+        void Feed(int count)
+        {
+            Feed(Enumerable.Range(frames, count).Select(n => Frame(n)));
+        }
+
+        List<ILineData> Rows(params Property[] properties)
+        {
+            lock (Kernel.SyncRoot)
+                return Kernel.GetLineData(0, Kernel.Count - 1, properties.Select(p => (int)p).ToList());
+        }
+
+        List<string> Column(Property property)
+        {
+            return Rows(property).Select(l => l[0]).ToList();
+        }
+
+        /// <summary>
+        /// Rows come in time order whether the view was made before the frames (the buffer's add
+        /// events) or after (the kernel builder's range over the buffer).
+        /// </summary>
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void FreeViewRowsComeInTimeOrder(bool viewBeforeFrames)
+        {
+            var sent = Enumerable.Range(0, 5).Select(n => Frame(n)).ToArray();
+            if (viewBeforeFrames)
+                controller.SwitchKernel(KernelViewMode.FreeView);
+            Feed(sent.Take(3));
+            Feed(sent.Skip(3));
+            if (!viewBeforeFrames)
+                controller.SwitchKernel(KernelViewMode.FreeView);
+
+            Assert.Equal(5, Kernel.Count);
+            Assert.Equal(sent.Select(Time), Column(Property.OnlineTimestamp));
+            Assert.Equal(sent.Select(d => string.Format("0x{0:x3}", d.id)), Column(Property.Id));
+        }
+
+        /// <summary>
+        /// A header click cycles a column ascending, descending and back to time order; other
+        /// rows keep their time order among equal keys.
+        /// </summary>
+        [Theory]
+        [InlineData(Property.DataLengthCode)]
+        [InlineData(Property.Name)]
+        [InlineData(Property.Identifier)]
+        public void FreeViewFollowsTheSortCycleOfAColumn(Property column)
+        {
+            controller.SwitchKernel(KernelViewMode.FreeView);
+            var sent = Enumerable.Range(0, 6).Select(n => Frame(n, direction: n == 4 ? Direction.TX : Direction.RX)).ToArray();
+            Feed(sent);
+            Func<CANDatagram, IComparable> key;
+            if (column == Property.DataLengthCode)
+                key = d => d.dataLengthCode;
+            else if (column == Property.Name)
+                key = d => Names[Array.IndexOf(Ids, d.id)];
+            else
+                key = d => new CAN_Identifier(ref d);
+            var ascending = sent.OrderBy(key, Comparer<IComparable>.Create((a, b) => a.CompareTo(b))).Select(Time).ToList();
+
+            Kernel.IncrementSorting((int)column);
+            Assert.Equal(SortOrder.Ascending, Kernel.QuerySortOrder((int)column));
+            Assert.Equal(ascending, Column(Property.OnlineTimestamp));
+
+            Kernel.IncrementSorting((int)column);
+            Assert.Equal(SortOrder.Descending, Kernel.QuerySortOrder((int)column));
+            Assert.Equal(SortKeys(sent, key).Reverse(), Rows(Property.OnlineTimestamp).Select(l => Key(sent, key, l[0])));
+
+            Kernel.IncrementSorting((int)column);
+            Assert.Equal(SortOrder.None, Kernel.QuerySortOrder((int)column));
+            Assert.Equal(sent.Select(Time), Column(Property.OnlineTimestamp));
+
+            // Sorted again, a frame arriving in the full ring takes the oldest one's place and
+            // finds its row by the key.
+            Kernel.IncrementSorting((int)column);
+            Feed(new[] { Frame(6) });
+            var all = sent.Skip(1).Concat(new[] { Frame(6) }).ToArray();
+            Assert.Equal(SortKeys(all, key), Rows(Property.OnlineTimestamp).Select(l => Key(all, key, l[0])));
+        }
+
+        static IEnumerable<IComparable> SortKeys(CANDatagram[] sent, Func<CANDatagram, IComparable> key)
+        {
+            return sent.Select(key).OrderBy(k => k, Comparer<IComparable>.Create((a, b) => a.CompareTo(b)));
+        }
+
+        static IComparable Key(CANDatagram[] sent, Func<CANDatagram, IComparable> key, string time)
+        {
+            return key(sent.Single(d => Time(d) == time));
+        }
+
+        /// <summary>
+        /// The static view keeps one row per identifier showing its latest frame, also once the
+        /// identifier's older frames are overwritten in the ring.
+        /// </summary>
+        [Theory]
+        [InlineData(true, 5)]
+        [InlineData(false, 5)]
+        [InlineData(true, 8)]
+        [InlineData(false, 8)]
+        public void StaticViewKeepsTheLatestFrameOfEachIdentifier(bool viewBeforeFrames, int count)
+        {
+            if (viewBeforeFrames)
+                controller.SwitchKernel(KernelViewMode.StaticView);
+            Feed(count);
+            if (!viewBeforeFrames)
+                controller.SwitchKernel(KernelViewMode.StaticView);
+
+            var expected = Enumerable.Range(0, count).Select(n => Frame(n)).GroupBy(d => d.id).Select(g => g.Last()).OrderBy(d => d.onlineTimestamp);
+            Assert.Equal(3, Kernel.Count);
+            Assert.Equal(expected.Select(Time), Column(Property.OnlineTimestamp));
+            Assert.Equal(expected.Select(d => Names[Array.IndexOf(Ids, d.id)]), Column(Property.Name));
+        }
+
+        /// <summary>
+        /// An identifier whose only frame leaves the ring leaves the static view.
+        /// </summary>
+        [Fact]
+        public void StaticViewDropsAnIdentifierWhoseFramesAreOverwritten()
+        {
+            controller.SwitchKernel(KernelViewMode.StaticView);
+            Feed(new[] { Frame(0, 0x123) });
+            Feed(6);
+
+            Assert.Equal(3, Kernel.Count);
+            Assert.DoesNotContain("0x123", Column(Property.Id));
+        }
+
+        /// <summary>
+        /// The hierarchical view shows one group row per identifier in identifier order; expanding
+        /// a group shows its frames in time order beneath it.
+        /// </summary>
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void HierarchicalViewGroupsByIdentifier(bool viewBeforeFrames)
+        {
+            var sent = Enumerable.Range(0, 6).Select(n => Frame(n, n == 1 ? 0x300 : Ids[n % 3], n == 3 ? Direction.TX : Direction.RX)).ToArray();
+            if (viewBeforeFrames)
+                controller.SwitchKernel(KernelViewMode.HierarchicalByIdView);
+            Feed(sent);
+            if (!viewBeforeFrames)
+                controller.SwitchKernel(KernelViewMode.HierarchicalByIdView);
+
+            var groups = sent.GroupBy(d => new CAN_Identifier(ref d)).OrderBy(g => g.Key).ToList();
+            Assert.Equal(groups.Count, Kernel.Count);
+            Assert.Equal(groups.Select(g => g.Key.ToString()), Column(Property.Identifier));
+
+            int last = groups.Count - 1;
+            Kernel.Expand(last);
+
+            var rows = Rows(Property.Identifier, Property.OnlineTimestamp);
+            Assert.Equal(groups.Count + groups[last].Count(), Kernel.Count);
+            Assert.Equal(groups[last].Select(Time), rows.Skip(last + 1).Select(l => l[1]));
+            Assert.All(rows.Skip(last + 1), l => Assert.Equal(1, l.Level));
+
+            Kernel.Collapse(last);
+            Assert.Equal(groups.Count, Kernel.Count);
+        }
+
+        /// <summary>
+        /// A full ring replaces its oldest entry: the free view holds the last frames, still in
+        /// time order, whichever way the view was made.
+        /// </summary>
+        [Theory]
+        [InlineData(true, 7)]
+        [InlineData(true, 16)]
+        [InlineData(false, 7)]
+        [InlineData(false, 16)]
+        public void RingReplacesTheOldestFrameWhenFull(bool viewBeforeFrames, int count)
+        {
+            if (viewBeforeFrames)
+                controller.SwitchKernel(KernelViewMode.FreeView);
+            Feed(4);
+            Feed(count - 4);
+            if (!viewBeforeFrames)
+                controller.SwitchKernel(KernelViewMode.FreeView);
+
+            Assert.Equal(6, builder.CurrentLifeBuffer.Count);
+            Assert.Equal(Enumerable.Range(count - 6, 6).Select(n => Time(Frame(n))), Column(Property.OnlineTimestamp));
+        }
+    }
+}
