@@ -504,7 +504,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
                                                  ID = Enum.GetName(typeof(Property), id),
                                                  Width = treeView.ColumnModel.GetWidth(id),
                                                  IsConfigured = treeView.ColumnModel.Select(c => c.ID).Contains(id)
-                                               }),
+                                               }).ToList(),
                          ScrollMode = treeView.ScrollModeFlag,
                          Version = 1
                        };

@@ -1,0 +1,365 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+using torneTec.BusNavigator.BusConfigurationDocument;
+using torneTec.BusNavigator.BusMonitoringControl.DataProviders;
+using torneTec.BusNavigator.BusNavigatorCommonTypes;
+using torneTec.BusNavigator.BusNavigatorCommonTypes.Services;
+using torneTec.BusNavigator.BusNavigatorCommonTypes.Services.ResourceService;
+using torneTec.BusNavigator.BusNavigatorVirtualTreeListView;
+using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal;
+using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.InternalControl;
+using torneTec.BusNavigator.Internal;
+using torneTec.BusNavigator.Monitoring.DataService;
+using torneTec.BusNavigator.Monitoring.DataService.Data;
+using torneTec.BusNavigator.Monitoring.DataService.Generated;
+using torneTec.BusNavigator.MonitoringControl;
+using torneTec.BusNavigator.MonitoringControl.Control;
+using torneTec.BusNavigator.Stubs.Device;
+using torneTec.BusNavigator.Stubs.Services;
+using Xunit;
+using ScrollMode = torneTec.BusNavigator.BusNavigatorVirtualTreeListView.VirtualTreeListView.ScrollMode;
+using SortOrder = torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel.SortOrder;
+
+namespace Tests.Settings
+{
+    /// <summary>
+    /// Columns, default settings and view settings as a host and a user use them: the header menu of
+    /// the control, IDefaultSettings, SerializationInfo handed back to Configure, scroll mode,
+    /// ReConfigure, and the DefaultConfigurationDialog the example opens.
+    /// </summary>
+    public class SettingsTests : IDisposable
+    {
+        private readonly long onlineStart = new DateTime(2026, 12, 14, 8, 0, 0).Ticks;
+        private readonly List<Form> forms = new List<Form>();
+        private readonly List<BusMonitoringControl> controls = new List<BusMonitoringControl>();
+        private readonly Defaults defaults = new Defaults();
+        private double time;
+
+        public SettingsTests()
+        {
+            BusNavigatorServiceProvider.Register<IResourceService>(new PlaceholderResourceService());
+            BusNavigatorServiceProvider.Register<IErrorMessageService>(new ErrorMessageService());
+        }
+
+        public void Dispose()
+        {
+            foreach (var control in controls)
+                control.Dispose();
+            foreach (var form in forms)
+                form.Dispose();
+        }
+
+        [Fact]
+        public void ColumnDialogResultIsAppliedToTheColumnModel()
+        {
+            var control = Start(BusType.CAN, null);
+            ColumnModel(control)[1].Width = 150;
+
+            WhenDialogOpens<ConfigureColumnsDialog>(dialog =>
+            {
+                Select(dialog, "listBox1", Property.BusStatus);
+                Click(dialog, "button5");
+                Select(dialog, "listBox2", Property.Id);
+                Click(dialog, "button6");
+                Click(dialog, "button4");
+            });
+            MenuItem(control, "configureColumnsMenuItem", 10).PerformClick();
+
+            Assert.Equal(new[] { Property.Name, Property.RawBytes, Property.BusStatus }, ColumnIDs(control));
+            Assert.Equal(150, ColumnModel(control)[0].Width);
+
+            MenuItem(control, "deleteColumnMenuItem", 160).PerformClick();
+            Assert.Equal(new[] { Property.Name, Property.BusStatus }, ColumnIDs(control));
+        }
+
+        [Fact]
+        public void SetAsDefaultHandsTheShownColumnsToTheHost()
+        {
+            var control = Start(BusType.CAN, null);
+            ColumnModel(control).Move(ColumnModel(control)[2], 0);
+            ColumnModel(control)[0].Width = 99;
+
+            MenuItem(control, "setAsDefaultItem", 10).PerformClick();
+
+            var set = defaults.Set.Single().ConfiguredColumns.Where(c => c.IsConfigured).ToList();
+            Assert.Equal(new[] { "RawBytes", "Id", "Name" }, set.Select(c => c.ID));
+            Assert.Equal(99, set[0].Width);
+        }
+
+        [Fact]
+        public void SerializationInfoGivenToConfigureShowsTheSameView()
+        {
+            var first = Start(BusType.CAN, null);
+            SwitchView(first, "latestViewMenuItem");
+            ColumnModel(first).Move(ColumnModel(first)[1], 0);
+            ColumnModel(first)[2].Width = 222;
+            ColumnModel(first).IncrementSorting(ColumnModel(first)[1]);
+            ColumnModel(first).IncrementSorting(ColumnModel(first)[1]);
+            ScrollItem(first, "headScrollingToolStripMenuItem");
+            var info = first.SerializationInfo;
+
+            // The settings keep what was shown when they were read.
+            ColumnModel(first).Remove(ColumnModel(first)[0]);
+            ColumnModel(first)[0].Width = 11;
+
+            var second = Start(BusType.CAN, info).SerializationInfo;
+            Assert.Equal(KernelViewMode.StaticView, second.ViewMode);
+            Assert.Equal(ScrollMode.Head, second.ScrollMode);
+            Assert.Null(second.SubViewMode);
+            var shown = second.ConfiguredColumns.Where(c => c.IsConfigured).ToList();
+            Assert.Equal(new[] { "Name", "Id", "RawBytes" }, shown.Select(c => c.ID));
+            Assert.Equal(new[] { 180, 105, 222 }, shown.Select(c => c.Width));
+            Assert.Equal(new[] { "None", "Descending", "None" }, shown.Select(c => c.SortOrder.ToString()));
+        }
+
+        [Fact]
+        public void HeadKeepsThePositionAndTailFollowsTheNewestRows()
+        {
+            var control = Start(BusType.CAN, null);
+            var scroll = VerticalScroll(control);
+            Controller(control).Start();
+            Send(control, 200);
+            WaitUntil(() => Controller(control).Kernel.Count == 200 && scroll.Visible);
+            Assert.Equal(TreeView(control).VerticalScrollMaximum, scroll.Value);
+
+            ScrollItem(control, "headScrollingToolStripMenuItem");
+            scroll.Value = 10;
+            Send(control, 50);
+            WaitUntil(() => Controller(control).Kernel.Count == 250);
+            Pump(100);
+            Assert.Equal(10, scroll.Value);
+            Assert.Equal(ScrollMode.Head, control.SerializationInfo.ScrollMode);
+
+            ScrollItem(control, "tailScrollingToolStripMenuItem");
+            scroll.Value = TreeView(control).VerticalScrollMaximum;
+            Send(control, 50);
+            WaitUntil(() => Controller(control).Kernel.Count == 300);
+            Pump(100);
+            Assert.Equal(TreeView(control).VerticalScrollMaximum, scroll.Value);
+            Assert.Equal(ScrollMode.Tail, control.SerializationInfo.ScrollMode);
+        }
+
+        [Fact]
+        public void ReConfigureWithANewBufferSizeKeepsSortAndView()
+        {
+            var control = Start(BusType.CAN, null);
+            SwitchView(control, "hierchByIdViewItem");
+            ColumnModel(control).IncrementSorting(ColumnModel(control)[1]);
+            ColumnModel(control).IncrementSorting(ColumnModel(control)[1]);
+
+            control.ReConfigure(Configuration(BusType.CAN, 50));
+
+            var controller = Controller(control);
+            Assert.Equal(50, controller.DataProcessor.Buffer.Capacity);
+            Assert.Equal(KernelViewMode.HierarchicalByIdView, controller.CurrentViewMode);
+            Assert.Equal(Property.Name, controller.SubSystemBuilder.CurrentKernelBuilder.CurrentIndex);
+            Assert.True(controller.Kernel.HasInverseComparer);
+            Assert.Equal(SortOrder.Descending, ColumnModel(control)[1].SortOrder);
+        }
+
+        [Fact]
+        public void DefaultsDialogWritesTheChosenColumnsIntoItsViewSettings()
+        {
+            var can = defaults.DefaultSettings;
+            var lin = ViewSettings.LINIntitialDefaultConfiguration.Clone();
+            WhenDialogOpens<DefaultConfigurationDialog>(dialog =>
+            {
+                Select(dialog, "listBox1", Property.BusStatus);
+                Click(dialog, "button5");
+                Click(dialog, "button4");
+            });
+            var result = new DefaultConfigurationDialog(new[] { Tuple.Create(BusType.CAN, can), Tuple.Create(BusType.D2XX, lin) }).ShowDialog();
+
+            Assert.Equal(DialogResult.OK, result);
+            var shown = can.ConfiguredColumns.Where(c => c.IsConfigured).ToList();
+            Assert.Equal(new[] { "Id", "Name", "RawBytes", "BusStatus" }, shown.Select(c => c.ID));
+            Assert.Equal(new[] { 105, 180, 170, 75 }, shown.Select(c => c.Width));
+            Assert.Contains(can.ConfiguredColumns, c => c.ID == "Direction" && !c.IsConfigured);
+            Assert.Empty(lin.ConfiguredColumns.Where(c => c.IsConfigured));
+        }
+
+        private BusMonitoringControl Start(BusType bus, ViewSettings settings)
+        {
+            var form = new Form { Width = 900, Height = 500 };
+            var control = new BusMonitoringControl();
+            control.StateChangedRequest += (sender, e) => control.ExternalStateChanged(e.NewState);
+            form.Controls.Add(control);
+            control.Configure(Configuration(bus, 1000), new PropertyValue<bool>(true), defaults, settings);
+            form.Show();
+            Pump(50);
+            forms.Add(form);
+            controls.Add(control);
+            return control;
+        }
+
+        private static ViewConfiguration Configuration(BusType bus, int bufferSize)
+        {
+            return new ViewConfiguration
+            {
+                BusType = bus,
+                BufferSize = bufferSize,
+                IsCyclic = true,
+                ParentNode = BusConfiguration.Load(Sample("can", "config.xml"))
+            };
+        }
+
+        private void Send(BusMonitoringControl control, int count)
+        {
+            var batch = new TimeSortedList();
+            for (int i = 0; i < count; i++)
+            {
+                time += 0.01;
+                var frame = new CANDatagram
+                {
+                    id = 0x100, idFormat = IdFormat.Standard, direction = Direction.RX, dataLengthCode = 1,
+                    onlineTimestamp = time, applicationTimestamp = time, rawBytes = new byte[] { (byte)i },
+                    frameType = CANFrameType.CAN_DATA
+                };
+                batch.Add(new TimeStampEntry(frame.onlineTimestamp, new CanMonitoringFrame(frame)));
+            }
+            var events = new List<IMonitoringEvent>
+            {
+                new MonitoringEvent(MonitoringEventType.ServerOnlineStart, 0.0, new DateTime(onlineStart)),
+                new MonitoringEvent(MonitoringEventType.ServerMonitoringStart, 0.0, new DateTime(onlineStart))
+            };
+            control.MonitoringClient.OnNewMessages(batch, new MonitoringTimestampConversions(onlineStart, onlineStart, -1, new List<long>(), events));
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        private static MonitorController Controller(BusMonitoringControl control)
+        {
+            return Field<MonitorController>(control, "monitorController");
+        }
+
+        private static VirtualTreeListView TreeView(BusMonitoringControl control)
+        {
+            return Field<VirtualTreeListView>(control, "treeView");
+        }
+
+        private static torneTec.BusNavigator.BusNavigatorVirtualTreeListView.TableModel.IColumnModel ColumnModel(BusMonitoringControl control)
+        {
+            return TreeView(control).ColumnModel;
+        }
+
+        private static VScrollBar VerticalScroll(BusMonitoringControl control)
+        {
+            return Field<VScrollBar>(TreeView(control), "verticalScroll");
+        }
+
+        private static Property[] ColumnIDs(BusMonitoringControl control)
+        {
+            return ColumnModel(control).Select(c => (Property)c.ID).ToArray();
+        }
+
+        /// <summary>The header's context menu as a right click at x shows it, and one of its items.</summary>
+        private static ToolStripItem MenuItem(BusMonitoringControl control, string name, int x)
+        {
+            var header = Field<HeaderAdapter>(TreeView(control), "headerWrapper");
+            var menu = header.OnContextMenu(new MouseEventArgs(MouseButtons.Right, 1, x, 5, 0));
+            return menu.Items[name];
+        }
+
+        private static void SwitchView(BusMonitoringControl control, string item)
+        {
+            Field<ToolStripItem>(control, item).PerformClick();
+            Pump(50);
+        }
+
+        private static void ScrollItem(BusMonitoringControl control, string item)
+        {
+            Field<ToolStripItem>(control, item).PerformClick();
+        }
+
+        /// <summary>Acts on the modal dialog of type T once it is open (the timer ticks inside its loop).</summary>
+        private static void WhenDialogOpens<T>(Action<T> act) where T : Form
+        {
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                var dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (dialog == null)
+                    return;
+                timer.Stop();
+                timer.Dispose();
+                act(dialog);
+            };
+            timer.Start();
+        }
+
+        private static void Select(Form dialog, string list, Property p)
+        {
+            var box = (MyListBox)dialog.Controls.Find(list, true).First(c => c.Visible);
+            var index = box.Items.Cast<ConfigureColumnsDialog.Item>().ToList().FindIndex(i => i.id == (int)p);
+            box.mySelectedIndices.Clear();
+            box.mySelectedIndices.Add(index);
+        }
+
+        private static void Click(Form dialog, string button)
+        {
+            ((Button)dialog.Controls.Find(button, true).First(c => c.Visible)).PerformClick();
+        }
+
+        private static void WaitUntil(Func<bool> condition)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                Assert.True(watch.ElapsedMilliseconds < 5000, "timed out");
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+        }
+
+        private static void Pump(int milliseconds)
+        {
+            var watch = Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < milliseconds)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+        }
+
+        private static string Sample(string bus, string file, [CallerFilePath] string source = "")
+        {
+            return Path.Combine(Path.GetDirectoryName(source), "..", "..", "samples", bus, file);
+        }
+
+        /// <summary>The host's defaults: free view, tail scrolling, three columns; what is set is kept.</summary>
+        private class Defaults : IDefaultSettings
+        {
+            public readonly List<ViewSettings> Set = new List<ViewSettings>();
+
+            public ViewSettings DefaultSettings
+            {
+                get
+                {
+                    return new ViewSettings
+                    {
+                        Version = 1,
+                        ViewMode = KernelViewMode.FreeView,
+                        ScrollMode = ScrollMode.Tail,
+                        ConfiguredColumns = new[] { Tuple.Create(Property.Id, 105), Tuple.Create(Property.Name, 180), Tuple.Create(Property.RawBytes, 170) }
+                            .Select(p => new ExternalColumnSettings { ID = p.Item1.ToString(), SortOrder = SortOrder.None, Width = p.Item2, IsConfigured = true }).ToList()
+                    };
+                }
+            }
+
+            public void SetDefaultSettings(ViewSettings defaultSettings)
+            {
+                Set.Add(defaultSettings);
+            }
+        }
+    }
+}
