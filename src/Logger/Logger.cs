@@ -105,7 +105,7 @@ namespace torneTec.BusNavigator.Logger
 
                     switch (_wCookie.LastError)
                     {
-                        case LogFileCookie.LogFileCookieErrorEnum.CouldNotOpenLogFile:
+                        case LogFileCookie.LogFileCookieErrorEnum.PROBLEMS_DURING_SAVE_FILE:
                             errorCode = (int)MonitoringErrorMessageEnum.OperationFailedOpenDatFile;
                             break;
                         case LogFileCookie.LogFileCookieErrorEnum.FileAccessWasDenied:
@@ -285,8 +285,8 @@ namespace torneTec.BusNavigator.Logger
                     _state = LoggerState.RUNNING;
                 }
 
-                // LogFileHelper.Write iterates until iterateFrames() ends
-                if (!LogFileHelper.Write(_wCookie, iterateFrames()))
+                // LogFileHelper.Write iterates until iterateFrames() ends; Finished follows, also after a write error
+                LogFileHelper.Write(_wCookie, iterateFrames());
                 {
                     var finishedThread = new Thread(finishedThreadStart);
                     finishedThread.SetApartmentState(ApartmentState.STA);
@@ -427,7 +427,7 @@ namespace torneTec.BusNavigator.Logger
                                 {
                                     logInfo("iterateFrames() MonitorStop event received.");
                                     // Ends the enumeration, so Write returns and the thread stops.
-                                    yield break;  // ?: no finish event was send here
+                                    yield break;
                                 }
                             }
 
