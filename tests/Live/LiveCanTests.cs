@@ -52,23 +52,40 @@ namespace Tests.Live
 
         public void Dispose()
         {
-            control.Dispose();
+            if (!control.IsDisposed)
+                control.Dispose();
             form.Dispose();
         }
 
         [Fact]
-        public void LiveFramesShowAsRowsWithConfigurationNames()
+        public void DeviceTrafficShowsAsRowsUntilStopped()
         {
-            Start(100, true);
-            Send(Frame(0x100, 0x80, 0x0C), Frame(0x200, 1, 2, 3), Frame(0x123, 0xDE, 0xAD));
-            WaitForRows(3);
+            var cookie = LogFileHelper.CreateReadCookie(Sample("can", "traffic.csv"));
+            var traffic = LogFileHelper.LineIterator(cookie, 0, double.MinValue)
+                .Where(l => !l.ContainsEventData).Select(l => (CANDatagram)l.AsDatagram()).ToList();
+            control = new BusMonitoringControl();
+            var device = new BusInterfaceDevice<CANDatagram>(traffic, 20, control.MonitoringClient);
+            Start(100, true, device);
+            WaitUntil(() => Kernel.Count >= 6);
 
-            var rows = Rows();
-            Assert.Equal(new[] { "EngineData", "Chassis", "---" }, rows.Select(r => r[1]).ToArray());
-            Assert.All(rows.Take(2), r => Assert.Equal("Gateway", r[2]));
-            Assert.Contains("100", rows[0][0]);
-            Assert.Contains("123", rows[2][0]);
+            var rows = Rows().Take(6).ToArray();
+            Assert.Equal(new[] { "0x100", "0x200", "0x300", "0x18fef100", "0x100", "0x123" }, rows.Select(r => r[0]).ToArray());
+            Assert.Equal(new[] { "EngineData", "Chassis", "BatteryData", "CruiseControlVehicleSpeed", "EngineData", "---" }, rows.Select(r => r[1]).ToArray());
+            Assert.All(rows, r => Assert.Equal("Gateway", r[2]));
+            Assert.Equal(new[] { "RX", "RX", "TX", "RX", "RX", "RX" }, rows.Select(r => r[3]).ToArray());
+            Assert.Equal(new[] { "8", "8", "3", "8", "8", "4" }, rows.Select(r => r[4]).ToArray());
+            Assert.Equal("de ad be ef", rows[5][5]);
             Assert.Equal("Running", StatusText());
+
+            Controller.Stop();
+            Assert.Equal(new[] { MonitorState.Running, MonitorState.Stopped }, requests.ToArray());
+            Assert.False(device.IsRunning);
+            WaitUntil(() => Controller.DataProcessor.QueueSize == 0);
+            Pump(100);
+            int count = Kernel.Count;
+            Pump(200);
+            Assert.Equal(count, Kernel.Count);
+            Assert.Equal("Stopped", StatusText());
         }
 
         [Fact]
@@ -78,14 +95,16 @@ namespace Tests.Live
             Send(Frame(0x100, 1), Frame(0x200, 2));
             WaitForRows(2);
 
-            control.ExternalStateChanged(MonitorState.Frozen);
+            Controller.Pause();
             Send(Frame(0x100, 3), Frame(0x200, 4), Frame(0x100, 5));
             WaitUntil(() => Controller.DataProcessor.Buffer.Count == 5);
             Pump(300);
             Assert.Equal(2, Kernel.Count);
             Assert.Equal(new[] { "01", "02" }, Rows().Select(r => r[5]).ToArray());
 
-            control.ExternalStateChanged(MonitorState.Running);
+            Controller.Start();
+            Assert.Equal(new[] { MonitorState.Running, MonitorState.Frozen }, requests.ToArray());
+            Assert.Equal(MonitorState.Running, Controller.MonitorState);
             Assert.Equal(new[] { "01", "02", "03", "04", "05" }, Rows().Select(r => r[5]).ToArray());
         }
 
@@ -95,11 +114,11 @@ namespace Tests.Live
             Start(100, true);
             Send(Frame(0x100, 1));
             WaitForRows(1);
-            control.ExternalStateChanged(MonitorState.Frozen);
+            Controller.Pause();
             Send(Frame(0x200, 2), Frame(0x100, 3));
             WaitUntil(() => Controller.DataProcessor.Buffer.Count == 3);
 
-            control.ExternalStateChanged(MonitorState.Stopped);
+            Controller.Stop();
             Assert.Equal(MonitorState.Stopped, Controller.MonitorState);
             Assert.Equal(new[] { "01", "02", "03" }, Rows().Select(r => r[5]).ToArray());
         }
@@ -151,7 +170,21 @@ namespace Tests.Live
             Assert.Equal("01 60 00", rows[2][5]);
         }
 
-        private void Start(int bufferSize, bool cyclic)
+        [Fact]
+        public void DisposeEndsTheConsumerThread()
+        {
+            Start(100, true);
+            Send(Frame(0x100, 1));
+            WaitForRows(1);
+            object processor = Controller.DataProcessor;
+            var consumer = (System.Threading.Thread)processor.GetType()
+                .GetField("consumerThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(processor);
+
+            control.Dispose();
+            Assert.True(consumer.Join(2000));
+        }
+
+        private void Start(int bufferSize, bool cyclic, BusInterfaceDevice<CANDatagram> device = null)
         {
             var c = new ViewConfiguration
             {
@@ -160,11 +193,17 @@ namespace Tests.Live
                 IsCyclic = cyclic,
                 ParentNode = BusConfiguration.Load(Sample("can", "config.xml"))
             };
-            control = new BusMonitoringControl();
+            if (control == null)
+                control = new BusMonitoringControl();
+            // The host's answer: the traffic source stops before, and starts after, the control.
             control.StateChangedRequest += (sender, e) =>
             {
                 requests.Add(e.NewState);
+                if (device != null && e.NewState == MonitorState.Stopped)
+                    device.Stop();
                 control.ExternalStateChanged(e.NewState);
+                if (device != null && e.NewState == MonitorState.Running)
+                    device.Start();
             };
             form.Controls.Add(control);
             control.Configure(c, new PropertyValue<bool>(true), new Defaults());
@@ -173,6 +212,7 @@ namespace Tests.Live
             Controller.Start();
         }
 
+        /// <summary>One batch as the device hands it over: frames in time order and the session's timing.</summary>
         private void Send(params CANDatagram[] frames)
         {
             var batch = new TimeSortedList();
