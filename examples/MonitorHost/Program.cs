@@ -25,7 +25,7 @@ namespace torneTec.BusNavigator.MonitorHost
     /// </summary>
     internal static class Program
     {
-        private const string Usage = "MonitorHost CAN|LIN|FLX <configuration.xml> <traffic file> [-size <frames>] [-noncyclic] [-j1939] [-load <log file> [<section>]]";
+        private const string Usage = "MonitorHost CAN|LIN|FLX <configuration.xml> <traffic file> [-size <frames>] [-noncyclic] [-j1939] [-load <log file> [<section>]] [-record <log file>]";
 
         private const int DevicePeriodMilliseconds = 50;
 
@@ -58,6 +58,7 @@ namespace torneTec.BusNavigator.MonitorHost
             }
 
             string loadFile = null;
+            string recordFile = null;
             int loadSection = -1;
             for (int i = 3; i < args.Length; i++)
             {
@@ -67,6 +68,8 @@ namespace torneTec.BusNavigator.MonitorHost
                     c.IsCyclic = false;
                 else if (args[i] == "-j1939")
                     c.J1939Decoding = true;
+                else if (args[i] == "-record" && i + 1 < args.Length)
+                    recordFile = args[++i];
                 else if (args[i] == "-load" && i + 1 < args.Length)
                 {
                     loadFile = args[++i];
@@ -99,13 +102,20 @@ namespace torneTec.BusNavigator.MonitorHost
 
             Application.EnableVisualStyles();
             var control = new MonitoringControl.Control.BusMonitoringControl();
+            // With -record a logger gets the same traffic as the monitor. Built on the UI thread, it
+            // raises Finished and reports write errors there. Each monitoring session is a section of
+            // the record file, ended by the device's MonitorStopped event.
+            var logger = recordFile == null ? null : new Logger.Logger();
+            var clients = logger == null ? new[] { control.MonitoringClient } : new[] { control.MonitoringClient, logger.MonitoringClient };
+            int sessions = 0;
+            bool recording = false;
             Action startDevice, stopDevice;
             if (c.BusType == BusType.CAN)
-                CreateDevice<CANDatagram>(datagrams, control.MonitoringClient, out startDevice, out stopDevice);
+                CreateDevice<CANDatagram>(datagrams, clients, out startDevice, out stopDevice);
             else if (c.BusType == BusType.D2XX)
-                CreateDevice<LINDatagram>(datagrams, control.MonitoringClient, out startDevice, out stopDevice);
+                CreateDevice<LINDatagram>(datagrams, clients, out startDevice, out stopDevice);
             else
-                CreateDevice<FLXDatagram>(datagrams, control.MonitoringClient, out startDevice, out stopDevice);
+                CreateDevice<FLXDatagram>(datagrams, clients, out startDevice, out stopDevice);
 
             // Play, Freeze and Stop only ask; the host moves its traffic source and answers. Traffic
             // keeps flowing while frozen. Monitoring starts before the device, so its first frames
@@ -113,7 +123,19 @@ namespace torneTec.BusNavigator.MonitorHost
             control.StateChangedRequest += (sender, e) =>
             {
                 if (e.NewState == MonitorState.Stopped)
+                {
                     stopDevice();
+                    recording = false;
+                }
+                else if (e.NewState == MonitorState.Running && logger != null && !recording)
+                {
+                    // Stop ends a section whose stop event is not written yet; the logger's thread
+                    // starts running while the control starts monitoring.
+                    logger.Stop();
+                    logger.Configure(c.BusType, sessions++ > 0, recordFile);
+                    logger.Start();
+                    recording = true;
+                }
                 control.ExternalStateChanged(e.NewState);
                 if (e.NewState == MonitorState.Running)
                     startDevice();
@@ -131,15 +153,17 @@ namespace torneTec.BusNavigator.MonitorHost
             {
                 stopDevice();
                 control.Dispose();
+                if (logger != null)
+                    logger.Dispose();
             };
             Application.Run(form);
             return 0;
         }
 
-        private static void CreateDevice<T>(IEnumerable<object> datagrams, IBnMonitoringClient client, out Action start, out Action stop)
+        private static void CreateDevice<T>(IEnumerable<object> datagrams, IBnMonitoringClient[] clients, out Action start, out Action stop)
             where T : struct
         {
-            var device = new BusInterfaceDevice<T>(datagrams.Cast<T>(), DevicePeriodMilliseconds, client);
+            var device = new BusInterfaceDevice<T>(datagrams.Cast<T>(), DevicePeriodMilliseconds, clients);
             start = device.Start;
             stop = device.Stop;
         }
