@@ -152,6 +152,46 @@ namespace Tests.Flx
         }
 
         [Fact]
+        public void HierarchicalViewGroupsThePDUsOfRepeatedFramesByIdentifier()
+        {
+            Start(KernelSubViewMode.SubFramesSignals);
+            Send(Steering(1, 1), Steering(3, 2), Steering(5, 1));
+            WaitForRows(9);
+
+            Controller.SwitchKernel(KernelViewMode.HierarchicalByIdView);
+            Assert.Equal(new[] { "0x00a 1/2 flxChannelA Mux 0", "0x00a 1/2 flxChannelA MuxStatic 0",
+                "0x00a 1/2 flxChannelA Dynamic 0.0", "0x00a 1/2 flxChannelA Dynamic 0.1" }, Lines(Property.Identifier).Select(l => l[0]).ToArray());
+
+            Kernel.Expand(2);
+            var lines = Lines(Property.Identifier, Property.Name, Property.CycleCount);
+            Assert.Equal(new[] { "", "SteeringRate", "SteeringRate" }, lines.Skip(2).Take(3).Select(l => l[1]).ToArray());
+            Assert.Equal(new[] { "1", "5" }, lines.Skip(3).Take(2).Select(l => l[2]).ToArray());
+        }
+
+        [Fact]
+        public void FreezeKeepsFramesAndPDUsAndPlayShowsWhatCameMeanwhile()
+        {
+            Start(KernelSubViewMode.SubFramesSignals);
+            Send(Brake(0));
+            WaitForRows(2);
+
+            control.ExternalStateChanged(MonitorState.Frozen);
+            Send(Steering(1, 1));
+            var watch = Stopwatch.StartNew();
+            while (Controller.DataProcessor.Buffer.Count < 2 && watch.ElapsedMilliseconds < 5000)
+                Pump(10);
+            Pump(300);
+            Assert.Equal(new[] { "BrakePdu", "WheelPdu" }, Rows().Select(r => r[Name]).ToArray());
+            Controller.SwitchSubView(KernelSubViewMode.FrameSignals);
+            Assert.Equal(new[] { "BrakeFrame" }, Rows().Select(r => r[Name]).ToArray());
+
+            control.ExternalStateChanged(MonitorState.Running);
+            Assert.Equal(new[] { "BrakeFrame", "SteeringFrame" }, Rows().Select(r => r[Name]).ToArray());
+            Controller.SwitchSubView(KernelSubViewMode.SubFramesSignals);
+            Assert.Equal(5, Rows().Count);
+        }
+
+        [Fact]
         public void SortingByNameInThePDUView()
         {
             Start(KernelSubViewMode.SubFramesSignals);
