@@ -49,9 +49,10 @@ namespace Tests.Lin
             using (var s = new LinSession())
             {
                 var door = s.Frame(0x10, 0x00, 0x58, 0x6C, 0x00);
-                s.Send(door, s.Frame(0x10, 0x01, 0x58, 0xFF, 0x00), s.Frame(0x11, 0xB9, 0x07), s.Frame(0x20, 0x5A, 0x00));
-                Assert.Equal(new[] { true, true, true, false }, s.Lines().Select(l => l.IsExpandable).ToArray());
+                s.Send(door, s.Frame(0x10, 0x01, 0x58, 0xFF, 0x00), s.Frame(0x11, 0xB9, 0x07), s.Frame(0x20, 0x5A, 0x00), s.Frame(0x11));
+                Assert.Equal(new[] { true, true, true, false, true }, s.Lines().Select(l => l.IsExpandable).ToArray());
 
+                s.Kernel.Expand(4);
                 s.Kernel.Expand(2);
                 s.Kernel.Expand(1);
                 s.Kernel.Expand(0);
@@ -63,6 +64,7 @@ namespace Tests.Lin
                 Assert.Equal(new[] { "DoorOpen", "1 , Open", "1" }, signal(5));
                 Assert.Equal(new[] { "InsideTemp", "---, SensorError", "8" }, signal(7));
                 Assert.Equal(new[] { "Brightness", "3954 lx", "16" }, signal(9));
+                Assert.Equal(new[] { "Brightness", "---", "16" }, signal(12));
                 Assert.All(new[] { 1, 2, 3, 9 }, i => Assert.StartsWith("SIG.D2XX.", rows[i][Col(Property.IconName)]));
             }
         }
