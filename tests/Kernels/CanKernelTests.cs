@@ -247,6 +247,66 @@ namespace Tests.Kernels
         }
 
         /// <summary>
+        /// An expanded group follows the ring: a new frame of its identifier shows beneath it, an
+        /// overwritten one goes, and a group whose frames are all overwritten goes.
+        /// </summary>
+        [Fact]
+        public void HierarchicalGroupsFollowTheRing()
+        {
+            controller.SwitchKernel(KernelViewMode.HierarchicalByIdView);
+            Feed(new[] { Frame(0, 0x123) });
+            Feed(5);
+            // Groups 0x100 (frame 3), 0x123 (0), 0x200 (1, 4), 0x300 (2, 5).
+            Kernel.Expand(2);
+            Assert.Equal(4 + 2, Kernel.Count);
+
+            Feed(3);
+
+            // Frames 3 to 8 are left: 0x100 (3, 6), 0x200 (4, 7), 0x300 (5, 8).
+            var rows = Rows(Property.Identifier, Property.OnlineTimestamp);
+            Assert.Equal(3 + 2, Kernel.Count);
+            Assert.Equal(new[] { Frame(4), Frame(7) }.Select(Time), rows.Skip(2).Take(2).Select(l => l[1]));
+            Assert.Equal(new[] { "0x100", "0x200", "0x300" }, rows.Where(l => l.Level == 0).Select(l => l[0].Substring(0, 5)));
+        }
+
+        /// <summary>
+        /// The Identifier column orders the groups both ways, also for groups that come later;
+        /// another column sorts the frames inside each group.
+        /// </summary>
+        [Fact]
+        public void HierarchicalViewSortsGroupsAndFramesApart()
+        {
+            controller.SwitchKernel(KernelViewMode.HierarchicalByIdView);
+            Feed(new[] { Frame(0, 0x200), Frame(1, 0x200), Frame(2, 0x100) });
+            Kernel.IncrementSorting((int)Property.Identifier);
+            Feed(new[] { Frame(3, 0x300), Frame(4, 0x200) });
+            Assert.Equal(new[] { "0x300", "0x200", "0x100" }, Column(Property.Identifier).Select(t => t.Substring(0, 5)));
+
+            Kernel.Expand(1);
+            Kernel.IncrementSorting((int)Property.OnlineTimestamp);
+            Kernel.IncrementSorting((int)Property.OnlineTimestamp);
+            Assert.Equal(new[] { Frame(4), Frame(1), Frame(0) }.Select(Time), Rows(Property.OnlineTimestamp).Skip(2).Take(3).Select(l => l[0]));
+        }
+
+        /// <summary>
+        /// A static view sorted by a column keeps its rows in that order as frames replace the
+        /// latest ones.
+        /// </summary>
+        [Fact]
+        public void StaticViewKeepsItsSortingAsFramesArrive()
+        {
+            controller.SwitchKernel(KernelViewMode.StaticView);
+            Kernel.IncrementSorting((int)Property.Name);
+            Feed(8);
+
+            Assert.Equal(Names.OrderBy(n => n, StringComparer.Ordinal), Column(Property.Name));
+            Kernel.IncrementSorting((int)Property.Name);
+            Feed(2);
+            Assert.Equal(Names.OrderByDescending(n => n, StringComparer.Ordinal), Column(Property.Name));
+            Assert.Equal(new[] { Frame(9), Frame(7), Frame(8) }.Select(Time), Column(Property.OnlineTimestamp));
+        }
+
+        /// <summary>
         /// A full ring replaces its oldest entry: the free view holds the last frames, still in
         /// time order, whichever way the view was made.
         /// </summary>
