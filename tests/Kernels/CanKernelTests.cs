@@ -126,6 +126,25 @@ namespace Tests.Kernels
         }
 
         /// <summary>
+        /// Expanding a frame shows the signals its message has in the configuration.
+        /// </summary>
+        [Fact]
+        public void FreeViewExpandsAFrameIntoItsSignals()
+        {
+            controller.SwitchKernel(KernelViewMode.FreeView);
+            Feed(3);
+
+            Kernel.Expand(1);
+
+            var rows = Rows(Property.Name);
+            Assert.Equal(3 + 3, Kernel.Count);
+            Assert.Equal(new[] { "EngineData", "Chassis", "VehicleSpeed", "WheelAngle", "Odometer", "BatteryData" }, rows.Select(l => l[0]));
+            Assert.Equal(new[] { 0, 0, 1, 1, 1, 0 }, rows.Select(l => l.Level));
+            Kernel.Collapse(1);
+            Assert.Equal(3, Kernel.Count);
+        }
+
+        /// <summary>
         /// A header click cycles a column ascending, descending and back to time order; other
         /// rows keep their time order among equal keys.
         /// </summary>
@@ -304,6 +323,30 @@ namespace Tests.Kernels
             Feed(2);
             Assert.Equal(Names.OrderByDescending(n => n, StringComparer.Ordinal), Column(Property.Name));
             Assert.Equal(new[] { Frame(9), Frame(7), Frame(8) }.Select(Time), Column(Property.OnlineTimestamp));
+        }
+
+        /// <summary>
+        /// Frozen, the view stays on a snapshot while frames keep coming into the live ring; on
+        /// resuming it shows the live ring again.
+        /// </summary>
+        [Theory]
+        [InlineData(KernelViewMode.FreeView)]
+        [InlineData(KernelViewMode.StaticView)]
+        [InlineData(KernelViewMode.HierarchicalByIdView)]
+        public void AFrozenViewKeepsItsRowsUntilResumed(KernelViewMode mode)
+        {
+            controller.SwitchKernel(mode);
+            controller.StartInternal();
+            Feed(new[] { Frame(0), Frame(1) });
+            var before = Column(Property.OnlineTimestamp);
+
+            controller.PauseInternal();
+            Feed(new[] { Frame(2), Frame(3) });
+            Assert.Equal(before, Column(Property.OnlineTimestamp));
+
+            controller.Start();
+            Assert.Equal(MonitorState.Running, controller.MonitorState);
+            Assert.Equal(mode == KernelViewMode.FreeView ? 4 : 3, Kernel.Count);
         }
 
         /// <summary>
