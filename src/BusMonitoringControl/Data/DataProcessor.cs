@@ -38,6 +38,20 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
         private double messageDelta;
 
         /// <summary>
+        /// Messages handed over by the monitoring client, and those the consumer has taken from
+        /// the queue (both guarded by lock (this)).
+        /// </summary>
+        private long enqueuedCount;
+
+        private long consumedCount;
+
+        /// <summary>
+        /// Set when the buffer raises Full on the consumer thread (this handler runs first), cleared
+        /// at the end of that batch: the handlers after it may wait for the thread that flushes.
+        /// </summary>
+        private volatile bool raisingFull;
+
+        /// <summary>
         /// The consumer thread starts right away and blocks on frameCounts until the first batch
         /// arrives.
         /// </summary>
@@ -46,6 +60,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
             staticBuffer = new StaticBuffer<T>(size);
             queue = new BlockingQueue<T>();
             frameCounts = new BlockingQueue<int>();
+            staticBuffer.Full += (sender, e) => raisingFull = true;
             consumerThread = new Thread(ConsumeMessages);
             consumerThread.Start();
         }
@@ -60,8 +75,19 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
 
         #region Implementation of IDataProcessor
 
+        /// <summary>
+        /// Flushes: returns once the consumer has put every message received so far into the
+        /// buffer, or once the buffer has raised Full (its consumer may be waiting for the stop
+        /// request this call answers).
+        /// </summary>
         public void StopBuffering()
         {
+            lock (this)
+            {
+                long received = enqueuedCount;
+                while (consumedCount < received && !raisingFull && consumerThread.IsAlive)
+                    Monitor.Wait(this, 10);
+            }
         }
 
         public void StartBuffering()
@@ -117,6 +143,10 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
             {
                 queue.Enqueue(messages[i]);
             }
+            lock (this)
+            {
+                enqueuedCount += frameCount;
+            }
         }
 
         private void ConsumeMessages()
@@ -139,6 +169,12 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
                             messageCount++;
                         }
                     }
+                }
+                lock (this)
+                {
+                    consumedCount += frameCount;
+                    raisingFull = false;
+                    Monitor.PulseAll(this);
                 }
                 // Raised once per batch on the consumer thread, even if nothing was added.
                 OnNewMessages(EventArgs.Empty);
