@@ -124,6 +124,19 @@ namespace Tests.Live
         }
 
         [Fact]
+        public void StopTakesAllReceivedFramesAndPlayStartsEmpty()
+        {
+            Start(200000, true);
+            Send(Enumerable.Range(0, 100000).Select(i => Frame(0x100, (byte)i)).ToArray());
+
+            Controller.Stop();
+            Assert.Equal(100000, Kernel.Count);
+            Controller.Start();
+            Pump(300);
+            Assert.Equal(0, Kernel.Count);
+        }
+
+        [Fact]
         public void NonCyclicBufferStopsMonitoringWhenFull()
         {
             Start(4, false);
