@@ -64,7 +64,11 @@ namespace Tests.Can
             Control.StateChangedRequest += (sender, e) => Control.ExternalStateChanged(e.NewState);
             form.Controls.Add(Control);
             Control.Configure(c, new PropertyValue<bool>(true), new Defaults());
-            form.Show();
+            // The window gets its handles but is not shown: the error service shows message boxes
+            // only over an open form.
+            form.CreateControl();
+            Assert.NotEqual(IntPtr.Zero, Control.Handle);
+            Assert.Equal(0, Application.OpenForms.Count);
             Pump(50);
         }
 
@@ -213,9 +217,14 @@ namespace Tests.Can
         }
 
         /// <summary>A file of samples/ at the repository root (two levels above this source file).</summary>
-        public static string Sample(string bus, string file, [CallerFilePath] string source = "")
+        public static string Sample(string bus, string file)
         {
-            return Path.Combine(Path.GetDirectoryName(source), "..", "..", "samples", bus, file);
+            return Path.Combine(SourceDirectory(), "..", "..", "samples", bus, file);
+        }
+
+        private static string SourceDirectory([CallerFilePath] string source = "")
+        {
+            return Path.GetDirectoryName(source);
         }
 
         /// <summary>A new file name in a directory of its own under the temp directory.</summary>
