@@ -93,11 +93,15 @@ namespace Tests.Settings
             Assert.Equal(99, set[0].Width);
         }
 
-        [Fact]
-        public void SerializationInfoGivenToConfigureShowsTheSameView()
+        [Theory]
+        [InlineData(BusType.CAN, null)]
+        [InlineData(BusType.FlexRay, KernelSubViewMode.SubFramesSignals)]
+        public void SerializationInfoGivenToConfigureShowsTheSameView(BusType bus, KernelSubViewMode? subView)
         {
-            var first = Start(BusType.CAN, null);
+            var first = Start(bus, null);
             SwitchView(first, "latestViewMenuItem");
+            if (subView != null)
+                SwitchView(first, "pduSignalsButton");
             ColumnModel(first).Move(ColumnModel(first)[1], 0);
             ColumnModel(first)[2].Width = 222;
             ColumnModel(first).IncrementSorting(ColumnModel(first)[1]);
@@ -109,10 +113,10 @@ namespace Tests.Settings
             ColumnModel(first).Remove(ColumnModel(first)[0]);
             ColumnModel(first)[0].Width = 11;
 
-            var second = Start(BusType.CAN, info).SerializationInfo;
+            var second = Start(bus, info).SerializationInfo;
             Assert.Equal(KernelViewMode.StaticView, second.ViewMode);
             Assert.Equal(ScrollMode.Head, second.ScrollMode);
-            Assert.Null(second.SubViewMode);
+            Assert.Equal(subView, second.SubViewMode);
             var shown = second.ConfiguredColumns.Where(c => c.IsConfigured).ToList();
             Assert.Equal(new[] { "Name", "Id", "RawBytes" }, shown.Select(c => c.ID));
             Assert.Equal(new[] { 180, 105, 222 }, shown.Select(c => c.Width));
@@ -149,16 +153,18 @@ namespace Tests.Settings
         [Fact]
         public void ReConfigureWithANewBufferSizeKeepsSortAndView()
         {
-            var control = Start(BusType.CAN, null);
+            var control = Start(BusType.FlexRay, null);
             SwitchView(control, "hierchByIdViewItem");
+            SwitchView(control, "pduSignalsButton");
             ColumnModel(control).IncrementSorting(ColumnModel(control)[1]);
             ColumnModel(control).IncrementSorting(ColumnModel(control)[1]);
 
-            control.ReConfigure(Configuration(BusType.CAN, 50));
+            control.ReConfigure(Configuration(BusType.FlexRay, 50));
 
             var controller = Controller(control);
             Assert.Equal(50, controller.DataProcessor.Buffer.Capacity);
             Assert.Equal(KernelViewMode.HierarchicalByIdView, controller.CurrentViewMode);
+            Assert.Equal(KernelSubViewMode.SubFramesSignals, control.SerializationInfo.SubViewMode);
             Assert.Equal(Property.Name, controller.SubSystemBuilder.CurrentKernelBuilder.CurrentIndex);
             Assert.True(controller.Kernel.HasInverseComparer);
             Assert.Equal(SortOrder.Descending, ColumnModel(control)[1].SortOrder);
@@ -206,7 +212,7 @@ namespace Tests.Settings
                 BusType = bus,
                 BufferSize = bufferSize,
                 IsCyclic = true,
-                ParentNode = BusConfiguration.Load(Sample("can", "config.xml"))
+                ParentNode = BusConfiguration.Load(Sample(bus == BusType.CAN ? "can" : "flx", "config.xml"))
             };
         }
 

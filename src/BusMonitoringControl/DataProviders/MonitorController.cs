@@ -275,8 +275,12 @@ namespace torneTec.BusNavigator.BusMonitoringControl.DataProviders
         {
             lock (subSystemBuilder.DataProcessor.SyncRoot)
             {
-                // Throws NotSupportedException for builders without sub views, such as LIN.
+                // Throws NotSupportedException for builders without sub views, such as LIN. The
+                // initial sort property went to the builder of the first sub view; it follows.
+                Property? index = subSystemBuilder.CurrentKernelBuilder.CurrentIndex;
                 subSystemBuilder.SwitchSubViewMode(subView);
+                if (index.HasValue)
+                    subSystemBuilder.CurrentKernelBuilder.SetInitialIndex(index.Value);
                 SwitchKernelInternal(m);
             }
         }
