@@ -9,6 +9,7 @@ using torneTec.BusNavigator.BusMonitoringControl.DataProviders;
 using torneTec.BusNavigator.BusNavigatorCommonTypes;
 using torneTec.BusNavigator.BusNavigatorCommonTypes.Services;
 using torneTec.BusNavigator.BusNavigatorCommonTypes.Services.ResourceService;
+using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal;
 using torneTec.BusNavigator.Internal;
 using torneTec.BusNavigator.Monitoring.DataService;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
@@ -25,13 +26,25 @@ namespace torneTec.BusNavigator.MonitorHost
     /// </summary>
     internal static class Program
     {
-        private const string Usage = "MonitorHost CAN|LIN|FLX <configuration.xml> <traffic file> [-size <frames>] [-noncyclic] [-j1939] [-load <log file> [<section>]] [-record <log file>]";
+        private const string Usage = "MonitorHost CAN|LIN|FLX <configuration.xml> <traffic file> [-size <frames>] [-noncyclic] [-j1939] [-load <log file> [<section>]] [-record <log file>] [-new]\n"
+            + "MonitorHost -defaults-dialog [<samples folder>]";
+
+        /// <summary>
+        /// What the user sets is kept per bus in this folder: &lt;bus&gt;.defaults.xml (Set as Default...,
+        /// -defaults-dialog) and &lt;bus&gt;.view.xml (the view of the last window, written when it closes).
+        /// </summary>
+        private static readonly string SettingsFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "MonitorHost");
 
         private const int DevicePeriodMilliseconds = 50;
 
         [STAThread]
         private static int Main(string[] args)
         {
+            BusNavigatorServiceProvider.Register<IResourceService>(new PlaceholderResourceService());
+            BusNavigatorServiceProvider.Register<IErrorMessageService>(new ErrorMessageService());
+            if (args.Length > 0 && args[0] == "-defaults-dialog")
+                return ShowDefaultsDialog(args.Length > 1 ? args[1] : "samples");
+
             var c = new ViewConfiguration { BufferSize = 10000, IsCyclic = true };
             LogFileBusType fileBusType;
             ViewSettings initialDefaults;
@@ -59,11 +72,14 @@ namespace torneTec.BusNavigator.MonitorHost
 
             string loadFile = null;
             string recordFile = null;
+            bool newWindow = false;
             int loadSection = -1;
             for (int i = 3; i < args.Length; i++)
             {
                 if (args[i] == "-size" && i + 1 < args.Length)
                     c.BufferSize = int.Parse(args[++i], CultureInfo.InvariantCulture);
+                else if (args[i] == "-new")
+                    newWindow = true;
                 else if (args[i] == "-noncyclic")
                     c.IsCyclic = false;
                 else if (args[i] == "-j1939")
@@ -83,11 +99,10 @@ namespace torneTec.BusNavigator.MonitorHost
                 }
             }
 
-            BusNavigatorServiceProvider.Register<IResourceService>(new PlaceholderResourceService());
-            BusNavigatorServiceProvider.Register<IErrorMessageService>(new ErrorMessageService());
-
             c.ParentNode = BusConfiguration.Load(args[1]);
-            var defaultSettings = new DefaultSettingsFile(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(args[1])), "defaults.xml"), initialDefaults);
+            string bus = args[0].ToUpperInvariant();
+            var defaultSettings = Defaults(bus, Path.Combine(Path.GetDirectoryName(Path.GetFullPath(args[1])), "defaults.xml"), initialDefaults);
+            string viewFile = Path.Combine(SettingsFolder, bus + ".view.xml");
 
             var cookie = LogFileHelper.CreateReadCookie(args[2]);
             var datagrams = LogFileHelper.LineIterator(cookie, 0, double.MinValue)
@@ -143,7 +158,7 @@ namespace torneTec.BusNavigator.MonitorHost
 
             var form = new Form { Text = "MonitorHost - " + args[0].ToUpperInvariant() + " - " + Path.GetFileName(args[2]), Width = 1280, Height = 720 };
             form.Controls.Add(control);
-            control.Configure(c, new PropertyValue<bool>(true), defaultSettings);
+            control.Configure(c, new PropertyValue<bool>(true), defaultSettings, !newWindow && File.Exists(viewFile) ? DefaultSettingsFile.Read(viewFile) : null);
             if (loadFile != null)
                 control.LoadData(loadFile, loadSection);
 
@@ -151,12 +166,49 @@ namespace torneTec.BusNavigator.MonitorHost
             // leaves its controller (and the foreground consumer thread) running.
             form.FormClosed += (sender, e) =>
             {
+                DefaultSettingsFile.Write(viewFile, control.SerializationInfo);
                 stopDevice();
                 control.Dispose();
                 if (logger != null)
                     logger.Dispose();
             };
             Application.Run(form);
+            return 0;
+        }
+
+        /// <summary>
+        /// The defaults of a bus: those the user set, from the settings folder; else the sample defaults,
+        /// else the control's own (no columns).
+        /// </summary>
+        private static DefaultSettingsFile Defaults(string bus, string sampleDefaults, ViewSettings initialDefaults)
+        {
+            Directory.CreateDirectory(SettingsFolder);
+            return new DefaultSettingsFile(Path.Combine(SettingsFolder, bus + ".defaults.xml"),
+                File.Exists(sampleDefaults) ? DefaultSettingsFile.Read(sampleDefaults) : initialDefaults);
+        }
+
+        /// <summary>
+        /// The host's options screen: one tab per bus with its default columns; Ok keeps them as the defaults.
+        /// </summary>
+        private static int ShowDefaultsDialog(string samplesFolder)
+        {
+            var buses = new[]
+            {
+                Tuple.Create("CAN", BusType.CAN, ViewSettings.CANIntitialDefaultConfiguration),
+                Tuple.Create("LIN", BusType.D2XX, ViewSettings.LINIntitialDefaultConfiguration),
+                Tuple.Create("FLX", BusType.FlexRay, ViewSettings.FLXIntitialDefaultConfiguration)
+            };
+            var files = buses.Select(b => Defaults(b.Item1, Path.Combine(samplesFolder, b.Item1.ToLowerInvariant(), "defaults.xml"), b.Item3)).ToList();
+            // The dialog writes into the settings it is given: copies, so the shared initial defaults stay.
+            var settings = files.Select(f => f.DefaultSettings.Clone()).ToList();
+            Application.EnableVisualStyles();
+            using (var dialog = new DefaultConfigurationDialog(buses.Select((b, i) => Tuple.Create(b.Item2, settings[i])).ToList()))
+            {
+                if (dialog.ShowDialog() != DialogResult.OK)
+                    return 0;
+            }
+            for (int i = 0; i < files.Count; i++)
+                files[i].SetDefaultSettings(settings[i]);
             return 0;
         }
 
