@@ -386,8 +386,8 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
         }
 
         /// <summary>
-        /// The count comes from the database definition, not from the built layout. For status
-        /// frames it can therefore differ from the length of GetSignals.
+        /// The count is that of the built layout, as GetSignals returns it, so a message whose
+        /// layout the coding library cannot build has no signal rows.
         /// </summary>
         public int GetSignalCount(ref CANDatagram datagram)
         {
@@ -397,7 +397,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
 
             if (message != null)
             {
-                return message.PhysicalSignals.Count;
+                return this.GetSignals(ref datagram).Length;
             }
 
             return 0;
