@@ -47,7 +47,7 @@ namespace Tests.Can
         private readonly Form form = new Form();
         private double time;
 
-        public CanSession(int bufferSize, bool j1939 = false)
+        public CanSession(int bufferSize, bool j1939 = false, string configuration = null)
         {
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             BusNavigatorServiceProvider.Register<IResourceService>(new PlaceholderResourceService());
@@ -58,7 +58,7 @@ namespace Tests.Can
                 BufferSize = bufferSize,
                 IsCyclic = true,
                 J1939Decoding = j1939,
-                ParentNode = BusConfiguration.Load(Sample("can", "config.xml"))
+                ParentNode = BusConfiguration.Load(configuration ?? Sample("can", "config.xml"))
             };
             Control = new BusMonitoringControl();
             Control.StateChangedRequest += (sender, e) => Control.ExternalStateChanged(e.NewState);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
 using Xunit;
@@ -64,6 +65,23 @@ namespace Tests.Can
                 Assert.Empty(signals[5]);
                 Assert.False(s.Lines().Last().IsExpandable);
                 Assert.Equal("CAN.Default.RX.CAN_DATA", s.Lines()[0].IconName);
+            }
+        }
+
+        [Fact]
+        public void AMessageTheCodingLibraryCannotLayOutHasNoSignalRows()
+        {
+            string configuration = CanSession.TempFile("config.xml");
+            File.WriteAllText(configuration, File.ReadAllText(CanSession.Sample("can", "config.xml")).Replace("<CanMessage id=\"0x300\"",
+                "<CanMessage id=\"0x400\" name=\"Broken\"><Signal name=\"TooLong\" startBit=\"0\" length=\"70\" /></CanMessage><CanMessage id=\"0x300\""));
+            using (var s = new CanSession(100, false, configuration))
+            {
+                s.Play();
+                s.Send(s.Frame(0x400, 1, 2, 3, 4, 5, 6, 7, 8), s.Frame(0x100, 0x80, 0x0C));
+
+                Assert.Equal(new[] { "Broken", "EngineData" }, s.Column(torneTec.BusNavigator.Monitoring.DataService.Generated.Property.Name));
+                Assert.False(s.Lines()[0].IsExpandable);
+                Assert.Equal(new[] { 0, 4 }, ExpandAll(s).Select(f => f.Count));
             }
         }
 
