@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using torneTec.BusNavigator.BusNavigatorCommonTypes;
@@ -98,8 +99,11 @@ namespace Tests.Logger
             logger.Finished += (sender, e) => finished = true;
             logger.Configure(BusType.CAN, append, path);
             logger.Start();
-            // Lists that arrive before the logger thread runs are dropped.
-            Thread.Sleep(300);
+            // Lists that arrive before the logger thread has set itself running are dropped.
+            var state = typeof(torneTec.BusNavigator.Logger.Logger).GetField("_state", BindingFlags.NonPublic | BindingFlags.Instance);
+            var started = Stopwatch.StartNew();
+            while (state.GetValue(logger).ToString() != "RUNNING" && started.ElapsedMilliseconds < 5000)
+                Thread.Sleep(10);
 
             var batch = new TimeSortedList();
             batch.Add(new TimeStampEntry(0.5, new MonitoringEvent(MonitoringEventType.ServerMonitoringStart, 0.5, DateTime.Now)));
