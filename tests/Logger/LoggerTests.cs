@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
-using System.Windows.Forms;
 using torneTec.BusNavigator.BusNavigatorCommonTypes;
 using torneTec.BusNavigator.BusNavigatorCommonTypes.Services;
 using torneTec.BusNavigator.Internal;
@@ -27,8 +26,9 @@ namespace Tests.Logger
         {
             Directory.CreateDirectory(dir);
             BusNavigatorServiceProvider.Register<IErrorMessageService>(errors);
-            // The host builds the logger on its UI thread; Finished is raised on that thread.
-            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            // The logger raises Finished through the context of the thread that built it; a plain
+            // context raises it on the logger's own helper thread.
+            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
         }
 
         public void Dispose()
@@ -123,10 +123,7 @@ namespace Tests.Logger
 
             var clock = Stopwatch.StartNew();
             while (!finished && clock.ElapsedMilliseconds < 5000)
-            {
-                Application.DoEvents();
                 Thread.Sleep(10);
-            }
             logger.Stop();
             return finished;
         }
