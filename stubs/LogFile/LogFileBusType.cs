@@ -5,7 +5,6 @@ namespace torneTec.BusNavigator.BusNavigatorCommonTypes
     {
         CAN,
         LIN,
-        FLX,
-        Flx = FLX
+        FLX
     }
 }

@@ -10,8 +10,7 @@ namespace torneTec.BusNavigator.Internal
         public enum LogFileCookieStateEnum
         {
             lfcsOk,
-            lfcsError,
-            LOGFILECOOKIE_ERROR = lfcsError
+            lfcsError
         }
 
         public enum LogFileCookieErrorEnum
@@ -31,8 +30,7 @@ namespace torneTec.BusNavigator.Internal
             CouldNotOpenLogFile,
             DirectoryWasNotFound,
             LogFileWriteError,
-            CouldNotCreateLogFile,
-            None = NO_ERROR
+            CouldNotCreateLogFile
         }
 
         /// <summary>First and last online time stamp and frame count of one section.</summary>
