@@ -14,14 +14,14 @@ namespace Tests.Can
         [Fact]
         public void LoadDataReplacesTheBufferAndShowsItInTheCurrentView()
         {
-            using (var s = new CanSession(100))
+            using (var s = ControlSession.Can(100))
             {
                 s.Play();
                 s.Send(s.Frame(0x555, 1));
                 s.Stop();
                 s.ChooseView("latestViewMenuItem");
 
-                s.Control.LoadData(CanSession.Sample("can", "traffic.csv"), -1);
+                s.Control.LoadData(ControlSession.Sample("can", "traffic.csv"), -1);
 
                 // 0x100, 0x200, 0x300, the J1939 frame, 0x123, an error and a bus status frame.
                 Assert.Equal(new[] { "<error frame>", "<bus status>", "---", "CruiseControlVehicleSpeed", "BatteryData", "Chassis", "EngineData" },
@@ -36,9 +36,9 @@ namespace Tests.Can
         [Fact]
         public void LoadingIntoASmallBufferKeepsTheNewestFramesAndGoesOnAfterThem()
         {
-            using (var s = new CanSession(10))
+            using (var s = ControlSession.Can(10))
             {
-                s.Control.LoadData(CanSession.Sample("can", "traffic.csv"), -1);
+                s.Control.LoadData(ControlSession.Sample("can", "traffic.csv"), -1);
                 Assert.Equal(new[] { "1.500000", "1.550000", "1.570000", "1.600000", "1.620000", "1.700000", "1.800000", "1.800000", "1.820000", "1.900000" },
                     s.Column(Property.OnlineTimestamp));
 
@@ -55,7 +55,7 @@ namespace Tests.Can
         [Fact]
         public void AMissingFileIsReportedAsMissingForEveryBus()
         {
-            string file = CanSession.TempFile("missing.csv");
+            string file = ControlSession.TempFile("missing.csv");
             Assert.Equal(1106, Assert.Throws<LogFileException>(() => new LogFileLoader<CANDatagram>().ParseLogFile(file)).ErrorCode);
             Assert.Equal(1106, Assert.Throws<LogFileException>(() => new LogFileLoader<LINDatagram>().ParseLogFile(file)).ErrorCode);
             Assert.Equal(1106, Assert.Throws<LogFileException>(() => new LogFileLoader<FLXDatagram>().ParseLogFile(file)).ErrorCode);
@@ -68,7 +68,7 @@ namespace Tests.Can
         [InlineData("length", 2011)]
         public void AFileThatCannotBeLoadedIsReportedAndChangesNothing(string kind, int code)
         {
-            string file = CanSession.TempFile("load.csv");
+            string file = ControlSession.TempFile("load.csv");
             switch (kind)
             {
                 case "lin":
@@ -81,7 +81,7 @@ namespace Tests.Can
                     File.WriteAllText(file, "bus,CAN\nsection,1\nframe,0.1,0.1,0,256,Standard,RX,0,0,CAN_DATA,2,3,80 0C\n");
                     break;
             }
-            using (var s = new CanSession(100))
+            using (var s = ControlSession.Can(100))
             {
                 s.Play();
                 s.Send(s.Frame(0x100, 1), s.Frame(0x200, 2));

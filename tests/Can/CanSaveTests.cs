@@ -31,9 +31,9 @@ namespace Tests.Can
         [InlineData("save.asc")]
         public void SaveDataWritesTheBufferOldestFirstWithItsEventsAndLoadsBackToTheSameRows(string name)
         {
-            string file = CanSession.TempFile(name);
+            string file = ControlSession.TempFile(name);
             List<string[]> saved;
-            using (var s = new CanSession(4))
+            using (var s = ControlSession.Can(4))
             {
                 s.Play();
                 s.Send(s.Frame(0x100, 1), s.Frame(0x200, 2), s.Frame(0x300, 3, 4, 5), s.Frame(0x123, 4), s.Frame(0x18FEF100, 5), s.Frame(0x100, 6));
@@ -46,7 +46,7 @@ namespace Tests.Can
             Assert.Equal(new[] { 0.03, 0.04, 0.05, 0.06 }, ReadBack(file, events).Select(d => Math.Round(d.onlineTimestamp, 6)));
             Assert.Equal(new[] { "ServerOnlineStart", "ServerMonitoringStart" }, events.Select(e => e.EventType.ToString()));
 
-            using (var s = new CanSession(4))
+            using (var s = ControlSession.Can(4))
             {
                 s.Control.LoadData(file, -1);
                 Assert.Equal(saved, s.Rows());
@@ -56,8 +56,8 @@ namespace Tests.Can
         [Fact]
         public void WhileFrozenSaveDataWritesTheFrozenBuffer()
         {
-            string file = CanSession.TempFile("frozen.csv");
-            using (var s = new CanSession(100))
+            string file = ControlSession.TempFile("frozen.csv");
+            using (var s = ControlSession.Can(100))
             {
                 s.Play();
                 s.Send(s.Frame(0x100, 1), s.Frame(0x200, 2));
@@ -71,8 +71,8 @@ namespace Tests.Can
         [Fact]
         public void LoadDataReadsTheChosenSectionOfAFile()
         {
-            string file = CanSession.TempFile("sections.csv");
-            using (var s = new CanSession(100))
+            string file = ControlSession.TempFile("sections.csv");
+            using (var s = ControlSession.Can(100))
             {
                 s.Play();
                 s.Send(s.Frame(0x100, 1), s.Frame(0x200, 2));
@@ -84,7 +84,7 @@ namespace Tests.Can
             var second = new CANDatagram { id = 0x300, direction = Direction.TX, dataLengthCode = 1, rawBytes = new byte[] { 9 }, onlineTimestamp = 7, applicationTimestamp = 7 };
             Assert.True(LogFileHelper.Write(cookie, new IGenericLogFileLineContainer[] { new GenericLogFileLineContainer(second) }));
 
-            using (var s = new CanSession(100))
+            using (var s = ControlSession.Can(100))
             {
                 s.Control.LoadData(file, 0);
                 Assert.Equal(new[] { "0x100", "0x200" }, s.Column(Property.Id));
@@ -98,7 +98,7 @@ namespace Tests.Can
         [Fact]
         public void AFileThatCannotBeWrittenGivesTheSaveErrorCode()
         {
-            string file = Path.Combine(CanSession.TempFile("no such directory"), "save.csv");
+            string file = Path.Combine(ControlSession.TempFile("no such directory"), "save.csv");
             var buffer = new StaticBuffer<CANDatagram>(4);
             Assert.Equal(1108, Assert.Throws<LogFileException>(() => CommonKernelBuilder.SaveLogFile(buffer, buffer, buffer.Items, file)).ErrorCode);
         }
@@ -133,7 +133,7 @@ namespace Tests.Can
         /// </summary>
         private static void RoundTrip<T>(Func<int, T> datagram) where T : struct
         {
-            string file = CanSession.TempFile(typeof(T).Name + ".asc");
+            string file = ControlSession.TempFile(typeof(T).Name + ".asc");
             var source = new StaticBuffer<T>(4);
             for (int i = 1; i <= 6; i++)
                 source.Add(datagram(i));

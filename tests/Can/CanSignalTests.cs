@@ -10,7 +10,7 @@ namespace Tests.Can
     public class CanSignalTests
     {
         /// <summary>Expands every frame row (bottom up) and returns each frame's signals as "name|value|bits|icon".</summary>
-        private static List<List<string>> ExpandAll(CanSession s)
+        private static List<List<string>> ExpandAll(ControlSession s)
         {
             var lines = s.Lines();
             for (int i = lines.Count - 1; i >= 0; i--)
@@ -30,7 +30,7 @@ namespace Tests.Can
         [Fact]
         public void KnownFramesExpandToTheirDecodedSignals()
         {
-            using (var s = new CanSession(100))
+            using (var s = ControlSession.Can(100))
             {
                 s.Play();
                 s.Send(
@@ -71,10 +71,10 @@ namespace Tests.Can
         [Fact]
         public void AMessageTheCodingLibraryCannotLayOutHasNoSignalRows()
         {
-            string configuration = CanSession.TempFile("config.xml");
-            File.WriteAllText(configuration, File.ReadAllText(CanSession.Sample("can", "config.xml")).Replace("<CanMessage id=\"0x300\"",
+            string configuration = ControlSession.TempFile("config.xml");
+            File.WriteAllText(configuration, File.ReadAllText(ControlSession.Sample("can", "config.xml")).Replace("<CanMessage id=\"0x300\"",
                 "<CanMessage id=\"0x400\" name=\"Broken\"><Signal name=\"TooLong\" startBit=\"0\" length=\"70\" /></CanMessage><CanMessage id=\"0x300\""));
-            using (var s = new CanSession(100, false, configuration))
+            using (var s = ControlSession.Can(100, false, configuration))
             {
                 s.Play();
                 s.Send(s.Frame(0x400, 1, 2, 3, 4, 5, 6, 7, 8), s.Frame(0x100, 0x80, 0x0C));
@@ -90,7 +90,7 @@ namespace Tests.Can
         [InlineData(false, "---")]
         public void J1939NamesExtendedFramesByTheirParameterGroup(bool j1939, string name)
         {
-            using (var s = new CanSession(100, j1939))
+            using (var s = ControlSession.Can(100, j1939))
             {
                 s.Play();
                 // PGN 0xFEF1 with another priority and source address than the configured 0x18FEF100.

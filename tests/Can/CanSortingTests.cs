@@ -9,13 +9,13 @@ namespace Tests.Can
     [Collection("Can")]
     public class CanSortingTests
     {
-        private static void SendFive(CanSession s)
+        private static void SendFive(ControlSession s)
         {
             s.Send(s.Frame(0x300, 1), s.Frame(0x100, 2), s.Frame(0x200, 3), s.Frame(0x123, 4), s.Frame(0x100, 5));
         }
 
         /// <summary>Three header clicks: ascending, descending, then the view's own order again; the sort mark follows.</summary>
-        private static void AssertThreeClicks(CanSession s, Property column, Property shown, IEnumerable<string> ascending, IEnumerable<string> unsorted)
+        private static void AssertThreeClicks(ControlSession s, Property column, Property shown, IEnumerable<string> ascending, IEnumerable<string> unsorted)
         {
             Assert.Equal(SortOrder.Ascending, s.ClickHeader(column));
             Assert.Equal(ascending, s.Column(shown));
@@ -28,7 +28,7 @@ namespace Tests.Can
         [Fact]
         public void HeaderClicksSortAscendingDescendingThenTimeOrderInEveryView()
         {
-            using (var s = new CanSession(100))
+            using (var s = ControlSession.Can(100))
             {
                 s.Play();
                 SendFive(s);

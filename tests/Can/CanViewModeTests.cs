@@ -11,7 +11,7 @@ namespace Tests.Can
         [Fact]
         public void ViewsShowTheSameDataLiveFrozenAndStopped()
         {
-            using (var s = new CanSession(100))
+            using (var s = ControlSession.Can(100))
             {
                 s.Play();
                 s.Send(s.Frame(0x100, 1), s.Frame(0x200, 2), s.Frame(0x100, 3), s.Frame(0x123, 4));

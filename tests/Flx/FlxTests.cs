@@ -3,24 +3,14 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.CompilerServices;
-using System.Windows.Forms;
-using torneTec.BusNavigator.BusConfigurationDocument;
 using torneTec.BusNavigator.BusMonitoringControl.DataProviders;
-using torneTec.BusNavigator.BusNavigatorCommonTypes;
-using torneTec.BusNavigator.BusNavigatorCommonTypes.Services;
-using torneTec.BusNavigator.BusNavigatorCommonTypes.Services.ResourceService;
 using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel;
-using torneTec.BusNavigator.Internal;
 using torneTec.BusNavigator.Monitoring.DataService;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
 using torneTec.BusNavigator.Monitoring.DataService.Generated;
 using torneTec.BusNavigator.MonitoringControl;
-using torneTec.BusNavigator.MonitoringControl.Control;
-using torneTec.BusNavigator.Stubs.Device;
-using torneTec.BusNavigator.Stubs.Services;
 using Xunit;
+using static Tests.ControlSession;
 
 namespace Tests.Flx
 {
@@ -37,42 +27,30 @@ namespace Tests.Flx
         private const int Name = 1;
         private const int Data = 4;
 
-        private readonly long onlineStart = new DateTime(2026, 12, 14, 8, 0, 0).Ticks;
-        private readonly List<IMonitoringEvent> events = new List<IMonitoringEvent>();
-        private readonly List<BusMonitoringControl> controls = new List<BusMonitoringControl>();
-        private readonly Form form = new Form();
-        private BusMonitoringControl control;
+        private readonly List<ControlSession> sessions = new List<ControlSession>();
+        private ControlSession s;
         private double time;
-
-        public FlxTests()
-        {
-            BusNavigatorServiceProvider.Register<IResourceService>(new PlaceholderResourceService());
-            BusNavigatorServiceProvider.Register<IErrorMessageService>(new ErrorMessageService());
-            events.Add(new MonitoringEvent(MonitoringEventType.ServerOnlineStart, 0.0, new DateTime(onlineStart)));
-            events.Add(new MonitoringEvent(MonitoringEventType.ServerMonitoringStart, 0.0, new DateTime(onlineStart)));
-        }
 
         public void Dispose()
         {
-            foreach (var c in controls)
-                c.Dispose();
-            form.Dispose();
+            foreach (var session in sessions)
+                session.Dispose();
         }
 
         [Fact]
         public void FrameSignalsShowsTheSignalsOfAllPDUsOfAFrame()
         {
             Start(KernelSubViewMode.FrameSignals);
-            Send(Brake(0), Steering(1, 1), Unknown(2));
-            WaitForRows(3);
+            s.Post(Brake(0), Steering(1, 1), Unknown(2));
+            s.WaitForRows(3);
 
             var rows = Rows();
             Assert.Equal(new[] { "BrakeFrame", "SteeringFrame", "---" }, rows.Select(r => r[Name]).ToArray());
-            Assert.False(Lines()[2].IsExpandable);
+            Assert.False(s.Lines()[2].IsExpandable);
 
-            Kernel.Expand(1);
-            Kernel.Expand(0);
-            var lines = Lines();
+            s.Kernel.Expand(1);
+            s.Kernel.Expand(0);
+            var lines = s.Lines();
             Assert.Equal(new[] { "BrakeFrame", "BrakePressure", "BrakeLight", "WheelSpeedFL", "WheelSpeedFR",
                 "SteeringFrame", "SteeringSelector", "SteeringAngle", "Rate", "---" }, lines.Select(l => l[Name]).ToArray());
             Assert.Equal(new[] { 0, 1, 1, 1, 1, 0, 1, 1, 1, 0 }, lines.Select(l => l.Level).ToArray());
@@ -84,13 +62,13 @@ namespace Tests.Flx
         public void FramePDUsSignalsShowsPDUsWithTheirSignalsAndTheActiveMuxPart()
         {
             Start(KernelSubViewMode.FrameSubFramesSignals);
-            Send(Brake(0), Steering(1, 2));
-            WaitForRows(2);
+            s.Post(Brake(0), Steering(1, 2));
+            s.WaitForRows(2);
 
             // A frame opens with all its levels: PDUs, their signals, the parts of a multiplexed PDU.
-            Kernel.Expand(1);
-            Kernel.Expand(0);
-            var lines = Lines();
+            s.Kernel.Expand(1);
+            s.Kernel.Expand(0);
+            var lines = s.Lines();
             Assert.Equal(new[] { "BrakeFrame", "BrakePdu", "BrakePressure", "BrakeLight", "WheelPdu", "WheelSpeedFL", "WheelSpeedFR",
                 "SteeringFrame", "SteeringMux", "SteeringSelector", "SteeringStatic", "SteeringAngle", "SteeringTorque", "Torque" },
                 lines.Select(l => l[Name]).ToArray());
@@ -102,16 +80,16 @@ namespace Tests.Flx
         public void PDUsSignalsShowsOneRowAPDUFilledFromTheFrames()
         {
             Start(KernelSubViewMode.SubFramesSignals);
-            Send(Brake(0), Steering(1, 1), Unknown(2), Steering(3, 7));
-            WaitForRows(7);
+            s.Post(Brake(0), Steering(1, 1), Unknown(2), Steering(3, 7));
+            s.WaitForRows(7);
 
             var rows = Rows();
             Assert.Equal(new[] { "BrakePdu", "WheelPdu", "SteeringMux", "SteeringStatic", "SteeringRate", "SteeringMux", "SteeringStatic" },
                 rows.Select(r => r[Name]).ToArray());
 
-            Kernel.Expand(4);
-            Kernel.Expand(0);
-            var lines = Lines();
+            s.Kernel.Expand(4);
+            s.Kernel.Expand(0);
+            var lines = s.Lines();
             Assert.Equal(new[] { "BrakePdu", "BrakePressure", "BrakeLight", "WheelPdu", "SteeringMux", "SteeringStatic", "SteeringRate", "Rate" },
                 lines.Take(8).Select(l => l[Name]).ToArray());
             Assert.Equal("21 deg/s", Value(lines[7]));
@@ -121,13 +99,13 @@ namespace Tests.Flx
         public void MultiplexedPDUDecodesItsStaticPartAndTheDynamicPartTheSelectorChooses()
         {
             Start(KernelSubViewMode.FrameSignals);
-            Send(Steering(1, 1), Steering(3, 2), Steering(5, 7));
-            WaitForRows(3);
+            s.Post(Steering(1, 1), Steering(3, 2), Steering(5, 7));
+            s.WaitForRows(3);
 
-            Kernel.Expand(2);
-            Kernel.Expand(1);
-            Kernel.Expand(0);
-            var lines = Lines();
+            s.Kernel.Expand(2);
+            s.Kernel.Expand(1);
+            s.Kernel.Expand(0);
+            var lines = s.Lines();
             Assert.Equal(new[] { "SteeringFrame", "SteeringSelector", "SteeringAngle", "Rate",
                 "SteeringFrame", "SteeringSelector", "SteeringAngle", "Torque",
                 "SteeringFrame", "SteeringSelector", "SteeringAngle" }, lines.Select(l => l[Name]).ToArray());
@@ -139,31 +117,31 @@ namespace Tests.Flx
         public void RepetitionScheduledFramesShareOneStaticRow()
         {
             Start(KernelSubViewMode.FrameSignals);
-            Send(Brake(0), Steering(1, 1), Unknown(2), Brake(2), Steering(3, 2), Unknown(4), Steering(5, 1));
-            WaitForRows(7);
+            s.Post(Brake(0), Steering(1, 1), Unknown(2), Brake(2), Steering(3, 2), Unknown(4), Steering(5, 1));
+            s.WaitForRows(7);
 
-            Controller.SwitchKernel(KernelViewMode.StaticView);
+            s.Controller.SwitchKernel(KernelViewMode.StaticView);
             var rows = Rows();
             // One row an identifier with its latest frame, oldest first.
             Assert.Equal(new[] { "---", "BrakeFrame", "---", "SteeringFrame" }, rows.Select(r => r[Name]).ToArray());
             Assert.Equal(new[] { "2", "2", "4", "5" }, rows.Select(r => r[2]).ToArray());
             Assert.Equal(new[] { "0x021 2 flxChannelA", "0x005 0/1 flxChannelA", "0x021 4 flxChannelA", "0x00a 1/2 flxChannelA" },
-                Lines(Property.Identifier).Select(l => l[0]).ToArray());
+                s.Lines(Property.Identifier).Select(l => l[0]).ToArray());
         }
 
         [Fact]
         public void HierarchicalViewGroupsThePDUsOfRepeatedFramesByIdentifier()
         {
             Start(KernelSubViewMode.SubFramesSignals);
-            Send(Steering(1, 1), Steering(3, 2), Steering(5, 1));
-            WaitForRows(9);
+            s.Post(Steering(1, 1), Steering(3, 2), Steering(5, 1));
+            s.WaitForRows(9);
 
-            Controller.SwitchKernel(KernelViewMode.HierarchicalByIdView);
+            s.Controller.SwitchKernel(KernelViewMode.HierarchicalByIdView);
             Assert.Equal(new[] { "0x00a 1/2 flxChannelA Mux 0", "0x00a 1/2 flxChannelA MuxStatic 0",
-                "0x00a 1/2 flxChannelA Dynamic 0.0", "0x00a 1/2 flxChannelA Dynamic 0.1" }, Lines(Property.Identifier).Select(l => l[0]).ToArray());
+                "0x00a 1/2 flxChannelA Dynamic 0.0", "0x00a 1/2 flxChannelA Dynamic 0.1" }, s.Lines(Property.Identifier).Select(l => l[0]).ToArray());
 
-            Kernel.Expand(2);
-            var lines = Lines(Property.Identifier, Property.Name, Property.CycleCount);
+            s.Kernel.Expand(2);
+            var lines = s.Lines(Property.Identifier, Property.Name, Property.CycleCount);
             Assert.Equal(new[] { "", "SteeringRate", "SteeringRate" }, lines.Skip(2).Take(3).Select(l => l[1]).ToArray());
             Assert.Equal(new[] { "1", "5" }, lines.Skip(3).Take(2).Select(l => l[2]).ToArray());
         }
@@ -172,22 +150,22 @@ namespace Tests.Flx
         public void FreezeKeepsFramesAndPDUsAndPlayShowsWhatCameMeanwhile()
         {
             Start(KernelSubViewMode.SubFramesSignals);
-            Send(Brake(0));
-            WaitForRows(2);
+            s.Post(Brake(0));
+            s.WaitForRows(2);
 
-            control.ExternalStateChanged(MonitorState.Frozen);
-            Send(Steering(1, 1));
+            s.Control.ExternalStateChanged(MonitorState.Frozen);
+            s.Post(Steering(1, 1));
             var watch = Stopwatch.StartNew();
-            while (Controller.DataProcessor.Buffer.Count < 2 && watch.ElapsedMilliseconds < 5000)
+            while (s.Controller.DataProcessor.Buffer.Count < 2 && watch.ElapsedMilliseconds < 5000)
                 Pump(10);
             Pump(300);
             Assert.Equal(new[] { "BrakePdu", "WheelPdu" }, Rows().Select(r => r[Name]).ToArray());
-            Controller.SwitchSubView(KernelSubViewMode.FrameSignals);
+            s.Controller.SwitchSubView(KernelSubViewMode.FrameSignals);
             Assert.Equal(new[] { "BrakeFrame" }, Rows().Select(r => r[Name]).ToArray());
 
-            control.ExternalStateChanged(MonitorState.Running);
+            s.Control.ExternalStateChanged(MonitorState.Running);
             Assert.Equal(new[] { "BrakeFrame", "SteeringFrame" }, Rows().Select(r => r[Name]).ToArray());
-            Controller.SwitchSubView(KernelSubViewMode.SubFramesSignals);
+            s.Controller.SwitchSubView(KernelSubViewMode.SubFramesSignals);
             Assert.Equal(5, Rows().Count);
         }
 
@@ -195,12 +173,12 @@ namespace Tests.Flx
         public void SortingByNameInThePDUView()
         {
             Start(KernelSubViewMode.SubFramesSignals);
-            Send(Brake(0), Steering(1, 1));
-            WaitForRows(5);
+            s.Post(Brake(0), Steering(1, 1));
+            s.WaitForRows(5);
 
-            Kernel.IncrementSorting((int)Property.Name);
+            s.Kernel.IncrementSorting((int)Property.Name);
             Assert.Equal(new[] { "BrakePdu", "SteeringMux", "SteeringRate", "SteeringStatic", "WheelPdu" }, Rows().Select(r => r[Name]).ToArray());
-            Kernel.IncrementSorting((int)Property.Name);
+            s.Kernel.IncrementSorting((int)Property.Name);
             Assert.Equal(new[] { "WheelPdu", "SteeringStatic", "SteeringRate", "SteeringMux", "BrakePdu" }, Rows().Select(r => r[Name]).ToArray());
         }
 
@@ -213,17 +191,17 @@ namespace Tests.Flx
             try
             {
                 Start(KernelSubViewMode.FrameSignals);
-                Send(Brake(0), Steering(1, 2), Unknown(2));
-                WaitForRows(3);
+                s.Post(Brake(0), Steering(1, 2), Unknown(2));
+                s.WaitForRows(3);
                 var saved = Rows();
-                control.SaveData(file);
+                s.Control.SaveData(file);
                 Assert.Equal(3, File.ReadLines(file).Count(l => l.StartsWith("frame")));
 
                 Start(KernelSubViewMode.SubFramesSignals);
-                control.LoadData(file, 0);
+                s.Control.LoadData(file, 0);
                 Assert.Equal(new[] { "BrakePdu", "WheelPdu", "SteeringMux", "SteeringStatic", "SteeringTorque" }, Rows().Select(r => r[Name]).ToArray());
 
-                Controller.SwitchSubView(KernelSubViewMode.FrameSignals);
+                s.Controller.SwitchSubView(KernelSubViewMode.FrameSignals);
                 Assert.Equal(saved.Select(r => string.Join("|", r)), Rows().Select(r => string.Join("|", r)));
             }
             finally
@@ -234,31 +212,9 @@ namespace Tests.Flx
 
         private void Start(KernelSubViewMode subView)
         {
-            var c = new ViewConfiguration
-            {
-                BusType = BusType.FlexRay,
-                BufferSize = 100,
-                IsCyclic = true,
-                ParentNode = BusConfiguration.Load(Sample("flx", "config.xml"))
-            };
-            control = new BusMonitoringControl();
-            controls.Add(control);
-            control.StateChangedRequest += (sender, e) => ((BusMonitoringControl)sender).ExternalStateChanged(e.NewState);
-            form.Controls.Clear();
-            form.Controls.Add(control);
-            control.Configure(c, new PropertyValue<bool>(true), new Defaults(subView));
-            form.Show();
-            Pump(50);
-            Controller.Start();
-        }
-
-        private void Send(params FLXDatagram[] frames)
-        {
-            var batch = new TimeSortedList();
-            foreach (var frame in frames)
-                batch.Add(new TimeStampEntry(frame.onlineTimestamp, new FlxMonitoringFrame(frame)));
-            control.MonitoringClient.OnNewMessages(batch,
-                new MonitoringTimestampConversions(onlineStart, onlineStart, -1, new List<long>(), events));
+            s = new ControlSession(Configuration(BusType.FlexRay, 100), new ControlSession.Defaults(Columns, subView: subView));
+            sessions.Add(s);
+            s.Controller.Start();
         }
 
         /// <summary>BrakeFrame: BrakePressure 50 bar, BrakeLight on, wheel speeds 50.12 and 50.1 km/h.</summary>
@@ -305,97 +261,9 @@ namespace Tests.Flx
             return line[Data].Trim();
         }
 
-        private MonitorController Controller
-        {
-            get
-            {
-                return (MonitorController)typeof(BusMonitoringControl)
-                    .GetField("monitorController", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(control);
-            }
-        }
-
-        private IKernel Kernel
-        {
-            get { return Controller.Kernel; }
-        }
-
         private List<string[]> Rows()
         {
-            return Lines().Where(l => l.Level == 0).Select(l => l.Values).ToList();
-        }
-
-        private List<ILineData> Lines(params Property[] columns)
-        {
-            var kernel = Kernel;
-            lock (kernel.SyncRoot)
-            {
-                int count = kernel.Count;
-                if (count == 0)
-                    return new List<ILineData>();
-                return kernel.GetLineData(0, count - 1, (columns.Length > 0 ? columns : Columns).Select(p => (int)p).ToList());
-            }
-        }
-
-        private void WaitForRows(int count)
-        {
-            var watch = Stopwatch.StartNew();
-            while (Kernel.Count != count)
-            {
-                Assert.True(watch.ElapsedMilliseconds < 5000, "timed out at " + Kernel.Count + " rows");
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(10);
-            }
-        }
-
-        private static void Pump(int milliseconds)
-        {
-            var watch = Stopwatch.StartNew();
-            while (watch.ElapsedMilliseconds < milliseconds)
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(10);
-            }
-        }
-
-        private static string Sample(string bus, string file, [CallerFilePath] string source = "")
-        {
-            return Path.Combine(Path.GetDirectoryName(source), "..", "..", "samples", bus, file);
-        }
-
-        /// <summary>The host's default view: free view, the columns read back, the given sub view.</summary>
-        private class Defaults : IDefaultSettings
-        {
-            private readonly KernelSubViewMode subView;
-
-            public Defaults(KernelSubViewMode subView)
-            {
-                this.subView = subView;
-            }
-
-            public ViewSettings DefaultSettings
-            {
-                get
-                {
-                    return new ViewSettings
-                    {
-                        Version = 1,
-                        ViewMode = KernelViewMode.FreeView,
-                        SubViewMode = subView,
-                        ScrollMode = torneTec.BusNavigator.BusNavigatorVirtualTreeListView.VirtualTreeListView.ScrollMode.Tail,
-                        ConfiguredColumns = Columns.Select(p => new ExternalColumnSettings
-                        {
-                            ID = p.ToString(),
-                            SortOrder = torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel.SortOrder.None,
-                            Width = 80,
-                            IsConfigured = true
-                        }).ToList()
-                    };
-                }
-            }
-
-            public void SetDefaultSettings(ViewSettings defaultSettings)
-            {
-            }
+            return s.Lines().Where(l => l.Level == 0).Select(l => l.Values).ToList();
         }
     }
 }

@@ -7,16 +7,12 @@ using System.Threading;
 using torneTec.BusNavigator.BusConfigurationDocument;
 using torneTec.BusNavigator.BusMonitoringControl.Data;
 using torneTec.BusNavigator.BusMonitoringControl.DataProviders;
-using torneTec.BusNavigator.BusNavigatorCommonTypes;
-using torneTec.BusNavigator.BusNavigatorCommonTypes.Services;
-using torneTec.BusNavigator.BusNavigatorCommonTypes.Services.ResourceService;
 using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel;
 using torneTec.BusNavigator.Monitoring.DataService;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
 using torneTec.BusNavigator.Monitoring.DataService.Generated;
 using torneTec.BusNavigator.MonitoringControl;
 using torneTec.BusNavigator.MonitoringControl.SubSystem;
-using torneTec.BusNavigator.Stubs.Services;
 using Xunit;
 
 namespace Tests.Kernels
@@ -40,8 +36,7 @@ namespace Tests.Kernels
 
         public CanKernelTests()
         {
-            BusNavigatorServiceProvider.Register<IResourceService>(new PlaceholderResourceService());
-            BusNavigatorServiceProvider.Register<IErrorMessageService>(new ErrorMessageService());
+            ControlSession.RegisterServices();
             var config = BusConfiguration.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "samples", "can", "config.xml"));
             var provider = new ServiceProvider();
             builder = SubSystemBuilderFactoryMethod.CreateSubSystemBuilder(BusType.CAN, 6, provider, config, false);

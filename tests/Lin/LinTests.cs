@@ -2,9 +2,9 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using torneTec.BusNavigator.Monitoring.DataService;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
 using torneTec.BusNavigator.Monitoring.DataService.Generated;
-using torneTec.BusNavigator.MonitoringControl;
 using Xunit;
 using SortOrder = torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel.SortOrder;
 
@@ -17,21 +17,72 @@ namespace Tests.Lin
     /// </summary>
     public class LinTests
     {
+        private static readonly Property[] Columns =
+        {
+            Property.Id, Property.Identifier, Property.Name, Property.Type, Property.DataLengthCode, Property.RawBytes,
+            Property.Checksum, Property.ChecksumMode, Property.FrameStatus, Property.EventID, Property.EventSubID, Property.IconName
+        };
+
+        private double time;
+
+        /// <summary>A LIN monitor window (BusType.D2XX, the LIN bus) with samples/lin/config.xml, started.</summary>
+        private static ControlSession Start()
+        {
+            var s = new ControlSession(ControlSession.Configuration(BusType.D2XX, 100), new ControlSession.Defaults(Columns));
+            s.Controller.Start();
+            return s;
+        }
+
+        /// <summary>A data frame with the enhanced checksum of its protected identifier and bytes.</summary>
+        private LINDatagram Frame(byte id, params byte[] data)
+        {
+            int pid = id | (((id ^ id >> 1 ^ id >> 2 ^ id >> 4) & 1) << 6) | ((~(id >> 1 ^ id >> 3 ^ id >> 4 ^ id >> 5) & 1) << 7);
+            int sum = data.Aggregate(pid, (s, b) => s + b > 255 ? s + b - 255 : s + b);
+            time += 0.01;
+            return new LINDatagram
+            {
+                id = id,
+                direction = id == 0x3C ? Direction.TX : Direction.RX,
+                dataLengthCode = (byte)data.Length,
+                onlineTimestamp = time,
+                applicationTimestamp = time,
+                rawBytes = data,
+                checksum = (byte)~sum,
+                checksumMode = (ChecksumMode)1,
+                frameType = LINFrameType.Data
+            };
+        }
+
+        /// <summary>An event record of the LIN controller: no identifier, no bytes.</summary>
+        private LINDatagram Event(EventID eventID)
+        {
+            time += 0.01;
+            return new LINDatagram
+            {
+                direction = Direction.RX,
+                onlineTimestamp = time,
+                applicationTimestamp = time,
+                rawBytes = new byte[0],
+                eventID = eventID,
+                frameType = LINFrameType.Event
+            };
+        }
+
         private static int Col(Property p)
         {
-            return Array.IndexOf(LinSession.Columns, p);
+            return Array.IndexOf(Columns, p);
         }
 
         [Fact]
         public void LinFramesShowTheirLinColumns()
         {
-            using (var s = new LinSession())
+            using (var s = Start())
             {
-                var door = s.Frame(0x10, 0x00, 0x14, 0x64, 0x00);
-                var noResponse = s.Frame(0x11);
+                var door = Frame(0x10, 0x00, 0x14, 0x64, 0x00);
+                var noResponse = Frame(0x11);
                 noResponse.frameStatus = FrameStatus.NoResponse;
                 noResponse.checksum = 0;
-                s.Send(door, noResponse, s.Frame(0x20, 0x5A, 0x00), s.Frame(0x3C, 0x7F, 0x06, 0xB2, 0x00, 0xFF, 0x7F, 0xFF, 0xFF));
+                s.Send(door, noResponse, Frame(0x20, 0x5A, 0x00), Frame(0x3C, 0x7F, 0x06, 0xB2, 0x00, 0xFF, 0x7F, 0xFF, 0xFF));
 
                 var rows = s.Rows();
                 Assert.Equal(new[] { "0x010", "0x010 RX 0", "DoorStatus", "Unconditional", "4", "00 14 64 00", "55", "1", "ValidChecksum", "None", "0" },
@@ -46,10 +97,10 @@ namespace Tests.Lin
         [Fact]
         public void LinSignalsTakeCompuScalesFactorAndValueNames()
         {
-            using (var s = new LinSession())
+            using (var s = Start())
             {
-                var door = s.Frame(0x10, 0x00, 0x58, 0x6C, 0x00);
-                s.Send(door, s.Frame(0x10, 0x01, 0x58, 0xFF, 0x00), s.Frame(0x11, 0xB9, 0x07), s.Frame(0x20, 0x5A, 0x00), s.Frame(0x11));
+                var door = Frame(0x10, 0x00, 0x58, 0x6C, 0x00);
+                s.Send(door, Frame(0x10, 0x01, 0x58, 0xFF, 0x00), Frame(0x11, 0xB9, 0x07), Frame(0x20, 0x5A, 0x00), Frame(0x11));
                 Assert.Equal(new[] { true, true, true, false, true }, s.Lines().Select(l => l.IsExpandable).ToArray());
 
                 s.Kernel.Expand(4);
@@ -72,10 +123,10 @@ namespace Tests.Lin
         [Fact]
         public void EventFramesHideTheIdentifierColumnsAndShowTheirColour()
         {
-            using (var s = new LinSession())
+            using (var s = Start())
             {
-                s.Send(s.Frame(0x10, 0x00, 0x14, 0x64, 0x00), s.Event(EventID.SlaveNotPresent), s.Event(EventID.Go2Sleep),
-                    s.Event(EventID.SleepMode), s.Event(EventID.NullLength));
+                s.Send(Frame(0x10, 0x00, 0x14, 0x64, 0x00), Event(EventID.SlaveNotPresent), Event(EventID.Go2Sleep),
+                    Event(EventID.SleepMode), Event(EventID.NullLength));
 
                 var lines = s.Lines();
                 var rows = s.Rows();
@@ -91,10 +142,10 @@ namespace Tests.Lin
         [Fact]
         public void LinViewsGroupEventFramesUnderOneIdentifierAndSortByLinColumns()
         {
-            using (var s = new LinSession())
+            using (var s = Start())
             {
-                s.Send(s.Frame(0x11, 0x01, 0x00), s.Event(EventID.SlaveNotPresent), s.Frame(0x10, 0, 1, 2, 0), s.Event(EventID.Go2Sleep),
-                    s.Frame(0x11, 0x02, 0x00));
+                s.Send(Frame(0x11, 0x01, 0x00), Event(EventID.SlaveNotPresent), Frame(0x10, 0, 1, 2, 0), Event(EventID.Go2Sleep),
+                    Frame(0x11, 0x02, 0x00));
 
                 s.ChooseView("latestViewMenuItem");
                 Assert.Equal(new[] { "Go2Sleep", "None", "None" }, s.Column(Property.EventID).OrderBy(e => e == "None").ToArray());
@@ -124,19 +175,19 @@ namespace Tests.Lin
             System.Collections.Generic.List<string[]> saved;
             try
             {
-                using (var s = new LinSession())
+                using (var s = Start())
                 {
-                    var checksumError = s.Frame(0x10, 0x00, 0x30, 0x68, 0x00);
+                    var checksumError = Frame(0x10, 0x00, 0x30, 0x68, 0x00);
                     checksumError.frameStatus = FrameStatus.ChecksumError;
                     checksumError.checksum ^= 0x5A;
-                    var sleep = s.Event(EventID.Go2Sleep);
+                    var sleep = Event(EventID.Go2Sleep);
                     sleep.eventSubID = (EventIDDetail)3;
-                    s.Send(s.Frame(0x11, 0xB9, 0x07), checksumError, sleep, s.Frame(0x3C, 0x7F, 0x06, 0xB2, 0x00, 0xFF, 0x7F, 0xFF, 0xFF));
+                    s.Send(Frame(0x11, 0xB9, 0x07), checksumError, sleep, Frame(0x3C, 0x7F, 0x06, 0xB2, 0x00, 0xFF, 0x7F, 0xFF, 0xFF));
                     s.Controller.Stop();
                     saved = s.Rows();
                     s.Control.SaveData(file);
                 }
-                using (var s = new LinSession())
+                using (var s = Start())
                 {
                     s.Controller.Stop();
                     s.Control.LoadData(file, 0);

@@ -1,29 +1,18 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.Drawing;
-using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using torneTec.BusNavigator.BusConfigurationDocument;
 using torneTec.BusNavigator.BusMonitoringControl.DataProviders;
-using torneTec.BusNavigator.BusNavigatorCommonTypes;
-using torneTec.BusNavigator.BusNavigatorCommonTypes.Services;
-using torneTec.BusNavigator.BusNavigatorCommonTypes.Services.ResourceService;
 using torneTec.BusNavigator.BusNavigatorVirtualTreeListView;
 using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal;
 using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.InternalControl;
-using torneTec.BusNavigator.Internal;
 using torneTec.BusNavigator.Monitoring.DataService;
-using torneTec.BusNavigator.Monitoring.DataService.Data;
 using torneTec.BusNavigator.Monitoring.DataService.Generated;
 using torneTec.BusNavigator.MonitoringControl;
 using torneTec.BusNavigator.MonitoringControl.Control;
-using torneTec.BusNavigator.Stubs.Device;
-using torneTec.BusNavigator.Stubs.Services;
 using Xunit;
+using static Tests.ControlSession;
 using ScrollMode = torneTec.BusNavigator.BusNavigatorVirtualTreeListView.VirtualTreeListView.ScrollMode;
 using SortOrder = torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel.SortOrder;
 
@@ -36,24 +25,18 @@ namespace Tests.Settings
     /// </summary>
     public class SettingsTests : IDisposable
     {
-        private readonly long onlineStart = new DateTime(2026, 12, 14, 8, 0, 0).Ticks;
-        private readonly List<Form> forms = new List<Form>();
-        private readonly List<BusMonitoringControl> controls = new List<BusMonitoringControl>();
-        private readonly Defaults defaults = new Defaults();
-        private double time;
+        private readonly List<ControlSession> sessions = new List<ControlSession>();
+        private readonly Defaults defaults = new Defaults(new[] { Property.Id, Property.Name, Property.RawBytes }, new[] { 105, 180, 170 });
 
         public SettingsTests()
         {
-            BusNavigatorServiceProvider.Register<IResourceService>(new PlaceholderResourceService());
-            BusNavigatorServiceProvider.Register<IErrorMessageService>(new ErrorMessageService());
+            RegisterServices();
         }
 
         public void Dispose()
         {
-            foreach (var control in controls)
-                control.Dispose();
-            foreach (var form in forms)
-                form.Dispose();
+            foreach (var session in sessions)
+                session.Dispose();
         }
 
         [Fact]
@@ -193,49 +176,20 @@ namespace Tests.Settings
 
         private BusMonitoringControl Start(BusType bus, ViewSettings settings)
         {
-            var form = new Form { Width = 900, Height = 500 };
-            var control = new BusMonitoringControl();
-            control.StateChangedRequest += (sender, e) => control.ExternalStateChanged(e.NewState);
-            form.Controls.Add(control);
-            control.Configure(Configuration(bus, 1000), new PropertyValue<bool>(true), defaults, settings);
-            form.Show();
-            Pump(50);
-            forms.Add(form);
-            controls.Add(control);
-            return control;
-        }
-
-        private static ViewConfiguration Configuration(BusType bus, int bufferSize)
-        {
-            return new ViewConfiguration
-            {
-                BusType = bus,
-                BufferSize = bufferSize,
-                IsCyclic = true,
-                ParentNode = BusConfiguration.Load(Sample(bus == BusType.CAN ? "can" : "flx", "config.xml"))
-            };
+            var session = new ControlSession(Configuration(bus, 1000), defaults, settings, form: new Form { Width = 900, Height = 500 });
+            sessions.Add(session);
+            return session.Control;
         }
 
         private void Send(BusMonitoringControl control, int count)
         {
-            var batch = new TimeSortedList();
-            for (int i = 0; i < count; i++)
-            {
-                time += 0.01;
-                var frame = new CANDatagram
-                {
-                    id = 0x100, idFormat = IdFormat.Standard, direction = Direction.RX, dataLengthCode = 1,
-                    onlineTimestamp = time, applicationTimestamp = time, rawBytes = new byte[] { (byte)i },
-                    frameType = CANFrameType.CAN_DATA
-                };
-                batch.Add(new TimeStampEntry(frame.onlineTimestamp, new CanMonitoringFrame(frame)));
-            }
-            var events = new List<IMonitoringEvent>
-            {
-                new MonitoringEvent(MonitoringEventType.ServerOnlineStart, 0.0, new DateTime(onlineStart)),
-                new MonitoringEvent(MonitoringEventType.ServerMonitoringStart, 0.0, new DateTime(onlineStart))
-            };
-            control.MonitoringClient.OnNewMessages(batch, new MonitoringTimestampConversions(onlineStart, onlineStart, -1, new List<long>(), events));
+            var session = Session(control);
+            session.Post(Enumerable.Range(0, count).Select(i => session.Frame(0x100, (byte)i)).ToArray());
+        }
+
+        private ControlSession Session(BusMonitoringControl control)
+        {
+            return sessions.Single(s => s.Control == control);
         }
 
         private static T Field<T>(object owner, string name)
@@ -243,9 +197,9 @@ namespace Tests.Settings
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
-        private static MonitorController Controller(BusMonitoringControl control)
+        private MonitorController Controller(BusMonitoringControl control)
         {
-            return Field<MonitorController>(control, "monitorController");
+            return Session(control).Controller;
         }
 
         private static VirtualTreeListView TreeView(BusMonitoringControl control)
@@ -314,58 +268,6 @@ namespace Tests.Settings
         private static void Click(Form dialog, string button)
         {
             ((Button)dialog.Controls.Find(button, true).First(c => c.Visible)).PerformClick();
-        }
-
-        private static void WaitUntil(Func<bool> condition)
-        {
-            var watch = Stopwatch.StartNew();
-            while (!condition())
-            {
-                Assert.True(watch.ElapsedMilliseconds < 5000, "timed out");
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(10);
-            }
-        }
-
-        private static void Pump(int milliseconds)
-        {
-            var watch = Stopwatch.StartNew();
-            while (watch.ElapsedMilliseconds < milliseconds)
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(10);
-            }
-        }
-
-        private static string Sample(string bus, string file, [CallerFilePath] string source = "")
-        {
-            return Path.Combine(Path.GetDirectoryName(source), "..", "..", "samples", bus, file);
-        }
-
-        /// <summary>The host's defaults: free view, tail scrolling, three columns; what is set is kept.</summary>
-        private class Defaults : IDefaultSettings
-        {
-            public readonly List<ViewSettings> Set = new List<ViewSettings>();
-
-            public ViewSettings DefaultSettings
-            {
-                get
-                {
-                    return new ViewSettings
-                    {
-                        Version = 1,
-                        ViewMode = KernelViewMode.FreeView,
-                        ScrollMode = ScrollMode.Tail,
-                        ConfiguredColumns = new[] { Tuple.Create(Property.Id, 105), Tuple.Create(Property.Name, 180), Tuple.Create(Property.RawBytes, 170) }
-                            .Select(p => new ExternalColumnSettings { ID = p.Item1.ToString(), SortOrder = SortOrder.None, Width = p.Item2, IsConfigured = true }).ToList()
-                    };
-                }
-            }
-
-            public void SetDefaultSettings(ViewSettings defaultSettings)
-            {
-                Set.Add(defaultSettings);
-            }
         }
     }
 }

@@ -7,16 +7,12 @@ using System.Reflection;
 using System.Windows.Forms;
 using torneTec.BusNavigator.BusConfigurationDocument;
 using torneTec.BusNavigator.BusMonitoringControl.DataProviders;
-using torneTec.BusNavigator.BusNavigatorCommonTypes;
-using torneTec.BusNavigator.BusNavigatorCommonTypes.Services;
-using torneTec.BusNavigator.BusNavigatorCommonTypes.Services.ResourceService;
 using torneTec.BusNavigator.BusNavigatorVirtualTreeListView;
 using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel;
 using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.TableModel;
 using torneTec.BusNavigator.Monitoring.DataService;
 using torneTec.BusNavigator.Monitoring.DataService.Generated;
 using torneTec.BusNavigator.MonitoringControl;
-using torneTec.BusNavigator.Stubs.Services;
 using Xunit;
 using SortOrder = torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel.SortOrder;
 
@@ -182,8 +178,7 @@ namespace Tests.View
         [InlineData(KernelViewMode.HierarchicalByIdView, Property.Identifier, new[] { SortOrder.Descending, SortOrder.Ascending, SortOrder.Descending })]
         public void HeaderClicksCycleTheSortOrder(KernelViewMode mode, Property column, SortOrder[] cycle)
         {
-            BusNavigatorServiceProvider.Register<IResourceService>(new PlaceholderResourceService());
-            BusNavigatorServiceProvider.Register<IErrorMessageService>(new ErrorMessageService());
+            ControlSession.RegisterServices();
             var config = BusConfiguration.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "samples", "can", "config.xml"));
             var provider = new ServiceProvider();
             controller = new MonitorController(SubSystemBuilderFactoryMethod.CreateSubSystemBuilder(BusType.CAN, 10, provider, config, false),
