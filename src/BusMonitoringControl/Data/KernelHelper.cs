@@ -3,6 +3,7 @@ using torneTec.BusNavigator.BusNavigatorDataStructures.Common;
 using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel;
 using torneTec.BusNavigator.DataStructures.Common;
 using torneTec.BusNavigator.DataStructures.Interface;
+using torneTec.BusNavigator.DataStructures.OrderStatisticTree;
 using torneTec.BusNavigator.Monitoring.DataService;
 using torneTec.BusNavigator.Monitoring.DataService.Formatter;
 using torneTec.BusNavigator.Monitoring.DataService.Generated;
@@ -135,6 +136,44 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
                 messages.Delete(index);
                 currentIDs.Remove(id);
             }
+        }
+
+        /// <summary>
+        /// Hierarchical views: the message joins the group of its key; a new key gets a collapsed
+        /// group, and an expanded group shows the new message row as well.
+        /// </summary>
+        public static void AddToGroup<TKey>(IIndexedSorted<Pair<TKey, IIndexedSorted<int>>> groups, TKey key, int index, IComparer<int> comparer)
+        {
+            SizedValue<Pair<TKey, IIndexedSorted<int>>> group = groups.GetElement(new Pair<TKey, IIndexedSorted<int>>(key, null));
+            if (group.IsEmpty)
+            {
+                IIndexedSorted<int> messages = new OrderStatisticTree<int>(comparer);
+                messages.Add(index);
+                groups.Add(new Pair<TKey, IIndexedSorted<int>>(key, messages), 1);
+            }
+            else
+            {
+                group.Value.b.Add(index);
+                if (group.Size > 1)
+                    group.Size += 1;
+            }
+        }
+
+        /// <summary>
+        /// Hierarchical views: runs before the slot is overwritten, while the comparer still sees the
+        /// old message; a group whose last message goes is removed.
+        /// </summary>
+        public static void RemoveFromGroup<TKey>(IIndexedSorted<Pair<TKey, IIndexedSorted<int>>> groups, TKey key, int index)
+        {
+            SizedValue<Pair<TKey, IIndexedSorted<int>>> group = groups.GetElement(new Pair<TKey, IIndexedSorted<int>>(key, null));
+            if (group.IsEmpty || !group.Value.b.Contains(index))
+                return;
+            int rows = group.Value.b.GetSize(index);
+            group.Value.b.Delete(index);
+            if (group.Value.b.Count == 0)
+                groups.Delete(group.Value);
+            else if (group.Size > 1)
+                group.Size -= rows;
         }
 
         static IDictionary<DisplayColor, Color> colorMapping = new Dictionary<DisplayColor, Color>
