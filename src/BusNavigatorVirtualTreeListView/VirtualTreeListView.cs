@@ -243,7 +243,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView
 
         private void ResetView()
         {
-            verticalScroll.Value = scrollMode == ScrollMode.Tail ? Math.Max(0, VerticalScrollMaximum) : 0;
+            verticalScroll.Value = scrollMode == ScrollMode.Tail && verticalScroll.Visible ? Math.Max(0, VerticalScrollMaximum) : 0;
             InternalRefresh();
         }
 

@@ -1,8 +1,12 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
+using torneTec.BusNavigator.Monitoring.DataService;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
 using torneTec.BusNavigator.Monitoring.DataService.Generated;
+using torneTec.BusNavigator.MonitoringControl.Control;
 using torneTec.BusNavigator.MonitoringControl.Loader;
 using Xunit;
 
@@ -49,6 +53,30 @@ namespace Tests.Can
                 buffer.Add(frame);
                 Assert.Equal("1.550000", s.Column(Property.OnlineTimestamp)[0]);
                 Assert.Equal("5.000000", s.Column(Property.OnlineTimestamp)[9]);
+            }
+        }
+
+        [Fact]
+        public void InTailModeAFileThatFitsTheWindowShowsItsFirstFrameAndALongerOneItsNewest()
+        {
+            string file = ControlSession.TempFile("twelve.csv");
+            File.WriteAllLines(file, new[] { "bus,CAN", "section,1" }.Concat(Enumerable.Range(1, 12).Select(i =>
+                string.Format("frame,{0}.0,{0}.0,0,256,Standard,RX,0,0,CAN_DATA,1,1,0{1:x}", i, i % 16))));
+            var form = new Form { ClientSize = new Size(1280, 720) };
+            var control = new BusMonitoringControl { Dock = DockStyle.Fill };
+            using (var s = new ControlSession(ControlSession.Configuration(BusType.CAN, 1000), new ControlSession.Defaults(ControlSession.CanColumns), form: form, control: control))
+            {
+                s.Control.LoadData(file, -1);
+                ControlSession.Pump(50);
+                Assert.Equal(12, s.Kernel.Count);
+                Assert.Equal(0, s.TreeView.VerticalOffset);
+
+                s.Control.LoadData(ControlSession.Sample("can", "traffic.csv"), -1);
+                s.ChooseView("latestViewMenuItem");
+                s.ChooseView("freeViewMenuItem");
+                ControlSession.Pump(50);
+                Assert.Equal(s.TreeView.VerticalScrollMaximum, s.TreeView.VerticalOffset);
+                Assert.True(s.TreeView.VerticalOffset > 0);
             }
         }
 
