@@ -243,7 +243,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView
 
         private void ResetView()
         {
-            verticalScroll.Value = scrollMode == ScrollMode.Tail && verticalScroll.Visible ? Math.Max(0, VerticalScrollMaximum) : 0;
+            verticalScroll.Value = scrollMode == ScrollMode.Tail ? Math.Max(0, VerticalScrollMaximum) : 0;
             InternalRefresh();
         }
 
@@ -810,12 +810,14 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView
                                                           ClientRectangle.Width - vsps, hsps);
             }
 
-            if (verticalBar && verticalScrollBar.Visible)
-            {
-                // LargeChange is the number of whole rows that fit in the row area, so it also
-                // serves as ItemCountPerPage and the page step for PageUp and PageDown.
+            // LargeChange is the number of whole rows that fit in the row area, so it also
+            // serves as ItemCountPerPage and the page step for PageUp and PageDown. It is kept
+            // while the bar is hidden too; the bar reads it as at most Maximum + 1.
+            if (verticalBar)
                 verticalScrollBar.LargeChange = Math.Max(0, coreBounds.Height) / core.ItemHeight; // elements perPage
 
+            if (verticalBar && verticalScrollBar.Visible)
+            {
                 // Highest scroll value that still fills a page: with 50 rows (Maximum 49) and 10
                 // per page this is 40.
                 int scrollPos = verticalScrollBar.Maximum - verticalScrollBar.LargeChange + 1;

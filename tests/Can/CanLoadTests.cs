@@ -64,7 +64,7 @@ namespace Tests.Can
                 string.Format("frame,{0}.0,{0}.0,0,256,Standard,RX,0,0,CAN_DATA,1,1,0{1:x}", i, i % 16))));
             var form = new Form { ClientSize = new Size(1280, 720) };
             var control = new BusMonitoringControl { Dock = DockStyle.Fill };
-            using (var s = new ControlSession(ControlSession.Configuration(BusType.CAN, 1000), new ControlSession.Defaults(ControlSession.CanColumns), form: form, control: control))
+            using (var s = new ControlSession(ControlSession.Configuration(BusType.CAN, 1000), new ControlSession.Defaults(ControlSession.CanColumns), show: false, form: form, control: control))
             {
                 s.Control.LoadData(file, -1);
                 ControlSession.Pump(50);
@@ -72,11 +72,15 @@ namespace Tests.Can
                 Assert.Equal(0, s.TreeView.VerticalOffset);
 
                 s.Control.LoadData(ControlSession.Sample("can", "traffic.csv"), -1);
+                form.Show();
+                ControlSession.Pump(50);
+                Assert.Equal(s.TreeView.VerticalScrollMaximum, s.TreeView.VerticalOffset);
+                Assert.True(s.TreeView.VerticalOffset > 0);
+
                 s.ChooseView("latestViewMenuItem");
                 s.ChooseView("freeViewMenuItem");
                 ControlSession.Pump(50);
                 Assert.Equal(s.TreeView.VerticalScrollMaximum, s.TreeView.VerticalOffset);
-                Assert.True(s.TreeView.VerticalOffset > 0);
             }
         }
 
