@@ -30,7 +30,6 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated {
         public CANFreeView(IDataService<CANDatagram, DecoderType> index, int initialValuesStart, int initialValuesEnd, bool inverseComparer) {
             this.index = index;
             
-            ConnectInternal();
             int[] initialSet = new int[initialValuesEnd - initialValuesStart + 1];
             int p = 0;            
             for (int ptr = initialValuesStart; ptr <= initialValuesEnd; ++ptr) {
@@ -41,15 +40,16 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated {
             // already ordered sequence.
             sorter.Sort(initialSet, this.index.GetCurrentComparer(inverseComparer));
             messages = new OrderStatisticTree<int>(initialSet, this.index.GetCurrentComparer(inverseComparer));
+            ConnectInternal();
         }
 
         public CANFreeView(IDataService<CANDatagram, DecoderType> index, bool inverseComparer) {
             this.index = index;
-            ConnectInternal();
             hasInverseComparer = inverseComparer;
 
             IComparer<int> comparer = this.index.GetCurrentComparer(inverseComparer);            
             messages = new OrderStatisticTree<int>(comparer);
+            ConnectInternal();
         }
 
         private void ConnectInternal() {

@@ -37,10 +37,6 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
         {
             this.service = index;
 
-            // Also reloads directAccess, which is assigned again two lines below from the same
-            // service.
-            ConnectInternal();
-
             directAccess = index.DirectAccess;
 
             hasInverseComparer = inverseComparer;
@@ -50,6 +46,9 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
             exChildCounts = new Dictionary<CAN_Identifier, int>();
 
             decoder = index.Decoder;
+
+            // Also reloads directAccess, which is assigned above from the same service.
+            ConnectInternal();
         }
 
         public bool HasInverseComparer { get { return hasInverseComparer; } }

@@ -44,9 +44,6 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated {
     /// </summary>
     public  FLXFreeView(torneTec.BusNavigator.Monitoring.DataService.IDataService<FLXDatagram, DecoderType> index, int initialValuesStart, int initialValuesEnd, bool inverseComparer) {
       this.index = index;
-      // Handlers are attached before the seed array is built, so an event raised in the meantime
-      // reaches a tree that is still null.
-      ConnectInternal();
       Int32[] values = new Int32[initialValuesEnd - initialValuesStart + 1];
       int i = 0;
       for (int g = initialValuesStart; g <= initialValuesEnd; ++g) {
@@ -57,14 +54,15 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated {
       // values already in order.
       sorter.Sort( values, this.index.GetCurrentComparer(inverseComparer));
       this.messages = new OrderStatisticTree< int>(values, this.index.GetCurrentComparer(inverseComparer));
+      ConnectInternal();
     }
     
     public FLXFreeView(torneTec.BusNavigator.Monitoring.DataService.IDataService<FLXDatagram, DecoderType> index, bool inverseComparer) {
       this.index = index;
-      ConnectInternal();
       this.hasInverseComparer = inverseComparer;
       IComparer<int> comparer = this.index.GetCurrentComparer(inverseComparer);
       this.messages = new OrderStatisticTree<Int32>(comparer);
+      ConnectInternal();
     }
 
     /// <summary>

@@ -53,15 +53,13 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
         public FLXStaticView(IDataService<FLXDatagram, DecoderType> index, bool inverseComparer)
         {
             this.service = index;
-            // Subscribes before the tree exists; an event raised in between would reach handlers
-            // while currentMessages is still null.
-            ConnectInternal();
             this.directAccess = index.DirectAccess;
             this.hasInverseComparer = inverseComparer;
             currentMessages = new OrderStatisticTree<int>(service.GetCurrentComparer(inverseComparer));
             this.currentIDs = new Dictionary<FLX_Identifier, int>();
             this.exChildCounts = new Dictionary<FLX_Identifier, int>();
             decoder = index.Decoder;
+            ConnectInternal();
         }
         /// <summary>
         /// true, if descending

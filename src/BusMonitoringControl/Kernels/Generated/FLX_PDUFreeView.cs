@@ -33,9 +33,6 @@ where  DecoderType : IFLX_PDUDatagramDecoder
         {
             this.index = index;
 
-            // Subscribing before the initial tree is built means an element added during
-            // construction calls Add on a tree not yet assigned.
-            ConnectInternal();
 
             // Inclusive range, so start 3 and end 7 gives five indices 3..7; end one less than
             // start gives an empty array.
@@ -53,6 +50,7 @@ where  DecoderType : IFLX_PDUDatagramDecoder
             sorter.Sort(array, index.GetCurrentComparer(inverseComparer));
 
             messages = new OrderStatisticTree<int>(array, this.index.GetCurrentComparer(inverseComparer));
+            ConnectInternal();
         }
 
         /// <summary>
@@ -62,12 +60,12 @@ where  DecoderType : IFLX_PDUDatagramDecoder
         {
             this.index = index;
 
-            ConnectInternal();
 
             hasInverseComparer = inverseComparer;
 
             var comparer = this.index.GetCurrentComparer(inverseComparer);
             messages = new OrderStatisticTree<int>(comparer);
+            ConnectInternal();
         }
 
         private void ConnectInternal()

@@ -54,7 +54,6 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
         public FLX_PDUStaticView(IDataService<FLX_PDUDatagram, DecoderType> index, bool inverseComparer)
         {
             this.service = index;
-            this.ConnectInternal();
             this.directAccess = index.DirectAccess;
 
             hasInverseComparer = inverseComparer;
@@ -64,7 +63,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
             exChildCounts = new Dictionary<FLX_PDU_Identifier, int>();
 
             this.decoder = index.Decoder;
-
+            this.ConnectInternal();
         }
 
         public bool HasInverseComparer

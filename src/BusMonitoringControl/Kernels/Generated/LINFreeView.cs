@@ -44,7 +44,6 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
         public LINFreeView(IDataService<LINDatagram, DecoderType> index, int initialValuesStart, int initialValuesEnd, bool inverseComparer)
         {
             this.index = index;
-            this.ConnectInternal();
             int[] directValues = new int[initialValuesEnd - initialValuesStart + 1];
             int cnt = 0;
             for (int i = initialValuesStart; i <= initialValuesEnd; ++i)
@@ -57,15 +56,16 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
             // already ordered values under the same comparer.
             sorter.Sort<int>(directValues, index.GetCurrentComparer(inverseComparer));
             this.messages = new OrderStatisticTree<int>(directValues, index.GetCurrentComparer(inverseComparer));
+            this.ConnectInternal();
         }
 
         public LINFreeView(IDataService<LINDatagram, DecoderType> index, bool inverseComparer)
         {
             this.index = index;
-            this.ConnectInternal();
             hasInverseComparer = inverseComparer;
             IComparer<int> comp = index.GetCurrentComparer(inverseComparer);
             this.messages = new OrderStatisticTree<int>(comp);
+            this.ConnectInternal();
         }
 
 

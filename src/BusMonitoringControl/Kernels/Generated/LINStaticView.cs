@@ -40,7 +40,6 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
       // The service must be assigned before ConnectInternal, which reads it to subscribe to the
       // buffer events.
       service = index;
-      ConnectInternal();
       this.directAccess = index.DirectAccess;
       this.hasInverseComparer = inverseComparer;
       // The tree starts empty and is ordered by the comparer for the service's current column and
@@ -49,6 +48,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
       currentIDs = new Dictionary<LIN_Identifier, int>();
       exChildCounts = new Dictionary<LIN_Identifier, int>();
       this.decoder = index.Decoder;
+      ConnectInternal();
     }
 
 
