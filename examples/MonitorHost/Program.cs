@@ -162,8 +162,7 @@ namespace torneTec.BusNavigator.MonitorHost
             if (loadFile != null)
                 control.LoadData(loadFile, loadSection);
 
-            // The control's Dispose is declared new: the form would reach only Dispose(bool), which
-            // leaves its controller (and the foreground consumer thread) running.
+            // The view settings are read, and the device stopped, before the control is disposed.
             form.FormClosed += (sender, e) =>
             {
                 DefaultSettingsFile.Write(viewFile, control.SerializationInfo);

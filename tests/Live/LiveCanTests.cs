@@ -173,6 +173,21 @@ namespace Tests.Live
             Assert.True(consumer.Join(2000));
         }
 
+        [Fact]
+        public void ConfigureAgainAndDisposingTheFormEndTheConsumerThreads()
+        {
+            Start(100, true);
+            Func<System.Threading.Thread> consumer = () => (System.Threading.Thread)s.Controller.DataProcessor.GetType()
+                .GetField("consumerThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(s.Controller.DataProcessor);
+            var first = consumer();
+            s.Control.Configure(Configuration(BusType.CAN, 100), new PropertyValue<bool>(true), new ControlSession.Defaults(Columns));
+            Assert.True(first.Join(2000));
+
+            var second = consumer();
+            s.Control.FindForm().Dispose();
+            Assert.True(second.Join(2000));
+        }
+
         private void Start(int bufferSize, bool cyclic, BusInterfaceDevice<CANDatagram> device = null, BusMonitoringControl control = null)
         {
             control = control ?? new BusMonitoringControl();

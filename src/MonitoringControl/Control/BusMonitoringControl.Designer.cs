@@ -6,6 +6,11 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
 
     protected override void Dispose(bool disposing)
     {
+      if (disposing && monitorController != null)
+      {
+        Dispose();
+        return;
+      }
       if (disposing && (components != null))
       {
         components.Dispose();

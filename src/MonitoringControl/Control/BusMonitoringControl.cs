@@ -535,6 +535,9 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
       // This is a deferred query over settings1. It is evaluated when KernelSwitched runs, not at
       // this point.
       visibleColumnsToConfigure = settings1.ConfiguredColumns.Where(a => a.IsConfigured && (ColumnSettings)a != null).Select(a => (ColumnSettings)a);
+      // A controller of an earlier Configure no longer calls back into this control.
+      if (monitorController != null)
+        DeInitializeController();
       // The first column that has a sort order decides the controller's initial sort property and
       // direction.
       if (visibleColumnsToConfigure.Any(x => x.SortOrder != SortOrder.None))
@@ -557,6 +560,8 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
       SetBusTypeIcon(c);
 
       // A change of the enabled flag re-evaluates the button states.
+      if (this.monitoringEnabled != null)
+        this.monitoringEnabled.PropertyValueChanged -= monitoringEnabled_PropertyValueChanged;
       this.monitoringEnabled = monitoringEnabled;
       this.monitoringEnabled.PropertyValueChanged += monitoringEnabled_PropertyValueChanged;
 
@@ -748,7 +753,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
 
     /// <summary>
     /// Hides the base Dispose. It detaches from the controller events and stops the timer before
-    /// the base disposes the components.
+    /// the base disposes the components. Dispose(bool), which a parent calls, comes here too.
     /// </summary>
     public new void Dispose()
     {
@@ -758,7 +763,10 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
         monitorController.StateChanged -= dataManager_StateChanged;
         monitorController.InternalStateChanged -= monitorController_InternalStateChanged;
         monitorController.Dispose();
+        monitorController = null;
       }
+      if (monitoringEnabled != null)
+        monitoringEnabled.PropertyValueChanged -= monitoringEnabled_PropertyValueChanged;
       refreshTimer.Stop();
       refreshTimer.Dispose();
       base.Dispose();
