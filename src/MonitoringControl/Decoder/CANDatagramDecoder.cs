@@ -212,12 +212,13 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
             {
                 try
                 {
-                    // Payload read failures are swallowed, so lpdu keeps the values from the last
-                    // successful read.
                     lpdu.ReadFromPayload(datagram.rawBytes);
                 }
                 catch (BusLPDUException ex)
                 {
+                    // A payload that cannot be read leaves no signal of this datagram valid,
+                    // rather than the values of the last successful read.
+                    lpdu.ReadFromPayload(new byte[0]);
                 }
 
                 return;
@@ -298,6 +299,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
             }
             catch (BusLPDUException ex)
             {
+                lpdu.ReadFromPayload(new byte[0]);
             }
         }
 

@@ -257,11 +257,12 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
 
             try
             {
-                // Payload errors are swallowed, so the LPDU keeps whatever values it held before.
                 lpdu.ReadFromPayload (datagram.rawBytes);
             }
             catch (torneTec.BusCodingLib.BusLPDUException)
             {
+                // No signal of this datagram is valid, rather than the values the LPDU held before.
+                lpdu.ReadFromPayload (new byte[0]);
             }
         }
 
