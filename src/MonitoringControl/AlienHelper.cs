@@ -83,7 +83,7 @@ namespace torneTec.BusNavigator.MonitoringControl
             {
                 // The name match is case-sensitive; a value of A with no same-named member in B,
                 // or with no name at all, gives default(B).
-                if (Enum.GetName(typeof(A), a).Equals(name))
+                if (name.Equals(Enum.GetName(typeof(A), a)))
                 {
                     return (B) Enum.Parse(typeof(B), name);
                 }

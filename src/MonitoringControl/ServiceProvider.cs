@@ -49,11 +49,10 @@ namespace torneTec.BusNavigator.MonitoringControl
         public void PutService<T>(T s)
         {
 
-            // Null removes the services assignable to T; after each RemoveAt the loop index still
-            // advances, so the next adjacent match is skipped.
+            // Null removes the services assignable to T.
             if (s == null)
             {
-                for (int i = 0; i < services.Count; i++)
+                for (int i = services.Count - 1; i >= 0; i--)
                 {
                     if (services[i] is T)
                     {

@@ -158,7 +158,8 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
                 for (int i = 0; i < frameCount; i++)
                 {
                     T message;
-                    queue.Dequeue(out message);
+                    if (!queue.Dequeue(out message))
+                        return;
                     // Messages rejected by a full Static buffer are not counted in the fps.
                     if (StaticBuffer.Add(message))
                     {
@@ -321,6 +322,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
         {
             monitoringStart = DateTime.MaxValue;
             monitoringStop = DateTime.MinValue;
+            lastTimestamp = double.NaN;
         }
 
         #endregion

@@ -19,9 +19,10 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data {
             var time = (double) o;
 
             // NaN means no reference time is set; the getter may change between calls, so it is
-            // read again for the subtraction.
-            if (!Double.IsNaN(getter()))
-                return String.Format(format, time - getter());
+            // read once.
+            var offset = getter();
+            if (!Double.IsNaN(offset))
+                return String.Format(format, time - offset);
 
             return "---";
         }

@@ -93,9 +93,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
             string messType;
             if (!messageTypes.TryGet(id, out messType))
             {
-                // The dynamic label is a fixed string while the static one comes from the enum
-                // name.
-                messType = internalDecoder.IsDynamic(ref id) ? "Dynamic" : ResourceService.MessageType.flxmtStatic.ToString();
+                messType = internalDecoder.IsDynamic(ref id) ? "Dynamic" : "Static";
                 messageTypes[id] = messType;
             }
             return messType;
