@@ -149,10 +149,11 @@ namespace torneTec.BusNavigator.Logger
         {
             logInfo("Stop()");
 
-            // A Stop that comes before the thread has set RUNNING returns at once and leaves the
-            // thread going.
+            // A Stop that comes before the thread has set RUNNING returns at once; the thread, if
+            // started, ends at its first pass.
             if (_state != LoggerState.RUNNING)
             {
+                _iterateFrames = false;
                 return;
             }
 
@@ -303,6 +304,11 @@ namespace torneTec.BusNavigator.Logger
             catch (Exception ex)
             {
                 logInfo("loggerThreadStart exception: " + ex.Message);
+                // Logging has stopped: Finished tells the caller so.
+                var finishedThread = new Thread(finishedThreadStart);
+                finishedThread.SetApartmentState(ApartmentState.STA);
+                finishedThread.Name = "finishedThread";
+                finishedThread.Start();
             }
             finally
             {

@@ -87,6 +87,26 @@ namespace Tests.Logger
             Assert.False(File.Exists(path));
         }
 
+        [Fact]
+        public void AFrameThatCannotBeRecordedEndsTheRecordingWithFinished()
+        {
+            var logger = new torneTec.BusNavigator.Logger.Logger();
+            bool finished = false;
+            logger.Finished += (sender, e) => finished = true;
+            logger.Configure(BusType.CAN, false, Path.Combine(dir, "lin.csv"));
+            logger.Start();
+            var batch = new TimeSortedList();
+            batch.Add(new TimeStampEntry(1.0, new LinMonitoringFrame(new LINDatagram { applicationTimestamp = 1.0, rawBytes = new byte[0] })));
+            var clock = Stopwatch.StartNew();
+            while (!finished && clock.ElapsedMilliseconds < 5000)
+            {
+                logger.MonitoringClient.OnNewMessages(batch, null);
+                Thread.Sleep(10);
+            }
+            logger.Stop();
+            Assert.True(finished);
+        }
+
         /// <summary>
         /// One monitoring session through the logger's monitoring client, as the device sends it: a
         /// batch with the monitoring start and the frames, then the batch with the stop event, which
