@@ -1,5 +1,7 @@
+using System.Linq;
 using System.Threading.Tasks;
 using torneTec.BusNavigator.DataStructures.Common;
+using torneTec.BusNavigator.Monitoring.DataService.Common;
 using Xunit;
 
 namespace Tests.DataStructures
@@ -36,6 +38,27 @@ namespace Tests.DataStructures
             queue.Dispose();
 
             Assert.False(await waiting);
+        }
+
+        /// <summary>
+        /// DeActivate and Dispose release every consumer waiting on the empty queue.
+        /// </summary>
+        [Theory(Timeout = 10000)]
+        [InlineData(false)]
+        [InlineData(true)]
+        public async Task CancelableQueueReleasesEveryWaitingConsumer(bool dispose)
+        {
+            var queue = new CancelableBlockingQueue<int>();
+            Task<bool>[] waiting = Enumerable.Range(0, 3).Select(n => Task.Run(() => { int i; return queue.Dequeue(out i); })).ToArray();
+            await Task.Delay(200);
+            if (dispose)
+                queue.Dispose();
+            else
+                queue.DeActivate();
+
+            Task all = Task.WhenAll(waiting);
+            Assert.Same(all, await Task.WhenAny(all, Task.Delay(2000)));
+            Assert.All(waiting, t => Assert.False(t.Result));
         }
     }
 }

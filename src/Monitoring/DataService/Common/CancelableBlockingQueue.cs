@@ -121,9 +121,8 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Common
             active = false;
             lock (q)
             {
-                // Only one waiter is woken; any other thread blocked in Dequeue keeps waiting
-                // until the next pulse.
-                Monitor.Pulse(q);
+                // Every waiter is woken, so each thread blocked in Dequeue returns false.
+                Monitor.PulseAll(q);
             }
         }
 
@@ -138,7 +137,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Common
             active = false;
             lock (q)
             {
-                Monitor.Pulse(q);
+                Monitor.PulseAll(q);
             }
         }
 
