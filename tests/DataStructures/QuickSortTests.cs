@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using torneTec.BusNavigator.DataStructures.Common;
+using torneTec.BusNavigator.Monitoring.DataService.Comparers;
 using Xunit;
 
 namespace Tests.DataStructures
@@ -51,6 +53,21 @@ namespace Tests.DataStructures
             new QuickSortSorter().Sort(values, 2, 3, Comparers.INT_COMPARER);
 
             Assert.Equal(new[] { 9, 8, 5, 6, 7, 4, 3 }, values);
+        }
+
+        /// <summary>
+        /// Rows of an Int32 column sort by their values also where a difference would overflow.
+        /// </summary>
+        [Fact]
+        public void Int32ColumnRowsSortByValuesFarApart()
+        {
+            var column = new Int32IndirectComparer();
+            column.Initialize(new[] { int.MaxValue, -2, 0, int.MinValue });
+            int[] rows = { 0, 1, 2, 3 };
+
+            new QuickSortSorter().Sort(rows, Comparer<int>.Create(column.Compare));
+
+            Assert.Equal(new[] { 3, 1, 2, 0 }, rows);
         }
 
         [Fact]

@@ -26,9 +26,9 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Comparers
         /// </remarks>
         public int Compare(int x, int y)
         {
-            // Subtracting can overflow for values far apart. For example, int.MaxValue - (-1)
-            // wraps to a negative number.
-            int cmpResult = index[x] - index[y];
+            // Compared rather than subtracted: a difference overflows for values far apart. For
+            // example, int.MaxValue - (-1) wraps to a negative number.
+            int cmpResult = index[x].CompareTo(index[y]);
             if (cmpResult != 0)
                 return cmpResult;
 

@@ -26,11 +26,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Comparers
         /// </remarks>
         public int Compare(int x, int y)
         {
-            // The subtraction can overflow for values of opposite sign and large magnitude.
-            // Math.Sign then reduces the long result to -1, 0 or 1 to fit the int return.
-            var cmpResult = index[x] - index[y];
+            // Compared rather than subtracted: a difference overflows for values of opposite sign
+            // and large magnitude.
+            var cmpResult = index[x].CompareTo(index[y]);
             if (cmpResult != 0)
-                return Math.Sign(cmpResult);
+                return cmpResult;
 
             // Equal values fall back to row order.
             return x - y;
