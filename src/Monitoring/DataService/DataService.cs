@@ -248,10 +248,8 @@ namespace torneTec.BusNavigator.Monitoring.DataService
 
         public void SwitchBuffer(DatagramType[] buffer, IBufferIndexedValueEventSupport indexedValueEventSupport, int count)
         {
-            // Indexes built over the old buffer are stale after the switch, so the active column
-            // is rebuilt from the new buffer.
+            // The switch rebuilds the active column from the new buffer.
             SwitchBuffer(buffer, indexedValueEventSupport);
-            Reset();
         }
 
         public void SwitchBuffer(DatagramType[] buffer, IBufferIndexedValueEventSupport indexedValueEventSupport)
@@ -267,6 +265,9 @@ namespace torneTec.BusNavigator.Monitoring.DataService
             // recreated for the new buffer.
             verticalSupport.Clear();
             CreateVerticalSupport(verticalSupport, rawBuffer);
+            // The active column's index and comparer belong to the old generators, so they are
+            // rebuilt from the new buffer.
+            Reset();
         }
 
         
