@@ -5,6 +5,7 @@ using System.Linq;
 using torneTec.BusNavigator.BusMonitoringControl.Data;
 using torneTec.BusNavigator.BusNavigatorCommonTypes;
 using torneTec.BusNavigator.Internal;
+using torneTec.BusNavigator.Monitoring.DataService;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
 using torneTec.BusNavigator.Monitoring.DataService.Generated;
 using torneTec.BusNavigator.MonitoringControl.Loader;
@@ -93,6 +94,16 @@ namespace Tests.Can
                 s.Control.LoadData(file, 1);
                 Assert.Equal(new[] { "09" }, s.Column(Property.RawBytes));
             }
+        }
+
+        /// <summary>
+        /// Saving merges frames and events by time; an empty side leaves the other as it is.
+        /// </summary>
+        [Fact]
+        public void MergeWithAnEmptySideGivesTheOtherSide()
+        {
+            Assert.Equal(new[] { 1, 2 }, new int[0].Merge(new[] { 1, 2 }, (a, b) => a - b));
+            Assert.Equal(new[] { 1, 2 }, new[] { 1, 2 }.Merge(new int[0], (a, b) => a - b));
         }
 
         [Fact]

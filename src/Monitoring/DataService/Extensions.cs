@@ -50,18 +50,39 @@ namespace torneTec.BusNavigator.Monitoring.DataService
             IEnumerator<T> iterA = sourceA.GetEnumerator();
             IEnumerator<T> iterB = sourceB.GetEnumerator();
 
-            bool hasA = iterA.MoveNext();
-            bool hasB = iterB.MoveNext();
-            // Current is read before checking hasA/hasB; the values are used only while the
-            // matching flag is true.
-            T a = iterA.Current;
-            T b = iterB.Current;
-
-            while (hasA && hasB)
+            using (iterA)
+            using (iterB)
             {
-                int cmp = comparer(a, b);
-                // Ties go to sourceB, because only a strictly negative result takes from sourceA.
-                if (cmp < 0)
+                bool hasA = iterA.MoveNext();
+                bool hasB = iterB.MoveNext();
+                // Current is read only where MoveNext found an element; an empty array's
+                // enumerator throws on Current.
+                T a = hasA ? iterA.Current : default(T);
+                T b = hasB ? iterB.Current : default(T);
+
+                while (hasA && hasB)
+                {
+                    int cmp = comparer(a, b);
+                    // Ties go to sourceB, because only a strictly negative result takes from sourceA.
+                    if (cmp < 0)
+                    {
+                        yield return a;
+                        if (hasA = iterA.MoveNext())
+                        {
+                            a = iterA.Current;
+                        }
+                    }
+                    else
+                    {
+                        yield return b;
+                        if (hasB = iterB.MoveNext())
+                        {
+                            b = iterB.Current;
+                        }
+                    }
+                }
+
+                while (hasA)
                 {
                     yield return a;
                     if (hasA = iterA.MoveNext())
@@ -69,31 +90,14 @@ namespace torneTec.BusNavigator.Monitoring.DataService
                         a = iterA.Current;
                     }
                 }
-                else
+
+                while (hasB)
                 {
                     yield return b;
                     if (hasB = iterB.MoveNext())
                     {
                         b = iterB.Current;
                     }
-                }
-            }
-
-            while (hasA)
-            {
-                yield return a;
-                if (hasA = iterA.MoveNext())
-                {
-                    a = iterA.Current;
-                }
-            }
-
-            while (hasB)
-            {
-                yield return b;
-                if (hasB = iterB.MoveNext())
-                {
-                    b = iterB.Current;
                 }
             }
         }
