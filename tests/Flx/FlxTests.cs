@@ -8,7 +8,9 @@ using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel;
 using torneTec.BusNavigator.Monitoring.DataService;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
 using torneTec.BusNavigator.Monitoring.DataService.Generated;
+using torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated;
 using torneTec.BusNavigator.MonitoringControl;
+using torneTec.BusNavigator.MonitoringControl.Decoder;
 using Xunit;
 using static Tests.ControlSession;
 
@@ -139,6 +141,12 @@ namespace Tests.Flx
             s.Controller.SwitchKernel(KernelViewMode.HierarchicalByIdView);
             Assert.Equal(new[] { "0x00a 1/2 flxChannelA Mux 0", "0x00a 1/2 flxChannelA MuxStatic 0",
                 "0x00a 1/2 flxChannelA Dynamic 0.0", "0x00a 1/2 flxChannelA Dynamic 0.1" }, s.Lines(Property.Identifier).Select(l => l[0]).ToArray());
+            var groups = (FLX_PDUHierarchicalByIDView<FLX_PDUDatagramDecoder<FLXDatagramDecoder>>)s.Kernel;
+            groups.SortBy((int)Property.Identifier, SortOrder.Ascending);
+            Assert.Equal("0x00a 1/2 flxChannelA Mux 0", s.Lines(Property.Identifier)[0][0]);
+            groups.SortBy((int)Property.Identifier, SortOrder.Descending);
+            Assert.Equal(SortOrder.Descending, s.Kernel.QuerySortOrder((int)Property.Identifier));
+            groups.SortBy((int)Property.Identifier, SortOrder.Ascending);
 
             s.Kernel.Expand(2);
             var lines = s.Lines(Property.Identifier, Property.Name, Property.CycleCount);

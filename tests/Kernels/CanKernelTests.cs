@@ -9,8 +9,11 @@ using torneTec.BusNavigator.BusMonitoringControl.Data;
 using torneTec.BusNavigator.BusMonitoringControl.DataProviders;
 using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel;
 using torneTec.BusNavigator.Monitoring.DataService;
+using torneTec.BusNavigator.Monitoring.DataService.Common;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
 using torneTec.BusNavigator.Monitoring.DataService.Generated;
+using torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated;
+using torneTec.BusNavigator.MonitoringControl.Decoder;
 using torneTec.BusNavigator.MonitoringControl;
 using torneTec.BusNavigator.MonitoringControl.SubSystem;
 using Xunit;
@@ -300,6 +303,44 @@ namespace Tests.Kernels
             Kernel.IncrementSorting((int)Property.OnlineTimestamp);
             Kernel.IncrementSorting((int)Property.OnlineTimestamp);
             Assert.Equal(new[] { Frame(4), Frame(1), Frame(0) }.Select(Time), Rows(Property.OnlineTimestamp).Skip(2).Take(3).Select(l => l[0]));
+        }
+
+        /// <summary>
+        /// Sorting the Identifier column to an order shows and reports that order, whichever order
+        /// the groups had.
+        /// </summary>
+        [Fact]
+        public void HierarchicalViewSortsGroupsToTheRequestedOrder()
+        {
+            controller.SwitchKernel(KernelViewMode.HierarchicalByIdView);
+            Feed(3);
+            var view = (CANHierarchicalByIDView<CANDatagramDecoder>)Kernel;
+            foreach (var order in new[] { SortOrder.Ascending, SortOrder.Descending, SortOrder.Descending, SortOrder.Ascending })
+            {
+                view.SortBy((int)Property.Identifier, order);
+                Assert.Equal(order, Kernel.QuerySortOrder((int)Property.Identifier));
+                var ids = order == SortOrder.Ascending ? new[] { "0x100", "0x200", "0x300" } : new[] { "0x300", "0x200", "0x100" };
+                Assert.Equal(ids, Column(Property.Identifier).Select(t => t.Substring(0, 5)));
+            }
+        }
+
+        /// <summary>
+        /// A view made over a buffer swapped in sorts by that buffer's values, also where the ring
+        /// it was taken from has moved on since.
+        /// </summary>
+        [Fact]
+        public void AViewOverASwappedBufferSortsByItsValues()
+        {
+            controller.SwitchKernel(KernelViewMode.FreeView);
+            Kernel.IncrementSorting((int)Property.DataLengthCode);
+            Feed(6);
+            var kernelBuilder = builder.CurrentKernelBuilder;
+            var snapshot = (IBuffer)kernelBuilder.CurrentBuffer.Clone();
+            Feed(3);
+            kernelBuilder.SwapBuffer(snapshot);
+
+            using (var view = kernelBuilder.CreateKernel(KernelViewMode.FreeView, 0, 5, false))
+                Assert.Equal(new[] { "0", "1", "2", "5", "6", "7" }, view.GetLineData(0, 5, new List<int> { (int)Property.DataLengthCode }).Select(l => l[0]));
         }
 
         /// <summary>

@@ -5,6 +5,8 @@ using System.Linq;
 using torneTec.BusNavigator.Monitoring.DataService;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
 using torneTec.BusNavigator.Monitoring.DataService.Generated;
+using torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated;
+using torneTec.BusNavigator.MonitoringControl.Decoder;
 using Xunit;
 using SortOrder = torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel.SortOrder;
 
@@ -153,6 +155,12 @@ namespace Tests.Lin
 
                 s.ChooseView("hierchByIdViewItem");
                 Assert.Equal(new[] { "0x000 RX 0", "0x010 RX 0", "0x011 RX 0" }, s.Column(Property.Identifier).ToArray());
+                var groups = (LINHierarchicalByIDView<LINDatagramDecoder>)s.Kernel;
+                groups.SortBy((int)Property.Identifier, SortOrder.Ascending);
+                Assert.Equal("0x000 RX 0", s.Column(Property.Identifier)[0]);
+                groups.SortBy((int)Property.Identifier, SortOrder.Descending);
+                Assert.Equal(SortOrder.Descending, s.Kernel.QuerySortOrder((int)Property.Identifier));
+                groups.SortBy((int)Property.Identifier, SortOrder.Ascending);
                 s.Kernel.Expand(0);
                 Assert.Equal(new[] { "SlaveNotPresent", "Go2Sleep" }, s.Column(Property.EventID).Skip(1).Take(2).ToArray());
 

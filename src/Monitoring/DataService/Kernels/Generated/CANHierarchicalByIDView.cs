@@ -195,10 +195,13 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
             {
                 if (property == Property.Identifier)
                 {
-                    // The identifier column has only two states, so every request flips the group
-                    // order to the comparer's inverse, whatever order is passed in.
-                    // hasIdentifierInverseComparer is not updated here.
-                    this.currentIDs.Resort(((IPairComparer<GroupValue, IIndexedSorted<int>>)this.currentIDs.Comparer).Inverse, this.sorter);
+                    // The identifier column has only two states (None counts as ascending): the
+                    // group order and its flag flip together when the requested order differs.
+                    if ((order == SortOrder.Descending) != this.hasIdentifierInverseComparer)
+                    {
+                        this.hasIdentifierInverseComparer = !this.hasIdentifierInverseComparer;
+                        this.currentIDs.Resort(((IPairComparer<GroupValue, IIndexedSorted<int>>)this.currentIDs.Comparer).Inverse, this.sorter);
+                    }
                 }
                 else
                 {

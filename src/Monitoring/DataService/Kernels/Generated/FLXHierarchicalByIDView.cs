@@ -171,8 +171,12 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated {
         private void SortBy(Property property, SortOrder order) {
             lock (service.SyncRoot) {                
                 if (property == Property.Identifier) {
-                    // resort groups
-                    currentIDs.Resort(((IPairComparer<GroupValue, IIndexedSorted<int>>)currentIDs.Comparer).Inverse, sorter);
+                    // resort groups, with their flag, when the requested order differs (None
+                    // counts as ascending)
+                    if ((order == SortOrder.Descending) != hasIdentifierInverseComparer) {
+                        hasIdentifierInverseComparer = !hasIdentifierInverseComparer;
+                        currentIDs.Resort(((IPairComparer<GroupValue, IIndexedSorted<int>>)currentIDs.Comparer).Inverse, sorter);
+                    }
                    
                 }
                 else {

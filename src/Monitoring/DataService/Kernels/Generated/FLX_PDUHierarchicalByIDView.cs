@@ -205,11 +205,15 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
         {
             lock (service.SyncRoot)
             {
-                // Identifier sorting only flips the group order; the order argument is ignored, in
-                // keeping with the two-state mode of sorting group 0.
+                // Identifier sorting has the two states of group 0 (None counts as ascending): the
+                // group order and its flag flip together when the requested order differs.
                 if (property == Property.Identifier)
                 {
-                    currentIDs.Resort(((IPairComparer<GroupValue, IIndexedSorted<int>>)currentIDs.Comparer).Inverse, sorter);
+                    if ((order == SortOrder.Descending) != hasIdentifierInverseComparer)
+                    {
+                        hasIdentifierInverseComparer = !hasIdentifierInverseComparer;
+                        currentIDs.Resort(((IPairComparer<GroupValue, IIndexedSorted<int>>)currentIDs.Comparer).Inverse, sorter);
+                    }
                 }
                 else
                 {

@@ -206,9 +206,13 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
 			{
 				if (property == Property.Identifier)
 				{
-					// Sorting by identifier only flips the current group order. The requested
-					// order is ignored, and hasIdentifierInverseComparer is left unchanged here.
-					currentIDs.Resort(((IPairComparer<GroupValue, IIndexedSorted<int>>)currentIDs.Comparer).Inverse, sorter);
+					// The group order and hasIdentifierInverseComparer flip together when the
+					// requested order differs from the one shown; None counts as ascending.
+					if ((order == torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel.SortOrder.Descending) != hasIdentifierInverseComparer)
+					{
+						hasIdentifierInverseComparer = !hasIdentifierInverseComparer;
+						currentIDs.Resort(((IPairComparer<GroupValue, IIndexedSorted<int>>)currentIDs.Comparer).Inverse, sorter);
+					}
 				}
 				else
 				{
