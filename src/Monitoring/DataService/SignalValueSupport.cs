@@ -58,7 +58,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService {
             case Property.Name: return String.Format(format, signal.shortName);
             // Here the format argument is not applied, and unlike the unformatted indexer the text
             // is not trimmed.
-            case Property.RawBytes: return String.Format(signal.value + " " + signal.unit);
+            case Property.RawBytes: return signal.value + " " + signal.unit;
             case Property.DataLengthCode: 
               if (signal.bitLength == null) return null;
               return String.Format(format, signal.bitLength.ToString());
