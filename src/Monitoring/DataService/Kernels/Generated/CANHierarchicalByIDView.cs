@@ -83,13 +83,10 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
         {
             hasInverseComparer = inverseComparer;
             this.service = index;
-            // Subscribes to the buffer events before currentIDs is created, so an event raised by
-            // another thread at this point could find no group tree yet.
-            ConnectInternal();
             directAccess = index.DirectAccess;
             currentIDs = new OrderStatisticTree<Pair<GroupValue, IIndexedSorted<int>>>(new PairComparer<GroupValue, IIndexedSorted<int>>());
             decoder = index.Decoder;
-
+            ConnectInternal();
         }
 
         public bool HasInverseComparer

@@ -81,13 +81,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated {
 
             service = index;
             
-            // Subscribes to the buffer events before currentIDs is created, so the handlers must
-            // not fire until the constructor has finished.
-            ConnectInternal();
             directAccess = index.DirectAccess;
 
             currentIDs = new OrderStatisticTree<Pair<GroupValue, IIndexedSorted<int>>>(new PairComparer<GroupValue, IIndexedSorted<int>>());
             decoder = index.Decoder;
+            ConnectInternal();
         }
 
         public bool HasInverseComparer {

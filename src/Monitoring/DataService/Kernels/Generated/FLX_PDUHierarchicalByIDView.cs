@@ -104,12 +104,12 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
         {
             this.hasInverseComparer = inverseComparer;
             this.service = index;
-            ConnectInternal();
             this.directAccess = index.DirectAccess;
             // Each entry pairs a group key with the sorted index set of its records; a node's size
             // is the number of visible rows it spans, the group line plus its expanded children.
             this.currentIDs = new OrderStatisticTree<Pair<GroupValue, IIndexedSorted<int>>>(new PairComparer<GroupValue, IIndexedSorted<int>>());
             this.decoder = index.Decoder;
+            ConnectInternal();
         }
 
         public bool HasInverseComparer

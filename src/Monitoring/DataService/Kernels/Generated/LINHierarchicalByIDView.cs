@@ -97,10 +97,10 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
 		{
 			this.hasInverseComparer = inverseComparer;
 			this.service = index;
-			this.ConnectInternal();
 			this.directAccess = index.DirectAccess;
 			currentIDs = new OrderStatisticTree<Pair<GroupValue, IIndexedSorted<int>>>(new PairComparer<GroupValue, IIndexedSorted<int>>());
 			this.decoder = index.Decoder;
+			this.ConnectInternal();
 		}
 
 
