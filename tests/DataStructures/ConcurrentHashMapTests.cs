@@ -67,5 +67,37 @@ namespace Tests.DataStructures
 
             Assert.Equal(20000, map.Count);
         }
+
+        // All keys hash alike, so the second key's probe passes the first key's slot.
+        class SameHashKey : IEquatable<SameHashKey>
+        {
+            public Action OnHash;
+            public bool Equals(SameHashKey other) { return ReferenceEquals(this, other); }
+            public override int GetHashCode()
+            {
+                Action hook = OnHash;
+                OnHash = null;
+                hook?.Invoke();
+                return 7;
+            }
+        }
+
+        [Fact]
+        public void AReaderFindsTheOtherKeysWhileARemoveRebuilds()
+        {
+            var map = new ConcurrentHashMap<SameHashKey, int>();
+            var first = new SameHashKey();
+            var second = new SameHashKey();
+            map.Put(first, 1);
+            map.Put(second, 2);
+            bool found = false;
+            // The rebuild after the removal hashes the second key again; the lookup runs then.
+            second.OnHash = () => found = map.TryGet(second, out _);
+
+            Assert.True(map.Remove(first));
+            Assert.True(found);
+            Assert.False(map.Contains(first));
+            Assert.Equal(2, map[second]);
+        }
     }
 }

@@ -115,8 +115,10 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
             // reference they loaded.
             lock (writeLock)
             {
-                // see if th mapping can be removed
-                if (RemoveInternal(data.entries, data.internalCapacity, key))
+                // see if th mapping can be removed; a copy is changed, so lock-free readers keep
+                // the live array with its probe chains intact
+                Entry[] entries = (Entry[])data.entries.Clone();
+                if (RemoveInternal(entries, data.internalCapacity, key))
                 {
                     // decrement the number of entries in the hashmap
                     --data.entryCount;
@@ -129,7 +131,7 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
                         int internalCapacity = PrimeToolHash.GetPrime((int)(capacity / Constants.HASHTABLE_MAX_LOAD_FACTOR));
 
                         // allocate new entries array
-                        Entry[] newEntries = data.entries;
+                        Entry[] newEntries = entries;
                         // The rebuild goes into a separate array, so concurrent readers never see
                         // a half-filled table.
                         Data newData = new Data(data.entryCount, internalCapacity, capacity);
@@ -175,8 +177,8 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
             int index;
             if(TryGetIndex(entries, hashCode, internalCapacity, key, out index))
             {
-                // The slot is freed in the live array, so a concurrent reader may fail to find
-                // keys whose probe chain passed through it until the rebuild is published.
+                // Remove passes a copy of the live array, so concurrent readers never meet the
+                // freed slot; the rebuild from the copy restores the probe chains.
                 entries[index].occupied = false;
                 return true;
             }
@@ -251,9 +253,10 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
             }
             else
             {
-                // otherwise insert the value and indicate, that the value was added
+                // otherwise insert the value and indicate, that the value was added; the flag is
+                // written last and with release order, so a lock-free reader sees a whole entry
                 entries[index] = new Entry(key, value, hashCode, false);
-                entries[index].occupied = true;
+                System.Threading.Volatile.Write(ref entries[index].occupied, true);
                 return true;
             }
         }
