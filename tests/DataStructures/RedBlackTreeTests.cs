@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using torneTec.BusNavigator.DataStructures.Common;
+using torneTec.BusNavigator.DataStructures.Interface;
 using torneTec.BusNavigator.DataStructures.RedBlackTree;
 using Xunit;
 
@@ -64,6 +65,24 @@ namespace Tests.DataStructures
             Assert.Equal(new[] { 51, 50, 49 }, tree.GetSuccessors(51).Take(3));
             Assert.Equal(0, tree.Maximum);
             Assert.Equal(101, tree.Count);
+        }
+
+        [Fact]
+        public void EmptyTreesBuildAndResort()
+        {
+            var built = new RedBlackTree<int>(new int[0], Comparers.INT_COMPARER);
+            var emptied = new RedBlackTree<int>(new[] { 1 }, Comparers.INT_COMPARER);
+            Assert.True(emptied.Delete(1));
+            var heap = new RedBlackTreeHeap<int>(new int[0], Comparers.INT_COMPARER);
+
+            foreach (var tree in new[] { built, emptied, new RedBlackTree<int>(Comparers.INT_COMPARER), heap })
+            {
+                ((ISorted<int>)tree).Resort(Comparers.INVERSE_INT_COMPARER, new QuickSortSorter());
+                Assert.Empty(tree.All);
+                tree.Add(1);
+                tree.Add(2);
+                Assert.Equal(new[] { 2, 1 }, tree.All);
+            }
         }
     }
 }

@@ -17,6 +17,8 @@ namespace torneTec.BusNavigator.DataStructures.RedBlackTree
 		public static void Resort<T>(RedBlackTree<T> tree, ISorter sorter)
 		{
 			int count = tree.Count;			
+			// An empty tree has nothing to walk or rebuild.
+			if (count == 0) return;
 			T[] values = new T[count];
 			INode<T>[] nodes = new INode<T>[count];
 			int xx = 0;
@@ -39,11 +41,12 @@ namespace torneTec.BusNavigator.DataStructures.RedBlackTree
 
 		/// <summary>
 		/// Builds a balanced subtree from the sorted slice startIndex..endIndex, using the middle
-		/// element as the subtree root; the slice must not be empty.
+		/// element as the subtree root; an empty slice builds nothing.
 		/// </summary>
 		public static void CreateTreeRecursivly<T>(RedBlackTree<T> tree, INodeFactory<T> factory, RedBlackTreeNode<T> root, T[] initialValues, int startIndex, int endIndex, bool left, int depth, int blackCount, int minDepth)
 		{
 			int count = (endIndex - startIndex) + 1;
+			if (count == 0) return;
 			// Takes the upper middle for even counts: a slice 0..3 picks index 2, so the left side
 			// may hold one element more than the right.
 			int mid = ((count / 2) + startIndex);

@@ -25,9 +25,12 @@ namespace torneTec.BusNavigator.DataStructures.RedBlackTree
         public RedBlackTreeHeap(T[] initialValues, IComparer<T> comparer) : base(initialValues, comparer)
         {
             // The caches are filled from the base tree after bulk construction, because the base
-            // constructor does not call the ISorted Add path.
-            maximum = Maximum;
-            minimum = Minimum;
+            // constructor does not call the ISorted Add path; an empty tree keeps the defaults.
+            if (count > 0)
+            {
+                maximum = Maximum;
+                minimum = Minimum;
+            }
         }
 
         void ISorted<T>.Add(T t)
@@ -113,8 +116,11 @@ namespace torneTec.BusNavigator.DataStructures.RedBlackTree
             base.Resort(newComparer, sorter);
             // A different comparer changes which elements are the extremes, so both caches are
             // read again.
-            minimum = Minimum;
-            maximum = Maximum;
+            if (count > 0)
+            {
+                minimum = Minimum;
+                maximum = Maximum;
+            }
         }
 
         void ISorted<T>.Clear()
