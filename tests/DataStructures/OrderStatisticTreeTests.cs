@@ -120,6 +120,24 @@ namespace Tests.DataStructures
         }
 
         [Fact]
+        public void EmptyArraysBuildEmptyTrees()
+        {
+            var trees = new[]
+            {
+                new OrderStatisticTree<int>(new int[0], Comparers.INT_COMPARER),
+                new OrderStatisticTree<int>(new[] { 5 }, 1, 0, Comparers.INT_COMPARER),
+                new OrderStatisticTree<int>(new int[0], new int[0], Comparers.INT_COMPARER),
+            };
+            foreach (var tree in trees)
+            {
+                Assert.Equal(0, tree.OverallSize);
+                Assert.Empty(tree.All);
+                tree.Add(3, 2);
+                AssertSelects(tree, new List<int> { 3, 3 });
+            }
+        }
+
+        [Fact]
         public void SucceedingElementsWalkAsTheKernelsDo()
         {
             var tree = new OrderStatisticTree<int>(Comparers.INT_COMPARER);

@@ -174,6 +174,11 @@ namespace torneTec.BusNavigator.DataStructures.OrderStatisticTree
       int[] localCards, int startIndex, int endIndex, bool left, int depth, int minDepth)
     {
       int length = endIndex - startIndex + 1;
+      // An empty range builds nothing and leaves the tree empty.
+      if(length == 0)
+      {
+        return;
+      }
       // The upper middle is taken for even lengths. Example: indexes 0..3 give length 4 and middle
       // 2, so the left side holds 0..1 and the right side holds 3.
       int middle = length / 2 + startIndex;
@@ -342,6 +347,11 @@ namespace torneTec.BusNavigator.DataStructures.OrderStatisticTree
     public static void Resort<T>(this OrderStatisticTree<T> tree, IComparer<T> c, ISorter sorter)
     {
       int nodeCount = tree.Count;
+      // An empty tree has nothing to walk or rebuild.
+      if(nodeCount == 0)
+      {
+        return;
+      }
       T[] values = new T[nodeCount];
       int[] localCards = new int[nodeCount];
 
