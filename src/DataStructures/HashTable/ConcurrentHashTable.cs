@@ -57,7 +57,11 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
         {
             lock(writeLock)
             {
-                AddInternal(data.entries, data.internalCapacity, key, value);
+                // A key already present only gets the new value and is not counted again.
+                if (!AddInternal(data.entries, data.internalCapacity, key, value))
+                {
+                    return;
+                }
                 data.entryCount++;
                 if (data.entryCount > data.capacity)
                 {
@@ -83,7 +87,7 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
             }
         }
 
-        private static void AddInternal(Entry[] entries, int internalCapacity, K key, V value)
+        private static bool AddInternal(Entry[] entries, int internalCapacity, K key, V value)
         {
             int hash = key.GetHashCode();
             int index = hash % internalCapacity;
@@ -99,6 +103,12 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
 
             while (entry.occupied)
             {
+                if (hash == entry.hashCode && entry.key.Equals(key))
+                {
+                    entries[index].value = value;
+                    return false;
+                }
+
                 index -= indexer;
 
                 if (index < 0)
@@ -112,10 +122,11 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
                 entry = entries[index];
             }
             // Key, value and hash are written while the slot is still unoccupied, and it is
-            // flagged occupied only afterwards.
+            // flagged occupied only afterwards, with release order.
             Entry tempEntry = new Entry(key, value, hash, false);
             entries[index] = tempEntry;
-            entries[index].occupied = true;
+            System.Threading.Volatile.Write(ref entries[index].occupied, true);
+            return true;
         }
 
         public void Clear()

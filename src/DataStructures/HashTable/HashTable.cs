@@ -59,7 +59,7 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
         {
             set
             {
-                // Goes through Add, so setting an existing key keeps the old value.
+                // Goes through Add, which gives an existing key the new value.
                 Add(key, value);
             }
         }
@@ -114,7 +114,8 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
             {
                 if (entry.hashCode == hash && entry.key.Equals(key))
                 {
-                    // Duplicate key: nothing is written and Add does not count it.
+                    // Duplicate key: only the value is written and Add does not count it.
+                    entries[index].value = value;
                     return false;
                 }
 
