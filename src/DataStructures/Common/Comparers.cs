@@ -13,14 +13,14 @@ namespace torneTec.BusNavigator.DataStructures.Common
         }
 
         /// <summary>
-        /// Subtraction can overflow when x and y are far apart, e.g. int.MinValue against 1, and
-        /// then gives the wrong sign.
+        /// CompareTo and not x - y, which overflows for values far apart, e.g. int.MinValue
+        /// against 1, and then gives the wrong sign.
         /// </summary>
         public class IntComparer : IComparer<int>
         {
             public int Compare(int x, int y)
             {
-                return x - y;
+                return x.CompareTo(y);
             }
         }
     
@@ -34,13 +34,13 @@ namespace torneTec.BusNavigator.DataStructures.Common
         }
     
         /// <summary>
-        /// Reversed order; y - x can overflow in the same way as IntComparer.
+        /// Reversed order, by CompareTo for the same reason as IntComparer.
         /// </summary>
         public class InverseIntComparer : IComparer<int>
         {
             public int Compare(int x, int y)
             {
-                return y-x;
+                return y.CompareTo(x);
             }
         }
 
