@@ -92,9 +92,9 @@ namespace torneTec.BusNavigator.Logger
 
                 int errorCode = 0;
 
-                // Start is only allowed from CONFIGURED, so a running or never-configured logger
-                // reports an error instead.
-                if (_state != LoggerState.CONFIGURED)
+                // Start is only allowed from CONFIGURED, so a running, still starting or
+                // never-configured logger reports an error instead.
+                if (_state != LoggerState.CONFIGURED || (_loggerThread != null && _loggerThread.IsAlive))
                 {
                     errorCode = (int)MonitoringErrorMessageEnum.OperationFailedUnexpectedError;
                 }
