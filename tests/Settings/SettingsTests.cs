@@ -174,6 +174,17 @@ namespace Tests.Settings
             Assert.Empty(lin.ConfiguredColumns.Where(c => c.IsConfigured));
         }
 
+        /// <summary>A bus type without an image of its own gets a tab without one; the tabs after it keep theirs.</summary>
+        [Fact]
+        public void DefaultsDialogOpensForABusTypeWithoutAnImage()
+        {
+            using (var dialog = new DefaultConfigurationDialog(new[] { Tuple.Create(BusType.Analyzer, ViewSettings.FLXIntitialDefaultConfiguration.Clone()), Tuple.Create(BusType.CAN, defaults.DefaultSettings) }))
+            {
+                var tabs = ((TabControl)dialog.Controls.Find("tabControl1", true)[0]).TabPages.Cast<TabPage>();
+                Assert.Equal(new[] { -1, 0 }, tabs.Select(t => t.ImageIndex));
+            }
+        }
+
         private BusMonitoringControl Start(BusType bus, ViewSettings settings)
         {
             var session = new ControlSession(Configuration(bus, 1000), defaults, settings, form: new Form { Width = 900, Height = 500 });

@@ -23,14 +23,15 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal
         {
             InitializeComponent();
 
-            // Images are added only for CAN, LIN and FlexRay, while every bus type gets a tab; the
-            // image index below assumes one image per tab in the same order.
+            // Images are added only for CAN, LIN and FlexRay, while every bus type gets a tab; a
+            // tab of another bus type shows no image.
             ImageList tabImages = new ImageList();
             tabImages.TransparentColor = Color.White;
             Size largestContentSize = Size.Empty;
             int largestImageHeight = 0;
             foreach (var busType in busTypes)
             {
+                int imageCount = tabImages.Images.Count;
                 //Check image and text for the tabpage
                 if (busType.Item1 == BusType.CAN)
                     tabImages.Images.Add(Resources.canSymbol);
@@ -45,9 +46,8 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal
                 //Select tabpage
                 TabPage currentTabPage = tabControl1.TabPages[tabControl1.TabPages.Count - 1];
 
-                // Equals the index of the image just added, provided each earlier tab also added
-                // exactly one image.
-                int imageIndex = tabControl1.TabPages.Count - 1;
+                // The index of the image just added, or -1 (no image) if this bus type added none.
+                int imageIndex = tabImages.Images.Count > imageCount ? imageCount : -1;
                 currentTabPage.ImageIndex = imageIndex;
 
                 //Create the user control for each tabpage
@@ -65,16 +65,15 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal
                 Size contentSize = busConfigurator.ClientSize;
                 currentTabPage.Size = contentSize;
 
-                // Throws if this bus type added no image, because imageIndex is then past the end
-                // of the list.
-                largestImageHeight = Math.Max(largestImageHeight, tabImages.Images[imageIndex].Height);
+                if (imageIndex >= 0)
+                    largestImageHeight = Math.Max(largestImageHeight, tabImages.Images[imageIndex].Height);
                 largestContentSize = new Size(Math.Max(largestContentSize.Width, contentSize.Width), Math.Max(largestContentSize.Height, contentSize.Height));
             }
 
             tabControl1.ImageList = tabImages;
 
             //size adjusting
-            tabControl1.CreateGraphics();
+            tabControl1.CreateGraphics().Dispose();
             tabControl1.ItemSize = new Size(tabControl1.ItemSize.Width, tabControl1.ItemSize.Height);
 
             // Adds the tab header height and a 6-pixel margin; for example, a 500x250 page with
