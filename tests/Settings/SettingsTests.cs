@@ -185,6 +185,87 @@ namespace Tests.Settings
             }
         }
 
+        /// <summary>Space before any item has the keyboard focus selects nothing.</summary>
+        [Fact]
+        public void SpaceWithoutFocusSelectsNothing()
+        {
+            using (var dialog = ColumnDialog())
+            {
+                var box = Field<MyListBox>(dialog, "listBox2");
+                typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { new KeyEventArgs(Keys.Space) });
+                Assert.Empty(box.mySelectedIndices);
+            }
+        }
+
+        /// <summary>Items dropped above the selected item push its index down with it.</summary>
+        [Fact]
+        public void DropAboveTheSelectionKeepsTheSelectedItem()
+        {
+            using (var dialog = ColumnDialog())
+            {
+                dialog.Show();
+                var box = Field<MyListBox>(dialog, "listBox2");
+                var selected = box.Items[1];
+                box.mySelectedIndices.Add(1);
+                var data = new DataObject();
+                data.SetData(ConfigureColumnsDialog.Item.ItemFormat, new List<ConfigureColumnsDialog.Item> { new ConfigureColumnsDialog.Item(99, "a"), new ConfigureColumnsDialog.Item(98, "b") });
+                data.SetData(ConfigureColumnsDialog.Item.IDFormat, 0);
+                var at = box.PointToScreen(new System.Drawing.Point(5, box.GetItemRectangle(0).Top + 1));
+                typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box,
+                    new object[] { new DragEventArgs(data, 0, at.X, at.Y, DragDropEffects.Move, DragDropEffects.Move) });
+
+                Assert.Equal(5, box.Items.Count);
+                Assert.Same(selected, box.Items[box.mySelectedIndices.Single()]);
+            }
+        }
+
+        /// <summary>
+        /// A drag ended with Escape leaves no click pending: the release that a drag takes does not come
+        /// later from the next release on the pressed item. The press is marked as held in the
+        /// Windows Forms X11 driver, and Escape is posted for the drag loop to read.
+        /// </summary>
+        [Fact]
+        public void AnEndedDragLeavesNoPendingClick()
+        {
+            using (var dialog = ColumnDialog())
+            {
+                dialog.Show();
+                var box = Field<MyListBox>(dialog, "listBox2");
+                box.mySelectedIndices.Add(0);
+                box.mySelectedIndices.Add(1);
+                int y = box.GetItemRectangle(0).Top + 2;
+                var forms = typeof(Control).Assembly;
+                var mouseState = forms.GetType("System.Windows.Forms.XplatUIX11").GetField("MouseState", BindingFlags.NonPublic | BindingFlags.Static);
+                mouseState.SetValue(null, MouseButtons.Left);
+                try
+                {
+                    Raise(box, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 5, y, 0));
+                    var msg = forms.GetType("System.Windows.Forms.Msg");
+                    forms.GetType("System.Windows.Forms.XplatUI").GetMethod("PostMessage", BindingFlags.NonPublic | BindingFlags.Static, null, new[] { typeof(IntPtr), msg, typeof(IntPtr), typeof(IntPtr) }, null)
+                        .Invoke(null, new object[] { box.Handle, Enum.ToObject(msg, 0x100), (IntPtr)(int)Keys.Escape, IntPtr.Zero });
+                    Raise(box, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 5, y + 30, 0));
+                }
+                finally
+                {
+                    mouseState.SetValue(null, MouseButtons.None);
+                }
+                Raise(box, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 5, y, 0));
+
+                Assert.Equal(new[] { 0, 1 }, box.mySelectedIndices);
+            }
+        }
+
+        private static void Raise(Control control, string method, EventArgs e)
+        {
+            typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(control, new object[] { e });
+        }
+
+        private static ConfigureColumnsDialog ColumnDialog()
+        {
+            var items = Enumerable.Range(0, 3).Select(i => new ConfigureColumnsDialog.Item(i, "Column " + i)).ToList();
+            return new ConfigureColumnsDialog(items.Take(0), items, items.Take(0), items);
+        }
+
         private BusMonitoringControl Start(BusType bus, ViewSettings settings)
         {
             var session = new ControlSession(Configuration(bus, 1000), defaults, settings, form: new Form { Width = 900, Height = 500 });

@@ -165,7 +165,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal
             if (!this.lastIndicatorRecr.IsEmpty)
             {
                 this.Invalidate(this.lastIndicatorRecr);
-
+                this.lastIndicatorRecr = Rectangle.Empty;
             }
         }
 
@@ -222,7 +222,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal
                     }
                 }
             }
-            else if (e.KeyCode == Keys.Space)
+            else if (e.KeyCode == Keys.Space && this.currentIndex >= 0)
             {
                 if (e.Shift)
                 {
@@ -254,10 +254,8 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal
                     this.ReDraw();
                 }
             }
-            else if (e.KeyCode == Keys.Home)
+            else if (e.KeyCode == Keys.Home && this.Items.Count > 0)
             {
-                // With an empty list Home still sets currentIndex to 0 and the plain branch
-                // selects index 0, which has no item.
                 this.currentIndex = 0;
 
                 if (e.Shift)
@@ -278,10 +276,8 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal
 		    this.ReDraw();
                 }
             }
-            else if (e.KeyCode == Keys.End)
+            else if (e.KeyCode == Keys.End && this.Items.Count > 0)
             {
-                // With an empty list this gives -1, and the plain branch then adds -1 to the
-                // selection.
                 this.currentIndex = this.Items.Count - 1;
 
                 if (e.Shift)
@@ -347,9 +343,8 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal
                     {
                         this.mouseUpEventHandler = (s, a) =>
                             {
-                                // Uses the press coordinates captured in e, not the release
-                                // position, so i always equals index.
-                                var i = this.IndexFromPoint(new Point(e.X, e.Y));
+                                // The click applies only if the release is on the pressed item.
+                                var i = this.IndexFromPoint(new Point(a.X, a.Y));
                                 if (index == i)
                                 {
                                     if ((modifier & Keys.Control) == Keys.Control)
@@ -464,6 +459,9 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal
                         }
                         this.ClearSelection();
                     }
+                    // The drag took the button release, so no click and no further drag are pending.
+                    this.dragStartPosition = null;
+                    this.mouseUpEventHandler = null;
                 }
             }
         }
@@ -578,6 +576,8 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal
 
         private void ListBoxDD_DragDrop(object sender, DragEventArgs e)
         {
+            // A drop raises no DragLeave, so the indicator is forgotten here for the next drag.
+            this.lastIndicatorRecr = Rectangle.Empty;
             if (e.Data.GetDataPresent(this.format) && this.allowDrop)
             {
                 if (this.IsSelfDrop(e.Data) ? this.allowSelfDrop : true)
@@ -605,6 +605,14 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal
                                 // instances by reference after DoDragDrop returns.
                                 this.Items.Insert(dropIndex, new ConfigureColumnsDialog.Item(data[i]));
                             }
+                            // Selection, focus and anchor below the drop point move down with their items.
+                            for (int i = 0; i < this.mySelectedIndices.Count; ++i)
+                                if (this.mySelectedIndices[i] >= dropIndex)
+                                    this.mySelectedIndices[i] += data.Count;
+                            if (this.currentIndex >= dropIndex)
+                                this.currentIndex += data.Count;
+                            if (this.lastIndex >= dropIndex)
+                                this.lastIndex += data.Count;
                         }
                     }
                     else
