@@ -128,6 +128,28 @@ namespace Tests.View
             Assert.Equal(Tuple.Create(expectedStart, Math.Min(149, expectedStart + page)), Tuple.Create(LastRequest.Item1, LastRequest.Item2));
         }
 
+        /// <summary>Columns removed or cleared while one is hovered: the mouse then leaving the header goes through.</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AHoveredColumnCanBeRemoved(bool clear)
+        {
+            Initialize(model);
+            Raise("OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 3 * 80 + 40, 5, 0));
+            if (clear)
+                view.ColumnModel.Clear();
+            else
+                view.ColumnModel.Remove(view.ColumnModel[3]);
+
+            Raise("OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 20, 200, 0));
+            Raise("OnMouseLeave", EventArgs.Empty);
+        }
+
+        void Raise(string method, EventArgs e)
+        {
+            typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(view, new object[] { e });
+        }
+
         [Fact]
         public void AShortListIsAskedForWhole()
         {

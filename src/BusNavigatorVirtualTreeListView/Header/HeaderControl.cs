@@ -236,7 +236,8 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
 
 			// A graphics object from the host is used only to measure the renderer's preferred
 			// height.
-			return new Size(width, this.HeaderRenderer.GetPreferedHeight(new GraphicsWrapper(host.CreateGraphics())));
+			using(var g = host.CreateGraphics())
+				return new Size(width, this.HeaderRenderer.GetPreferedHeight(new GraphicsWrapper(g)));
 		}
 
 		/// <summary>
@@ -250,6 +251,8 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
 			if(idx >= 0) 
 			{
 				columns.RemoveAt(idx);
+				// The hot index may now be past the end or name another column.
+				hotColumm = -1;
 				return true;
 			}
 
@@ -262,6 +265,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
 		public void Clear()
 		{
 			columns.Clear();
+			hotColumm = -1;
 			this.host.Invalidate(this);
 		}
 
@@ -553,6 +557,8 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
 			dragStart = Point.Empty;
 			dragging = false;
 			draggedColumn = -1;
+			if(dragImage != null)
+				dragImage.Dispose();
 			dragImage = null;
 		}
 
@@ -626,7 +632,9 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
 
             if (!dragImageRect.IsEmpty)
             {
-                this.host.Invalidate(this, dragImageRect);
+                Rectangle rect = dragImageRect;
+                rect.Offset(-this.horizontalOffset, 0);
+                this.host.Invalidate(this, rect);
             }
         }
 
@@ -668,6 +676,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
 				ia.SetColorMatrix(cm);
 				
 				e.Graphics.DrawImage(dragImage, dragImageRect, GraphicsUnit.Pixel, ia);
+				ia.Dispose();
 
 				using(var b = new SolidBrush(Color.DeepSkyBlue))
 				{
