@@ -282,6 +282,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView
 
                 if (!ReferenceEquals(columnSource, source))
                 {
+                    columnSource = source;
                     ((DefaultColumnModel)columnModel).ColumnSource = source;
                 }
             }
@@ -551,11 +552,11 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView
                 case Keys.None:
                     // goto next item
                     core.FocusedIndex += 1;
-                    // Scrolls only when the focused row has left the visible page, and never past
-                    // the last full page.
+                    // Scrolls only when the focused row has left the visible page, so that it is the
+                    // page's last row, and never past the last full page.
                     if (core.FocusedIndex < verticalScroll.Value || core.FocusedIndex >= verticalScroll.Value + verticalScroll.LargeChange)
                     {
-                        ScrollToValue(Math.Min(VerticalScrollMaximum, core.FocusedIndex));
+                        ScrollToValue(Math.Min(VerticalScrollMaximum, Math.Max(0, core.FocusedIndex - verticalScroll.LargeChange + 1)));
                     }
                     break;
                 case Keys.Shift:
@@ -917,7 +918,8 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView
             {
                 // unfortunately Blocking.
                 Monitor.Enter(tableModel.SyncRoot, ref gotLock);
-                lastCount = tableModel.Count;
+                // lastCount stays the count the bars were built for, so the next refresh still
+                // rebuilds them for rows added since.
                 core.UpdateDisplayData(VerticalOffset, tableModel);
             }
             finally
@@ -985,12 +987,13 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView
 
 
         /// <summary>
-        /// The scaled height is always replaced by requestedHeight before the base class scales the
-        /// bounds.
+        /// A requested height, once one is set (-1 means none), replaces the height before the base
+        /// class scales the bounds.
         /// </summary>
         protected override Rectangle GetScaledBounds(Rectangle bounds, SizeF factor, BoundsSpecified specified)
         {
-            bounds.Height = requestedHeight;
+            if (requestedHeight >= 0)
+                bounds.Height = requestedHeight;
             return base.GetScaledBounds(bounds, factor, specified);
         }
 

@@ -150,6 +150,29 @@ namespace Tests.View
             typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(view, new object[] { e });
         }
 
+        /// <summary>Rows added, then a scroll before the next refresh: that refresh still sizes the bar for them.</summary>
+        [Fact]
+        public void RowsAddedBeforeAScrollAreReachable()
+        {
+            view.ScrollModeFlag = VirtualTreeListView.ScrollMode.Head;
+            Initialize(model);
+            model.Rows = 150;
+            VerticalBar.Value = 5;
+            view.ExternalRefresh();
+
+            Assert.Equal(150, view.VerticalScrollMaximum + VerticalBar.LargeChange);
+        }
+
+        /// <summary>Scaling for another font or DPI scales the height as it does the width (less the border).</summary>
+        [Fact]
+        public void ScalingScalesTheHeight()
+        {
+            Initialize(model);
+            view.Scale(new SizeF(2f, 2f));
+
+            Assert.Equal(new Size(798, 598), view.Size);
+        }
+
         [Fact]
         public void AShortListIsAskedForWhole()
         {
