@@ -63,6 +63,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal
             {
               // First choice is 25 pixels below the pointer.
               Rectangle tipBounds = new Rectangle(new Point(toolTipPosition.X, toolTipPosition.Y + 25), MeasureSize(sender, text, new GraphicsWrapper(gr)));
+              gr.Dispose();
 
               //check the tooltip is visible
               Rectangle cr = parent.GetClientRectangle();
@@ -211,14 +212,14 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal
 
         public void DeActivate()
         {
-          // Position is reset only if a tip was placed, so a later move to the same point still
+          // Position is reset, with a tip placed or not, so a later move to the same point still
           // restarts the timer.
           if (!lastToolTipBounds.IsEmpty)
           {
             host.Invalidate(parent, lastToolTipBounds);
             lastToolTipBounds = Rectangle.Empty;
-            toolTipPosition = Point.Empty;
           }
+          toolTipPosition = Point.Empty;
 
           toolTipTimer.Stop();
           timerRunning = false;

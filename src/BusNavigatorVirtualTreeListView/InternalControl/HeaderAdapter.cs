@@ -192,6 +192,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.InternalControl
                 }
                 columnModel.ResumeEvents();
             }
+            dialog.Dispose();
         }
         #endregion
 

@@ -285,6 +285,11 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.TableModel
                 ColumnsChanged(this, e);
         }
 
+        /// <summary>
+        /// to is an insertion slot (0 to Count), as a header drop gives it: a goes before the column
+        /// now at to, so a move to the right ends at to - 1, as HeaderControl.OnColumnDropped also
+        /// places it when the ColumnMoved event reaches the header.
+        /// </summary>
         public void Move(IColumn a, int to)
         {
             // With no columns there is nothing to move.
