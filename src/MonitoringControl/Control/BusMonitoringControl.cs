@@ -297,9 +297,9 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
 
       // A MonitoringStart of DateTime.MaxValue means capture has not started yet, so the label
       // keeps its old text.
-      if (monitorController.MonitorState != MonitorState.Stopped && ((ITimeInfo)monitorController.DataProcessor).MonitoringStart != DateTime.MaxValue)
+      if (monitorController.MonitorState != MonitorState.Stopped && monitorController.DataProcessor.MonitoringStart != DateTime.MaxValue)
       {
-        var ellapsedTime = DateTime.Now - ((ITimeInfo)monitorController.DataProcessor).MonitoringStart;
+        var ellapsedTime = DateTime.Now - monitorController.DataProcessor.MonitoringStart;
         // Hours come from TotalHours, so runs longer than a day keep counting, e.g. 25:03:07,
         // instead of wrapping to 01:03:07.
         monitoringTimeLabel.Text = string.Format("{0:00}:{1:00}:{2:00}",
@@ -307,9 +307,9 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
                                                  ellapsedTime.Minutes,
                                                  ellapsedTime.Seconds);
       }
-      else if (monitorController.MonitorState == MonitorState.Stopped && ((ITimeInfo)monitorController.DataProcessor).MonitoringStop != DateTime.MinValue)
+      else if (monitorController.MonitorState == MonitorState.Stopped && monitorController.DataProcessor.MonitoringStop != DateTime.MinValue)
       {
-        var elapsedTime = ((ITimeInfo)monitorController.DataProcessor).MonitoringStop - ((ITimeInfo)monitorController.DataProcessor).MonitoringStart;
+        var elapsedTime = monitorController.DataProcessor.MonitoringStop - monitorController.DataProcessor.MonitoringStart;
         monitoringTimeLabel.Text = string.Format("{0:00}:{1:00}:{2:00}",
                                                  (int)elapsedTime.TotalHours,
                                                  elapsedTime.Minutes,

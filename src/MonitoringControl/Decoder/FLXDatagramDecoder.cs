@@ -104,11 +104,11 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
             // Not cached: the icon also depends on per-frame bits and direction, which are not
             // part of the cache key.
             ResourceService.MessageType messageType = internalDecoder.IsDynamic(ref id) ? ResourceService.MessageType.flxmtDynamic : ResourceService.MessageType.flxmtStatic;
-            ResourceService.FLXMessageIconFlags iconFlags = (ResourceService.FLXMessageIconFlags)0;
+            ResourceService.FLXMessageIconFlags iconFlags = 0;
             // IsMonitored always returns false in this decoder, so this flag is never set.
-            iconFlags |= (internalDecoder.IsMonitored(ref id) ? ResourceService.FLXMessageIconFlags.flxEventTriggered : (ResourceService.FLXMessageIconFlags)0);
-            iconFlags |= (datagram.startUpBit ? ResourceService.FLXMessageIconFlags.flxStartupFrame : (ResourceService.FLXMessageIconFlags)0);
-            iconFlags |= (datagram.syncBit ? ResourceService.FLXMessageIconFlags.flxSyncFrame : (ResourceService.FLXMessageIconFlags)0);
+            iconFlags |= (internalDecoder.IsMonitored(ref id) ? ResourceService.FLXMessageIconFlags.flxEventTriggered : 0);
+            iconFlags |= (datagram.startUpBit ? ResourceService.FLXMessageIconFlags.flxStartupFrame : 0);
+            iconFlags |= (datagram.syncBit ? ResourceService.FLXMessageIconFlags.flxSyncFrame : 0);
             ResourceService.MessageIconParams iconParams = new ResourceService.MessageIconParams(new ResourceService.FLXMessageIconParams(messageType, datagram.direction, iconFlags));
             return BusNavigatorServiceProvider.GetService<ResourceService.IResourceService>().GetMessageIconName(iconParams);
         }

@@ -117,7 +117,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
             var lid = new LIN_Identifier (datagram.direction, datagram.id, datagram.controllerID);
             // The message is looked up each time and not cached. A null message yields an empty
             // signal array.
-            var msg = (IBnMessage) this.internalDecoder.GetMessage (ref lid);
+            var msg = this.internalDecoder.GetMessage (ref lid);
 
             if (msg != null)
             {

@@ -52,7 +52,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Loader
             {
                 if (!gcontainer.ContainsEventData)
                 {
-                    yield return (T) (Object) gcontainer.AsDatagram();
+                    yield return (T) gcontainer.AsDatagram();
                     continue;
                 }
                 eventContainer.Add(gcontainer.EventContainer);
