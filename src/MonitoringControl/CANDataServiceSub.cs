@@ -35,8 +35,7 @@ namespace torneTec.BusNavigator.MonitoringControl
             CANDatagramDecoder d = this.Decoder;
             // The decoder is copied to a local so the lambdas keep the decoder current at this
             // call.
-            SignalsValueSupport s = new SignalsValueSupport(() => d.GetSignals(ref rawBuffer[index]), () => d.GetSignalCount(ref rawBuffer[index]));
-            return s;
+            return new SignalsValueSupport(() => d.GetSignals(ref rawBuffer[index]), () => d.GetSignalCount(ref rawBuffer[index]));
         }
 
         public override IHorizontalPropertyGetter GetValueInformation(int index)

@@ -34,8 +34,6 @@ namespace torneTec.BusNavigator.MonitoringControl
         {
             this.frameBuffer = frameBuffer;
             this.decoder = decoder;
-            // Self-assignment; pduBuffer stays null.
-            pduBuffer = pduBuffer;
             // The service is built over the frame buffer's backing array and gets the buffer
             // itself as its event source, with dynamic events on.
             this.service = new FLXDataServiceSub(this.frameBuffer.Items, this.frameBuffer, true, this.decoder, p);

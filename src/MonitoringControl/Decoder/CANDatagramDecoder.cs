@@ -129,7 +129,6 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
         public Signal[] GetSignals(ref CANDatagram datagram)
         {
             var identifier = new CAN_Identifier(ref datagram);
-            var internalDecoder = this.internalDecoder;
             var message = internalDecoder.GetMessage(ref identifier);
 
             if (message != null)
@@ -150,8 +149,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
 
                     // The message type and colour are the same for every signal of the datagram,
                     // yet they are resolved inside the loop each time.
-                    var internalDecoder2 = this.internalDecoder;
-                    var type = AlienHelper.Convert<torneTec.BusNavigator.Automation.MessageType, MessageType>(internalDecoder2.GetEnumMessageType(ref identifier));
+                    var type = AlienHelper.Convert<torneTec.BusNavigator.Automation.MessageType, MessageType>(this.internalDecoder.GetEnumMessageType(ref identifier));
                     result[i] = SignalDecoder.Decode(
                         signal,
                         BusType.CAN,
@@ -362,7 +360,6 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
         public string GetIconName(ref CANDatagram datagram)
         {
             var identifier = new CAN_Identifier(ref datagram);
-            var internalDecoder = this.internalDecoder;
 
             var type = AlienHelper.Convert<torneTec.BusNavigator.Automation.MessageType, MessageType>(internalDecoder.GetEnumMessageType(ref identifier));
 
@@ -394,7 +391,6 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
         public int GetSignalCount(ref CANDatagram datagram)
         {
             var identifier = new CAN_Identifier(ref datagram);
-            var internalDecoder = this.internalDecoder;
             var message = internalDecoder.GetMessage(ref identifier);
 
             if (message != null)

@@ -180,8 +180,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
         public FLX_PDU_InternalIdentifier GetInternalIdentifier(ref FLX_PDUDatagram datagram)
         {
             var frameIdentifier = flexrayDecoder.GetInternalIdentifier(ref datagram.source.value);
-            var pduIdentifier = new FLX_PDU_InternalIdentifier(frameIdentifier, datagram);
-            return pduIdentifier;
+            return new FLX_PDU_InternalIdentifier(frameIdentifier, datagram);
         }
 
         /// <summary>

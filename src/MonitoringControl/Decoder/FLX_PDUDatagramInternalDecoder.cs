@@ -56,9 +56,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
         /// A workaround is to call GetPDU and to lock the dictionary with the return value.</returns>
         public IBusLPDU GetPDU(ref FLX_PDU_InternalIdentifier idtf)
         {
-            FLXDatagramInternalDecoder decodedFrame = this.internalDecoder;
-
-            string frameKey = decodedFrame.GetKey(ref idtf.frameIdentifier);
+            string frameKey = this.internalDecoder.GetKey(ref idtf.frameIdentifier);
 
             IBusLPDU pdu;
 

@@ -188,7 +188,6 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
                             var sigBase = (IBnPhysicalSignal) item;
 
                             var sigDer = (IBnLINPhysicalSignal) item;
-                            var compu = (IBnLINPhysicalSignal) item;
 
                             // Signals are laid out with Intel bit counting, taking the start bit
                             // and length from the configuration. The length is cast to byte.
@@ -222,7 +221,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
 							// Belongs to deprecated features
 							else
 							{						
-								c.AddFactorOffset (compu.Factor,
+								c.AddFactorOffset (sigDer.Factor,
 									sigBase.Offset, sigBase.Unit);
 							}
 
