@@ -195,7 +195,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
         /// </summary>
         private static bool isModeDependent(int rtiSignalType)
         {
-            return 2 == rtiSignalType;
+            return CANMMConstants.ModeDependentSignal == rtiSignalType;
         }
 
         /// <summary>
