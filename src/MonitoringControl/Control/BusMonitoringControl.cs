@@ -713,12 +713,12 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
 
     private void loadFromFileButton_Click(object sender, EventArgs e)
     {
-      FileDialog saveFileDialog = new OpenFileDialog();
-      saveFileDialog.Filter = "Logfiles (*.csv; *.asc)|*.csv; *.asc";
-      DialogResult res = saveFileDialog.ShowDialog(this);
+      FileDialog openFileDialog = new OpenFileDialog();
+      openFileDialog.Filter = "Logfiles (*.csv; *.asc)|*.csv; *.asc";
+      DialogResult res = openFileDialog.ShowDialog(this);
       if (res == DialogResult.OK)
       {
-        string fileName = saveFileDialog.FileName;
+        string fileName = openFileDialog.FileName;
         Cursor.Current = Cursors.WaitCursor;
         // A section index of -1 is passed when loading from the dialog. A result greater than zero
         // is an error code handed to the error message service.

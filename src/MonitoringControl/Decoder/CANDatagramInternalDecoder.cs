@@ -129,10 +129,10 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
         /// <returns>the cluster id</returns>
         public int GetClusterID(ref CAN_Identifier idtf)
         {
-            string busOff;
+            string clusterName;
             // The out name is ignored. As in GetMessage, a value of zero or less means no active
             // comm matrix.
-            return ConfigurationHelper.GetActiveCommMatrixId((uint)idtf.controllerID, parent, MyBusType, out busOff);
+            return ConfigurationHelper.GetActiveCommMatrixId((uint)idtf.controllerID, parent, MyBusType, out clusterName);
         }
 
         /// <summary>
@@ -142,8 +142,8 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
         /// <returns>the cluster name</returns>
         public string GetClusterName(ref CAN_Identifier idtf)
         {
-            string busOff;
-            return ConfigurationHelper.GetActiveCommMatrixName((uint)idtf.controllerID, parent, MyBusType, out busOff);
+            string clusterName;
+            return ConfigurationHelper.GetActiveCommMatrixName((uint)idtf.controllerID, parent, MyBusType, out clusterName);
         }
 
         /// <summary>

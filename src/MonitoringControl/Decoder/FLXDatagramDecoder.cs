@@ -219,14 +219,14 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
 
         public bool GetMessageName(ref FLX_InternalIdentifier idtf, out string name)
         {
-            var keys = GetKey(ref idtf);
+            var key = GetKey(ref idtf);
             // An empty or null key means the frame is unknown to the description.
-            if (String.IsNullOrEmpty(keys))
+            if (String.IsNullOrEmpty(key))
             {
                 name = "---";
                 return false;
             }
-            name = decoder.GetFrameShortName(keys);
+            name = decoder.GetFrameShortName(key);
             return true;
         }
 
