@@ -529,12 +529,12 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
     public void Configure(ViewConfiguration c, INotifyPropertyValueChanged<bool> monitoringEnabled, IDefaultSettings defaultSettings, ViewSettings settings = null)
     {
       this.defaultSettings = defaultSettings;
-      ViewSettings settings1 = (settings != null) ? settings : defaultSettings.DefaultSettings;
-      KernelViewMode viewMode = settings1.ViewMode;
+      ViewSettings effectiveSettings = (settings != null) ? settings : defaultSettings.DefaultSettings;
+      KernelViewMode viewMode = effectiveSettings.ViewMode;
       serviceProvider.Clear();
-      // This is a deferred query over settings1. It is evaluated when KernelSwitched runs, not at
-      // this point.
-      visibleColumnsToConfigure = settings1.ConfiguredColumns.Where(a => a.IsConfigured && (ColumnSettings)a != null).Select(a => (ColumnSettings)a);
+      // This is a deferred query over effectiveSettings. It is evaluated when KernelSwitched runs,
+      // not at this point.
+      visibleColumnsToConfigure = effectiveSettings.ConfiguredColumns.Where(a => a.IsConfigured && (ColumnSettings)a != null).Select(a => (ColumnSettings)a);
       // A controller of an earlier Configure no longer calls back into this control.
       if (monitorController != null)
         DeInitializeController();
@@ -565,15 +565,15 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
       this.monitoringEnabled = monitoringEnabled;
       this.monitoringEnabled.PropertyValueChanged += monitoringEnabled_PropertyValueChanged;
 
-      invisibleColumnsToConfigure = settings1.ConfiguredColumns.Where(a => a.IsConfigured == false).Select(a => new Tuple<int, int>(((ColumnSettings)a).ID, a.Width));
-      treeView.ScrollModeFlag = settings1.ScrollMode;
-      InitScrollMode(settings1.ScrollMode);
+      invisibleColumnsToConfigure = effectiveSettings.ConfiguredColumns.Where(a => a.IsConfigured == false).Select(a => new Tuple<int, int>(((ColumnSettings)a).ID, a.Width));
+      treeView.ScrollModeFlag = effectiveSettings.ScrollMode;
+      InitScrollMode(effectiveSettings.ScrollMode);
       if (c.BusType == BusType.FlexRay)
       {
-        InitSubViewModeButton(settings1.SubViewMode.HasValue ? settings1.SubViewMode.Value : KernelSubViewMode.FrameSignals);
+        InitSubViewModeButton(effectiveSettings.SubViewMode.HasValue ? effectiveSettings.SubViewMode.Value : KernelSubViewMode.FrameSignals);
         // A missing sub view mode falls back to FrameSignals, the same as the button text set in
         // the constructor.
-        monitorController.SwitchKernelInternal(viewMode, settings1.SubViewMode.HasValue ? settings1.SubViewMode.Value : KernelSubViewMode.FrameSignals);
+        monitorController.SwitchKernelInternal(viewMode, effectiveSettings.SubViewMode.HasValue ? effectiveSettings.SubViewMode.Value : KernelSubViewMode.FrameSignals);
       }
       else
       {
