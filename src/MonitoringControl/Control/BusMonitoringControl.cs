@@ -108,7 +108,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
     private int timerInterval = 200;
     private MonitorState lastState = MonitorState.Stopped;
 
-    private void dataManager_StateChanged(object sender, EventArgs e)
+    private void monitorController_StateChanged(object sender, EventArgs e)
     {
       var monitorState = monitorController.MonitorState;
       // Play and Pause also depend on the external monitoring-enabled flag. Stop, Load and Save do
@@ -156,7 +156,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
       get { return monitoringEnabled != null ? monitoringEnabled.Value : false; }
     }
 
-    private void dataManager_KernelSwitched(object sender, EventArgs e)
+    private void monitorController_KernelSwitched(object sender, EventArgs e)
     {
       KernelSwitched();
     }
@@ -582,7 +582,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
       
       // Syncs the buttons and state label with the new controller, since no StateChanged event has
       // fired yet.
-      dataManager_StateChanged(this, EventArgs.Empty);
+      monitorController_StateChanged(this, EventArgs.Empty);
       
       // Configure can be called more than once. The timer is started only the first time.
       if(!refreshTimer.Enabled)
@@ -593,8 +593,8 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
     {
       monitorController = new MonitorController(SubSystemBuilderFactoryMethod.CreateSubSystemBuilder(c.BusType, c.BufferSize, serviceProvider, c.ParentNode, c.J1939Decoding), c.IsCyclic, serviceProvider, sortingProperty, descending, defaultS);
       monitorController.InternalStateChanged += monitorController_InternalStateChanged;
-      monitorController.KernelSwitched += dataManager_KernelSwitched;
-      monitorController.StateChanged += dataManager_StateChanged;
+      monitorController.KernelSwitched += monitorController_KernelSwitched;
+      monitorController.StateChanged += monitorController_StateChanged;
       
       monitorController.DataProcessor.NewMessages += DataProcessor_NewMessages;
     }
@@ -635,8 +635,8 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
     /// </summary>
     private void DeInitializeController()
     {
-      monitorController.KernelSwitched -= dataManager_KernelSwitched;
-      monitorController.StateChanged -= dataManager_StateChanged;
+      monitorController.KernelSwitched -= monitorController_KernelSwitched;
+      monitorController.StateChanged -= monitorController_StateChanged;
       monitorController.InternalStateChanged -= monitorController_InternalStateChanged;
       monitorController.Dispose();
     }
@@ -664,7 +664,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
 
     private void monitoringEnabled_PropertyValueChanged(object sender, PropertyValueChangedEventArgs<bool> e)
     {
-      dataManager_StateChanged(this, EventArgs.Empty);
+      monitorController_StateChanged(this, EventArgs.Empty);
     }
 
     /// <summary>
@@ -759,8 +759,8 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
     {
       if (monitorController != null)
       {
-        monitorController.KernelSwitched -= dataManager_KernelSwitched;
-        monitorController.StateChanged -= dataManager_StateChanged;
+        monitorController.KernelSwitched -= monitorController_KernelSwitched;
+        monitorController.StateChanged -= monitorController_StateChanged;
         monitorController.InternalStateChanged -= monitorController_InternalStateChanged;
         monitorController.Dispose();
         monitorController = null;
