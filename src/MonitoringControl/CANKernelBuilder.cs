@@ -24,7 +24,7 @@ namespace torneTec.BusNavigator.MonitoringControl
     class CANKernelBuilder : IKernelBuilder
     {
         private CANDatagramDecoder decoder;
-        private StaticBuffer<CANDatagram> dataBufferIndexedValue;
+        private StaticBuffer<CANDatagram> frameBuffer;
         private CANDataServiceSub service;
 
         internal CANDatagramDecoder Decoder
@@ -36,18 +36,18 @@ namespace torneTec.BusNavigator.MonitoringControl
         }
 
         internal CANKernelBuilder (
-            StaticBuffer<CANDatagram> dataBufferIndexedValue,
+            StaticBuffer<CANDatagram> frameBuffer,
             IServiceProvider provider, object parentNode, bool j1939Decoding,
             ITimeInfo timeInfo)
         {
             // j1939Decoding is fixed when the builder is made; a change needs a new builder,
             // because the decoder is never replaced.
             decoder = new CANDatagramDecoder (parentNode, j1939Decoding, timeInfo);
-            this.dataBufferIndexedValue = dataBufferIndexedValue;
+            this.frameBuffer = frameBuffer;
 
             // The service starts with no index property; SetInitialIndex sets it afterwards.
             service = new CANDataServiceSub (
-                this.dataBufferIndexedValue.Items, this.dataBufferIndexedValue,
+                this.frameBuffer.Items, this.frameBuffer,
                 true, this.decoder, provider)
             {
                 Indexee = null
@@ -155,11 +155,11 @@ namespace torneTec.BusNavigator.MonitoringControl
         /// </summary>
         public void SwitchBuffer (IBuffer buffer)
         {
-            this.dataBufferIndexedValue = (StaticBuffer<CANDatagram>)buffer;
+            this.frameBuffer = (StaticBuffer<CANDatagram>)buffer;
 
             this.service.SwitchBuffer (
-                this.dataBufferIndexedValue.Items, this.dataBufferIndexedValue,
-                this.dataBufferIndexedValue.Count);
+                this.frameBuffer.Items, this.frameBuffer,
+                this.frameBuffer.Count);
         }
 
         /// <summary>
@@ -167,11 +167,11 @@ namespace torneTec.BusNavigator.MonitoringControl
         /// </summary>
         public void SwapBuffer (IBuffer buffer)
         {
-            this.dataBufferIndexedValue = (StaticBuffer<CANDatagram>)buffer;
+            this.frameBuffer = (StaticBuffer<CANDatagram>)buffer;
 
             this.service.SwitchBuffer (
-                this.dataBufferIndexedValue.Items,
-                this.dataBufferIndexedValue);
+                this.frameBuffer.Items,
+                this.frameBuffer);
         }
 
         /// <summary>

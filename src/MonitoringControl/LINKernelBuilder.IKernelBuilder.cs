@@ -20,15 +20,15 @@ namespace torneTec.BusNavigator.MonitoringControl
 	internal partial class LINKernelBuilder : IKernelBuilder
 	{
         private readonly LINDatagramDecoder decoder;
-        private StaticBuffer<LINDatagram> dataBufferIndexedValue;
+        private StaticBuffer<LINDatagram> frameBuffer;
         private readonly LINDataServiceSub service;
 
-        internal LINKernelBuilder(StaticBuffer<LINDatagram> dataBufferIndexedValue, IServiceProvider provider, object parentNode, ITimeInfo info)
+        internal LINKernelBuilder(StaticBuffer<LINDatagram> frameBuffer, IServiceProvider provider, object parentNode, ITimeInfo info)
 	    {
 	        this.decoder = new LINDatagramDecoder(parentNode, info);
-            this.dataBufferIndexedValue = dataBufferIndexedValue;
+            this.frameBuffer = frameBuffer;
             // Indexee null starts with no sort column.
-            this.service = new LINDataServiceSub(this.dataBufferIndexedValue.Items, this.dataBufferIndexedValue, true, decoder, provider) { Indexee = null };
+            this.service = new LINDataServiceSub(this.frameBuffer.Items, this.frameBuffer, true, decoder, provider) { Indexee = null };
 	    }
 
         #region IKernelBuilder Members
@@ -65,8 +65,8 @@ namespace torneTec.BusNavigator.MonitoringControl
         {
             // The cast throws InvalidCastException unless the buffer is a
             // StaticBuffer<LINDatagram>.
-            this.dataBufferIndexedValue = (StaticBuffer<LINDatagram>)buffer;
-            this.service.SwitchBuffer(this.dataBufferIndexedValue.Items, this.dataBufferIndexedValue, this.dataBufferIndexedValue.Count);
+            this.frameBuffer = (StaticBuffer<LINDatagram>)buffer;
+            this.service.SwitchBuffer(this.frameBuffer.Items, this.frameBuffer, this.frameBuffer.Count);
         }
 
         /// <summary>
@@ -74,8 +74,8 @@ namespace torneTec.BusNavigator.MonitoringControl
         /// </summary>
         public void SwapBuffer(IBuffer buffer)
         {
-            this.dataBufferIndexedValue = (StaticBuffer<LINDatagram>)buffer;
-            this.service.SwitchBuffer(this.dataBufferIndexedValue.Items, this.dataBufferIndexedValue);
+            this.frameBuffer = (StaticBuffer<LINDatagram>)buffer;
+            this.service.SwitchBuffer(this.frameBuffer.Items, this.frameBuffer);
         }
 
         public void Clear()
