@@ -35,24 +35,24 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
 
             // Position of the current multiplexed unit, counted from 0; being a byte, it wraps
             // after 255 units.
-            byte zeroIndex = 0;
+            byte muxPDUIndex = 0;
             foreach (var muxpdu in bridge.GetMuxPDUs(framecopy))
             {
                 list.Add(muxpdu);
 
-                if (bridge.HasStaticPDUForMuxPDU(ref d, zeroIndex))
-                    list.Add(bridge.GetStaticPDUForMuxPDU(framecopy, zeroIndex));
+                if (bridge.HasStaticPDUForMuxPDU(ref d, muxPDUIndex))
+                    list.Add(bridge.GetStaticPDUForMuxPDU(framecopy, muxPDUIndex));
 
-                if (bridge.GetDynamicPDUCountForMuxPDU(ref d, zeroIndex) > 0)
+                if (bridge.GetDynamicPDUCountForMuxPDU(ref d, muxPDUIndex) > 0)
                 {
-                    var ind = bridge.GetDynamicPDUIndexFromFrame(ref d, zeroIndex);
+                    var ind = bridge.GetDynamicPDUIndexFromFrame(ref d, muxPDUIndex);
                     // A negative index means no dynamic unit is selected in this frame, so none is
                     // added even though the count is above zero.
                     if (ind >= 0)
-                        list.Add(bridge.GetDynamicPDUForMuxPDU(framecopy, zeroIndex, (byte)ind));
+                        list.Add(bridge.GetDynamicPDUForMuxPDU(framecopy, muxPDUIndex, (byte)ind));
                 }
 
-                zeroIndex++;
+                muxPDUIndex++;
             }
 
             return list;
