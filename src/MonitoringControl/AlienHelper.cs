@@ -3,7 +3,7 @@ using torneTec.BusNavigator.BusNavigatorCommonTypes.Services.ResourceService;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
 using System;
 using FLXDatagram = torneTec.BusNavigator.Monitoring.DataService.Data.FLXDatagram;
-using DNetBusType = torneTec.BusNavigator.BusNavigatorCommonTypes.LogFileBusType;
+using LogFileBusType = torneTec.BusNavigator.BusNavigatorCommonTypes.LogFileBusType;
 using DotNetBusType = torneTec.BusNavigator.Monitoring.DataService.BusType;
 
 namespace torneTec.BusNavigator.MonitoringControl
@@ -114,18 +114,18 @@ namespace torneTec.BusNavigator.MonitoringControl
         /// <summary>
         /// Only LIN, CAN and FLX have a log-file bus kind; None or any other value throws.
         /// </summary>
-        public static DNetBusType Convert(this DotNetBusType alienType)
+        public static LogFileBusType Convert(this DotNetBusType alienType)
         {
             switch (alienType)
             {
                 case DotNetBusType.D2XX:
-                    return DNetBusType.LIN;
+                    return LogFileBusType.LIN;
 
                 case DotNetBusType.CAN:
-                    return DNetBusType.CAN;
+                    return LogFileBusType.CAN;
 
                 case DotNetBusType.FlexRay:
-                    return DNetBusType.FLX;
+                    return LogFileBusType.FLX;
 
                 default:
                     // Throwing here keeps an uninitialised bus kind from being written as a real
@@ -174,20 +174,20 @@ namespace torneTec.BusNavigator.MonitoringControl
         /// <summary>
         /// Only the three datagram types map to a log-file bus kind; any other T throws.
         /// </summary>
-        public static DNetBusType GetLogFileBustype<T>()
+        public static LogFileBusType GetLogFileBustype<T>()
         {
             Type type = typeof(T);
             if (type.Equals(typeof(CANDatagram)))
             {
-                return DNetBusType.CAN;
+                return LogFileBusType.CAN;
             }
             if (type.Equals(typeof(LINDatagram)))
             {
-                return DNetBusType.LIN;
+                return LogFileBusType.LIN;
             }
             if (type.Equals(typeof(FLXDatagram)))
             {
-                return DNetBusType.FLX;
+                return LogFileBusType.FLX;
             }
             throw new IndexOutOfRangeException();
         }
