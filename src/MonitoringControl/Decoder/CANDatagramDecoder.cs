@@ -212,7 +212,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
                 {
                     lpdu.ReadFromPayload(datagram.rawBytes);
                 }
-                catch (BusLPDUException ex)
+                catch (BusLPDUException)
                 {
                     // A payload that cannot be read leaves no signal of this datagram valid,
                     // rather than the values of the last successful read.
@@ -279,7 +279,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
                         }
                     }
                 }
-                catch (BusLPDUException ex)
+                catch (BusLPDUException)
                 {
                     // If building fails, an empty placeholder is cached under the identifier. The
                     // layout is then not rebuilt until Clear is called.
@@ -295,7 +295,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
             {
                 lpdu.ReadFromPayload(datagram.rawBytes);
             }
-            catch (BusLPDUException ex)
+            catch (BusLPDUException)
             {
                 lpdu.ReadFromPayload(new byte[0]);
             }

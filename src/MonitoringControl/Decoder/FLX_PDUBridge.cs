@@ -154,8 +154,6 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
         /// <summary>Gets the dynamic pdu count for the mux pdu.</summary>
         public int GetDynamicPDUCountForMuxPDU(ref FLXDatagram d, byte muxPDUIndex)
         {
-            FLX_InternalIdentifier idtf = new FLX_InternalIdentifier(ref d);
-
             // Counts the Dynamic sub-PDUs defined for the mux PDU, not only the one active in this
             // frame.
             return GetPDUCount(ref d, PDUType.Dynamic, muxPDUIndex);
