@@ -249,30 +249,30 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
                         // The same item must implement both interfaces. A failing cast here throws
                         // InvalidCastException, which is not caught by the BusLPDUException
                         // handler.
-                        var parent = (IBnCANPhysicalSignal)item;
+                        var canSignal = (IBnCANPhysicalSignal)item;
 
                         var signal = lpdu.NewSignal(
                             msgSignal.Name,
                             msgSignal.Unit,
                             (uint)msgSignal.SignalStartBit,
                             (byte)msgSignal.Length,
-                            convertSignalType((CANMMConstants.CANMMMessageType)parent.ByteLayout),
-                            parent.IsModeManager,
-                            isModeDependent(parent.Type),
-                            (long)parent.ModeIndex);
+                            convertSignalType((CANMMConstants.CANMMMessageType)canSignal.ByteLayout),
+                            canSignal.IsModeManager,
+                            isModeDependent(canSignal.Type),
+                            (long)canSignal.ModeIndex);
 
                         // Each signal always gets a linear coding (factor and offset). A text
                         // coding is added only when value–name pairs exist.
-                        var cdLin = signal.AddCoding("CAN linear coding", parent.DataType, (uint)msgSignal.Length, "");
-                        cdLin.AddFactorOffset(parent.Factor, msgSignal.Offset, msgSignal.Unit);
+                        var cdLin = signal.AddCoding("CAN linear coding", canSignal.DataType, (uint)msgSignal.Length, "");
+                        cdLin.AddFactorOffset(canSignal.Factor, msgSignal.Offset, msgSignal.Unit);
 
                         lpdu.AddSignal(signal);
 
-                        if (parent.ValueNamePairs.Count > 0)
+                        if (canSignal.ValueNamePairs.Count > 0)
                         {
-                            var cdTxt = signal.AddCoding("CAN text coding", parent.DataType, (uint)msgSignal.Length, "");
+                            var cdTxt = signal.AddCoding("CAN text coding", canSignal.DataType, (uint)msgSignal.Length, "");
 
-                            foreach (IBnPhysicalSignalVNPair pair in parent.ValueNamePairs)
+                            foreach (IBnPhysicalSignalVNPair pair in canSignal.ValueNamePairs)
                             {
                                 cdTxt.AddText((long)pair.Value, pair.Name, msgSignal.Unit);
                             }

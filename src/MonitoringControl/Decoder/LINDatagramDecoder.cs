@@ -237,9 +237,9 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
                                     = sig.AddCoding ("LIN text coding", 0,
                                         (uint) sigBase.Length, "");
 
-                                foreach (var scount in sigDer.ValueNamePairs)
+                                foreach (var pair in sigDer.ValueNamePairs)
                                 {
-                                    tc.AddText (scount.LowerLimit, scount.Name);
+                                    tc.AddText (pair.LowerLimit, pair.Name);
                                 }
                             }
                         }
