@@ -56,7 +56,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
                         // hold fewer entries than the value list.
                         if (decoding != null)
                         {
-                            value += " " + (decoding.ConvertedUnit.ContainsWhiteSpace() ? "\"" + decoding.ConvertedUnit + "\"" : decoding.ConvertedUnit); ;
+                            value += " " + (decoding.ConvertedUnit.ContainsWhiteSpace() ? "\"" + decoding.ConvertedUnit + "\"" : decoding.ConvertedUnit);
                             type += (i > 0 ? ", " : String.Empty) + decoding.ConvertedDataType.ToString();
                         }
 
