@@ -73,7 +73,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.DataProviders
 		{
 			get 
 			{
-				return 18;
+				return (int)MonitoringConstants.DefaultSortingProperty;
 			}
 		}
 	}
