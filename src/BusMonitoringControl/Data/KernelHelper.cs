@@ -190,7 +190,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
             var values = new string[props.Count];
             // The formatter dictionary is rebuilt for every line, so formatter changes from the
             // provider take effect on the next redraw.
-            string iconName = FillDataAndReturnImageIndex(pg, values, props, MergeFormatters(provider));
+            string iconName = FillDataAndReturnIconName(pg, values, props, MergeFormatters(provider));
             var colorObj = pg.GetValue(Property.Color);
             Color color = Color.Empty;
             if (colorObj != null)
@@ -268,7 +268,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
         {
             IHorizontalPropertyGetter sub = vs.GetValueInformation(i);
             var code = new string[columns.Count];
-            FillDataAndReturnImageIndex(sub, code, columns, MergeFormatters(provider));
+            FillDataAndReturnIconName(sub, code, columns, MergeFormatters(provider));
             IValueSupport nestedvs = vs.GetNestedValueSupport(i);
             int msc = nestedvs != null ? nestedvs.Count : 0;
             bool hasPredecessor = i > 0;
@@ -473,7 +473,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
         };
         
 
-        static string FillDataAndReturnImageIndex(IHorizontalPropertyGetter vs, string[] values, IList<Property?> props,
+        static string FillDataAndReturnIconName(IHorizontalPropertyGetter vs, string[] values, IList<Property?> props,
             IDictionary<Property, IPropertyFormatter> formatters)
         {
             // Null columns are skipped and leave their slot in values as null.
@@ -507,7 +507,6 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
                     }
                 }
             }
-            // Despite the name, this returns the icon name string, not an index.
             return LineDataBuilder.CreateString(vs, Property.IconName);
         }
     } // class KernelHelper
