@@ -267,8 +267,8 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
             List<ILineData> result, ref int position, IServiceProvider provider)
         {
             IHorizontalPropertyGetter sub = vs.GetValueInformation(i);
-            var code = new string[columns.Count];
-            FillDataAndReturnIconName(sub, code, columns, MergeFormatters(provider));
+            var values = new string[columns.Count];
+            FillDataAndReturnIconName(sub, values, columns, MergeFormatters(provider));
             IValueSupport nestedvs = vs.GetNestedValueSupport(i);
             int msc = nestedvs != null ? nestedvs.Count : 0;
             bool hasPredecessor = i > 0;
@@ -281,7 +281,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
                 color = colorMapping[(DisplayColor)colorObj];
             }
             // Sub lines always report themselves as expanded and without signals.
-            LineData ld = new LineData(code, imagename, true, false, parentLines.ToArray(), hasPredecessor, hasSuccessor, level, color);
+            LineData ld = new LineData(values, imagename, true, false, parentLines.ToArray(), hasPredecessor, hasSuccessor, level, color);
             result.Add(ld);
         }
 
@@ -294,9 +294,9 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
             int sublevelTotalPosition;
             // sublevelTotalPosition is non-zero when startingPosition falls inside an expanded
             // message rather than on a message row.
-            IEnumerable<SizedValue<int>> eN = messages.SelectSucceedingElements(startingPosition, out sublevelTotalPosition);
+            IEnumerable<SizedValue<int>> succeeding = messages.SelectSucceedingElements(startingPosition, out sublevelTotalPosition);
 
-            IIterator<SizedValue<int>> it = new EnumeratorIterator<SizedValue<int>>(eN.GetEnumerator());
+            IIterator<SizedValue<int>> it = new EnumeratorIterator<SizedValue<int>>(succeeding.GetEnumerator());
             if (it.HasNext)
             {
                 SizedValue<int> current = it.Next;
