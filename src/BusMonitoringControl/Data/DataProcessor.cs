@@ -223,12 +223,11 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
                 {
                     if (item == null || !(item.Item is IMonitoringFrame))
                         continue;
-                    var message = (IMonitoringFrame) item.Item;
-                    frame = message;
+                    frame = (IMonitoringFrame) item.Item;
 #pragma warning disable 612
                     // The cast through object unboxes AsDatagram. It throws if the datagram is not
                     // exactly a boxed T.
-                    nativeMessages[index++] = (T)(object)message.AsDatagram;
+                    nativeMessages[index++] = (T)(object)frame.AsDatagram;
 #pragma warning restore 612
                 }
                 if (index > 0)
@@ -267,8 +266,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
                 else
                 {
                     // With no DAQ start recorded, the offset is set to NaN.
-                    var offsetToStartDaq = double.NaN;
-                    staticBuffer.DAQOffset = offsetToStartDaq;
+                    staticBuffer.DAQOffset = double.NaN;
                 }
 
                 var timestampInfoMonitoringEvents = new List<IMonitoringEvent>();

@@ -200,8 +200,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
             }
             // The row counts as expanded when its size exceeds 1, and as expandable when it has
             // any signals.
-            LineData ld = new LineData(values, iconName, sv.Size > 1, signalCount > 0, new bool[0], sv.HasPredessecor, sv.HasSuccessor, level, color);
-            return ld;
+            return new LineData(values, iconName, sv.Size > 1, signalCount > 0, new bool[0], sv.HasPredessecor, sv.HasSuccessor, level, color);
         }
 
         /// <summary>
@@ -281,8 +280,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
                 color = colorMapping[(DisplayColor)colorObj];
             }
             // Sub lines always report themselves as expanded and without signals.
-            LineData ld = new LineData(values, imagename, true, false, parentLines.ToArray(), hasPredecessor, hasSuccessor, level, color);
-            result.Add(ld);
+            result.Add(new LineData(values, imagename, true, false, parentLines.ToArray(), hasPredecessor, hasSuccessor, level, color));
         }
 
         public static List<ILineData> GetLineData(IIndexedSorted<int> messages, IValueSupport vs,

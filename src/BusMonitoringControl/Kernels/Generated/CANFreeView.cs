@@ -47,8 +47,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated {
             this.index = index;
             hasInverseComparer = inverseComparer;
 
-            IComparer<int> comparer = this.index.GetCurrentComparer(inverseComparer);            
-            messages = new OrderStatisticTree<int>(comparer);
+            messages = new OrderStatisticTree<int>(this.index.GetCurrentComparer(inverseComparer));
             ConnectInternal();
         }
 

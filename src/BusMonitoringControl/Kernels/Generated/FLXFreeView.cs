@@ -60,8 +60,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated {
     public FLXFreeView(torneTec.BusNavigator.Monitoring.DataService.IDataService<FLXDatagram, DecoderType> index, bool inverseComparer) {
       this.index = index;
       this.hasInverseComparer = inverseComparer;
-      IComparer<int> comparer = this.index.GetCurrentComparer(inverseComparer);
-      this.messages = new OrderStatisticTree<Int32>(comparer);
+      this.messages = new OrderStatisticTree<Int32>(this.index.GetCurrentComparer(inverseComparer));
       ConnectInternal();
     }
 

@@ -63,8 +63,7 @@ where  DecoderType : IFLX_PDUDatagramDecoder
 
             hasInverseComparer = inverseComparer;
 
-            var comparer = this.index.GetCurrentComparer(inverseComparer);
-            messages = new OrderStatisticTree<int>(comparer);
+            messages = new OrderStatisticTree<int>(this.index.GetCurrentComparer(inverseComparer));
             ConnectInternal();
         }
 

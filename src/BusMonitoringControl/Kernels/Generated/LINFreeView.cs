@@ -63,8 +63,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
         {
             this.index = index;
             hasInverseComparer = inverseComparer;
-            IComparer<int> comp = index.GetCurrentComparer(inverseComparer);
-            this.messages = new OrderStatisticTree<int>(comp);
+            this.messages = new OrderStatisticTree<int>(index.GetCurrentComparer(inverseComparer));
             this.ConnectInternal();
         }
 
