@@ -74,7 +74,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated {
             OnElementAdded(sender, index);
         }
         public void OnElementAdded(object sender, int index) {
-            ((ISorted<int>)messages).Add(index);
+            messages.Add(index);
         }        
 
         public void Expand(int totalPosition) {

@@ -94,7 +94,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated {
     }
     
     public void OnElementAdded(Object sender, int index) {
-      ((ISorted<int>)messages).Add(index);
+      messages.Add(index);
     }
        
     #region Table model implementation

@@ -93,7 +93,7 @@ where  DecoderType : IFLX_PDUDatagramDecoder
 
         public void OnElementAdded(object sender, int index)
         {
-            ((ISorted<int>)messages).Add(index);
+            messages.Add(index);
         }
 
         public void Expand(int totalPosition)

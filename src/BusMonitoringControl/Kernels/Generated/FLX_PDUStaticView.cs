@@ -204,7 +204,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
                 if (indexee != null)
                 {
                     if (column == (torneTec.BusNavigator.Monitoring.DataService.Generated.Property)this.service.Indexee)
-                        return (torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel.SortOrder)(this.hasInverseComparer ? (int)torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel.SortOrder.Descending : (int)torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel.SortOrder.Ascending);
+                        return this.hasInverseComparer ? torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel.SortOrder.Descending : torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel.SortOrder.Ascending;
                 }
                 return torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel.SortOrder.None;
             }
