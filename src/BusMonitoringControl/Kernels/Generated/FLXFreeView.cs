@@ -22,7 +22,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated {
   public class FLXFreeView<DecoderType> : IKernel , ITableModel , ITableModelManipulation, IListSortable, IDisposable 
   where DecoderType : IFLXDatagramDecoder {
     IDataService<FLXDatagram, DecoderType> index;
-    torneTec.BusNavigator.DataStructures.Interface.IIndexedSorted<System.Int32> messages;
+    IIndexedSorted<int> messages;
 
     /// <summary>
     /// True when the tree is ordered by the inverse comparer; IncrementSorting may flip it through
@@ -42,7 +42,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated {
     /// Seeds the tree with every index from initialValuesStart to initialValuesEnd inclusive, e.g.
     /// 3..6 gives {3,4,5,6}; initialValuesEnd must not be below initialValuesStart - 1.
     /// </summary>
-    public  FLXFreeView(torneTec.BusNavigator.Monitoring.DataService.IDataService<FLXDatagram, DecoderType> index, int initialValuesStart, int initialValuesEnd, bool inverseComparer) {
+    public  FLXFreeView(IDataService<FLXDatagram, DecoderType> index, int initialValuesStart, int initialValuesEnd, bool inverseComparer) {
       this.index = index;
       Int32[] values = new Int32[initialValuesEnd - initialValuesStart + 1];
       int i = 0;
@@ -57,7 +57,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated {
       ConnectInternal();
     }
     
-    public FLXFreeView(torneTec.BusNavigator.Monitoring.DataService.IDataService<FLXDatagram, DecoderType> index, bool inverseComparer) {
+    public FLXFreeView(IDataService<FLXDatagram, DecoderType> index, bool inverseComparer) {
       this.index = index;
       this.hasInverseComparer = inverseComparer;
       this.messages = new OrderStatisticTree<Int32>(this.index.GetCurrentComparer(inverseComparer));
@@ -136,14 +136,14 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated {
     {
         // Converts the plain column numbers into the Property enum before the shared overload
         // runs.
-        IList<global::torneTec.BusNavigator.Monitoring.DataService.Generated.Property?> newlist = new List<global::torneTec.BusNavigator.Monitoring.DataService.Generated.Property?>(properties.Count);
+        IList<Property?> newlist = new List<Property?>(properties.Count);
         for (int i = 0; i < properties.Count; ++i) {
             newlist.Add((Property) (properties[i]));
         }
         return GetLineData(fromTotalPosition, toTotalPosition,newlist);
     }
     
-    public List<ILineData> GetLineData( int fromTotalPosition, int toTotalPosition, IList<global::torneTec.BusNavigator.Monitoring.DataService.Generated.Property?> properties )
+    public List<ILineData> GetLineData( int fromTotalPosition, int toTotalPosition, IList<Property?> properties )
     {
         lock (index.SyncRoot) 
         {
@@ -203,7 +203,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated {
     {
       lock (index.SyncRoot) 
       {
-    	global::torneTec.BusNavigator.Monitoring.DataService.Generated.Property p = (global::torneTec.BusNavigator.Monitoring.DataService.Generated.Property) property;
+    	Property p = (Property) property;
     	Property? ownIndex = index.Indexee;
     	// CalcSorting may change both the sort column and the direction flag; the updated values
     	// then drive the re-sort.
@@ -216,7 +216,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated {
     {
       lock (index.SyncRoot) 
       {
-    	global::torneTec.BusNavigator.Monitoring.DataService.Generated.Property p = (global::torneTec.BusNavigator.Monitoring.DataService.Generated.Property) property;
+    	Property p = (Property) property;
     	Property? ownIndex = index.Indexee;
     	if (ownIndex.HasValue) {
     		// Only the column that currently sorts reports a direction; inverse order reads as

@@ -26,7 +26,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
 {
     #region FLX_PDUStaticView
 
-    public partial class FLX_PDUStaticView<DecoderType> : IKernel, ITableModel, ITableModelManipulation, IListSortable where DecoderType : torneTec.BusNavigator.Monitoring.DataService.Generated.IFLX_PDUDatagramDecoder
+    public partial class FLX_PDUStaticView<DecoderType> : IKernel, ITableModel, ITableModelManipulation, IListSortable where DecoderType : IFLX_PDUDatagramDecoder
     {
         /// <summary>
         /// Static view over FLX PDU datagrams; directAccess mirrors service.DirectAccess while
@@ -45,7 +45,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
         private Dictionary<FLX_PDU_Identifier, int> exChildCounts;
 
         private bool hasInverseComparer = false;
-        ISorter sorter = new torneTec.BusNavigator.Monitoring.DataService.DownCastSorter();
+        ISorter sorter = new DownCastSorter();
 
         /// <summary>
         /// Starts with an empty tree ordered by the service's current comparer; rows come only from
@@ -119,16 +119,16 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
             }
         }
 
-        public List<ILineData> GetLineData(int fromTotalPosition, int toTotalPosition, System.Collections.Generic.IList<int> properties)
+        public List<ILineData> GetLineData(int fromTotalPosition, int toTotalPosition, IList<int> properties)
         {
-            IList<torneTec.BusNavigator.Monitoring.DataService.Generated.Property?> cpProperties = new List<torneTec.BusNavigator.Monitoring.DataService.Generated.Property?>(properties.Count);
+            IList<Property?> cpProperties = new List<Property?>(properties.Count);
             for (int i = 0; i < properties.Count; ++i)
-                cpProperties.Add((torneTec.BusNavigator.Monitoring.DataService.Generated.Property)properties[i]);
+                cpProperties.Add((Property)properties[i]);
 
             return GetLineData(fromTotalPosition, toTotalPosition, cpProperties);
         }
 
-        public List<ILineData> GetLineData(int fromTotalPosition, int toTotalPosition, System.Collections.Generic.IList<torneTec.BusNavigator.Monitoring.DataService.Generated.Property?> properties)
+        public List<ILineData> GetLineData(int fromTotalPosition, int toTotalPosition, IList<Property?> properties)
         {
             lock (service.SyncRoot)
             {
@@ -172,7 +172,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
         /// The indexee is assigned first so that GetCurrentComparer returns the comparer for the
         /// new column when the tree is reordered.
         /// </summary>
-        private void SetSortig(torneTec.BusNavigator.Monitoring.DataService.Generated.Property? p)
+        private void SetSortig(Property? p)
         {
             service.Indexee = p;
             this.currentMessages.Resort(this.service.GetCurrentComparer(hasInverseComparer),sorter);
@@ -184,8 +184,8 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
             lock (service.SyncRoot)
             {
 
-                torneTec.BusNavigator.Monitoring.DataService.Generated.Property column = (torneTec.BusNavigator.Monitoring.DataService.Generated.Property)property;
-                torneTec.BusNavigator.Monitoring.DataService.Generated.Property? indexee = service.Indexee;
+                Property column = (Property)property;
+                Property? indexee = service.Indexee;
                 KernelHelper.CalcSorting(column, ref indexee, ref hasInverseComparer);
                 SetSortig(indexee);
             }
@@ -195,18 +195,18 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
         /// Reports a direction only for the column now sorted, based on hasInverseComparer; all
         /// other columns, or no sort column, give None.
         /// </summary>
-        public torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel.SortOrder QuerySortOrder(int property)
+        public SortOrder QuerySortOrder(int property)
         {
             lock (service.SyncRoot)
             {
-                torneTec.BusNavigator.Monitoring.DataService.Generated.Property column = (torneTec.BusNavigator.Monitoring.DataService.Generated.Property)property;
-                torneTec.BusNavigator.Monitoring.DataService.Generated.Property? indexee = service.Indexee;
+                Property column = (Property)property;
+                Property? indexee = service.Indexee;
                 if (indexee != null)
                 {
-                    if (column == (torneTec.BusNavigator.Monitoring.DataService.Generated.Property)this.service.Indexee)
-                        return this.hasInverseComparer ? torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel.SortOrder.Descending : torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel.SortOrder.Ascending;
+                    if (column == (Property)this.service.Indexee)
+                        return this.hasInverseComparer ? SortOrder.Descending : SortOrder.Ascending;
                 }
-                return torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel.SortOrder.None;
+                return SortOrder.None;
             }
         }
         #endregion

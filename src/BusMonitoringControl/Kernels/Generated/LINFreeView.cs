@@ -10,6 +10,7 @@ using torneTec.BusNavigator.BusMonitoringControl.Data;
 using System.Collections.Generic;
 using VirtualTreeListViewInterfaces;
 using torneTec.BusNavigator.Monitoring.DataService;
+using torneTec.BusNavigator.Monitoring.DataService.Generated;
 using torneTec.BusNavigator.DataStructures.Common;
 using torneTec.BusNavigator.DataStructures.OrderStatisticTree;
 using torneTec.BusNavigator.DataStructures.Interface;
@@ -24,7 +25,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
     /// order-statistic tree ordered by the data service's current comparer and keeps it in step
     /// with buffer events.
     /// </summary>
-    public class LINFreeView<DecoderType> : IKernel, ITableModel, ITableModelManipulation, IListSortable where DecoderType : torneTec.BusNavigator.Monitoring.DataService.Generated.ILINDatagramDecoder
+    public class LINFreeView<DecoderType> : IKernel, ITableModel, ITableModelManipulation, IListSortable where DecoderType : ILINDatagramDecoder
     {
         private IDataService<LINDatagram, DecoderType> index;
         private IIndexedSorted<int> messages;
@@ -34,7 +35,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
             get { return hasInverseComparer; }
 
         }
-        ISorter sorter = new torneTec.BusNavigator.Monitoring.DataService.DownCastSorter();
+        ISorter sorter = new DownCastSorter();
 
         /// <summary>
         /// Seeds the view with every buffer index from initialValuesStart to initialValuesEnd
@@ -137,7 +138,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
             }
         }
 
-        private void SortBy(torneTec.BusNavigator.Monitoring.DataService.Generated.Property property, torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel.SortOrder order)
+        private void SortBy(Property property, SortOrder order)
         {
         }
 
@@ -145,16 +146,16 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
         /// Converts the view's integer column ids to Property values before forwarding to the typed
         /// overload.
         /// </summary>
-        public List<ILineData> GetLineData(int fromTotalPosition, int toTotalPosition, System.Collections.Generic.IList<int> properties)
+        public List<ILineData> GetLineData(int fromTotalPosition, int toTotalPosition, IList<int> properties)
         {
-            IList<torneTec.BusNavigator.Monitoring.DataService.Generated.Property?> cpProperties = new List<torneTec.BusNavigator.Monitoring.DataService.Generated.Property?>(properties.Count);
+            IList<Property?> cpProperties = new List<Property?>(properties.Count);
             for (int i = 0; i < properties.Count; ++i)
-                cpProperties.Add((torneTec.BusNavigator.Monitoring.DataService.Generated.Property)properties[i]);
+                cpProperties.Add((Property)properties[i]);
 
             return GetLineData(fromTotalPosition, toTotalPosition, cpProperties);
         }
 
-        public List<ILineData> GetLineData(int fromTotalPosition, int toTotalPosition, System.Collections.Generic.IList<torneTec.BusNavigator.Monitoring.DataService.Generated.Property?> properties)
+        public List<ILineData> GetLineData(int fromTotalPosition, int toTotalPosition, IList<Property?> properties)
         {
             lock (index.SyncRoot)
             {
@@ -206,7 +207,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
         /// The indexee must be set before resorting, because GetCurrentComparer builds its comparer
         /// from the column now selected.
         /// </summary>
-        private void SetSortig(torneTec.BusNavigator.Monitoring.DataService.Generated.Property? p)
+        private void SetSortig(Property? p)
         {
             index.Indexee = p;
             this.messages.Resort(this.index.GetCurrentComparer(hasInverseComparer), sorter);    
@@ -220,8 +221,8 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
         {
             lock (index.SyncRoot)
             {
-                torneTec.BusNavigator.Monitoring.DataService.Generated.Property column = (torneTec.BusNavigator.Monitoring.DataService.Generated.Property)property;
-                torneTec.BusNavigator.Monitoring.DataService.Generated.Property? indexee = index.Indexee;
+                Property column = (Property)property;
+                Property? indexee = index.Indexee;
                 KernelHelper.CalcSorting(column, ref indexee, ref hasInverseComparer);
                 SetSortig(indexee);
             }
@@ -231,18 +232,18 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
         /// Only the column now used for ordering reports a direction; Descending when the inverse
         /// comparer is active, otherwise Ascending. All other columns report None.
         /// </summary>
-        public torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel.SortOrder QuerySortOrder(int property)
+        public SortOrder QuerySortOrder(int property)
         {
             lock (index.SyncRoot)
             {
-                torneTec.BusNavigator.Monitoring.DataService.Generated.Property column = (torneTec.BusNavigator.Monitoring.DataService.Generated.Property)property;
-                torneTec.BusNavigator.Monitoring.DataService.Generated.Property? indexee = index.Indexee;
+                Property column = (Property)property;
+                Property? indexee = index.Indexee;
                 if (indexee != null)
                 {
-                    if (column == (torneTec.BusNavigator.Monitoring.DataService.Generated.Property)this.index.Indexee)
-                        return this.hasInverseComparer ? torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel.SortOrder.Descending : torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel.SortOrder.Ascending;
+                    if (column == (Property)this.index.Indexee)
+                        return this.hasInverseComparer ? SortOrder.Descending : SortOrder.Ascending;
                 }
-                return torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel.SortOrder.None;
+                return SortOrder.None;
             }
         }
     }
