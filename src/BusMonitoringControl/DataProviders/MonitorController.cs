@@ -115,9 +115,9 @@ namespace torneTec.BusNavigator.BusMonitoringControl.DataProviders
         {
             // The loaded file replaces the buffer contents, so the kernel is rebuilt over the new
             // data with the same view mode.
-            int numbers = subSystemBuilder.LoadBuffer(fileName, sectionIndex);
+            int count = subSystemBuilder.LoadBuffer(fileName, sectionIndex);
             SwitchKernelInternal(currentViewMode);
-            return numbers;
+            return count;
         }
 
         /// <returns>the number datagrams which have been saved in to the file</returns>

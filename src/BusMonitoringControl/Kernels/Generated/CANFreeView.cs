@@ -106,11 +106,11 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated {
         }
 
         public List<ILineData> GetLineData(int fromTotalPosition, int toTotalPosition, IList<int> properties) {
-            IList<Property?> _properties = new List<Property?>(properties.Count);
+            IList<Property?> columns = new List<Property?>(properties.Count);
             for (int i = 0; i < properties.Count; ++i) {
-                _properties.Add((Property)properties[i]);
+                columns.Add((Property)properties[i]);
             }
-            return GetLineData(fromTotalPosition, toTotalPosition, _properties);
+            return GetLineData(fromTotalPosition, toTotalPosition, columns);
         }
 
         public List<ILineData> GetLineData(int fromTotalPosition, int toTotalPosition, IList<Property?> properties) {

@@ -98,14 +98,14 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
 
         public List<ILineData> GetLineData(int fromTotalPosition, int toTotalPosition, IList<int> properties)
         {
-            IList<Property?> properties1 =
+            IList<Property?> columns =
                 new List<Property?>(properties.Count);
             for (int i = 0; i < properties.Count; i++)
             {
-                properties1.Add((Property)properties[i]);
+                columns.Add((Property)properties[i]);
             }
 
-            return GetLineData(fromTotalPosition, toTotalPosition, properties1);
+            return GetLineData(fromTotalPosition, toTotalPosition, columns);
         }
 
         public List<ILineData> GetLineData(int fromTotalPosition, int toTotalPosition, IList<Property?> properties)
