@@ -310,7 +310,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.DataProviders
             // Switching to NoView disposes the active kernel before the data processor is
             // disposed.
             SwitchKernelInternal(KernelViewMode.NoView);
-            ((IDisposable)DataProcessor).Dispose();
+            DataProcessor.Dispose();
         }
         #region column sources
         
