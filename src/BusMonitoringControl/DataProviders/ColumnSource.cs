@@ -34,8 +34,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.DataProviders
 			get
 			{
 				List<int> result = new List<int>();
-				Type selectedTypeReflector = typeof(Property);
-				foreach (FieldInfo fieldInfo in selectedTypeReflector.GetFields(BindingFlags.Static | BindingFlags.Public))
+				foreach (FieldInfo fieldInfo in typeof(Property).GetFields(BindingFlags.Static | BindingFlags.Public))
 				{
 					foreach (BusTypeAttribute attribute in fieldInfo.GetCustomAttributes(typeof(BusTypeAttribute), true))
 					{
