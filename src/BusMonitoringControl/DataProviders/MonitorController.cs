@@ -76,7 +76,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.DataProviders
                 return currentViewMode;
             }
         }
-        public torneTec.BusNavigator.Monitoring.DataService.Common.IDataProcessor DataProcessor
+        public IDataProcessor DataProcessor
         {
             get
             {
