@@ -461,15 +461,15 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView
             get
             {
                 CreateParams cp = base.CreateParams;
-                cp.ExStyle &= ~0x00000200; // WS_EX_CLIENTEDGE
-                cp.Style &= ~0x00800000; // WS_BORDER
+                cp.ExStyle &= ~Win32.WS_EX_CLIENTEDGE;
+                cp.Style &= ~Win32.WS_BORDER;
                 switch (properties.BorderStyle)
                 {
                     case BorderStyle.Fixed3D:
-                        cp.ExStyle |= 0x00000200; //WS_EX_CLIENTEDGE
+                        cp.ExStyle |= Win32.WS_EX_CLIENTEDGE;
                         break;
                     case BorderStyle.FixedSingle:
-                        cp.Style |= 0x00800000; //WS_BORDER
+                        cp.Style |= Win32.WS_BORDER;
                         break;
                 }
                 return cp;
