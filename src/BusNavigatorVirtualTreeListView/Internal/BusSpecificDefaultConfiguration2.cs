@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using torneTec.BusNavigator.Monitoring.DataService;
 using torneTec.BusNavigator.Monitoring.DataService.Generated;
 using torneTec.BusNavigator.MonitoringControl;
 using VirtualTreeListViewInterfaces;
@@ -55,7 +56,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal
             {
                 string name = Enum.GetName(typeof(Property), id);
                 ExternalColumnSettings o = old.FirstOrDefault(a => a.ID == name);
-                return new ExternalColumnSettings { ID = name, SortOrder = o != null ? o.SortOrder : SortOrder.None, Width = o != null ? o.Width : 75, IsConfigured = chosen.Contains(id) };
+                return new ExternalColumnSettings { ID = name, SortOrder = o != null ? o.SortOrder : SortOrder.None, Width = o != null ? o.Width : MonitoringConstants.DEFAULT_COLUMN_WIDTH, IsConfigured = chosen.Contains(id) };
             }).ToList();
         }
     }

@@ -87,7 +87,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.TableModel
         /// <param name="displayString">The display string of the new column.</param>
         /// <param name="columnModel">The model where the new column is added.</param>
         /// <param name="width">The width of the new column.</param>
-        public DefaultColumn(int id, string displayString, DefaultColumnModel columnModel, int width = 75)
+        public DefaultColumn(int id, string displayString, DefaultColumnModel columnModel, int width = MonitoringConstants.DEFAULT_COLUMN_WIDTH)
         {
             this.id = id;
             this.displayString = displayString;

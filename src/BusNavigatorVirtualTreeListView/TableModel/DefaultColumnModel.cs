@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using torneTec.BusNavigator.Monitoring.DataService;
 using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel;
 using SortOrder = torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel.SortOrder;
 
@@ -139,7 +140,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.TableModel
                 }
                 else
                 {
-                    return new DefaultColumn(id, displayString, this, 75);
+                    return new DefaultColumn(id, displayString, this, MonitoringConstants.DEFAULT_COLUMN_WIDTH);
                 }
         }
         #region implementation of IEnumerable (by containment)
@@ -375,7 +376,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.TableModel
         {
             // The constructor width of 75 is replaced right away by the width passed in;
             // remembered widths are neither read nor consumed here.
-            return new DefaultColumn(id, displayString, this, 75) {SortOrder = o, Width = width};
+            return new DefaultColumn(id, displayString, this, MonitoringConstants.DEFAULT_COLUMN_WIDTH) {SortOrder = o, Width = width};
         }
 
         public int GetWidth(int id)
@@ -389,7 +390,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.TableModel
                 if (c.ID == id)
                     return c.Width;
             }
-            return 75;
+            return MonitoringConstants.DEFAULT_COLUMN_WIDTH;
         }
 
         public void SetWidth(int id, int width)
