@@ -785,12 +785,11 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView
             if (verticalBar)
             {
                 bool oldVisible = verticalScrollBar.Visible;
-                int elemCount = lineCount;
                 // Maximum is the last row index; an empty list gives 0 rather than -1.
-                verticalScrollBar.Maximum = Math.Max(elemCount - 1, 0);
+                verticalScrollBar.Maximum = Math.Max(lineCount - 1, 0);
                 // The vertical bar is needed only when the rows are taller than the space left
                 // under the header and above the horizontal bar.
-                verticalScrollBar.Visible = ClientRectangle.Height - hsps - columnHeaderHeight < elemCount * core.ItemHeight;
+                verticalScrollBar.Visible = ClientRectangle.Height - hsps - columnHeaderHeight < lineCount * core.ItemHeight;
                 // A bar that appears or disappears starts again from the top, so an old offset is
                 // not applied to a layout it did not belong to.
                 if (verticalScrollBar.Visible != oldVisible)

@@ -349,8 +349,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
 				var col = GetCellRectangle(0, draggedColumn);
 				// The drag image moves by the horizontal mouse travel only. It stays at the
 				// header's top whatever the vertical position.
-				var rect = new Rectangle(col.Left + (e.X - dragStart.X), col.Top, col.Width, col.Height);
-				dragImageRect = rect;
+				dragImageRect = new Rectangle(col.Left + (e.X - dragStart.X), col.Top, col.Width, col.Height);
 				
 				CellInfo info;
                 if (FindContainingCell(e.Location, out info))
@@ -374,8 +373,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
 					// The snapshot is taken once, when the drag starts. After that the image keeps
 					// the column's look from that moment.
 					dragImage = GetHeaderScreenshot(draggedColumn);
-					var rect = new Rectangle(col.Left + (e.X - dragStart.X), col.Top, col.Width, col.Height);
-					dragImageRect = rect;
+					dragImageRect = new Rectangle(col.Left + (e.X - dragStart.X), col.Top, col.Width, col.Height);
 
                     CellInfo info;
                     if (FindContainingCell(e.Location, out info))

@@ -14,9 +14,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
         private const int PADDING = 2;
         public void RenderHeader(GraphicsWrapper g, Rectangle headerBounds, string text, int padding, bool hot, bool pressed, HeaderControl.SortMark sortMark)
         {
-            var clipRect = new Rectangle(headerBounds.X, headerBounds.Y, headerBounds.Width, headerBounds.Height);
-            
-            g.DrawButton(clipRect, pressed ? ButtonState.Pushed : ButtonState.Normal);
+            g.DrawButton(headerBounds, pressed ? ButtonState.Pushed : ButtonState.Normal);
 
 
             Size arrowSize = Size.Empty;

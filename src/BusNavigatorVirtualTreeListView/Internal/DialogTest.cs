@@ -56,8 +56,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal
 
             public override string ToString()
             {
-                var s = this.DisplayString;
-                return s;
+                return this.DisplayString;
             }
         }
 

@@ -25,9 +25,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.InternalControl
         static extern IntPtr IntGetDCEx(HandleRef hWnd, HandleRef hrgnClip, int flags);
 
         public static IntPtr GetDCEx(HandleRef hWnd, HandleRef hrgnClip, int flags) {
-            IntPtr result = IntGetDCEx(hWnd, hrgnClip, flags);
-            
-            return result;
+            return IntGetDCEx(hWnd, hrgnClip, flags);
         }
 
         /// <summary>
@@ -39,27 +37,21 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.InternalControl
         static extern IntPtr IntCreateBitmapShort(int nWidth, int nHeight, int nPlanes, int nBitsPerPixel, short[] lpvBits);
 
         public static IntPtr CreateBitmap(int nWidth, int nHeight, int nPlanes, int nBitsPerPixel, short[] lpvBits) {
-            IntPtr result = IntCreateBitmapShort(nWidth, nHeight, nPlanes, nBitsPerPixel, lpvBits);
-			
-            return result;
+            return IntCreateBitmapShort(nWidth, nHeight, nPlanes, nBitsPerPixel, lpvBits);
         }
 
         [DllImport("gdi32.dll", CharSet = CharSet.Auto, ExactSpelling = true, SetLastError = true, EntryPoint = "CreateBrushIndirect")]
         static extern IntPtr IntCreateBrushIndirect(LOGBRUSH lb);
 
         public static IntPtr CreateBrushIndirect(LOGBRUSH lb) {
-            IntPtr result = IntCreateBrushIndirect(lb);
-			
-            return result;
+            return IntCreateBrushIndirect(lb);
         }
 
         [DllImport("gdi32.dll", CharSet = CharSet.Auto, ExactSpelling = true, SetLastError = true, EntryPoint = "DeleteObject")]
         public static extern bool IntDeleteObject(HandleRef hObject);
 
         public static bool DeleteObject(HandleRef hObject) {
-            bool result = IntDeleteObject(hObject);
-			
-            return result;
+            return IntDeleteObject(hObject);
         }
 
         [DllImport("gdi32.dll", CharSet = CharSet.Auto, ExactSpelling = true, SetLastError = true, EntryPoint = "SelectObject")]
