@@ -4,7 +4,7 @@ using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel;
 namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.InternalControl
 {
     /// <summary>
-    /// Pairs a column with the sort order applied to it. The order is read back through SortOrder1.
+    /// Pairs a column with the sort order applied to it. The order is read back through SortOrder.
     /// </summary>
     public struct SortByColumnEventArgs
     {
@@ -20,6 +20,6 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.InternalControl
         private SortOrder sortOrder; 
 
         public IColumn Column { get { return column; } }
-        public SortOrder SortOrder1 { get { return sortOrder; } }
+        public SortOrder SortOrder { get { return sortOrder; } }
     }
 }
