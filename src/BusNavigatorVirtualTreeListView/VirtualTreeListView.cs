@@ -85,25 +85,25 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView
             add
             {
                 EventHandler preValue;
-                EventHandler value2 = setColumnsConfigurationAsDefaultEventHandler;
+                EventHandler current = setColumnsConfigurationAsDefaultEventHandler;
                 do
                 {
-                    preValue = value2;
+                    preValue = current;
                     var newValue = (EventHandler)Delegate.Combine(preValue, value);
-                    value2 = Interlocked.CompareExchange(ref setColumnsConfigurationAsDefaultEventHandler, newValue, preValue);
-                } while (value2 != preValue);
+                    current = Interlocked.CompareExchange(ref setColumnsConfigurationAsDefaultEventHandler, newValue, preValue);
+                } while (current != preValue);
             }
 
             remove
             {
                 EventHandler preValue;
-                var value2 = setColumnsConfigurationAsDefaultEventHandler;
+                var current = setColumnsConfigurationAsDefaultEventHandler;
                 do
                 {
-                    preValue = value2;
+                    preValue = current;
                     var newValue = (EventHandler)Delegate.Remove(preValue, value);
-                    value2 = Interlocked.CompareExchange(ref setColumnsConfigurationAsDefaultEventHandler, newValue, preValue);
-                } while (value2 != preValue);
+                    current = Interlocked.CompareExchange(ref setColumnsConfigurationAsDefaultEventHandler, newValue, preValue);
+                } while (current != preValue);
             }
         }
 
@@ -764,9 +764,9 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView
         /// </summary>
         private void RecalcScrollBars(bool horizontalBar, bool verticalBar, ref ScrollBarArgs horizontalScrollBar, ref ScrollBarArgs verticalScrollBar, out Rectangle coreBounds, out Rectangle headerWrapperBounds, int lineCount)
         {
-            Size coreSize = headerWrapper.GetPreferredSize(Size.Empty);
+            Size headerSize = headerWrapper.GetPreferredSize(Size.Empty);
 
-            int dlen = coreSize.Width;
+            int dlen = headerSize.Width;
             if (horizontalBar)
             {
                 // The reserved vertical bar width is subtracted whether or not that bar will show,
