@@ -66,7 +66,7 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
                 if (data.entryCount > data.capacity)
                 {
                     Entry[] old = data.entries;
-                    int internalCapacity = PrimeToolHash.GetPrime((int)((float)data.capacity * 2.0f / 0.5f));
+                    int internalCapacity = PrimeToolHash.GetPrime((int)(data.capacity * 2.0f / 0.5f));
                     int capacity = data.capacity * 2;
 
                     // entryCount has already been incremented, so the new structure starts with

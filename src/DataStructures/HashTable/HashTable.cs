@@ -75,7 +75,7 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
                 if (entryCount > capacity)
                 {
                     Entry[] old = entries;
-                    internalCapacity = PrimeToolHash.GetPrime((int)((float)capacity * 2.0f / 0.5f));
+                    internalCapacity = PrimeToolHash.GetPrime((int)(capacity * 2.0f / 0.5f));
                     
                     entries = new Entry[internalCapacity];
                     capacity *= 2;

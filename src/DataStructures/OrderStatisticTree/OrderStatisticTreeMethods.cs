@@ -439,7 +439,7 @@ namespace torneTec.BusNavigator.DataStructures.OrderStatisticTree
       int middle = (endIndex + startIndex + 1) >> 1;  // same as '/2' if no overflow occur (but faster)
 
       // Reuse the existing node
-      OrderStatisticTreeNode<T> newNode = (OrderStatisticTreeNode<T>)nodes[middle];
+      OrderStatisticTreeNode<T> newNode = nodes[middle];
       // Links and colors are written through the fields directly. The stored value, including
       // LocalCard, is kept as it is.
       newNode.m_Parent = root; // Initial node has no parent
