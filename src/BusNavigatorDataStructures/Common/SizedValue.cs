@@ -24,9 +24,8 @@ namespace torneTec.BusNavigator.BusNavigatorDataStructures.Common
                 // The difference is added up the tree so each ancestor's AggregatedCard stays
                 // equal to its subtree's sum. Example: 3 becomes 5, so +2 is added.
                 int oldSize = node.Value.LocalCard;
-                int newSize = value;
-                int diff = newSize - oldSize;
-                node.Value = new OrderStatisticValue<T>(newSize, node.Value.AggregatedCard, node.Value.Value);
+                int diff = value - oldSize;
+                node.Value = new OrderStatisticValue<T>(value, node.Value.AggregatedCard, node.Value.Value);
                 // The cast requires the node to be an OrderStatisticTreeNode<T>.
                 OrderStatisticTreeMethods.AddToAggregatedCardindality((OrderStatisticTreeNode<T>)node, diff);
             }

@@ -131,13 +131,12 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
                         int internalCapacity = PrimeToolHash.GetPrime((int)(capacity / Constants.HASHTABLE_MAX_LOAD_FACTOR));
 
                         // allocate new entries array
-                        Entry[] newEntries = entries;
                         // The rebuild goes into a separate array, so concurrent readers never see
                         // a half-filled table.
                         Data newData = new Data(data.entryCount, internalCapacity, capacity);
 
                         // copy all the values from the old list (only the occupied ones) into the new list
-                        foreach (Entry entry in newEntries)
+                        foreach (Entry entry in entries)
                         {
                             if (entry.occupied)
                             {
@@ -212,11 +211,10 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
                         int capacity = data.capacity * 2;
 
                         // allocate new entries array
-                        Entry[] newEntries = data.entries;
                         Data newData = new Data(data.entryCount, internalCapacity, capacity);
 
                         // copy all the values from the old list (only the occupied ones) into the new list
-                        foreach (Entry entry in newEntries)
+                        foreach (Entry entry in data.entries)
                         {
                             if (entry.occupied)
                             {

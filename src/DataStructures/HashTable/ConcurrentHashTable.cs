@@ -123,8 +123,7 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
             }
             // Key, value and hash are written while the slot is still unoccupied, and it is
             // flagged occupied only afterwards, with release order.
-            Entry tempEntry = new Entry(key, value, hash, false);
-            entries[index] = tempEntry;
+            entries[index] = new Entry(key, value, hash, false);
             System.Threading.Volatile.Write(ref entries[index].occupied, true);
             return true;
         }

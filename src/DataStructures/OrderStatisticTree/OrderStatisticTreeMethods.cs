@@ -551,12 +551,10 @@ namespace torneTec.BusNavigator.DataStructures.OrderStatisticTree
     /// </summary>
     /// <typeparam name="T">Stored type</typeparam>
     /// <param name="z">Element to delete</param>
-    /// <param name="iTree">the tree to delete from</param>
+    /// <param name="tree">the tree to delete from</param>
     /// <returns>the removed Element (might not be identical to z)</returns>
-    public static RedBlackTreeNode<OrderStatisticValue<T>> Delete<T>(this OrderStatisticTree<T> iTree, RedBlackTreeNode<OrderStatisticValue<T>> z)
+    public static RedBlackTreeNode<OrderStatisticValue<T>> Delete<T>(this OrderStatisticTree<T> tree, RedBlackTreeNode<OrderStatisticValue<T>> z)
     {
-      int biggestCardinality = iTree.Root.Value.AggregatedCard;
-      RedBlackTree<OrderStatisticValue<T>> tree = iTree;
       // y is the node that is physically unlinked. When z has two children, this is z's successor,
       // whose payload takes z's place.
       RedBlackTreeNode<OrderStatisticValue<T>> y = z.Left.IsNil || z.Right.IsNil ? z : (RedBlackTreeNode<OrderStatisticValue<T>>)z.Successor();
