@@ -1,4 +1,5 @@
 using torneTec.BusNavigator.BusNavigatorCommonTypes.Data;
+using torneTec.BusNavigator.DataStructures.Common;
 
 namespace torneTec.BusNavigator.DataStructures.HashTable
 {
@@ -50,7 +51,7 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
 
         public ConcurrentHashTable()
         {
-            data = new Data(0, PrimeToolHash.GetPrime(512), 256);
+            data = new Data(0, PrimeToolHash.GetPrime(512), Constants.HASHTABLE_INITIAL_CAPACITY);
         }
 
         public void Add(K key, V value)
@@ -66,7 +67,7 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
                 if (data.entryCount > data.capacity)
                 {
                     Entry[] old = data.entries;
-                    int internalCapacity = PrimeToolHash.GetPrime((int)(data.capacity * 2.0f / 0.5f));
+                    int internalCapacity = PrimeToolHash.GetPrime((int)(data.capacity * 2.0f / Constants.HASHTABLE_MAX_LOAD_FACTOR));
                     int capacity = data.capacity * 2;
 
                     // entryCount has already been incremented, so the new structure starts with
@@ -133,7 +134,7 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
             lock(writeLock)
             {
                 // Readers that are still holding the old snapshot keep probing the old arrays.
-                data = new Data(0, PrimeToolHash.GetPrime(512), 256);
+                data = new Data(0, PrimeToolHash.GetPrime(512), Constants.HASHTABLE_INITIAL_CAPACITY);
             }
         }
 

@@ -1,4 +1,5 @@
 using torneTec.BusNavigator.BusNavigatorCommonTypes.Data;
+using torneTec.BusNavigator.DataStructures.Common;
 
 namespace torneTec.BusNavigator.DataStructures.HashTable
 {
@@ -43,7 +44,7 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
             // limit.
             internalCapacity = PrimeToolHash.GetPrime(512);
             entries = new Entry[internalCapacity];
-            capacity = 256;
+            capacity = Constants.HASHTABLE_INITIAL_CAPACITY;
             entryCount = 0;
         }
 
@@ -51,7 +52,7 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
         {
             internalCapacity = PrimeToolHash.GetPrime(512);
             entries = new Entry[internalCapacity];
-            capacity = 256;
+            capacity = Constants.HASHTABLE_INITIAL_CAPACITY;
             entryCount = 0;
         }
 
@@ -75,7 +76,7 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
                 if (entryCount > capacity)
                 {
                     Entry[] old = entries;
-                    internalCapacity = PrimeToolHash.GetPrime((int)(capacity * 2.0f / 0.5f));
+                    internalCapacity = PrimeToolHash.GetPrime((int)(capacity * 2.0f / Constants.HASHTABLE_MAX_LOAD_FACTOR));
                     
                     entries = new Entry[internalCapacity];
                     capacity *= 2;

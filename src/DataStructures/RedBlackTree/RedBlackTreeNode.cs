@@ -52,7 +52,7 @@ namespace torneTec.BusNavigator.DataStructures.RedBlackTree
         public Color Color {
             // Masks down to bit 0, so the sentinel, whose low two bits are both set, reads as its
             // color bit.
-            get { return (Color)((byte)m_Color & 1); }
+            get { return m_Color & colorMask; }
             set
             {
                 // Once a node is marked nil its color can no longer be changed, so rotations and
@@ -97,7 +97,7 @@ namespace torneTec.BusNavigator.DataStructures.RedBlackTree
         /// A node is nil when both low bits of m_Color are set; all other colors leave at least one
         /// of them clear.
         /// </summary>
-        public bool IsNil { get { return ((byte)m_Color & 3) == 3; } }
+        public bool IsNil { get { return (m_Color & Color.Sentinel) == Color.Sentinel; } }
         /// <summary>
         /// Relies on the children never being null, which holds for nodes built with a sentinel.
         /// </summary>
