@@ -34,7 +34,7 @@ namespace torneTec.BusNavigator.DataStructures.OrderStatisticTree
         {
             get
             {
-                return s_Sentinel;
+                return m_Sentinel;
             }
         }
 
@@ -42,7 +42,7 @@ namespace torneTec.BusNavigator.DataStructures.OrderStatisticTree
         /// Shared sentinel per tree: every node created here points at it, and its zero sizes let
         /// the size sums treat empty children as adding nothing.
         /// </summary>
-        internal readonly OrderStatisticTreeNode<T> s_Sentinel =
+        internal readonly OrderStatisticTreeNode<T> m_Sentinel =
             new OrderStatisticTreeNode<T>(new OrderStatisticValue<T>(0, 0, default(T)), null)
             {
                 Color = Color.Sentinel
@@ -89,12 +89,12 @@ namespace torneTec.BusNavigator.DataStructures.OrderStatisticTree
 
         INode<OrderStatisticValue<T>> INodeFactory<OrderStatisticValue<T>>.CreateNode(OrderStatisticValue<T> value)
         {
-            return new OrderStatisticTreeNode<T>(value, s_Sentinel);
+            return new OrderStatisticTreeNode<T>(value, m_Sentinel);
         }
 
         internal OrderStatisticTreeNode<T> CreateNode(OrderStatisticValue<T> value)
         {
-            return new OrderStatisticTreeNode<T>(value, s_Sentinel);
+            return new OrderStatisticTreeNode<T>(value, m_Sentinel);
         }
 
         /// <summary>

@@ -65,12 +65,12 @@ namespace torneTec.BusNavigator.DataStructures.RedBlackTree
         /// <summary>
         /// The sentinel of the tree.
         /// </summary>
-        public virtual INode<T> Nil { get { return s_Sentinel; } }
+        public virtual INode<T> Nil { get { return m_Sentinel; } }
         /// <summary>
         /// Each tree has its own sentinel, and every empty child points at it; Color.Sentinel marks
         /// it so IsNil holds for it.
         /// </summary>
-        internal RedBlackTreeNode<T> s_Sentinel = new RedBlackTreeNode<T>() { Color = Color.Sentinel };
+        internal RedBlackTreeNode<T> m_Sentinel = new RedBlackTreeNode<T>() { Color = Color.Sentinel };
 
         /// <summary>
         /// Creates a node holding the specified value.
@@ -79,7 +79,7 @@ namespace torneTec.BusNavigator.DataStructures.RedBlackTree
         /// <returns>The new node.</returns>
         public INode<T> CreateNode(T value)
         {
-            return new RedBlackTreeNode<T>(value, s_Sentinel);
+            return new RedBlackTreeNode<T>(value, m_Sentinel);
         }
 
         /// <summary>
