@@ -21,16 +21,16 @@ namespace torneTec.BusNavigator.DataStructures.RedBlackTree
 			if (count == 0) return;
 			T[] values = new T[count];
 			INode<T>[] nodes = new INode<T>[count];
-			int xx = 0;
+			int index = 0;
 			// The post-order walk fills the nodes array before the loop body runs, so unlinking
 			// each node here does not disturb the traversal.
-			foreach (var i in TreeMethods.PostOrderWalkList<T>(tree.Root, nodes))
+			foreach (var node in TreeMethods.PostOrderWalkList<T>(tree.Root, nodes))
 			{
-				i.Parent = null;
-				i.Left = tree.Nil;
-				i.Right = tree.Nil;
-				values[xx] = i.Value;
-				xx++;
+				node.Parent = null;
+				node.Left = tree.Nil;
+				node.Right = tree.Nil;
+				values[index] = node.Value;
+				index++;
 			}
 			sorter.Sort<T>(values, tree.Comparer);
 			INodeFactory<T> fac = new RecyclingNodeFactory<T>(nodes, tree);
