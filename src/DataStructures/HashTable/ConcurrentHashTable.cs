@@ -97,8 +97,8 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
                 index += internalCapacity;
             }
 
-            int indexer = 1 + (hash % (internalCapacity - 2));
-            indexer = (indexer == 0) ? 1 : indexer;
+            int step = 1 + (hash % (internalCapacity - 2));
+            step = (step == 0) ? 1 : step;
 
             Entry entry = entries[index];
 
@@ -110,7 +110,7 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
                     return false;
                 }
 
-                index -= indexer;
+                index -= step;
 
                 if (index < 0)
                 {
@@ -157,8 +157,8 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
                 index += currentData.internalCapacity;
             }
 
-            int indexer = 1 + (hash % (currentData.internalCapacity - 2));
-            indexer = (indexer == 0) ? 1 : indexer;
+            int step = 1 + (hash % (currentData.internalCapacity - 2));
+            step = (step == 0) ? 1 : step;
 
             Entry entry = currentData.entries[index];
             while (entry.occupied)
@@ -169,7 +169,7 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
                     return true;
                 }
 
-                index -= indexer;
+                index -= step;
 
                 if (index < 0)
                 {

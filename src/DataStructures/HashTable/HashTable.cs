@@ -105,8 +105,8 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
             // For a negative hash the step can be negative or zero. For example, with 11 slots and
             // hash -1 the step is 0, which is then forced to 1. The magnitude stays below the slot
             // count, so one wrap per move is enough.
-            int indexer = 1 + (hash % (internalCapacity - 2));
-            indexer = (indexer == 0) ? 1 : indexer;
+            int step = 1 + (hash % (internalCapacity - 2));
+            step = (step == 0) ? 1 : step;
 
             Entry entry = entries[index];
 
@@ -120,7 +120,7 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
                     return false;
                 }
 
-                index -= indexer;
+                index -= step;
                 if (index < 0)
                 {
                     index = index + internalCapacity;
@@ -144,8 +144,8 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
                 index += internalCapacity;
             }
 
-            int indexer = 1 + (hash % (internalCapacity - 2));
-            indexer = (indexer == 0) ? 1 : indexer;
+            int step = 1 + (hash % (internalCapacity - 2));
+            step = (step == 0) ? 1 : step;
 
             Entry entry = entries[index];
 
@@ -157,7 +157,7 @@ namespace torneTec.BusNavigator.DataStructures.HashTable
                     return true;
                 }
 
-                index -= indexer;
+                index -= step;
 
                 if (index < 0)
                 {
