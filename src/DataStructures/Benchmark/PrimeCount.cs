@@ -62,18 +62,18 @@ namespace torneTec.BusNavigator.DataStructures.Benchmark
             Parallel.ForEach(rangePartitioner, range =>
             {
 
-                int worker = 0;
+                int primes = 0;
                 for (int i = range.Item1; i < range.Item2; i++)
                 {
                     if (IsPrime(i))
                     {
-                        ++worker;
+                        ++primes;
                     }
                 }
 
                 // Summing per range locally means only one atomic add per range, not one per
                 // prime.
-                Interlocked.Add(ref count, worker);
+                Interlocked.Add(ref count, primes);
             });
 
             return count;
