@@ -18,9 +18,7 @@ namespace torneTec.BusNavigator.DataStructures.BinaryTree
 
         private static void PostOrderWalkListInternal<N, T>(this N node, N[] array, ref int index) where N : INode2<N, T>
         {
-            N left = node.Left;
-
-            if (!left.IsNil)
+            if (!node.Left.IsNil)
             {
                 PostOrderWalkListInternal<N, T>(node.Left, array, ref index);
             }
