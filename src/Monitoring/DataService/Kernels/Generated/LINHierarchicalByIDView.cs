@@ -154,11 +154,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
 					// The change in the child tree's OverallSize across the nested expand is added
 					// to the group size. For example, 5 before and 8 after makes the group 3 rows
 					// larger.
-					int pythonIsBeautiful = current.Value.b.OverallSize;
+					int oldSize = current.Value.b.OverallSize;
 					KernelHelper.Expand(this.service, current.Value.b, position - 1);
-					int lol = current.Value.b.OverallSize;
+					int newSize = current.Value.b.OverallSize;
 
-					current.Size += (lol - pythonIsBeautiful);
+					current.Size += (newSize - oldSize);
 				}
 			}
 		}
@@ -177,13 +177,13 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
 				else
 				{
 
-					int pythonIsBeautiful = current.Value.b.OverallSize;
+					int oldSize = current.Value.b.OverallSize;
 					KernelHelper.Collapse(current.Value.b, position - 1);
-					int lol = current.Value.b.OverallSize;
+					int newSize = current.Value.b.OverallSize;
 
 					// The nested collapse shrinks the group by as many rows as the child tree
 					// lost.
-					current.Size -= (pythonIsBeautiful - lol);
+					current.Size -= (oldSize - newSize);
 				}
 			}
 		}
