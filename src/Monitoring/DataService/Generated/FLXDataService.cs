@@ -180,7 +180,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         {
             // The getter receives a ref to the element in rawBuffer, not a copy. The index must be
             // inside the buffer or the array access throws.
-            return new FLXHorizontalPropertyGetter(ref rawBuffer[index], (IFLXDatagramDecoder)Decoder);
+            return new FLXHorizontalPropertyGetter(ref rawBuffer[index], Decoder);
         }
     }
 
@@ -477,9 +477,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 int offset = i * blockSize;
                 for (int j = offset, end = Math.Min(count, offset + blockSize); j < end; j++)
                 {
-                    // The value returned by GetDatabaseID is cast explicitly to int before it is
-                    // stored.
-                    array2[j] = (int)dataInfo.GetDatabaseID(ref array[j]);
+                    array2[j] = dataInfo.GetDatabaseID(ref array[j]);
                 }
             });
             return array2;
@@ -488,7 +486,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public void UpdateValue(int index, object array)
         {
             var array2 = (int[])array;
-            array2[index] = (int)dataInfo.GetDatabaseID(ref this.array[index]);
+            array2[index] = dataInfo.GetDatabaseID(ref this.array[index]);
         }
     }
 

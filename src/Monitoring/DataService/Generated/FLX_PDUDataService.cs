@@ -133,7 +133,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
         public override IHorizontalPropertyGetter GetValueInformation(int index) {
             // The datagram is passed by ref out of rawBuffer, so index must lie within the
             // buffer's bounds.
-            return new FLX_PDUHorizontalPropertyGetter(ref rawBuffer[index], (IFLX_PDUDatagramDecoder)Decoder);
+            return new FLX_PDUHorizontalPropertyGetter(ref rawBuffer[index], Decoder);
         }
     }
 }
