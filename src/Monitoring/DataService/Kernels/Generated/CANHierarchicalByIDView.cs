@@ -310,40 +310,40 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
             List<ILineData> subLines = KernelHelper.GetLineData(current.Value.b, service, position, position + maxTotalPosition - totalPosition, subProperties, 1, service.ServiceProvider);
             totalPosition += subLines.Count;
 
-            foreach (ILineData it1 in subLines)
+            foreach (ILineData line in subLines)
             {
-                LineData s = (LineData)it1;
+                LineData lineData = (LineData)line;
 
                 List<bool> parentPos = new List<bool>();
                 // The first flag tells the tree drawing whether a further group follows this one,
                 // so the connector line of the outer level continues past these messages. It is
                 // taken after the iterator has moved onto the current group.
                 parentPos.Add(it.HasNext);
-                parentPos.AddRange(it1.ParentLines);
+                parentPos.AddRange(line.ParentLines);
                 
                 
-                s.ParentLines = parentPos.ToArray();
-                result.Add(s);
+                lineData.ParentLines = parentPos.ToArray();
+                result.Add(lineData);
             }
         }
 
         private void HandleGroupLine(IList<Property?> properties, ref int position, SizedValue<Pair<GroupValue, IIndexedSorted<int>>> current, List<ILineData> result)
         {
-            string[] ist = new string[properties.Count];
+            string[] columns = new string[properties.Count];
             for (int i = 0; i < properties.Count; i++)
             {
-                ist[i] = string.Empty;
+                columns[i] = string.Empty;
             }
 
             if (properties.Contains(Property.Identifier))
             {
                 // A group that is not visible still takes a row, but its identifier cell is left
                 // empty.
-                ist[properties.IndexOf(Property.Identifier)] = !current.Value.a.visible ? string.Empty : current.Value.a.ToString();
+                columns[properties.IndexOf(Property.Identifier)] = !current.Value.a.visible ? string.Empty : current.Value.a.ToString();
             }
             // The header counts as expandable only when it has message rows beneath it, that is,
             // when Size is greater than 1.
-            ILineData iLine = new LineData(ist, null, current.Size > 1, true, new bool[] { current.HasSuccessor }, current.HasPredessecor, current.HasSuccessor, 0);
+            ILineData iLine = new LineData(columns, null, current.Size > 1, true, new bool[] { current.HasSuccessor }, current.HasPredessecor, current.HasSuccessor, 0);
             result.Add(iLine);
             position++;
         }

@@ -312,17 +312,17 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
         private void HandleMainLines(IList<Property?> subProperties, IIterator<SizedValue<Pair<GroupValue, IIndexedSorted<int>>>> it, int position, ref int totalPosition, int maxTotalPosition, SizedValue<Pair<GroupValue, IIndexedSorted<int>>> current, List<ILineData> result)
         {
             // Child rows are nested one level deep, which is why depth 1 is passed.
-            List<ILineData> resTmp = KernelHelper.GetLineData(current.Value.b, service, position, position + maxTotalPosition - totalPosition, subProperties, 1, service.ServiceProvider);
-            totalPosition += resTmp.Count;
-            foreach (ILineData line in resTmp)
+            List<ILineData> subLines = KernelHelper.GetLineData(current.Value.b, service, position, position + maxTotalPosition - totalPosition, subProperties, 1, service.ServiceProvider);
+            totalPosition += subLines.Count;
+            foreach (ILineData line in subLines)
             {
-                LineData moment = (LineData)line;
+                LineData lineData = (LineData)line;
                 // The first ParentLines entry tells whether more groups follow, so the tree
                 // connector continues down past this group.
                 List<bool> parentLines = new List<bool> { it.HasNext };
                 parentLines.AddRange(line.ParentLines);
-                moment.ParentLines = parentLines.ToArray();
-                result.Add(moment);
+                lineData.ParentLines = parentLines.ToArray();
+                result.Add(lineData);
             }
         }
 
