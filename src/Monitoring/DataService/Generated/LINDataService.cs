@@ -24,114 +24,114 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         /// </summary>
         protected override void CreateVerticalSupport(IDictionary<Property, VerticalSupport> toFill,  LINDatagram[] array)
         {
-            IArrayGenerator irid_LINId_direct = new LINIdDirectVerticalArrayGenerator(array); 
-            IIndirectComparer ic_LINId_direct = IndirectComparerSelector.Select<byte>();
+            IArrayGenerator idGenerator = new LINIdDirectVerticalArrayGenerator(array); 
+            IIndirectComparer idComparer = IndirectComparerSelector.Select<byte>();
 
-            toFill[Property.Id] = new VerticalSupport(ic_LINId_direct, irid_LINId_direct);
-            IArrayGenerator irid_LINControllerID_direct = new LINControllerIDDirectVerticalArrayGenerator(array); 
-            IIndirectComparer ic_LINControllerID_direct = IndirectComparerSelector.Select<byte>();
+            toFill[Property.Id] = new VerticalSupport(idComparer, idGenerator);
+            IArrayGenerator controllerIDGenerator = new LINControllerIDDirectVerticalArrayGenerator(array); 
+            IIndirectComparer controllerIDComparer = IndirectComparerSelector.Select<byte>();
 
-            toFill[Property.ControllerID] = new VerticalSupport(ic_LINControllerID_direct, irid_LINControllerID_direct);
-            IArrayGenerator irid_LINDataLengthCode_direct = new LINDataLengthCodeDirectVerticalArrayGenerator(array); 
-            IIndirectComparer ic_LINDataLengthCode_direct = IndirectComparerSelector.Select<byte>();
+            toFill[Property.ControllerID] = new VerticalSupport(controllerIDComparer, controllerIDGenerator);
+            IArrayGenerator dataLengthCodeGenerator = new LINDataLengthCodeDirectVerticalArrayGenerator(array); 
+            IIndirectComparer dataLengthCodeComparer = IndirectComparerSelector.Select<byte>();
 
-            toFill[Property.DataLengthCode] = new VerticalSupport(ic_LINDataLengthCode_direct, irid_LINDataLengthCode_direct);
-            IArrayGenerator irid_LINDirection_direct = new LINDirectionDirectVerticalArrayGenerator(array); 
-            IIndirectComparer ic_LINDirection_direct = IndirectComparerSelector.EnumSelect<Direction>();
+            toFill[Property.DataLengthCode] = new VerticalSupport(dataLengthCodeComparer, dataLengthCodeGenerator);
+            IArrayGenerator directionGenerator = new LINDirectionDirectVerticalArrayGenerator(array); 
+            IIndirectComparer directionComparer = IndirectComparerSelector.EnumSelect<Direction>();
 
-            toFill[Property.Direction] = new VerticalSupport(ic_LINDirection_direct, irid_LINDirection_direct);
-            IArrayGenerator irid_LINEventID_direct = new LINEventIDDirectVerticalArrayGenerator(array); 
-            IIndirectComparer ic_LINEventID_direct = IndirectComparerSelector.EnumSelect<EventID>();
+            toFill[Property.Direction] = new VerticalSupport(directionComparer, directionGenerator);
+            IArrayGenerator eventIDGenerator = new LINEventIDDirectVerticalArrayGenerator(array); 
+            IIndirectComparer eventIDComparer = IndirectComparerSelector.EnumSelect<EventID>();
 
-            toFill[Property.EventID] = new VerticalSupport(ic_LINEventID_direct, irid_LINEventID_direct);
-            IArrayGenerator irid_LINEventSubID_direct = new LINEventSubIDDirectVerticalArrayGenerator(array); 
-            IIndirectComparer ic_LINEventSubID_direct = IndirectComparerSelector.EnumSelect<EventIDDetail>();
+            toFill[Property.EventID] = new VerticalSupport(eventIDComparer, eventIDGenerator);
+            IArrayGenerator eventSubIDGenerator = new LINEventSubIDDirectVerticalArrayGenerator(array); 
+            IIndirectComparer eventSubIDComparer = IndirectComparerSelector.EnumSelect<EventIDDetail>();
 
-            toFill[Property.EventSubID] = new VerticalSupport(ic_LINEventSubID_direct, irid_LINEventSubID_direct);
-            IArrayGenerator irid_LINOnlineTimestamp_direct = new LINOnlineTimestampDirectVerticalArrayGenerator(array); 
-            IIndirectComparer ic_LINOnlineTimestamp_direct = IndirectComparerSelector.Select<double>();
+            toFill[Property.EventSubID] = new VerticalSupport(eventSubIDComparer, eventSubIDGenerator);
+            IArrayGenerator onlineTimestampGenerator = new LINOnlineTimestampDirectVerticalArrayGenerator(array); 
+            IIndirectComparer onlineTimestampComparer = IndirectComparerSelector.Select<double>();
 
-            toFill[Property.OnlineTimestamp] = new VerticalSupport(ic_LINOnlineTimestamp_direct, irid_LINOnlineTimestamp_direct);
-            IArrayGenerator irid_LINApplicationTimestamp_direct = new LINApplicationTimestampDirectVerticalArrayGenerator(array); 
-            IIndirectComparer ic_LINApplicationTimestamp_direct = IndirectComparerSelector.Select<double>();
+            toFill[Property.OnlineTimestamp] = new VerticalSupport(onlineTimestampComparer, onlineTimestampGenerator);
+            IArrayGenerator applicationTimestampGenerator = new LINApplicationTimestampDirectVerticalArrayGenerator(array); 
+            IIndirectComparer applicationTimestampComparer = IndirectComparerSelector.Select<double>();
 
-            toFill[Property.ApplicationTimestamp] = new VerticalSupport(ic_LINApplicationTimestamp_direct, irid_LINApplicationTimestamp_direct);
-            IArrayGenerator irid_LINDeltatime_direct = new LINDeltatimeDirectVerticalArrayGenerator(array); 
-            IIndirectComparer ic_LINDeltatime_direct = IndirectComparerSelector.Select<double>();
+            toFill[Property.ApplicationTimestamp] = new VerticalSupport(applicationTimestampComparer, applicationTimestampGenerator);
+            IArrayGenerator deltatimeGenerator = new LINDeltatimeDirectVerticalArrayGenerator(array); 
+            IIndirectComparer deltatimeComparer = IndirectComparerSelector.Select<double>();
 
-            toFill[Property.Deltatime] = new VerticalSupport(ic_LINDeltatime_direct, irid_LINDeltatime_direct);
-            IArrayGenerator irid_LINRawBytes_direct = new LINRawBytesDirectVerticalArrayGenerator(array); 
-            IIndirectComparer ic_LINRawBytes_direct = IndirectComparerSelector.ArraySelect<byte>();
+            toFill[Property.Deltatime] = new VerticalSupport(deltatimeComparer, deltatimeGenerator);
+            IArrayGenerator rawBytesGenerator = new LINRawBytesDirectVerticalArrayGenerator(array); 
+            IIndirectComparer rawBytesComparer = IndirectComparerSelector.ArraySelect<byte>();
 
-            toFill[Property.RawBytes] = new VerticalSupport(ic_LINRawBytes_direct, irid_LINRawBytes_direct);
-            IArrayGenerator irid_LINFrameStatus_direct = new LINFrameStatusDirectVerticalArrayGenerator(array); 
-            IIndirectComparer ic_LINFrameStatus_direct = IndirectComparerSelector.EnumSelect<FrameStatus>();
+            toFill[Property.RawBytes] = new VerticalSupport(rawBytesComparer, rawBytesGenerator);
+            IArrayGenerator frameStatusGenerator = new LINFrameStatusDirectVerticalArrayGenerator(array); 
+            IIndirectComparer frameStatusComparer = IndirectComparerSelector.EnumSelect<FrameStatus>();
 
-            toFill[Property.FrameStatus] = new VerticalSupport(ic_LINFrameStatus_direct, irid_LINFrameStatus_direct);
-            IArrayGenerator irid_LINChecksum_direct = new LINChecksumDirectVerticalArrayGenerator(array); 
-            IIndirectComparer ic_LINChecksum_direct = IndirectComparerSelector.Select<byte>();
+            toFill[Property.FrameStatus] = new VerticalSupport(frameStatusComparer, frameStatusGenerator);
+            IArrayGenerator checksumGenerator = new LINChecksumDirectVerticalArrayGenerator(array); 
+            IIndirectComparer checksumComparer = IndirectComparerSelector.Select<byte>();
 
-            toFill[Property.Checksum] = new VerticalSupport(ic_LINChecksum_direct, irid_LINChecksum_direct);
-            IArrayGenerator irid_LINChecksumMode_direct = new LINChecksumModeDirectVerticalArrayGenerator(array); 
-            IIndirectComparer ic_LINChecksumMode_direct = IndirectComparerSelector.EnumSelect<ChecksumMode>();
+            toFill[Property.Checksum] = new VerticalSupport(checksumComparer, checksumGenerator);
+            IArrayGenerator checksumModeGenerator = new LINChecksumModeDirectVerticalArrayGenerator(array); 
+            IIndirectComparer checksumModeComparer = IndirectComparerSelector.EnumSelect<ChecksumMode>();
 
-            toFill[Property.ChecksumMode] = new VerticalSupport(ic_LINChecksumMode_direct, irid_LINChecksumMode_direct);
+            toFill[Property.ChecksumMode] = new VerticalSupport(checksumModeComparer, checksumModeGenerator);
             // Read once and passed to every virtual generator, so all columns built here use the
             // same decoder instance.
             MyDecoder decoder = Decoder;
 
-            IArrayGenerator irid_LINBlocksetType_virtual = new LINBlocksetTypeVirtualVerticalArrayGenerator<MyDecoder> (array, decoder);
-            IIndirectComparer ic_LINBlocksetType_virtual = IndirectComparerSelector.Select<string>();
+            IArrayGenerator blocksetTypeGenerator = new LINBlocksetTypeVirtualVerticalArrayGenerator<MyDecoder> (array, decoder);
+            IIndirectComparer blocksetTypeComparer = IndirectComparerSelector.Select<string>();
 
-            toFill[Property.BlocksetType] = new VerticalSupport(ic_LINBlocksetType_virtual, irid_LINBlocksetType_virtual);
-            IArrayGenerator irid_LINName_virtual = new LINNameVirtualVerticalArrayGenerator<MyDecoder> (array, decoder);
-            IIndirectComparer ic_LINName_virtual = IndirectComparerSelector.Select<string>();
+            toFill[Property.BlocksetType] = new VerticalSupport(blocksetTypeComparer, blocksetTypeGenerator);
+            IArrayGenerator nameGenerator = new LINNameVirtualVerticalArrayGenerator<MyDecoder> (array, decoder);
+            IIndirectComparer nameComparer = IndirectComparerSelector.Select<string>();
 
-            toFill[Property.Name] = new VerticalSupport(ic_LINName_virtual, irid_LINName_virtual);
-            IArrayGenerator irid_LINControllerName_virtual = new LINControllerNameVirtualVerticalArrayGenerator<MyDecoder> (array, decoder);
-            IIndirectComparer ic_LINControllerName_virtual = IndirectComparerSelector.Select<string>();
+            toFill[Property.Name] = new VerticalSupport(nameComparer, nameGenerator);
+            IArrayGenerator controllerNameGenerator = new LINControllerNameVirtualVerticalArrayGenerator<MyDecoder> (array, decoder);
+            IIndirectComparer controllerNameComparer = IndirectComparerSelector.Select<string>();
 
-            toFill[Property.ControllerName] = new VerticalSupport(ic_LINControllerName_virtual, irid_LINControllerName_virtual);
-            IArrayGenerator irid_LINColor_virtual = new LINColorVirtualVerticalArrayGenerator<MyDecoder> (array, decoder);
-            IIndirectComparer ic_LINColor_virtual = IndirectComparerSelector.EnumSelect<DisplayColor>();
+            toFill[Property.ControllerName] = new VerticalSupport(controllerNameComparer, controllerNameGenerator);
+            IArrayGenerator colorGenerator = new LINColorVirtualVerticalArrayGenerator<MyDecoder> (array, decoder);
+            IIndirectComparer colorComparer = IndirectComparerSelector.EnumSelect<DisplayColor>();
 
-            toFill[Property.Color] = new VerticalSupport(ic_LINColor_virtual, irid_LINColor_virtual);
-            IArrayGenerator irid_LINIdentifier_virtual = new LINIdentifierVirtualVerticalArrayGenerator<MyDecoder> (array, decoder);
-            IIndirectComparer ic_LINIdentifier_virtual = IndirectComparerSelector.Select<LIN_Identifier>();
+            toFill[Property.Color] = new VerticalSupport(colorComparer, colorGenerator);
+            IArrayGenerator identifierGenerator = new LINIdentifierVirtualVerticalArrayGenerator<MyDecoder> (array, decoder);
+            IIndirectComparer identifierComparer = IndirectComparerSelector.Select<LIN_Identifier>();
 
-            toFill[Property.Identifier] = new VerticalSupport(ic_LINIdentifier_virtual, irid_LINIdentifier_virtual);
-            IArrayGenerator irid_LINDatabaseID_virtual = new LINDatabaseIDVirtualVerticalArrayGenerator<MyDecoder> (array, decoder);
-            IIndirectComparer ic_LINDatabaseID_virtual = IndirectComparerSelector.Select<int>();
+            toFill[Property.Identifier] = new VerticalSupport(identifierComparer, identifierGenerator);
+            IArrayGenerator databaseIDGenerator = new LINDatabaseIDVirtualVerticalArrayGenerator<MyDecoder> (array, decoder);
+            IIndirectComparer databaseIDComparer = IndirectComparerSelector.Select<int>();
 
-            toFill[Property.DatabaseID] = new VerticalSupport(ic_LINDatabaseID_virtual, irid_LINDatabaseID_virtual);
-            IArrayGenerator irid_LINDatabaseName_virtual = new LINDatabaseNameVirtualVerticalArrayGenerator<MyDecoder> (array, decoder);
-            IIndirectComparer ic_LINDatabaseName_virtual = IndirectComparerSelector.Select<string>();
+            toFill[Property.DatabaseID] = new VerticalSupport(databaseIDComparer, databaseIDGenerator);
+            IArrayGenerator databaseNameGenerator = new LINDatabaseNameVirtualVerticalArrayGenerator<MyDecoder> (array, decoder);
+            IIndirectComparer databaseNameComparer = IndirectComparerSelector.Select<string>();
 
-            toFill[Property.DatabaseName] = new VerticalSupport(ic_LINDatabaseName_virtual, irid_LINDatabaseName_virtual);
-            IArrayGenerator irid_LINType_virtual = new LINTypeVirtualVerticalArrayGenerator<MyDecoder> (array, decoder);
-            IIndirectComparer ic_LINType_virtual = IndirectComparerSelector.EnumSelect<LINType>();
+            toFill[Property.DatabaseName] = new VerticalSupport(databaseNameComparer, databaseNameGenerator);
+            IArrayGenerator typeGenerator = new LINTypeVirtualVerticalArrayGenerator<MyDecoder> (array, decoder);
+            IIndirectComparer typeComparer = IndirectComparerSelector.EnumSelect<LINType>();
 
-            toFill[Property.Type] = new VerticalSupport(ic_LINType_virtual, irid_LINType_virtual);
-            IArrayGenerator irid_LINMonitorTimestamp_virtual = new LINMonitorTimestampVirtualVerticalArrayGenerator<MyDecoder> (array, decoder);
-            IIndirectComparer ic_LINMonitorTimestamp_virtual = IndirectComparerSelector.Select<double>();
+            toFill[Property.Type] = new VerticalSupport(typeComparer, typeGenerator);
+            IArrayGenerator monitorTimestampGenerator = new LINMonitorTimestampVirtualVerticalArrayGenerator<MyDecoder> (array, decoder);
+            IIndirectComparer monitorTimestampComparer = IndirectComparerSelector.Select<double>();
 
-            toFill[Property.MonitorTimestamp] = new VerticalSupport(ic_LINMonitorTimestamp_virtual, irid_LINMonitorTimestamp_virtual);
-            IArrayGenerator irid_LINMeasurementTimestamp_virtual = new LINMeasurementTimestampVirtualVerticalArrayGenerator<MyDecoder> (array, decoder);
-            IIndirectComparer ic_LINMeasurementTimestamp_virtual = IndirectComparerSelector.Select<double>();
+            toFill[Property.MonitorTimestamp] = new VerticalSupport(monitorTimestampComparer, monitorTimestampGenerator);
+            IArrayGenerator measurementTimestampGenerator = new LINMeasurementTimestampVirtualVerticalArrayGenerator<MyDecoder> (array, decoder);
+            IIndirectComparer measurementTimestampComparer = IndirectComparerSelector.Select<double>();
 
-            toFill[Property.MeasurementTimestamp] = new VerticalSupport(ic_LINMeasurementTimestamp_virtual, irid_LINMeasurementTimestamp_virtual);
-            IArrayGenerator irid_LINIconName_virtual = new LINIconNameVirtualVerticalArrayGenerator<MyDecoder> (array, decoder);
-            IIndirectComparer ic_LINIconName_virtual = IndirectComparerSelector.Select<string>();
+            toFill[Property.MeasurementTimestamp] = new VerticalSupport(measurementTimestampComparer, measurementTimestampGenerator);
+            IArrayGenerator iconNameGenerator = new LINIconNameVirtualVerticalArrayGenerator<MyDecoder> (array, decoder);
+            IIndirectComparer iconNameComparer = IndirectComparerSelector.Select<string>();
 
-            toFill[Property.IconName] = new VerticalSupport(ic_LINIconName_virtual, irid_LINIconName_virtual);
-            IArrayGenerator irid_LINDate_virtual = new LINDateVirtualVerticalArrayGenerator<MyDecoder> (array, decoder);
-            IIndirectComparer ic_LINDate_virtual = IndirectComparerSelector.Select<System.DateTime>();
+            toFill[Property.IconName] = new VerticalSupport(iconNameComparer, iconNameGenerator);
+            IArrayGenerator dateGenerator = new LINDateVirtualVerticalArrayGenerator<MyDecoder> (array, decoder);
+            IIndirectComparer dateComparer = IndirectComparerSelector.Select<System.DateTime>();
 
-            toFill[Property.Date] = new VerticalSupport(ic_LINDate_virtual, irid_LINDate_virtual);
-            IArrayGenerator irid_LINTime_virtual = new LINTimeVirtualVerticalArrayGenerator<MyDecoder> (array, decoder);
-            IIndirectComparer ic_LINTime_virtual = IndirectComparerSelector.Select<System.DateTime>();
+            toFill[Property.Date] = new VerticalSupport(dateComparer, dateGenerator);
+            IArrayGenerator timeGenerator = new LINTimeVirtualVerticalArrayGenerator<MyDecoder> (array, decoder);
+            IIndirectComparer timeComparer = IndirectComparerSelector.Select<System.DateTime>();
 
-            toFill[Property.Time] = new VerticalSupport(ic_LINTime_virtual, irid_LINTime_virtual);
+            toFill[Property.Time] = new VerticalSupport(timeComparer, timeGenerator);
             
             
         }
