@@ -25,10 +25,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 // Each block owns its slice, so writes are lock-free; slots past count stay zero.
                 for (int y = start, end = Math.Min(count, start + blockSize); y < end; ++y)
                 {
-                    CANDatagram item = array[y];
-                    {
-                        array2[y] = item.controllerID; 
-                    }
+                    array2[y] = array[y].controllerID; 
                 }
             });
             return array2;

@@ -25,10 +25,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 // Each block writes only its own range; entries beyond count stay zero.
                 for (int y = start, end = Math.Min(count, start + blockSize); y < end; ++y)
                 {
-                    CANDatagram item = array[y];
-                    {
-                        array2[y] = item.dataLengthCode; 
-                    }
+                    array2[y] = array[y].dataLengthCode; 
                 }
             });
             return array2;

@@ -31,12 +31,9 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 // Disjoint per-block ranges keep threads from sharing slots.
                 for (int y = start, end = Math.Min(count, start + blockSize); y < end; ++y)
                 {
-                    CANDatagram item = array[y];
-                    {
-                        // GetIconName runs on several threads at once and must allow concurrent
-                        // calls.
-                        array2[y] = dataInfo.GetIconName(ref item);
-                    }
+                    // GetIconName runs on several threads at once and must allow concurrent
+                    // calls.
+                    array2[y] = dataInfo.GetIconName(ref array[y]);
                 }
             });
             return array2;

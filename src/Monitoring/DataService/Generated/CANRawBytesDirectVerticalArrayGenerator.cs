@@ -27,10 +27,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 int start = i * blockSize;
                 for (int y = start, end = Math.Min(count, start + blockSize); y < end; ++y)
                 {
-                    CANDatagram item = array[y];
-                    {
-                        array2[y] = item.rawBytes; 
-                    }
+                    array2[y] = array[y].rawBytes; 
                 }
             });
             return array2;

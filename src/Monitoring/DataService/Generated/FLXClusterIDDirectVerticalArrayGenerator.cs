@@ -26,10 +26,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 // Blocks cover disjoint ranges, so writes need no locking.
                 for (int y = start, end = Math.Min(count, start + blockSize); y < end; ++y)
                 {
-                    FLXDatagram item = array[y];
-                    {
-                        array2[y] = item.clusterID; 
-                    }
+                    array2[y] = array[y].clusterID; 
                 }
             });
             return array2;

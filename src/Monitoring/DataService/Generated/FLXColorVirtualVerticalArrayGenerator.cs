@@ -34,12 +34,9 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 // same slot. Slots from count up to cap stay default.
                 for (int y = start, end = Math.Min(count, start + blockSize); y < end; ++y)
                 {
-                    FLXDatagram item = array[y];
-                    {
-                        // The decoder is called from several threads at once, so GetColor must
-                        // tolerate concurrent calls.
-                        array2[y] = dataInfo.GetColor(ref item);
-                    }
+                    // The decoder is called from several threads at once, so GetColor must
+                    // tolerate concurrent calls.
+                    array2[y] = dataInfo.GetColor(ref array[y]);
                 }
             });
             return array2;

@@ -31,10 +31,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 // Disjoint slices per block; entries from count to cap remain 0.0.
                 for (int y = start, end = Math.Min(count, start + blockSize); y < end; ++y)
                 {
-                    FLXDatagram item = array[y];
-                    {
-                        array2[y] = dataInfo.GetMonitorTimestamp(ref item);
-                    }
+                    array2[y] = dataInfo.GetMonitorTimestamp(ref array[y]);
                 }
             });
             return array2;

@@ -26,10 +26,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 // count and cap stay false.
                 for (int y = start, end = Math.Min(count, start + blockSize); y < end; ++y)
                 {
-                    FLXDatagram item = array[y];
-                    {
-                        array2[y] = item.payloadPreambleBit; 
-                    }
+                    array2[y] = array[y].payloadPreambleBit; 
                 }
             });
             return array2;

@@ -30,10 +30,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 // Disjoint per-block slices allow lock-free writes; slots past count stay 0.0.
                 for (int y = start, end = Math.Min(count, start + blockSize); y < end; ++y)
                 {
-                    FLX_PDUDatagram item = array[y];
-                    {
-                        array2[y] = dataInfo.GetMeasurementTimestamp(ref item);
-                    }
+                    array2[y] = dataInfo.GetMeasurementTimestamp(ref array[y]);
                 }
             });
             return array2;

@@ -31,12 +31,9 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 // Each block fills only its own range; entries beyond count remain false.
                 for (int y = start, end = Math.Min(count, start + blockSize); y < end; ++y)
                 {
-                    FLX_PDUDatagram item = array[y];
-                    {
-                        // GetSyncBit is invoked concurrently from multiple threads and must be
-                        // safe for that.
-                        array2[y] = dataInfo.GetSyncBit(ref item);
-                    }
+                    // GetSyncBit is invoked concurrently from multiple threads and must be
+                    // safe for that.
+                    array2[y] = dataInfo.GetSyncBit(ref array[y]);
                 }
             });
             return array2;

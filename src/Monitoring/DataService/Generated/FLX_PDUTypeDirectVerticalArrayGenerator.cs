@@ -26,10 +26,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 // slots from count to cap remain default.
                 for (int y = start, end = Math.Min(count, start + blockSize); y < end; ++y)
                 {
-                    FLX_PDUDatagram item = array[y];
-                    {
-                        array2[y] = item.type; 
-                    }
+                    array2[y] = array[y].type; 
                 }
             });
             return array2;

@@ -26,10 +26,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 // count stay zero.
                 for (int y = start, end = Math.Min(count, start + blockSize); y < end; ++y)
                 {
-                    LINDatagram item = array[y];
-                    {
-                        array2[y] = item.checksum; 
-                    }
+                    array2[y] = array[y].checksum; 
                 }
             });
             return array2;

@@ -30,12 +30,9 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 // Blocks write disjoint ranges, so no locking; slots past count stay null.
                 for (int y = start, end = Math.Min(count, start + blockSize); y < end; ++y)
                 {
-                    LINDatagram item = array[y];
-                    {
-                        // GetControllerName is called from several threads at once and must
-                        // tolerate that.
-                        array2[y] = dataInfo.GetControllerName(ref item);
-                    }
+                    // GetControllerName is called from several threads at once and must
+                    // tolerate that.
+                    array2[y] = dataInfo.GetControllerName(ref array[y]);
                 }
             });
             return array2;

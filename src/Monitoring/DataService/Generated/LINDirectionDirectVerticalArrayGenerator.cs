@@ -27,10 +27,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 // above cap or the source length.
                 for (int y = start, end = Math.Min(count, start + blockSize); y < end; ++y)
                 {
-                    LINDatagram item = array[y];
-                    {
-                        array2[y] = item.direction; 
-                    }
+                    array2[y] = array[y].direction; 
                 }
             });
             return array2;

@@ -27,10 +27,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 // keep their default value.
                 for (int y = start, end = Math.Min(count, start + blockSize); y < end; ++y)
                 {
-                    LINDatagram item = array[y];
-                    {
-                        array2[y] = item.eventID; 
-                    }
+                    array2[y] = array[y].eventID; 
                 }
             });
             return array2;

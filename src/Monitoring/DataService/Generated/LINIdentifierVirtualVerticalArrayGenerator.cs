@@ -31,12 +31,9 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
                 // count keep default values.
                 for (int y = start, end = Math.Min(count, start + blockSize); y < end; ++y)
                 {
-                    LINDatagram item = array[y];
-                    {
-                        // The decoder is called concurrently from several threads, so
-                        // GetIdentifier must allow that.
-                        array2[y] = dataInfo.GetIdentifier(ref item);
-                    }
+                    // The decoder is called concurrently from several threads, so
+                    // GetIdentifier must allow that.
+                    array2[y] = dataInfo.GetIdentifier(ref array[y]);
                 }
             });
             return array2;
