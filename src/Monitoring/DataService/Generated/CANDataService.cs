@@ -26,105 +26,105 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         /// </summary>
         protected override void CreateVerticalSupport(IDictionary<Property, VerticalSupport> toFill, CANDatagram[] array)
 		{
-            var generator0 = new CANIdDirectVerticalArrayGenerator(array);
+            var idGenerator = new CANIdDirectVerticalArrayGenerator(array);
             // Comparer and generator element types must agree; here that type is UInt32. A
             // mismatch would fail when values are compared.
-            var comparer0 = IndirectComparerSelector.Select<UInt32>();
-            toFill[Property.Id] = new VerticalSupport(comparer0, generator0);
+            var idComparer = IndirectComparerSelector.Select<UInt32>();
+            toFill[Property.Id] = new VerticalSupport(idComparer, idGenerator);
 
-            var generator1 = new CANIdFormatDirectVerticalArrayGenerator(array);
+            var idFormatGenerator = new CANIdFormatDirectVerticalArrayGenerator(array);
             // Enum columns use EnumSelect rather than Select.
-            var comparer1 = IndirectComparerSelector.EnumSelect<IdFormat>();
-            toFill[Property.IdFormat] = new VerticalSupport(comparer1, generator1);
+            var idFormatComparer = IndirectComparerSelector.EnumSelect<IdFormat>();
+            toFill[Property.IdFormat] = new VerticalSupport(idFormatComparer, idFormatGenerator);
 
-            var generator2 = new CANDirectionDirectVerticalArrayGenerator(array);
-            var comparer2 = IndirectComparerSelector.EnumSelect<torneTec.BusNavigator.Monitoring.DataService.Data.Direction>();
-            toFill[Property.Direction] = new VerticalSupport(comparer2, generator2);
+            var directionGenerator = new CANDirectionDirectVerticalArrayGenerator(array);
+            var directionComparer = IndirectComparerSelector.EnumSelect<torneTec.BusNavigator.Monitoring.DataService.Data.Direction>();
+            toFill[Property.Direction] = new VerticalSupport(directionComparer, directionGenerator);
 
-            var generator3 = new CANBusStatusDirectVerticalArrayGenerator(array);
-            var comparer3 = IndirectComparerSelector.EnumSelect<torneTec.BusNavigator.Monitoring.DataService.Data.BusStatus>();
-            toFill[Property.BusStatus] = new VerticalSupport(comparer3, generator3);
+            var busStatusGenerator = new CANBusStatusDirectVerticalArrayGenerator(array);
+            var busStatusComparer = IndirectComparerSelector.EnumSelect<torneTec.BusNavigator.Monitoring.DataService.Data.BusStatus>();
+            toFill[Property.BusStatus] = new VerticalSupport(busStatusComparer, busStatusGenerator);
 
-            var generator4 = new CANControllerIDDirectVerticalArrayGenerator(array);
-            var comparer4 = IndirectComparerSelector.Select<Byte>();
-            toFill[Property.ControllerID] = new VerticalSupport(comparer4, generator4);
+            var controllerIDGenerator = new CANControllerIDDirectVerticalArrayGenerator(array);
+            var controllerIDComparer = IndirectComparerSelector.Select<Byte>();
+            toFill[Property.ControllerID] = new VerticalSupport(controllerIDComparer, controllerIDGenerator);
 
-            var generator5 = new CANDataLengthCodeDirectVerticalArrayGenerator(array);
-            var comparer5 = IndirectComparerSelector.Select<Byte>();
-            toFill[Property.DataLengthCode] = new VerticalSupport(comparer5, generator5);
+            var dataLengthCodeGenerator = new CANDataLengthCodeDirectVerticalArrayGenerator(array);
+            var dataLengthCodeComparer = IndirectComparerSelector.Select<Byte>();
+            toFill[Property.DataLengthCode] = new VerticalSupport(dataLengthCodeComparer, dataLengthCodeGenerator);
 
-            var generator6 = new CANOnlineTimestampDirectVerticalArrayGenerator(array);
-            var comparer6 = IndirectComparerSelector.Select<Double>();
-            toFill[Property.OnlineTimestamp] = new VerticalSupport(comparer6, generator6);
+            var onlineTimestampGenerator = new CANOnlineTimestampDirectVerticalArrayGenerator(array);
+            var onlineTimestampComparer = IndirectComparerSelector.Select<Double>();
+            toFill[Property.OnlineTimestamp] = new VerticalSupport(onlineTimestampComparer, onlineTimestampGenerator);
 
-            var generator7 = new CANApplicationTimestampDirectVerticalArrayGenerator(array);
-            var comparer7 = IndirectComparerSelector.Select<Double>();
-            toFill[Property.ApplicationTimestamp] = new VerticalSupport(comparer7, generator7);
+            var applicationTimestampGenerator = new CANApplicationTimestampDirectVerticalArrayGenerator(array);
+            var applicationTimestampComparer = IndirectComparerSelector.Select<Double>();
+            toFill[Property.ApplicationTimestamp] = new VerticalSupport(applicationTimestampComparer, applicationTimestampGenerator);
 
-            var generator8 = new CANDeltatimeDirectVerticalArrayGenerator(array);
-            var comparer8 = IndirectComparerSelector.Select<Double>();
-            toFill[Property.Deltatime] = new VerticalSupport(comparer8, generator8);
+            var deltatimeGenerator = new CANDeltatimeDirectVerticalArrayGenerator(array);
+            var deltatimeComparer = IndirectComparerSelector.Select<Double>();
+            toFill[Property.Deltatime] = new VerticalSupport(deltatimeComparer, deltatimeGenerator);
 
-            var generator9 = new CANRawBytesDirectVerticalArrayGenerator(array);
+            var rawBytesGenerator = new CANRawBytesDirectVerticalArrayGenerator(array);
             // Byte-array columns need an ArraySelect comparer, which compares element by element
             // rather than by reference.
-            var comparer9 = IndirectComparerSelector.ArraySelect<Byte>();
-            toFill[Property.RawBytes] = new VerticalSupport(comparer9, generator9);
+            var rawBytesComparer = IndirectComparerSelector.ArraySelect<Byte>();
+            toFill[Property.RawBytes] = new VerticalSupport(rawBytesComparer, rawBytesGenerator);
 
             // One decoder instance is shared by every virtual generator, so it must handle
             // concurrent calls from their parallel fills.
-            var decoderRef0 = Decoder;
+            var decoder = Decoder;
             // Columns from here on are computed by the decoder. The ones above are read directly
             // from datagram fields.
-            var generator10 = new CANNameVirtualVerticalArrayGenerator<MyDecoder>(array, decoderRef0);
-            var comparer10 = IndirectComparerSelector.Select<String>();
-            toFill[Property.Name] = new VerticalSupport(comparer10, generator10);
+            var nameGenerator = new CANNameVirtualVerticalArrayGenerator<MyDecoder>(array, decoder);
+            var nameComparer = IndirectComparerSelector.Select<String>();
+            toFill[Property.Name] = new VerticalSupport(nameComparer, nameGenerator);
 
-            var generator11 = new CANIdentifierVirtualVerticalArrayGenerator<MyDecoder>(array, decoderRef0);
-            var comparer11 = IndirectComparerSelector.Select<CAN_Identifier>();
-            toFill[Property.Identifier] = new VerticalSupport(comparer11, generator11);
+            var identifierGenerator = new CANIdentifierVirtualVerticalArrayGenerator<MyDecoder>(array, decoder);
+            var identifierComparer = IndirectComparerSelector.Select<CAN_Identifier>();
+            toFill[Property.Identifier] = new VerticalSupport(identifierComparer, identifierGenerator);
 
-            var generator12 = new CANControllerNameVirtualVerticalArrayGenerator<MyDecoder>(array, decoderRef0);
-            var comparer12 = IndirectComparerSelector.Select<String>();
-            toFill[Property.ControllerName] = new VerticalSupport(comparer12, generator12);
+            var controllerNameGenerator = new CANControllerNameVirtualVerticalArrayGenerator<MyDecoder>(array, decoder);
+            var controllerNameComparer = IndirectComparerSelector.Select<String>();
+            toFill[Property.ControllerName] = new VerticalSupport(controllerNameComparer, controllerNameGenerator);
 
-            var generator13 = new CANColorVirtualVerticalArrayGenerator<MyDecoder>(array, decoderRef0);
-            var comparer13 = IndirectComparerSelector.EnumSelect<torneTec.BusNavigator.BusNavigatorCommonTypes.Data.DisplayColor>();
-            toFill[Property.Color] = new VerticalSupport(comparer13, generator13);
+            var colorGenerator = new CANColorVirtualVerticalArrayGenerator<MyDecoder>(array, decoder);
+            var colorComparer = IndirectComparerSelector.EnumSelect<torneTec.BusNavigator.BusNavigatorCommonTypes.Data.DisplayColor>();
+            toFill[Property.Color] = new VerticalSupport(colorComparer, colorGenerator);
 
-            var generator14 = new CANDatabaseIDVirtualVerticalArrayGenerator<MyDecoder>(array, decoderRef0);
-            var comparer14 = IndirectComparerSelector.Select<Int32>();
-            toFill[Property.DatabaseID] = new VerticalSupport(comparer14, generator14);
+            var databaseIDGenerator = new CANDatabaseIDVirtualVerticalArrayGenerator<MyDecoder>(array, decoder);
+            var databaseIDComparer = IndirectComparerSelector.Select<Int32>();
+            toFill[Property.DatabaseID] = new VerticalSupport(databaseIDComparer, databaseIDGenerator);
 
-            var generator15 = new CANDatabaseNameVirtualVerticalArrayGenerator<MyDecoder>(array, decoderRef0);
-            var comparer15 = IndirectComparerSelector.Select<String>();
-            toFill[Property.DatabaseName] = new VerticalSupport(comparer15, generator15);
+            var databaseNameGenerator = new CANDatabaseNameVirtualVerticalArrayGenerator<MyDecoder>(array, decoder);
+            var databaseNameComparer = IndirectComparerSelector.Select<String>();
+            toFill[Property.DatabaseName] = new VerticalSupport(databaseNameComparer, databaseNameGenerator);
 
-            var generator16 = new CANMonitorTimestampVirtualVerticalArrayGenerator<MyDecoder>(array, decoderRef0);
-            var comparer16 = IndirectComparerSelector.Select<Double>();
-            toFill[Property.MonitorTimestamp] = new VerticalSupport(comparer16, generator16);
+            var monitorTimestampGenerator = new CANMonitorTimestampVirtualVerticalArrayGenerator<MyDecoder>(array, decoder);
+            var monitorTimestampComparer = IndirectComparerSelector.Select<Double>();
+            toFill[Property.MonitorTimestamp] = new VerticalSupport(monitorTimestampComparer, monitorTimestampGenerator);
 
-            var generator17 = new CANMeasurementTimestampVirtualVerticalArrayGenerator<MyDecoder>(array, decoderRef0);
-            var comparer17 = IndirectComparerSelector.Select<Double>();
-            toFill[Property.MeasurementTimestamp] = new VerticalSupport(comparer17, generator17);
+            var measurementTimestampGenerator = new CANMeasurementTimestampVirtualVerticalArrayGenerator<MyDecoder>(array, decoder);
+            var measurementTimestampComparer = IndirectComparerSelector.Select<Double>();
+            toFill[Property.MeasurementTimestamp] = new VerticalSupport(measurementTimestampComparer, measurementTimestampGenerator);
 
-            var generator18 = new CANBlocksetTypeVirtualVerticalArrayGenerator<MyDecoder>(array, decoderRef0);
-            var comparer18 = IndirectComparerSelector.Select<String>();
-            toFill[Property.BlocksetType] = new VerticalSupport(comparer18, generator18);
+            var blocksetTypeGenerator = new CANBlocksetTypeVirtualVerticalArrayGenerator<MyDecoder>(array, decoder);
+            var blocksetTypeComparer = IndirectComparerSelector.Select<String>();
+            toFill[Property.BlocksetType] = new VerticalSupport(blocksetTypeComparer, blocksetTypeGenerator);
 
-            var generator19 = new CANIconNameVirtualVerticalArrayGenerator<MyDecoder>(array, decoderRef0);
-            var comparer19 = IndirectComparerSelector.Select<String>();
-            toFill[Property.IconName] = new VerticalSupport(comparer19, generator19);
+            var iconNameGenerator = new CANIconNameVirtualVerticalArrayGenerator<MyDecoder>(array, decoder);
+            var iconNameComparer = IndirectComparerSelector.Select<String>();
+            toFill[Property.IconName] = new VerticalSupport(iconNameComparer, iconNameGenerator);
 
-            var generator20 = new CANDateVirtualVerticalArrayGenerator<MyDecoder>(array, decoderRef0);
+            var dateGenerator = new CANDateVirtualVerticalArrayGenerator<MyDecoder>(array, decoder);
             // Date and Time both produce DateTime columns and are sorted with the same kind of
             // comparer.
-            var comparer20 = IndirectComparerSelector.Select<DateTime>();
-            toFill[Property.Date] = new VerticalSupport(comparer20, generator20);
+            var dateComparer = IndirectComparerSelector.Select<DateTime>();
+            toFill[Property.Date] = new VerticalSupport(dateComparer, dateGenerator);
 
-            var generator21 = new CANTimeVirtualVerticalArrayGenerator<MyDecoder>(array, decoderRef0);
-            var comparer21 = IndirectComparerSelector.Select<DateTime>();
-            toFill[Property.Time] = new VerticalSupport(comparer21, generator21);
+            var timeGenerator = new CANTimeVirtualVerticalArrayGenerator<MyDecoder>(array, decoder);
+            var timeComparer = IndirectComparerSelector.Select<DateTime>();
+            toFill[Property.Time] = new VerticalSupport(timeComparer, timeGenerator);
 		}
 
         /// <summary>
