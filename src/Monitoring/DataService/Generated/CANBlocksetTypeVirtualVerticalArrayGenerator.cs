@@ -24,7 +24,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
 		{
             var result = new String[cap];
 
-            var blockSize = 1 << 13;
+            var blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Ceiling division over 8192 rows. Slots from count up to cap remain null.
             var blockCount = count / blockSize + (count % blockSize > 0 ? 1 : 0);
             System.Threading.Tasks.Parallel.For(0, blockCount, i =>

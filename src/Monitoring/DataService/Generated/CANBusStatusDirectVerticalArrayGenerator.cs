@@ -27,7 +27,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
         public object CreateIndex(int cap, int count) {
             // Unfilled slots from count to cap hold the BusStatus default value.
             var array2 = new BusStatus[cap];
-            const int blockSize = 8192;
+            const int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Block count rounded up: count 40000 gives 5 blocks, the last holding 7232 entries.
             int work = count / blockSize + (count % blockSize > 0 ? 1 : 0);
 

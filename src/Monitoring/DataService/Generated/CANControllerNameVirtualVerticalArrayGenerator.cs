@@ -24,7 +24,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         {
             string[] array2 = new string[cap];
             // n is the ceiling of count/8192; count must not exceed cap or the length of array.
-            int blockSize = 8 << 10;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int n = (count / blockSize) + (((count % blockSize) > 0) ? 1 : 0);
             // Each parallel iteration writes only its own block, so writes never overlap; slots
             // past count stay null.

@@ -30,7 +30,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
         public object CreateIndex(int cap, int count) {
             // Slots past count keep default(DateTime) because the array is sized by capacity.
             var array2 = new DateTime[cap];
-            const int blockSize = 8192;
+            const int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Work items are 8192-entry blocks rounded up; count 0 yields none.
             int work = count / blockSize + (count % blockSize > 0 ? 1 : 0);
 

@@ -26,7 +26,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             // The array has room for cap entries, but only the first count are filled; the rest
             // stay 0 until UpdateValue writes them.
             var array = new double[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Rounds up, so 20000 entries with blocks of 8192 give 3 tasks, the last covering 3616
             // entries.
             int numTasks = count / blockSize + ((count % blockSize > 0) ? 1 : 0);
@@ -64,7 +64,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             var array = new double[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int numTasks = count / blockSize + ((count % blockSize > 0) ? 1 : 0);
             Parallel.For(0, numTasks, (i) => {
                 int starti = i * blockSize;

@@ -20,7 +20,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
 		{
             var result = new torneTec.BusNavigator.Monitoring.DataService.Data.Direction[cap];
 
-            var blockSize = 1 << 13;
+            var blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Rounds up so a trailing partial block is included. For example, count 100 gives 1
             // block.
             var blockCount = count / blockSize + (count % blockSize > 0 ? 1 : 0);

@@ -21,7 +21,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             var array2 = new string[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Ceiling division over 8192-row blocks; zero rows runs nothing and leaves all entries
             // null.
             int numBlocks = count / blockSize + (count % blockSize > 0 ? 1 : 0);

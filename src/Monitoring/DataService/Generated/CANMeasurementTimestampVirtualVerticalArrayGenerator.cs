@@ -31,7 +31,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
             // Entries from count to cap remain 0.0, which cannot be told apart from a decoded zero
             // timestamp.
             var array2 = new double[cap];
-            const int blockSize = 8192;
+            const int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Ceiling division into 8192-entry blocks: count 8191 gives 1 block, count 8192 gives
             // 1, count 8193 gives 2.
             int work = count / blockSize + (count % blockSize > 0 ? 1 : 0);

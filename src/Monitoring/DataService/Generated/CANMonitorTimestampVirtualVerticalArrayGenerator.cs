@@ -26,7 +26,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             double[] array2 = new double[cap];
             // 8192-item blocks; n rounds up, so a final partial block is still processed. Count 0
             // gives no iterations.
-            int blockSize = 8 << 10;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int n = (count / blockSize) + (((count % blockSize) > 0) ? 1 : 0);
             // Blocks cover disjoint index ranges, so the parallel writes do not overlap; entries
             // from count to cap stay 0.

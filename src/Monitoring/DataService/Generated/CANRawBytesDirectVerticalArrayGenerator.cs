@@ -19,7 +19,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             // Column of references: each slot holds the datagram's own byte array, not a copy, so
             // later changes to it show here.
             var array2 = new byte[cap][];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Block count rounds up so the last partial block is covered; rows past count stay
             // null.
             int numBlocks = count / blockSize + (count % blockSize > 0 ? 1 : 0);

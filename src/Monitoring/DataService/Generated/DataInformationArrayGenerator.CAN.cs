@@ -17,7 +17,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 		
 		public object CreateIndex(int cap, int count) {
 			var array2 = new Double[ cap];
-			int blockSize = 8192;
+			int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
 			// For example, count 16384 gives exactly 2 blocks, because the remainder is 0.
 			var blockcount = count / blockSize + ((count % blockSize) > 0 ? 1 : 0); 
 			Parallel.For(0, blockcount, i => {

@@ -17,7 +17,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 		
 		public object CreateIndex(int cap, int count) {
 			var array2 = new byte[ cap];
-			int blockSize = 8192;
+			int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
 			// With count 1, there is one block that covers only index 0.
 			var blockcount = count / blockSize + ((count % blockSize) > 0 ? 1 : 0); 
 			Parallel.For(0, blockcount, i => {
@@ -51,7 +51,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 		
 		public object CreateIndex(int cap, int count) {
 			var array2 = new FrameStatus[ cap];
-			int blockSize = 8192;
+			int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
 			var blockcount = count / blockSize + ((count % blockSize) > 0 ? 1 : 0); 
 			Parallel.For(0, blockcount, i => {
 				int i0 = i * blockSize;

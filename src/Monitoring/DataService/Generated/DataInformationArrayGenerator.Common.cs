@@ -20,7 +20,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 		
 		public object CreateIndex(int cap, int count) {
 			var array2 = new FLXMessageStatus[ cap];
-			int blockSize = 8192;
+			int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
 			var blockcount = count / blockSize + ((count % blockSize) > 0 ? 1 : 0); 
 			// All blocks share the single dataInfo instance, with the getter called for each element.
 			Parallel.For(0, blockcount, i => {
@@ -53,7 +53,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 		
 		public object CreateIndex(int cap, int count) {
 			var array2 = new Byte[ cap];
-			int blockSize = 8192;
+			int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
 			var blockcount = count / blockSize + ((count % blockSize) > 0 ? 1 : 0); 
 			Parallel.For(0, blockcount, i => {
 				int i0 = i * blockSize;
@@ -85,7 +85,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 		
 		public object CreateIndex(int cap, int count) {
 			var array2 = new DisplayColor[ cap];
-			int blockSize = 8192;
+			int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
 			var blockcount = count / blockSize + ((count % blockSize) > 0 ? 1 : 0); 
 			Parallel.For(0, blockcount, i => {
 				int i0 = i * blockSize;
@@ -118,7 +118,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 		
 		public object CreateIndex(int cap, int count) {
 			var array2 = new FLXChannel[ cap];
-			int blockSize = 8192;
+			int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
 			var blockcount = count / blockSize + ((count % blockSize) > 0 ? 1 : 0); 
 			Parallel.For(0, blockcount, i => {
 				int i0 = i * blockSize;

@@ -20,7 +20,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 		
 		public object CreateIndex(int cap, int count) {
 			var array2 = new DateTime[ cap];
-			int blockSize = 8192;
+			int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
 			var blockcount = count / blockSize + ((count % blockSize) > 0 ? 1 : 0); 
 			// Blocks run concurrently, and every block calls the same dataInfo.
 			Parallel.For(0, blockcount, i => {
@@ -53,7 +53,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 		
 		public object CreateIndex(int cap, int count) {
 			var array2 = new Double[ cap];
-			int blockSize = 8192;
+			int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
 			var blockcount = count / blockSize + ((count % blockSize) > 0 ? 1 : 0); 
 			Parallel.For(0, blockcount, i => {
 				int i0 = i * blockSize;
@@ -83,7 +83,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 		
 		public object CreateIndex(int cap, int count) {
 			var array2 = new Boolean[ cap];
-			int blockSize = 8192;
+			int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
 			var blockcount = count / blockSize + ((count % blockSize) > 0 ? 1 : 0); 
 			Parallel.For(0, blockcount, i => {
 				int i0 = i * blockSize;
@@ -116,7 +116,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 		
 		public object CreateIndex(int cap, int count) {
 			var array2 = new FLXMessageStatus[ cap];
-			int blockSize = 8192;
+			int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
 			var blockcount = count / blockSize + ((count % blockSize) > 0 ? 1 : 0); 
 			Parallel.For(0, blockcount, i => {
 				int i0 = i * blockSize;
@@ -148,7 +148,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 		
 		public object CreateIndex(int cap, int count) {
 			var array2 = new FLX_Identifier[ cap];
-			int blockSize = 8192;
+			int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
 			var blockcount = count / blockSize + ((count % blockSize) > 0 ? 1 : 0); 
 			Parallel.For(0, blockcount, i => {
 				int i0 = i * blockSize;
@@ -178,7 +178,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 		
 		public object CreateIndex(int cap, int count) {
 			var array2 = new byte[ cap];
-			int blockSize = 8192;
+			int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
 			var blockcount = count / blockSize + ((count % blockSize) > 0 ? 1 : 0); 
 			Parallel.For(0, blockcount, i => {
 				int i0 = i * blockSize;

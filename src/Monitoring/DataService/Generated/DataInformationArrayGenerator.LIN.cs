@@ -17,7 +17,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 		
 		public object CreateIndex(int cap, int count) {
 			var array2 = new byte[ cap];
-			int blockSize = 8192;
+			int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
 			// Ceiling division over 8192-element blocks. For example, count 8193 gives 2 blocks,
 			// and the second block holds the single element at index 8192.
 			var blockcount = count / blockSize + ((count % blockSize) > 0 ? 1 : 0); 
@@ -50,7 +50,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
 		
 		public object CreateIndex(int cap, int count) {
 			var array2 = new ChecksumMode[ cap];
-			int blockSize = 8192;
+			int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
 			var blockcount = count / blockSize + ((count % blockSize) > 0 ? 1 : 0); 
 			Parallel.For(0, blockcount, i => {
 				int i0 = i * blockSize;

@@ -17,7 +17,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             var arr = new bool[cap];
-            int blocksize = 8192;
+            int blocksize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Ceiling division: 20000 frames give 3 blocks, and the last one covers 16384 to
             // 19999. With count 0 the loop does nothing.
             int numBlocks = (count / blocksize) + ((count % blocksize > 0) ? 1 : 0);

@@ -17,7 +17,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             var array2 = new byte[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Rounds up: count 8193 yields 2 blocks, the second holding a single row. Requires cap
             // >= count and count <= array length, or indexing throws.
             int numBlocks = count / blockSize + (count % blockSize > 0 ? 1 : 0);

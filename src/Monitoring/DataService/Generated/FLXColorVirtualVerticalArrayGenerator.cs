@@ -22,7 +22,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             DisplayColor[] array2 = new DisplayColor[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Ceiling division so a partial last block is still processed: count 20000 gives 2
             // full blocks of 8192 plus one of 3616, so 3 blocks. A count of zero gives no blocks
             // and leaves the column all default.

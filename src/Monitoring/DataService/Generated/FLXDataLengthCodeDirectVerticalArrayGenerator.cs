@@ -20,7 +20,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
 		{
             var result = new Byte[cap];
 
-            var blockSize = 1 << 13;
+            var blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Ceiling division into blocks of 8192. Unfilled slots up to cap stay 0.
             var blockCount = count / blockSize + (count % blockSize > 0 ? 1 : 0);
             System.Threading.Tasks.Parallel.For(0, blockCount, i =>

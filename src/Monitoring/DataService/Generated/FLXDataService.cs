@@ -205,7 +205,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             // The loop also reads array[0..count), so count must not exceed the length of the
             // datagram buffer either.
             String[] array2 = new String[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Ceiling division: the number of blocks needed to cover count items. For count =
             // 20000 and blockSize = 8192, 20000 / 8192 = 2 with a remainder of 3616, so batch = 3
             // and the blocks start at 0, 8192 and 16384.
@@ -254,7 +254,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             String[] array2 = new String[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int batch = count / blockSize + ((count % blockSize > 0) ? 1 : 0);
             Parallel.For(0, batch, i =>
             {
@@ -292,7 +292,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             CAN_Identifier[] array2 = new CAN_Identifier[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int batch = count / blockSize + ((count % blockSize > 0) ? 1 : 0);
             Parallel.For(0, batch, i =>
             {
@@ -327,7 +327,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             double[] array2 = new double[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int batch = count / blockSize + ((count % blockSize > 0) ? 1 : 0);
             Parallel.For(0, batch, i =>
             {
@@ -367,7 +367,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             String[] array2 = new String[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int batch = count / blockSize + ((count % blockSize > 0) ? 1 : 0);
             Parallel.For(0, batch, i =>
             {
@@ -400,7 +400,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             FLX_PDU_Identifier[] array2 = new FLX_PDU_Identifier[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int batch = count / blockSize + ((count % blockSize > 0) ? 1 : 0);
             Parallel.For(0, batch, i =>
             {
@@ -437,7 +437,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             Direction[] array2 = new Direction[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int batch = count / blockSize + ((count % blockSize > 0) ? 1 : 0);
             Parallel.For(0, batch, i =>
             {
@@ -470,7 +470,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             int[] array2 = new int[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int batch = count / blockSize + ((count % blockSize > 0) ? 1 : 0);
             Parallel.For(0, batch, i =>
             {
@@ -503,7 +503,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             String[] array2 = new String[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int batch = count / blockSize + ((count % blockSize > 0) ? 1 : 0);
             Parallel.For(0, batch, i =>
             {
@@ -534,7 +534,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             double[] array2 = new double[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int batch = count / blockSize + ((count % blockSize > 0) ? 1 : 0);
             Parallel.For(0, batch, i =>
             {
@@ -569,7 +569,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             FLXChannel[] array2 = new FLXChannel[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int batch = count / blockSize + ((count % blockSize > 0) ? 1 : 0);
             Parallel.For(0, batch, i =>
             {
@@ -600,7 +600,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             double[] array2 = new double[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int batch = count / blockSize + ((count % blockSize > 0) ? 1 : 0);
             Parallel.For(0, batch, i =>
             {
@@ -637,7 +637,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             String[] array2 = new String[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int batch = count / blockSize + ((count % blockSize > 0) ? 1 : 0);
             Parallel.For(0, batch, i =>
             {
@@ -671,7 +671,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             IdFormat[] array2 = new IdFormat[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int batch = count / blockSize + ((count % blockSize > 0) ? 1 : 0);
             Parallel.For(0, batch, i =>
             {

@@ -26,7 +26,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             var array = new System.DateTime[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Ceiling division; 8193 entries give 2 tasks, the second holding one entry.
             int numTasks = count / blockSize + ((count % blockSize > 0) ? 1 : 0);
             // The decoder is called from several threads at once, so GetDate must tolerate
@@ -64,7 +64,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             var array = new bool[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Ceiling division over blocks of 8192, so a partial last block still gets a task.
             int numTasks = count / blockSize + ((count % blockSize > 0) ? 1 : 0);
             Parallel.For(0, numTasks, (i) => {

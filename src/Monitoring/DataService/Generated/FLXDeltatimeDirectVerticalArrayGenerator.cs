@@ -20,7 +20,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
 		{
             var result = new Double[cap];
 
-            var blockSize = 1 << 13;
+            var blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Rounds the block count up. For example, count 16385 gives 3 blocks, and the last
             // covers only 1 row.
             var blockCount = count / blockSize + (count % blockSize > 0 ? 1 : 0);

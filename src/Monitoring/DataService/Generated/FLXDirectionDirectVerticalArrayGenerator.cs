@@ -20,7 +20,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
 		{
             var result = new torneTec.BusNavigator.Monitoring.DataService.Data.Direction[cap];
 
-            var blockSize = 1 << 13;
+            var blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Ceiling division over 8192-row blocks. When count is 0, no blocks run.
             var blockCount = count / blockSize + (count % blockSize > 0 ? 1 : 0);
             System.Threading.Tasks.Parallel.For(0, blockCount, i =>

@@ -28,7 +28,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
             // Positions from count up to cap stay 0 until filled, keeping the column as long as
             // the buffer capacity.
             var array2 = new ushort[cap];
-            const int blockSize = 8192;
+            const int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Block count by ceiling division: count 16384 gives exactly 2 blocks, count 16385
             // gives 3.
             int work = count / blockSize + (count % blockSize > 0 ? 1 : 0);

@@ -24,7 +24,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             // Sized to capacity; slots at count and above stay 0.
             var arr = new double[cap];
 
-            int blockSize = 1024 * 8;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Rounds up to whole blocks of 8192 so the last, partial block is included.
             int blocks = (count / blockSize) + (count % blockSize > 0 ? 1 : 0);
 

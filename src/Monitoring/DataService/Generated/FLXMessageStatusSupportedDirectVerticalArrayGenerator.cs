@@ -20,7 +20,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
 		{
             var result = new Boolean[cap];
 
-            var blockSize = 1 << 13;
+            var blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Ceiling division over 8192-row blocks. A count of 0 runs nothing and leaves all cap
             // slots false.
             var blockCount = count / blockSize + (count % blockSize > 0 ? 1 : 0);

@@ -21,7 +21,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             var array2 = new double[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Rounded-up count of 8192-row blocks; zero rows does nothing and leaves every entry
             // 0.0.
             int numBlocks = count / blockSize + (count % blockSize > 0 ? 1 : 0);

@@ -20,7 +20,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             double[] array2 = new double[cap];
-            int blockSize = 8 << 10;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // n is the ceiling of count/8192, so the last partial block is included; count 0 gives
             // an empty pass.
             int n = (count / blockSize) + (((count % blockSize) > 0) ? 1 : 0);

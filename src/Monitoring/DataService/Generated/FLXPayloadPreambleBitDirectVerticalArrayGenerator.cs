@@ -17,7 +17,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             var array2 = new bool[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Ceiling of count / 8192, so 100 rows still form one block.
             int numBlocks = count / blockSize + (count % blockSize > 0 ? 1 : 0);
             Parallel.For(0, numBlocks, (i) => {

@@ -28,7 +28,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
             // Entries from count up to cap stay false until written, so the index is sized for the
             // whole buffer.
             var array2 = new bool[cap];
-            const int blockSize = 8192;
+            const int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Rounds count up to whole 8192-entry blocks: 8193 datagrams give 2 blocks, the second
             // covering only index 8192.
             int work = count / blockSize + (count % blockSize > 0 ? 1 : 0);

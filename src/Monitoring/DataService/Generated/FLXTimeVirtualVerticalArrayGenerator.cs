@@ -31,7 +31,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
             // Slots from count up to cap keep the default DateTime, so the column has the
             // capacity's length while only the first count entries hold decoded times.
             var array2 = new DateTime[cap];
-            const int blockSize = 8192;
+            const int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Ceiling division into 8192-entry blocks: count 20000 gives 2 full blocks plus 1
             // partial, so 3 work items; count 0 gives 0 and the loop body never runs.
             int work = count / blockSize + (count % blockSize > 0 ? 1 : 0);

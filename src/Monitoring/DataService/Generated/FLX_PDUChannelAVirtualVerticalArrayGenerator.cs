@@ -21,7 +21,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             var arr = new bool[cap];
-            int blocksize = 8192;
+            int blocksize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Ceiling division gives full blocks plus one partial block. A count of 8192 gives
             // exactly 1 block and 8193 gives 2.
             int numBlocks = (count / blocksize) + ((count % blocksize > 0) ? 1 : 0);

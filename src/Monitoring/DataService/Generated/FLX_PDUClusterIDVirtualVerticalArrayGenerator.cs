@@ -24,7 +24,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
 		{
             var result = new Byte[cap];
 
-            var blockSize = 1 << 13;
+            var blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Ceiling division into 8192-row blocks. For example, count 10000 gives 2 blocks.
             var blockCount = count / blockSize + (count % blockSize > 0 ? 1 : 0);
             System.Threading.Tasks.Parallel.For(0, blockCount, i =>

@@ -25,7 +25,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             DateTime[] array2 = new DateTime[cap];
             // 8192-item blocks; n rounds up so the final partial block is included. For count
             // 8193, n is 2.
-            int blockSize = 8 << 10;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int n = (count / blockSize) + (((count % blockSize) > 0) ? 1 : 0);
             // Blocks write disjoint ranges of array2; entries from count to cap stay at
             // default(DateTime).

@@ -26,7 +26,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             var array = new double[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int numTasks = count / blockSize + ((count % blockSize > 0) ? 1 : 0);
             // The decoder is called from several threads at once, so GetDeltatime must tolerate
             // concurrent calls.
@@ -65,7 +65,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             var array = new bool[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int numTasks = count / blockSize + ((count % blockSize > 0) ? 1 : 0);
             // Blocks of 8192 give each task its own range; GetPayloadPreambleBit must tolerate
             // concurrent calls.

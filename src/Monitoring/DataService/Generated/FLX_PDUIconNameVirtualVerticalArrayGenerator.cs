@@ -25,7 +25,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             string[] array2 = new string[cap];
             // Work is split into blocks of 8192 items, one per parallel iteration. For count
             // 20000, n is 3 blocks: 8192, 8192 and 3616 items.
-            int blockSize = 8 << 10;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int n = (count / blockSize) + (((count % blockSize) > 0) ? 1 : 0);
             // Each block writes a disjoint range of array2, so no locking is needed; slots from
             // count up to cap stay null.

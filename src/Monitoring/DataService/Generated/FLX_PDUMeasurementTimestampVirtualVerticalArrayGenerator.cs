@@ -21,7 +21,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             var array2 = new double[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Rounded-up block count: 24577 rows need 4 blocks, the last holding one row.
             int numBlocks = count / blockSize + (count % blockSize > 0 ? 1 : 0);
             Parallel.For(0, numBlocks, (i) =>

@@ -27,7 +27,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             // entries are filled. The rest stay false.
             var result = new bool[cap];
 
-            var blockSize = 1 << 13;
+            var blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Uses ceiling division into blocks of 8192. For example, count 8193 gives 2 blocks.
             var blockCount = count / blockSize + (count % blockSize > 0 ? 1 : 0);
             System.Threading.Tasks.Parallel.For(0, blockCount, i =>

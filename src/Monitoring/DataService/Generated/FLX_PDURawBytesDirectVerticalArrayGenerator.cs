@@ -20,7 +20,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
 		{
             var result = new Byte[cap][];
-            var blockSize = 1 << 13;
+            var blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Rounds up so a partial last block is still processed. For example, count 20000 gives
             // 2 full blocks of 8192 and a third of 3616. When count is 0, no blocks run.
             var blockCount = count / blockSize + (count % blockSize > 0 ? 1 : 0);

@@ -30,7 +30,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
         public object CreateIndex(int cap, int count) {
             // Entries from count to cap stay false, so unfilled capacity reads as false.
             var array2 = new bool[cap];
-            const int blockSize = 8192;
+            const int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Blocks of 8192 rounded up: count 24577 gives 4 blocks, the last holding a single
             // datagram.
             int work = count / blockSize + (count % blockSize > 0 ? 1 : 0);

@@ -21,7 +21,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             bool[] array2 = new bool[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Ceiling of count / 8192, so any remainder gets its own block; zero rows runs
             // nothing.
             int numBlocks = count / blockSize + (count % blockSize > 0 ? 1 : 0);

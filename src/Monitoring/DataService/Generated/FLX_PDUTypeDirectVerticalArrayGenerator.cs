@@ -17,7 +17,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             var array2 = new PDUType[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Rounded-up block count: 16384 rows make exactly 2 blocks, 16385 make 3.
             int numBlocks = count / blockSize + (count % blockSize > 0 ? 1 : 0);
             Parallel.For(0, numBlocks, (i) => {

@@ -31,7 +31,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
         public object CreateIndex(int cap, int count) {
             // Slots past count keep the enum default value (zero), not a decoded color.
             var array2 = new DisplayColor[cap];
-            const int blockSize = 8192;
+            const int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Ceiling division: count 10000 gives 2 blocks of 8192 and 1808 entries.
             int work = count / blockSize + (count % blockSize > 0 ? 1 : 0);
 

@@ -21,7 +21,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             var array2 = new string[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Ceiling division: 8192 rows make one block, 8193 make two.
             int numBlocks = count / blockSize + (count % blockSize > 0 ? 1 : 0);
             Parallel.For(0, numBlocks, (i) =>

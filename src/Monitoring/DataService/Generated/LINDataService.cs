@@ -271,7 +271,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count) {
             // Sized to cap, not count. Slots from count to cap stay null until filled later.
             string[] array2  = new string[cap];
-            const int blockSize = 8192;
+            const int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int blockCount = (count / blockSize) + ((count % blockSize) > 0 ? 1 : 0);
 			// Blocks are ceil(count / 8192). For count 20000 that is 2 + 1 = 3 blocks covering
 			// 0..8191, 8192..16383 and 16384..19999. For count 0 it is zero blocks, so an array of
@@ -318,7 +318,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             // Unfilled slots beyond count stay 0.0, so they sort as zero if they are ever
             // compared.
             double[] array2  = new double[cap];
-            const int blockSize = 8192;
+            const int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int blockCount = (count / blockSize) + ((count % blockSize) > 0 ? 1 : 0);
 			System.Threading.Tasks.Parallel.For(0,blockCount, (int i) => {
                 // ... and start processesing the events of the block
@@ -353,7 +353,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         }
         public object  CreateIndex(int cap, int count) {
             string[] array2  = new string[cap];
-            const int blockSize = 8192;
+            const int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int blockCount = (count / blockSize) + ((count % blockSize) > 0 ? 1 : 0);
 			System.Threading.Tasks.Parallel.For(0,blockCount, (int i) => {
                 // ... and start processesing the events of the block
@@ -389,7 +389,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         }
         public object  CreateIndex(int cap, int count) {
             byte[] array2  = new byte[cap];
-            const int blockSize = 8192;
+            const int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int blockCount = (count / blockSize) + ((count % blockSize) > 0 ? 1 : 0);
 			System.Threading.Tasks.Parallel.For(0,blockCount, (int i) => {
                 // ... and start processesing the events of the block
@@ -424,7 +424,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         }
         public object  CreateIndex(int cap, int count) {
             string[] array2  = new string[cap];
-            const int blockSize = 8192;
+            const int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int blockCount = (count / blockSize) + ((count % blockSize) > 0 ? 1 : 0);
 			System.Threading.Tasks.Parallel.For(0,blockCount, (int i) => {
                 // ... and start processesing the events of the block
@@ -459,7 +459,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         }
         public object CreateIndex(int cap, int count) {
             System.DateTime[] array2  = new System.DateTime[cap];
-            const int blockSize = 8192;
+            const int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int blockCount = (count / blockSize) + ((count % blockSize) > 0 ? 1 : 0);
 			System.Threading.Tasks.Parallel.For(0,blockCount, (int i) => {
                 // ... and start processesing the events of the block
@@ -492,7 +492,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         }
         public object CreateIndex(int cap, int count) {
             string[] array2  = new string[cap];
-            const int blockSize = 8192;
+            const int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int blockCount = (count / blockSize) + ((count % blockSize) > 0 ? 1 : 0);
 			System.Threading.Tasks.Parallel.For(0,blockCount, (int i) => {
                 // ... and start processesing the events of the block
@@ -525,7 +525,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         }
         public object CreateIndex(int cap, int count) {
             DisplayColor[] array2  = new DisplayColor[cap];
-            const int blockSize = 8192;
+            const int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int blockCount = (count / blockSize) + ((count % blockSize) > 0 ? 1 : 0);
 			System.Threading.Tasks.Parallel.For(0,blockCount, (int i) => {
                 // ... and start processesing the events of the block
@@ -558,7 +558,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         }
         public object CreateIndex(int cap, int count) {
             System.DateTime[] array2  = new System.DateTime[cap];
-            const int blockSize = 8192;
+            const int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int blockCount = (count / blockSize) + ((count % blockSize) > 0 ? 1 : 0);
 			System.Threading.Tasks.Parallel.For(0,blockCount, (int i) => {
                 // ... and start processesing the events of the block
@@ -598,7 +598,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count) {
             // Unfilled slots hold the enum's zero value.
             torneTec.BusNavigator.Monitoring.DataService.Data.EventIDDetail[] array2  = new torneTec.BusNavigator.Monitoring.DataService.Data.EventIDDetail[cap];
-            const int blockSize = 8192;
+            const int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int blockCount = (count / blockSize) + ((count % blockSize) > 0 ? 1 : 0);
 			System.Threading.Tasks.Parallel.For(0,blockCount, (int i) => {
                 // ... and start processesing the events of the block
@@ -630,7 +630,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         }
         public object CreateIndex(int cap, int count) {
             byte[] array2  = new byte[cap];
-            const int blockSize = 8192;
+            const int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int blockCount = (count / blockSize) + ((count % blockSize) > 0 ? 1 : 0);
 			System.Threading.Tasks.Parallel.For(0,blockCount, (int i) => {
                 // ... and start processesing the events of the block
@@ -675,7 +675,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count) {
             // Slots beyond count stay 0.0.
             double[] array2  = new double[cap];
-            const int blockSize = 8192;
+            const int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             int blockCount = (count / blockSize) + ((count % blockSize) > 0 ? 1 : 0);
 			System.Threading.Tasks.Parallel.For(0,blockCount, (int i) => {
                 // ... and start processesing the events of the block

@@ -31,7 +31,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
             // Entries from count to cap keep default(DateTime), so only the first count slots hold
             // decoded dates.
             var array2 = new DateTime[cap];
-            const int blockSize = 8192;
+            const int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Work items are whole or partial 8192-entry blocks; count 0 gives no work and an
             // all-default array.
             int work = count / blockSize + (count % blockSize > 0 ? 1 : 0);

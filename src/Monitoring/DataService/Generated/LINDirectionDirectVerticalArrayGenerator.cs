@@ -17,7 +17,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             var array2 = new Direction[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Block count rounds up so the final partial block is included; count of zero skips
             // the loop entirely.
             int numBlocks = count / blockSize + (count % blockSize > 0 ? 1 : 0);

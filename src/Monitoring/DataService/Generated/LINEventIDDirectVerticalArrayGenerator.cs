@@ -17,7 +17,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             var array2 = new EventID[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Number of 8192-row blocks, rounded up so a trailing partial block is included; zero
             // rows means no work.
             int numBlocks = count / blockSize + (count % blockSize > 0 ? 1 : 0);

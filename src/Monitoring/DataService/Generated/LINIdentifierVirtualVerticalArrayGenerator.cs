@@ -21,7 +21,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
         public object CreateIndex(int cap, int count)
         {
             LIN_Identifier[] array2 = new LIN_Identifier[cap];
-            int blockSize = 8192;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Rounded-up block count: 20000 rows give 3 blocks, the last with 3616 rows.
             int numBlocks = count / blockSize + (count % blockSize > 0 ? 1 : 0);
             Parallel.For(0, numBlocks, (i) =>

@@ -21,7 +21,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
 		{
             var result = new Double[cap];
 
-            var blockSize = 1 << 13;
+            var blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             var blockCount = count / blockSize + (count % blockSize > 0 ? 1 : 0);
             System.Threading.Tasks.Parallel.For(0, blockCount, i =>
             {

@@ -24,7 +24,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
 		{
             var result = new Double[cap];
 
-            var blockSize = 1 << 13;
+            var blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Ceiling division into 8192-row blocks. For example, count 8192 gives exactly 1
             // block.
             var blockCount = count / blockSize + (count % blockSize > 0 ? 1 : 0);

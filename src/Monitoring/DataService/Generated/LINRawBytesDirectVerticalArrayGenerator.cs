@@ -23,7 +23,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated
             // UpdateValue; entries at count and above stay null.
             var arr = new Byte[cap][];
 
-            int blockSize = 1024 * 8;
+            int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // Rounds up to whole blocks, for example 20000 entries give 3 blocks of up to 8192
             // each.
             int blocks = (count / blockSize) + (count % blockSize > 0 ? 1 : 0);

@@ -18,7 +18,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Generated {
         }
         public object CreateIndex(int cap, int count) {
             torneTec.BusNavigator.Monitoring.DataService.Data.LINType[] array2  = new torneTec.BusNavigator.Monitoring.DataService.Data.LINType[cap];
-            const int blockSize = 8192;
+            const int blockSize = MonitoringConstants.PARALLEL_BLOCK_SIZE;
             // The block count rounds up. count 8193 gives 2 blocks, the second holding a single
             // entry.
             int blockCount = (count / blockSize) + ((count % blockSize) > 0 ? 1 : 0);
