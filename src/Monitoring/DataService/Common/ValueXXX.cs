@@ -1,3 +1,0 @@
-namespace torneTec.BusNavigator.Monitoring.DataService.Common
-{
-}
