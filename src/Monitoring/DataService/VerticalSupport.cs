@@ -10,10 +10,10 @@ namespace torneTec.BusNavigator.Monitoring.DataService
         public IIndirectComparer comparer;
         public IArrayGenerator generator;
 
-        public VerticalSupport(IIndirectComparer a, IArrayGenerator b)
+        public VerticalSupport(IIndirectComparer comparer, IArrayGenerator generator)
         {
-            this.comparer = a;
-            this.generator = b;
+            this.comparer = comparer;
+            this.generator = generator;
         }
     }
 }
