@@ -51,7 +51,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Submarine.PDUsAndFramesVi
         /// </summary>
         private static IValueSupport GetCompositum(ref FLXDatagram d, IFLX_PDUBridge bridge, IFLX_PDUDatagramDecoder decoder)
         {
-            var dummy = new List<IComposite>();
+            var nodes = new List<IComposite>();
             var datagram = new Reference<FLXDatagram>(d);
             var pdus = bridge.GetPDUs(datagram);
             // The index is a byte, so a frame with more than 255 PDUs would wrap and loop forever.
@@ -65,7 +65,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Submarine.PDUsAndFramesVi
                 {
                     pdu.AddChild(new Composite(new SignalValueSupport(signal)));
                 }
-                dummy.Add(pdu);
+                nodes.Add(pdu);
             }
 
             var muxpdus = bridge.GetMuxPDUs(datagram);
@@ -105,11 +105,11 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Submarine.PDUsAndFramesVi
                         }
                    }
                 }
-                dummy.Add(pdu);
+                nodes.Add(pdu);
             }
 
 
-            return new CompositumValueSupportWrapper(dummy);
+            return new CompositumValueSupportWrapper(nodes);
         }
     }
 }
