@@ -43,7 +43,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService
 
         public IHorizontalPropertyGetter GetValueInformation(int index)
         {
-            return (IHorizontalPropertyGetter)new SignalValueSupport(Signals[index]);
+            return new SignalValueSupport(Signals[index]);
         }
 
         public IValueSupport GetNestedValueSupport(int index)
@@ -57,7 +57,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService
         public IEnumerator<IHorizontalPropertyGetter> GetEnumerator()
         {
             foreach (var signal in Signals)
-                yield return (IHorizontalPropertyGetter)new SignalValueSupport(signal);
+                yield return new SignalValueSupport(signal);
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
