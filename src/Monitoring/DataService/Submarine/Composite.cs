@@ -41,7 +41,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Submarine
             get { return childs; }
         }
 
-        public bool HasChilren
+        public bool HasChildren
         {
             // The null check is defensive; the constructor always sets the list.
             get { return (childs != null && childs.Count() > 0); }

@@ -14,7 +14,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Submarine
         /// <summary>
         /// Lets callers check for children without building the Children list.
         /// </summary>
-        bool HasChilren { get; }
+        bool HasChildren { get; }
     }
 
     /// <summary>

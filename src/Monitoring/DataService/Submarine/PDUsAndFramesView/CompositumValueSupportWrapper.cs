@@ -52,7 +52,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Submarine.PDUsAndFramesVi
     {
       IComposite comp = nodes[index];
       // A leaf gives null rather than an empty wrapper, so callers must check for null.
-      if (comp.HasChilren)
+      if (comp.HasChildren)
       {
         return new CompositumValueSupportWrapper(comp.Children);
       }
