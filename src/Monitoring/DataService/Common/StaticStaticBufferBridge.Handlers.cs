@@ -8,7 +8,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Common
         /// </summary>
         void staticBuffer_ElementAdded(object sender, int index)
         {
-            foreach (B b in converter.Convert(ref aas[index]))
+            foreach (B b in converter.Convert(ref sourceItems[index]))
             {
                 destinationBuffer.Add(b);
             }

@@ -23,7 +23,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Common
         /// This array is shared with the producer and reused for each conversion to avoid
         /// allocations.
         /// </summary>
-        readonly A[] aas;
+        readonly A[] sourceItems;
 
         /// <summary>
         /// Converter that maps between two static buffers.
@@ -33,15 +33,15 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Common
         /// <param name="sourceBuffer">fillable source buffer (provides buffer handling events).</param>
         /// <param name="converter">converter that implements either the INConverter interfaces</param>
         /// <param name="destinationBuffer">target buffer managed by this converter.</param>
-        /// <param name="aas">An optimization instance (shared by producer and converter to asoid
+        /// <param name="sourceItems">An optimization instance (shared by producer and converter to asoid
         /// allocation in each time slot.</param>
         public StaticStaticBufferBridge(IBufferIndexedValueEventSupport sourceBuffer,
                                   Converter converter,
                                   StaticBuffer<B> destinationBuffer,
-                                  A[] aas)
+                                  A[] sourceItems)
         {
             this.destinationBuffer = destinationBuffer;
-            this.aas = aas;
+            this.sourceItems = sourceItems;
             this.converter = converter;
 
             // ElementReplacing is not subscribed, so only the after-write events drive the
