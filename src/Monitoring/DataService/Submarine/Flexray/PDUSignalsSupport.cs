@@ -3,9 +3,6 @@ using torneTec.BusNavigator.Monitoring.DataService.Data;
 
 namespace torneTec.BusNavigator.Monitoring.DataService.Submarine.Flexray
 {
-    #region Usings
-    #endregion
-
     /// <summary>
     /// Exposes the decoded signals of one FlexRay PDU as flat values; the signal list is filled
     /// once, in the constructor, and not refreshed afterwards.
