@@ -35,7 +35,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService {
 
 		public LineData( string[] values, string iconName, 
 			bool expanded, bool isExpandable,
-			bool[] parentLines, bool hasPredessor, bool hasSuccessor,
+			bool[] parentLines, bool hasPredecessor, bool hasSuccessor,
 			int level) {
 			this.values = values;
 			this.iconName = iconName;
@@ -44,7 +44,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService {
 			this.parentLines = parentLines;
 			// These are stored inverted. With no predecessor the row is the first sibling, and
 			// with no successor it is the last sibling.
-			this.firstSibling = !hasPredessor;
+			this.firstSibling = !hasPredecessor;
 			this.lastSibling = !hasSuccessor;
 			this.level = level;
 			// Color.Empty means no explicit row color was given.
@@ -53,14 +53,14 @@ namespace torneTec.BusNavigator.Monitoring.DataService {
 		
 		public LineData( string[] values, string iconName, 
 			bool expanded, bool isExpandable,
-			bool[] parentLines, bool hasPredessor, bool hasSuccessor,
+			bool[] parentLines, bool hasPredecessor, bool hasSuccessor,
 			int level, Color color) {
 			this.values = values;
 			this.iconName = iconName;
 			this.expanded = expanded;
 			this.isExpandable = isExpandable;
 			this.parentLines = parentLines;
-			this.firstSibling = !hasPredessor;
+			this.firstSibling = !hasPredecessor;
 			this.lastSibling = !hasSuccessor;
 			this.level = level;
 			this.color = color;
