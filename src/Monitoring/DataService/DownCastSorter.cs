@@ -191,8 +191,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService
             {
                 // Boxing through object lets a T[] known to be int[] be cast to int[] without
                 // copying.
-                object objvalues = values;
-                Sort((int[])objvalues, (IIndirectComparer)c);
+                Sort((int[])(object)values, (IIndirectComparer)c);
             }
             else
             {
@@ -204,8 +203,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService
         {
             if (typeof(K) == typeof(int) && c is IIndirectComparer)
             {
-                object objkeys = keys;
-                Sort((int[])objkeys, values, (IIndirectComparer)c);
+                Sort((int[])(object)keys, values, (IIndirectComparer)c);
             }
             else
             {
@@ -221,8 +219,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService
         {
             if (typeof(T) == typeof(int) && c is IIndirectComparer)
             {
-                object objvalues = values;
-                Sort((int[])objvalues, start, start + length - 1, (IIndirectComparer)c);
+                Sort((int[])(object)values, start, start + length - 1, (IIndirectComparer)c);
             }
             else
             {
@@ -238,8 +235,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService
         {
             if (typeof(K) == typeof(int) && c is IIndirectComparer)
             {
-                object objkeys = keys;
-                Sort((int[])objkeys, values, start, start + length - 1, (IIndirectComparer)c);
+                Sort((int[])(object)keys, values, start, start + length - 1, (IIndirectComparer)c);
             }
             else
             {
