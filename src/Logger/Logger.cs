@@ -177,21 +177,20 @@ namespace torneTec.BusNavigator.Logger
         /// Configures the logger. If logger is already configured, parameters are overwritten, old settings gets lost.
         /// </summary>
         /// <param name="busType">Type of the <see cref="torneTec.BusNavigator.Monitoring.DataService.BusType"/>.</param>
-        /// <param name="_duration">Absolute time duration for log-operation.</param>
-        /// <param name="_append">if set to <c>true</c> [append].</param>
-        /// <param name="_logFilePath">The log file path.</param>
+        /// <param name="duration">Absolute time duration for log-operation.</param>
+        /// <param name="append">if set to <c>true</c> [append].</param>
+        /// <param name="logFilePath">The log file path.</param>
         /// <exception cref="System.InvalidOperationException">Invalid state.</exception>
-        public void Configure(BusType busType, double _duration, bool _append, string _logFilePath)
+        public void Configure(BusType busType, double duration, bool append, string logFilePath)
         {
             lock (_myLock)
             {
                 if (_state == LoggerState.RUNNING)
                     throw new InvalidOperationException("Logger is running and can not be configured.");
 
-                // The parameters shadow the fields, so the fields must be written through this.
-                this._duration = _duration;
-                this._append = _append;
-                this._logFilePath = _logFilePath;
+                _duration = duration;
+                _append = append;
+                _logFilePath = logFilePath;
 
                 switch (busType)
                 {
@@ -212,7 +211,7 @@ namespace torneTec.BusNavigator.Logger
                         throw new InvalidOperationException("Logger bustype is ambigious.");
                 }
 
-                logInfo(string.Format("Configure() {0} {1}[sec] append:{2} {3}", _logfileBusType, this._duration, this._append, this._logFilePath));
+                logInfo(string.Format("Configure() {0} {1}[sec] append:{2} {3}", _logfileBusType, _duration, _append, _logFilePath));
                 _state = LoggerState.CONFIGURED;
                 _iterateFrames = false;
             }
@@ -223,15 +222,15 @@ namespace torneTec.BusNavigator.Logger
         /// Configures the logger. If logger is already configured, parameters are overwritten, old settings gets lost.
         /// </summary>
         /// <param name="busType">Type of the bus.</param>
-        /// <param name="_append">if set to <c>true</c> append.</param>
-        /// <param name="_logFilePath">The log file path.</param>
+        /// <param name="append">if set to <c>true</c> append.</param>
+        /// <param name="logFilePath">The log file path.</param>
         /// <exception cref="System.InvalidOperationException">Invalid state.</exception>
-        public void Configure(BusType busType, bool _append, string _logFilePath)
+        public void Configure(BusType busType, bool append, string logFilePath)
         {
             lock (_myLock)
             {
                 // The lock is re-entrant, so the nested Configure takes it again without deadlock.
-                Configure(busType, double.MaxValue, _append, _logFilePath);
+                Configure(busType, double.MaxValue, append, logFilePath);
             }
         }
 
