@@ -4,7 +4,6 @@ using System.Threading;
 using torneTec.BusNavigator.BusNavigatorCommonTypes;
 using torneTec.BusNavigator.BusNavigatorCommonTypes.Services;
 using torneTec.BusNavigator.Internal;
-using torneTec.BusNavigator.Monitoring;
 using torneTec.BusNavigator.Monitoring.DataService;
 using System.Collections.Generic;
 
@@ -287,12 +286,10 @@ namespace torneTec.BusNavigator.Logger
 
                 // LogFileHelper.Write iterates until iterateFrames() ends; Finished follows, also after a write error
                 LogFileHelper.Write(_wCookie, iterateFrames());
-                {
-                    var finishedThread = new Thread(finishedThreadStart);
-                    finishedThread.SetApartmentState(ApartmentState.STA);
-                    finishedThread.Name = "finishedThread";
-                    finishedThread.Start();
-                }
+                var finishedThread = new Thread(finishedThreadStart);
+                finishedThread.SetApartmentState(ApartmentState.STA);
+                finishedThread.Name = "finishedThread";
+                finishedThread.Start();
             }
             catch (ThreadAbortException)
             {
@@ -383,8 +380,8 @@ namespace torneTec.BusNavigator.Logger
 
                     while (queueIndex < queueCount)
                     {
-                        var ll = (ITimeSortedLinkedList)_messageQueue.Dequeue();
-                        foreach (ITimeStamp ts in ll)
+                        var messages = (ITimeSortedLinkedList)_messageQueue.Dequeue();
+                        foreach (ITimeStamp ts in messages)
                         {
                             if (ts == null)
                                 continue;
