@@ -3,7 +3,7 @@ using System.Text;
 using torneTec.BusNavigator.BusConfigurationDocument;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
 using torneTec.BusNavigator.BusNavigatorCommonTypes.Data;
-using Bl = torneTec.BusNavigator.BusNavigatorCommonTypes.Services.ResourceService;
+using ResourceService = torneTec.BusNavigator.BusNavigatorCommonTypes.Services.ResourceService;
 using torneTec.BusNavigator.Monitoring.DataService.Generated;
 using torneTec.BusNavigator.Automation;
 using torneTec.BusNavigator.Monitoring.DataService;
@@ -138,10 +138,10 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
 					// The message type is the same for every signal, yet it is converted again on
 					// each pass of the loop.
 					var sigMessageType
-						= AlienHelper.Convert<MessageType, Bl.MessageType> (msg.MessageType);
+						= AlienHelper.Convert<MessageType, ResourceService.MessageType> (msg.MessageType);
 
                     v[i] = SignalDecoder.Decode (s, Monitoring.DataService.BusType.D2XX, sigMessageType,
-                        datagram.direction, Bl.SignalIconFlags.None, this.GetColor (ref datagram));
+                        datagram.direction, ResourceService.SignalIconFlags.None, this.GetColor (ref datagram));
                 }
 
                 return v;
@@ -350,21 +350,21 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
             var message = (IBnLINMessage) this.internalDecoder.GetMessage (ref lid);
             var msgType
                 = message != null
-                    ? AlienHelper.Convert<MessageType, Bl.MessageType>
+                    ? AlienHelper.Convert<MessageType, ResourceService.MessageType>
                         (this.internalDecoder.GetEnumMessageType (ref lid))
-                    : Bl.MessageType.NONE;
+                    : ResourceService.MessageType.NONE;
             var lt
                 = message != null
                     ? AlienHelper.Convert<torneTec.BusNavigator.Automation.LINFrameType, torneTec.BusNavigator.Monitoring.DataService.Data.LINType>
                         (message.FrameType)
                     : torneTec.BusNavigator.Monitoring.DataService.Data.LINType.NONE;
 
-            var p = new Bl.MessageIconParams (
-                new Bl.LINMessageIconParams (
+            var p = new ResourceService.MessageIconParams (
+                new ResourceService.LINMessageIconParams (
                     datagram.frameType, msgType, lt,
                     datagram.frameStatus, datagram.eventID, datagram.eventSubID, datagram.direction));
 
-            return BusNavigatorServiceProvider.GetService<Bl.IResourceService>()
+            return BusNavigatorServiceProvider.GetService<ResourceService.IResourceService>()
                 .GetMessageIconName (p);
         }
 
