@@ -88,15 +88,15 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
                 {
                     if (datagram.frameType == CANFrameType.CAN_DATA)
                     {
-                        name = "---";
+                        name = MonitoringConstants.UNKNOWN;
                     }
                     else if (datagram.frameType == CANFrameType.CAN_ERROR)
                     {
-                        name = "<error frame>";
+                        name = MonitoringConstants.ERROR_FRAME_NAME;
                     }
                     else if (datagram.frameType == CANFrameType.CAN_STATUS)
                     {
-                        name = "<bus status>";
+                        name = MonitoringConstants.BUS_STATUS_NAME;
                     }
                 }
 

@@ -4,6 +4,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
     using torneTec.BusNavigator.Automation.Internal;
     using torneTec.BusNavigator.BusConfigurationDocument;
     using torneTec.BusNavigator.DataStructures.HashTable;
+    using MonitoringConstants = torneTec.BusNavigator.Monitoring.DataService.MonitoringConstants;
     using torneTec.BusNavigator.Monitoring.DataService.Data;
 
     /// <summary>
@@ -119,7 +120,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
             }
 
             // Same placeholder as GetMessageType uses for an unknown entry.
-            return "---";
+            return MonitoringConstants.UNKNOWN;
         }
 
         /// <summary>
@@ -166,7 +167,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
                 return msg.MessageType.ToString();
             }
 
-            return "---";
+            return MonitoringConstants.UNKNOWN;
         }
 
         /// <summary>

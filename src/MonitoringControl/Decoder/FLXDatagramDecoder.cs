@@ -65,7 +65,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
             if (!messageNames.TryGet(id, out messageName))
             {
                 if (!internalDecoder.GetMessageName(ref id, out messageName))
-                    messageName = "---";
+                    messageName = MonitoringConstants.UNKNOWN;
                 messageNames[id] = messageName;
             }
             return messageName;
@@ -223,7 +223,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
             // An empty or null key means the frame is unknown to the description.
             if (String.IsNullOrEmpty(key))
             {
-                name = "---";
+                name = MonitoringConstants.UNKNOWN;
                 return false;
             }
             name = decoder.GetFrameShortName(key);
@@ -232,14 +232,14 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
 
         public string GetControllerName(ref FLX_InternalIdentifier idtf)
         {
-            return "---";
+            return MonitoringConstants.UNKNOWN;
         }
         public string GetClusterName(ref FLX_InternalIdentifier idtf)
         {
             if (decoder != null)
                 return decoder.ClusterShortName;
             else
-                return "---";
+                return MonitoringConstants.UNKNOWN;
         }
         public bool IsDynamic(ref FLX_InternalIdentifier idtf)
         {

@@ -80,7 +80,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
                 IBusLPDU lpdu = internalPDUDecoder.GetPDU(ref identifier);
                 // Two threads may both miss and both look up the PDU; the last write wins, which
                 // is harmless because both compute the same value.
-                names[identifier] = name = lpdu != null ? lpdu.LPDUName : "---";
+                names[identifier] = name = lpdu != null ? lpdu.LPDUName : MonitoringConstants.UNKNOWN;
             }
             return name;
         }

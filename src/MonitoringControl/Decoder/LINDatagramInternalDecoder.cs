@@ -5,6 +5,7 @@ using torneTec.BusNavigator;
 using torneTec.BusNavigator.Monitoring;
 using torneTec.BusNavigator.MonitoringControl;
 using torneTec.BusNavigator.BusConfigurationDocument;
+using torneTec.BusNavigator.Monitoring.DataService;
 using torneTec.BusNavigator.Monitoring.DataService.Data;
 using torneTec.BusNavigator.BusNavigatorVirtualTreeListView.DataModel;
 using torneTec.BusNavigator.Monitoring.DataService.Common;
@@ -79,14 +80,14 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
             IBnMessage bnMessage = GetMessage(ref idtf);
 
             if (null != bnMessage) return bnMessage.Name;
-            return "---";
+            return MonitoringConstants.UNKNOWN;
         }
 
         public string GetControllerName(ref LIN_Identifier idtf)
         {
             IBnController bnController = ConfigurationHelper.GetController((uint)idtf.controllerID, parent, MyBusType);
             if (null != bnController) return bnController.Name;
-            return "---";
+            return MonitoringConstants.UNKNOWN;
         }
 
         public int GetClusterID(ref LIN_Identifier idtf)
@@ -116,7 +117,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
 
                 return bnMessage.MessageType.ToString();
             }
-            return "---";
+            return MonitoringConstants.UNKNOWN;
         }
     }
 }
