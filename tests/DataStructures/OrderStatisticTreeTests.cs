@@ -153,7 +153,7 @@ namespace Tests.DataStructures
             {
                 SizedValue<int> current = it.Next;
                 Assert.Equal(current.Value != 9, current.HasSuccessor);
-                Assert.True(current.HasPredessecor);
+                Assert.True(current.HasPredecessor);
                 seen.Add(current.Value);
             }
 

@@ -18,7 +18,7 @@ namespace Tests.DataStructures
         [Theory]
         [InlineData(20)]        // insertion sort
         [InlineData(5000)]      // sequential quick sort
-        [InlineData(300000)]    // parallel, from Constants.SEQUENTIAL_TRESHOLD on
+        [InlineData(300000)]    // parallel, from Constants.SEQUENTIAL_THRESHOLD on
         public void SortsValues(int count)
         {
             var sorter = new QuickSortSorter();

@@ -200,7 +200,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
             }
             // The row counts as expanded when its size exceeds 1, and as expandable when it has
             // any signals.
-            return new LineData(values, iconName, sv.Size > 1, signalCount > 0, new bool[0], sv.HasPredessecor, sv.HasSuccessor, level, color);
+            return new LineData(values, iconName, sv.Size > 1, signalCount > 0, new bool[0], sv.HasPredecessor, sv.HasSuccessor, level, color);
         }
 
         /// <summary>

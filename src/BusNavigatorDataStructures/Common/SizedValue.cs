@@ -27,7 +27,7 @@ namespace torneTec.BusNavigator.BusNavigatorDataStructures.Common
                 int diff = value - oldSize;
                 node.Value = new OrderStatisticValue<T>(value, node.Value.AggregatedCard, node.Value.Value);
                 // The cast requires the node to be an OrderStatisticTreeNode<T>.
-                OrderStatisticTreeMethods.AddToAggregatedCardindality((OrderStatisticTreeNode<T>)node, diff);
+                OrderStatisticTreeMethods.AddToAggregatedCardinality((OrderStatisticTreeNode<T>)node, diff);
             }
         }
 
@@ -46,7 +46,7 @@ namespace torneTec.BusNavigator.BusNavigatorDataStructures.Common
             }
         }
 
-        public bool HasPredessecor
+        public bool HasPredecessor
         {
             get
             {
@@ -59,7 +59,7 @@ namespace torneTec.BusNavigator.BusNavigatorDataStructures.Common
         {
             get
             {
-                // This may wrap a nil or null node; check HasPredessecor first.
+                // This may wrap a nil or null node; check HasPredecessor first.
                 return new SizedValue<T>(TreeMethods.PreDecessor(node));
             }
         }

@@ -8,10 +8,10 @@ namespace torneTec.BusNavigator.DataStructures.Common
     public static class Constants
     {
         /// <summary> Under this count the content of a sorting task will be sorted sequentially.</summary>
-        public const int SEQUENTIAL_TRESHOLD = 131072; // 128k
+        public const int SEQUENTIAL_THRESHOLD = 131072; // 128k
 
         /// <summary>Constant of maximal useable size for Insertion sort</summary>
-        public const int INSERTION_SORT_TRESHOLD = 32;
+        public const int INSERTION_SORT_THRESHOLD = 32;
 
         //repeated hashing
         public const int HASHTABLE_INITIAL_CAPACITY = 256;

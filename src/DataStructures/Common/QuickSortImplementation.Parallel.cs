@@ -8,13 +8,13 @@ namespace torneTec.BusNavigator.DataStructures.Common
         /// <summary>
         /// Parallel QuickSort for large ranges: partitions like HybridQuickSort, then sorts both
         /// parts at once through QuickSort, which goes parallel again only for parts of at least
-        /// Constants.SEQUENTIAL_TRESHOLD elements.
+        /// Constants.SEQUENTIAL_THRESHOLD elements.
         /// </summary>
         /// <param name="low">Beginning of the range of values to be sorted.</param>
         /// <param name="high">End of range of values to be sorted (inclusive).</param>
         public static void ParallelHybridQuickSort<T, C>(T[] values, int low, int high, C comparer) where C : IComparer<T>
         {
-            if (high - low < Constants.INSERTION_SORT_TRESHOLD)
+            if (high - low < Constants.INSERTION_SORT_THRESHOLD)
             {
                 HybridQuickSort(values, low, high, comparer);
                 return;
@@ -51,7 +51,7 @@ namespace torneTec.BusNavigator.DataStructures.Common
         /// </summary>
         public static void ParallelHybridQuickSort<K, V, C>(K[] keys, V[] values, int low, int high, C comparer) where C : IComparer<K>
         {
-            if (high - low < Constants.INSERTION_SORT_TRESHOLD)
+            if (high - low < Constants.INSERTION_SORT_THRESHOLD)
             {
                 HybridQuickSort(keys, values, low, high, comparer);
                 return;

@@ -61,7 +61,7 @@ namespace torneTec.BusNavigator.DataStructures.Common
 
             // Ranges below 131072 elements are sorted on the calling thread without spawning
             // tasks.
-            if (count < Constants.SEQUENTIAL_TRESHOLD)
+            if (count < Constants.SEQUENTIAL_THRESHOLD)
             {
                 HybridQuickSort(values, left, right, comparer);
             }
@@ -90,7 +90,7 @@ namespace torneTec.BusNavigator.DataStructures.Common
             // the range.
             int count = right - left + 1;
 
-            if (count < Constants.SEQUENTIAL_TRESHOLD)
+            if (count < Constants.SEQUENTIAL_THRESHOLD)
             {
                 HybridQuickSort(keys, values, left, right, comparer);
             }
@@ -126,7 +126,7 @@ namespace torneTec.BusNavigator.DataStructures.Common
             }
 
             // Insertionsort
-            if (length < Constants.INSERTION_SORT_TRESHOLD)
+            if (length < Constants.INSERTION_SORT_THRESHOLD)
             {
                 // This path runs for at most 32 elements (length below 32); the insertion sort
                 // keeps equal elements in their order.
@@ -254,7 +254,7 @@ namespace torneTec.BusNavigator.DataStructures.Common
             }
 
             // Insertionsort
-            if (length < Constants.INSERTION_SORT_TRESHOLD)
+            if (length < Constants.INSERTION_SORT_THRESHOLD)
             {
                 // Keys and values are shifted together so each value stays paired with its key.
                 for (int k = low + 1; k <= high; ++k)

@@ -172,10 +172,10 @@ namespace torneTec.BusNavigator.DataStructures.OrderStatisticTree
                 // Worked out before Value is replaced, while LocalCard still holds the old size.
                 int change = size - n.Value.LocalCard;
 
-                // AggregatedCard is copied unchanged here; AddToAggregatedCardindality then adds
+                // AggregatedCard is copied unchanged here; AddToAggregatedCardinality then adds
                 // change to it.
                 n.Value = new OrderStatisticValue<T>(size, n.Value.AggregatedCard, n.Value.Value);
-                OrderStatisticTreeMethods.AddToAggregatedCardindality(
+                OrderStatisticTreeMethods.AddToAggregatedCardinality(
                     (OrderStatisticTreeNode<T>)n, change);
             }
             else
@@ -213,7 +213,7 @@ namespace torneTec.BusNavigator.DataStructures.OrderStatisticTree
                 int change = size - n.Value.LocalCard;
 
                 n.Value = new OrderStatisticValue<T>(size, n.Value.AggregatedCard, n.Value.Value);
-                OrderStatisticTreeMethods.AddToAggregatedCardindality(
+                OrderStatisticTreeMethods.AddToAggregatedCardinality(
                     n, change);
 
                 return true;

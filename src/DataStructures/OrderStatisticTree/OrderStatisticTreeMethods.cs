@@ -133,7 +133,7 @@ namespace torneTec.BusNavigator.DataStructures.OrderStatisticTree
       // Nodes exactly at this depth are colored black and the level below red. This keeps every
       // root-to-Nil path with the same black count when the lowest level is only partly filled.
       int minDepth = Helpers.LogTwoOf(length + 1) - 1;
-      CreateTreeRecursivly(tree, factory, null, initialValues, null, startIndex, endIndex, left, depth, minDepth);
+      CreateTreeRecursively(tree, factory, null, initialValues, null, startIndex, endIndex, left, depth, minDepth);
     }
 
 
@@ -154,7 +154,7 @@ namespace torneTec.BusNavigator.DataStructures.OrderStatisticTree
     {
       int length = (endIndex - startIndex + 1);
       int minDepth = Helpers.LogTwoOf(length + 1) - 1;
-      CreateTreeRecursivly(tree, factory, null, initialValues, localCards, startIndex, endIndex, left, depth, minDepth);
+      CreateTreeRecursively(tree, factory, null, initialValues, localCards, startIndex, endIndex, left, depth, minDepth);
     }
 
     /// <summary>
@@ -170,7 +170,7 @@ namespace torneTec.BusNavigator.DataStructures.OrderStatisticTree
     /// <param name="left">Defines if this node is a left child</param>
     /// <param name="depth">depth of the currently treated tree</param>
     /// <param name="minDepth">used for coloring process</param>
-    static void CreateTreeRecursivly<T>(OrderStatisticTree<T> tree, INodeFactory<OrderStatisticValue<T>> factory, OrderStatisticTreeNode<T> root, T[] initialValues,
+    static void CreateTreeRecursively<T>(OrderStatisticTree<T> tree, INodeFactory<OrderStatisticValue<T>> factory, OrderStatisticTreeNode<T> root, T[] initialValues,
       int[] localCards, int startIndex, int endIndex, bool left, int depth, int minDepth)
     {
       int length = endIndex - startIndex + 1;
@@ -236,7 +236,7 @@ namespace torneTec.BusNavigator.DataStructures.OrderStatisticTree
       {
         // Children are always built before the total below is computed. The recursion is
         // post-order, so child totals are final when the parent sums them.
-        CreateTreeRecursivly(tree, factory, newNode, initialValues, localCards, startIndex, middle - 1, true, depth + 1, minDepth);
+        CreateTreeRecursively(tree, factory, newNode, initialValues, localCards, startIndex, middle - 1, true, depth + 1, minDepth);
       }
       else
       {
@@ -247,7 +247,7 @@ namespace torneTec.BusNavigator.DataStructures.OrderStatisticTree
       // Need right child
       if(endIndex - (middle + 1) >= 0)
       {
-        CreateTreeRecursivly(tree, factory, newNode, initialValues, localCards, middle + 1, endIndex, false, depth + 1, minDepth);
+        CreateTreeRecursively(tree, factory, newNode, initialValues, localCards, middle + 1, endIndex, false, depth + 1, minDepth);
       }
       else
       {
@@ -289,7 +289,7 @@ namespace torneTec.BusNavigator.DataStructures.OrderStatisticTree
     /// <typeparam name="T">the type stored in the node</typeparam>
     /// <param name="node">runner</param>
     /// <param name="amount">amout to add</param>
-    public static void AddToAggregatedCardindality<T>(this OrderStatisticTreeNode<T> node, int amount)
+    public static void AddToAggregatedCardinality<T>(this OrderStatisticTreeNode<T> node, int amount)
     {
       // The walk ends after the root, whose Parent is null. Amount may be negative when entries
       // are removed.
@@ -414,7 +414,7 @@ namespace torneTec.BusNavigator.DataStructures.OrderStatisticTree
 
       // Same coloring depth rule as CreateNormalizedTree, but computed over all nodes.
       int minDepth = Helpers.LogTwoOf(nodes.Length + 1) - 1;
-      CreateTreeRecursivlyFixed(tree, null, 0, nodes.Length - 1, true, 0, minDepth, nodes);
+      CreateTreeRecursivelyFixed(tree, null, 0, nodes.Length - 1, true, 0, minDepth, nodes);
       nodes = null;
     }
 
@@ -430,7 +430,7 @@ namespace torneTec.BusNavigator.DataStructures.OrderStatisticTree
     /// <param name="depth">current tree depth</param>
     /// <param name="minDepth">used for coloring process</param>
     /// <param name="nodes">new order of graph</param>
-    static void CreateTreeRecursivlyFixed<T>(OrderStatisticTree<T> tree, OrderStatisticTreeNode<T> root, int startIndex, int endIndex,
+    static void CreateTreeRecursivelyFixed<T>(OrderStatisticTree<T> tree, OrderStatisticTreeNode<T> root, int startIndex, int endIndex,
       bool left, int depth, int minDepth, OrderStatisticTreeNode<T>[] nodes)
     {
       // The array is splitted into left and right half, all elements
@@ -479,7 +479,7 @@ namespace torneTec.BusNavigator.DataStructures.OrderStatisticTree
       // Need left child
       if(middle - 1 - startIndex >= 0)
       {
-        CreateTreeRecursivlyFixed(tree, newNode, startIndex, middle - 1, true, depth + 1, minDepth, nodes);
+        CreateTreeRecursivelyFixed(tree, newNode, startIndex, middle - 1, true, depth + 1, minDepth, nodes);
       }
       else
       {
@@ -489,13 +489,13 @@ namespace torneTec.BusNavigator.DataStructures.OrderStatisticTree
       // Need right child
       if(endIndex - (middle + 1) >= 0)
       {
-        CreateTreeRecursivlyFixed(tree, newNode, middle + 1, endIndex, false, depth + 1, minDepth, nodes);
+        CreateTreeRecursivelyFixed(tree, newNode, middle + 1, endIndex, false, depth + 1, minDepth, nodes);
       }
       else
       {
         newNode.m_Right = (OrderStatisticTreeNode<T>)tree.Nil;
       }
-      // Unlike CreateTreeRecursivly, there is no IsNil test here. A missing side contributes the
+      // Unlike CreateTreeRecursively, there is no IsNil test here. A missing side contributes the
       // AggregatedCard stored in tree.Nil.
       newNode.m_Value.AggregatedCard = newNode.m_Left.m_Value.AggregatedCard + newNode.m_Right.m_Value.AggregatedCard + newNode.m_Value.LocalCard;
     }
@@ -565,12 +565,12 @@ namespace torneTec.BusNavigator.DataStructures.OrderStatisticTree
       tree.DeleteInternal(x, y, z);
 
       // Assign new cardinalities
-      ((OrderStatisticTreeNode<T>)y.Parent).AddToAggregatedCardindality(-y.Value.LocalCard);
+      ((OrderStatisticTreeNode<T>)y.Parent).AddToAggregatedCardinality(-y.Value.LocalCard);
 
       if(!(y == z))
       {
         ((OrderStatisticTreeNode<T>)z).AggregateCardinality();
-        ((OrderStatisticTreeNode<T>)z.Parent).AddToAggregatedCardindality(y.Value.LocalCard - zLocalCard);
+        ((OrderStatisticTreeNode<T>)z.Parent).AddToAggregatedCardinality(y.Value.LocalCard - zLocalCard);
       }
 
       // Removing a red node leaves the black counts intact, so only a black removal needs the

@@ -51,7 +51,7 @@ namespace torneTec.BusNavigator.DataStructures.RedBlackTree
             // from the order of initialValues, which the caller presumably supplies already
             // sorted. The last argument is the depth of the deepest level: for 6 values
             // LogTwoOf(7) - 1 = 1. An empty array gives LogTwoOf(1) - 1 = -1.
-            RedBlackTreeMethods.CreateTreeRecursivly(this, this, null, initialValues, 0, initialValues.Length - 1, true, 0, 0, Helpers.LogTwoOf(initialValues.Length + 1) - 1);
+            RedBlackTreeMethods.CreateTreeRecursively(this, this, null, initialValues, 0, initialValues.Length - 1, true, 0, 0, Helpers.LogTwoOf(initialValues.Length + 1) - 1);
             // Set after the build, so the comparer is only in use once the constructor returns.
             this.comparer = comparer;
             count = initialValues.Length;

@@ -36,14 +36,14 @@ namespace torneTec.BusNavigator.DataStructures.RedBlackTree
 			INodeFactory<T> fac = new RecyclingNodeFactory<T>(nodes, tree);
 			// minDepth is the depth of the deepest level that is completely filled: for 6 values,
 			// LogTwoOf(7) - 1 gives 1, so levels 0 and 1 are full and level 2 is partial.
-			CreateTreeRecursivly<T>(tree, fac, null, values, 0, count - 1, true, 0, 0, Helpers.LogTwoOf(values.Length+1) - 1);
+			CreateTreeRecursively<T>(tree, fac, null, values, 0, count - 1, true, 0, 0, Helpers.LogTwoOf(values.Length+1) - 1);
 		}
 
 		/// <summary>
 		/// Builds a balanced subtree from the sorted slice startIndex..endIndex, using the middle
 		/// element as the subtree root; an empty slice builds nothing.
 		/// </summary>
-		public static void CreateTreeRecursivly<T>(RedBlackTree<T> tree, INodeFactory<T> factory, RedBlackTreeNode<T> root, T[] initialValues, int startIndex, int endIndex, bool left, int depth, int blackCount, int minDepth)
+		public static void CreateTreeRecursively<T>(RedBlackTree<T> tree, INodeFactory<T> factory, RedBlackTreeNode<T> root, T[] initialValues, int startIndex, int endIndex, bool left, int depth, int blackCount, int minDepth)
 		{
 			int count = (endIndex - startIndex) + 1;
 			if (count == 0) return;
@@ -90,11 +90,11 @@ namespace torneTec.BusNavigator.DataStructures.RedBlackTree
 			// Resort.
 			if ((mid-1) - startIndex >= 0)
 			{
-				CreateTreeRecursivly<T>(tree, factory, node, initialValues, startIndex, (mid-1), true, depth + 1, blackCount, minDepth);
+				CreateTreeRecursively<T>(tree, factory, node, initialValues, startIndex, (mid-1), true, depth + 1, blackCount, minDepth);
 			}
 			if (endIndex - (mid + 1) >= 0)
 			{
-				CreateTreeRecursivly<T>(tree, factory, node, initialValues, (mid + 1), endIndex, false, depth + 1, blackCount, minDepth);
+				CreateTreeRecursively<T>(tree, factory, node, initialValues, (mid + 1), endIndex, false, depth + 1, blackCount, minDepth);
 			}
 		}
 		#endregion

@@ -343,7 +343,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
             }
             // The header counts as expandable only when it has message rows beneath it, that is,
             // when Size is greater than 1.
-            ILineData iLine = new LineData(columns, null, current.Size > 1, true, new bool[] { current.HasSuccessor }, current.HasPredessecor, current.HasSuccessor, 0);
+            ILineData iLine = new LineData(columns, null, current.Size > 1, true, new bool[] { current.HasSuccessor }, current.HasPredecessor, current.HasSuccessor, 0);
             result.Add(iLine);
             position++;
         }

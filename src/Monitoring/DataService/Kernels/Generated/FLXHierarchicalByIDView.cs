@@ -298,7 +298,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated {
             if (properties.Contains(Property.Identifier)) 
                 columns[properties.IndexOf(Property.Identifier)] = current.Value.a.visible ? current.Value.a.ToString() : "";
 
-            var line = new LineData(columns, null, current.Size > 1, true, new bool[] { current.HasSuccessor }, current.HasPredessecor, current.HasSuccessor, 0);
+            var line = new LineData(columns, null, current.Size > 1, true, new bool[] { current.HasSuccessor }, current.HasPredecessor, current.HasSuccessor, 0);
             result.Add(line);
             ++position;
         }

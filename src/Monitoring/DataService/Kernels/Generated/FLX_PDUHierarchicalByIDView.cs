@@ -344,7 +344,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
                 current.Size > 1,
                 true,
                 new[] { current.HasSuccessor },
-                current.HasPredessecor,
+                current.HasPredecessor,
                 current.HasSuccessor,
                 0);
             result.Add(line);
