@@ -151,7 +151,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated {
         /// The existing direction flag is reused; only the sort property and the ordering of the
         /// tree are updated.
         /// </summary>
-        private void SetSortig(Property? p) {            
+        private void SetSorting(Property? p) {            
             index.Indexee = p;            
             messages.Resort(index.GetCurrentComparer(hasInverseComparer), sorter);
         }
@@ -161,7 +161,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated {
                 Property p = (Property)property;
                 Property? idx = index.Indexee;
                 KernelHelper.CalcSorting(p, ref idx, ref hasInverseComparer);
-                SetSortig(idx);                
+                SetSorting(idx);                
             }
         }
 

@@ -148,7 +148,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
         /// <summary>
         /// The Indexee must be set before Resort, because GetCurrentComparer reads it.
         /// </summary>
-        private void SetSortig(Property? p)
+        private void SetSorting(Property? p)
         {
             service.Indexee = p;
             currentMessages.Resort(service.GetCurrentComparer(hasInverseComparer), sorter);
@@ -165,7 +165,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
 
                 KernelHelper.CalcSorting(prop, ref p, ref hasInverseComparer);
 
-                SetSortig(p);
+                SetSorting(p);
             }
         }
 

@@ -194,7 +194,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated {
     /// Changing Indexee changes what the comparer reads, so the whole tree is re-sorted with a
     /// comparer fetched afterwards.
     /// </summary>
-    void SetSortig(Property? p) {
+    void SetSorting(Property? p) {
       index.Indexee = p;
       messages.Resort( index.GetCurrentComparer(this.hasInverseComparer), sorter);
     }
@@ -208,7 +208,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated {
     	// CalcSorting may change both the sort column and the direction flag; the updated values
     	// then drive the re-sort.
     	KernelHelper.CalcSorting(p, ref ownIndex, ref this.hasInverseComparer);
-        SetSortig(ownIndex);
+        SetSorting(ownIndex);
       }
     }
     

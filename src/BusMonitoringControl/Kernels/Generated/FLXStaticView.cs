@@ -195,7 +195,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
         #endregion
 
         // sets the new sort order an resorts all messages according to it
-        private void SetSortig(Property? p)
+        private void SetSorting(Property? p)
         {
             // The property is set on the shared service first, because GetCurrentComparer builds
             // the comparer from it.
@@ -217,7 +217,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
                 // Updates both the sort property and the direction flag by ref, from the clicked
                 // column and the current state.
                 KernelHelper.CalcSorting(p, ref c, ref hasInverseComparer);
-                SetSortig(c);
+                SetSorting(c);
             }
         }
 

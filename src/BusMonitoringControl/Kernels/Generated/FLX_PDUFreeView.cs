@@ -194,7 +194,7 @@ where  DecoderType : IFLX_PDUDatagramDecoder
         /// Changes the service's sort key, then rebuilds the tree with the new comparer; in the
         /// other order the tree would be rebuilt by the old key.
         /// </summary>
-        private void SetSortig(Property? p)
+        private void SetSorting(Property? p)
         {
             index.Indexee = p;
             messages.Resort(index.GetCurrentComparer(hasInverseComparer), sorter);
@@ -212,7 +212,7 @@ where  DecoderType : IFLX_PDUDatagramDecoder
                 // CalcSorting may change both the sort property and the direction flag.
                 KernelHelper.CalcSorting(prop, ref p, ref hasInverseComparer);
 
-                SetSortig(p);
+                SetSorting(p);
             }
         }
 

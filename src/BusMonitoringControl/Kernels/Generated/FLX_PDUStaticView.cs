@@ -172,7 +172,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
         /// The indexee is assigned first so that GetCurrentComparer returns the comparer for the
         /// new column when the tree is reordered.
         /// </summary>
-        private void SetSortig(Property? p)
+        private void SetSorting(Property? p)
         {
             service.Indexee = p;
             this.currentMessages.Resort(this.service.GetCurrentComparer(hasInverseComparer),sorter);
@@ -187,7 +187,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
                 Property column = (Property)property;
                 Property? indexee = service.Indexee;
                 KernelHelper.CalcSorting(column, ref indexee, ref hasInverseComparer);
-                SetSortig(indexee);
+                SetSorting(indexee);
             }
         }
 

@@ -207,7 +207,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
         /// The indexee must be set before resorting, because GetCurrentComparer builds its comparer
         /// from the column now selected.
         /// </summary>
-        private void SetSortig(Property? p)
+        private void SetSorting(Property? p)
         {
             index.Indexee = p;
             this.messages.Resort(this.index.GetCurrentComparer(hasInverseComparer), sorter);    
@@ -224,7 +224,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
                 Property column = (Property)property;
                 Property? indexee = index.Indexee;
                 KernelHelper.CalcSorting(column, ref indexee, ref hasInverseComparer);
-                SetSortig(indexee);
+                SetSorting(indexee);
             }
         }
 

@@ -199,7 +199,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
     }
 
     // Sets the resort of the sorting column.
-    private void SetSortig(Property? p)
+    private void SetSorting(Property? p)
     {
       // Indexee is changed before GetCurrentComparer is called, so Resort receives the comparer
       // for the new column.
@@ -224,7 +224,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
         // CalcSorting may change both the column and the direction; the direction is written
         // straight into the field read by QuerySortOrder.
         KernelHelper.CalcSorting(p, ref current, ref hasInverseComparer);
-        SetSortig(current);
+        SetSorting(current);
       }
     }
 

@@ -405,7 +405,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
             get { return this.service.SyncRoot; }
         }
 
-        void SetSortig(Property? p)
+        void SetSorting(Property? p)
         {
             this.service.Indexee = p;
             IComparer<int> comparer = this.service.GetCurrentComparer(hasInverseComparer);
@@ -434,7 +434,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
                     // updating both the sort property and the direction flag, and the groups are
                     // then re-sorted with the result.
                     KernelHelper.CalcSorting(p, ref id, ref this.hasInverseComparer);
-                    SetSortig(id);
+                    SetSorting(id);
                 }
             }
         }

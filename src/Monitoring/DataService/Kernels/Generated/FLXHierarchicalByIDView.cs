@@ -342,7 +342,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated {
         /// Keeps the current direction, hasInverseComparer, and changes only which property the
         /// service sorts by before resorting every group.
         /// </summary>
-        private void SetSortig(Property? p) {            
+        private void SetSorting(Property? p) {            
             service.Indexee = p;           
             var comparer = service.GetCurrentComparer(hasInverseComparer);
 
@@ -364,7 +364,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated {
                 // CalcSorting moves the sort property and direction to their next state; the
                 // result is then applied to all groups.
                 KernelHelper.CalcSorting(p, ref index, ref hasInverseComparer);                
-                SetSortig(index);
+                SetSorting(index);
             }
         }
 

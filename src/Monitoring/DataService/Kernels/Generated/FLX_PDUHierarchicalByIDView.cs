@@ -407,7 +407,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
         /// <summary>
         /// Callers hold service.SyncRoot; this method takes no lock of its own.
         /// </summary>
-        private void SetSortig(Property? p)
+        private void SetSorting(Property? p)
         {
 
             service.Indexee = p;
@@ -438,7 +438,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
 
                     Property? lastProperty = service.Indexee;
                     KernelHelper.CalcSorting(p, ref lastProperty, ref hasInverseComparer);
-                    SetSortig(lastProperty);
+                    SetSorting(lastProperty);
 
                 }
             }

@@ -403,7 +403,7 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
 		/// <summary>
 		/// Applies the indexed property and the current direction to every group's children.
 		/// </summary>
-		private void SetSortig(Property? p)
+		private void SetSorting(Property? p)
 		{
 			service.Indexee = p;
 			IComparer<int> comparer = service.GetCurrentComparer(this.hasInverseComparer);
@@ -427,10 +427,10 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
 					return;
 				}
 				Property? currentProp = this.service.Indexee;
-				// CalcSorting advances the column and direction state in place; SetSortig then
+				// CalcSorting advances the column and direction state in place; SetSorting then
 				// applies the result.
 				KernelHelper.CalcSorting(p, ref currentProp, ref this.hasInverseComparer);
-				this.SetSortig(currentProp);
+				this.SetSorting(currentProp);
 			}	
 		}
 
