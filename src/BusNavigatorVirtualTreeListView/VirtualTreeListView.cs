@@ -499,7 +499,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView
             SuspendLayout();
             core = new Core(new Property<bool>(() => properties.ShowPlusMinus),
                             new Property<bool>(() => properties.AllowSelection),
-                            ItemToogled,
+                            ItemToggled,
                             columnModel,
                             new Property<int>(() => ItemCountPerPage),
                             new Property<int>(() => HorizontalOffset),
@@ -933,7 +933,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView
         /// Row count is read and the bars rebuilt under the lock, so expanding or collapsing rows
         /// while the list is filled does not leave the bars built for an old count.
         /// </summary>
-        internal void ItemToogled()
+        internal void ItemToggled()
         {
             // double Timer stepping etc. may cause invalidated data if the Tableview is not updated completely
             bool gotLock = false;

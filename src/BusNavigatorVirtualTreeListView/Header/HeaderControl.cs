@@ -354,7 +354,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
 				CellInfo info;
                 if (FindContainingCell(e.Location, out info))
                 {
-                    this.SetIndicator(info.Recangle, e, info.Position.X);
+                    this.SetIndicator(info.Rectangle, e, info.Position.X);
                 }
                 else
                 {
@@ -378,7 +378,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
                     CellInfo info;
                     if (FindContainingCell(e.Location, out info))
                     {
-                        this.SetIndicator(info.Recangle, e, info.Position.X);
+                        this.SetIndicator(info.Rectangle, e, info.Position.X);
                     }
                     else
                     {
@@ -406,16 +406,16 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
 						}
 
 						{
-							Rectangle rect = info.Recangle;
+							Rectangle rect = info.Rectangle;
 							rect.Offset(-horizontalOffset, 0);
 							host.Invalidate(this, rect);
 						}
 					}
 
-					Rectangle cell = info.Recangle;
+					Rectangle cell = info.Rectangle;
 					// Only the cursor shape changes here. Whether a resize actually starts is
 					// decided again in OnMouseDown.
-					if(Math.Abs(cell.Left - e.X) < columnResizeArea || Math.Abs(info.Recangle.Right - e.X) < columnResizeArea)  
+					if(Math.Abs(cell.Left - e.X) < columnResizeArea || Math.Abs(info.Rectangle.Right - e.X) < columnResizeArea)  
 						Cursor.Current = Cursors.VSplit;
 				}
 				else
@@ -504,7 +504,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
 				CellInfo info;
                 if (FindContainingCell(e.Location, out info))
                 {
-                    int to = SetIndicator(info.Recangle, e, info.Position.X);
+                    int to = SetIndicator(info.Rectangle, e, info.Position.X);
                     OnColumnDropped(draggedColumn, to);
                 }
 
@@ -578,7 +578,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
 				CellInfo info;
 				if(FindContainingCell(e.Location, out info))
 				{
-					Rectangle cell = info.Recangle;
+					Rectangle cell = info.Rectangle;
 					// Grabbing a column's left edge resizes the column before it. Column 0 has no
 					// column before it, so its left edge falls through to dragging.
 					if(Math.Abs(cell.Left - e.X) < columnResizeArea && info.Position.X > 0)
@@ -587,7 +587,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
 						resizeStart = e.Location;
 						resizingColumn = info.Position.X - 1;
 					} 
-					else if(Math.Abs(info.Recangle.Right - e.X) < columnResizeArea)
+					else if(Math.Abs(info.Rectangle.Right - e.X) < columnResizeArea)
 					{
 						Cursor.Current = Cursors.VSplit;
 						resizeStart = e.Location;
@@ -814,18 +814,18 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
 
 		protected struct CellInfo
 		{
-			private Rectangle recangle;
+			private Rectangle rectangle;
 			private Point position;
 
-			public CellInfo(Rectangle recangle, Point position)
+			public CellInfo(Rectangle rectangle, Point position)
 			{
-				this.recangle = recangle;
+				this.rectangle = rectangle;
 				this.position = position;
 			}
 
-			public Rectangle Recangle
+			public Rectangle Rectangle
 			{
-				get { return recangle; }
+				get { return rectangle; }
 			}
 
 			public Point Position

@@ -28,7 +28,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.InternalControl
 
         private readonly Property<bool> showPlusMinus;
         private readonly Property<bool> allowSelection;
-        private readonly Action itemToogled;
+        private readonly Action itemToggled;
         private readonly IColumnModel columnModel;
         private readonly Property<int> itemCountPerPage;
         private readonly Property<int> horizontalOffset;
@@ -53,13 +53,13 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.InternalControl
         private int focusedIndex = -1;
         private int anchorIndex = -1;
 
-        public Core(Property<bool> showPlusMinus, Property<bool> allowSelection, Action itemToogled,
+        public Core(Property<bool> showPlusMinus, Property<bool> allowSelection, Action itemToggled,
                     IColumnModel columnModel, Property<int> itemCountPerPage, Property<int> horizontalOffset,
                     Property<bool> showLines, Property<Func<string, Image>> imageProvider, IControlHost host)
         {
             this.showPlusMinus = showPlusMinus;
             this.allowSelection = allowSelection;
-            this.itemToogled = itemToogled;
+            this.itemToggled = itemToggled;
             this.columnModel = columnModel;
             this.itemCountPerPage = itemCountPerPage;
             this.horizontalOffset = horizontalOffset;
@@ -372,7 +372,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.InternalControl
                     anchorIndex = delta < 0 && anchorIndex <= position - delta ? position : anchorIndex + delta;
             }
 
-            itemToogled();
+            itemToggled();
             host.Invalidate(this);
         }
 

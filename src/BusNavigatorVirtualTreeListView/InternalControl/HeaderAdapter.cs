@@ -47,7 +47,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.InternalControl
             contextMenu.Name = "Header ContextMenu";
             contextMenu.AutoSize = true;
 
-            #region Configure coulmns
+            #region Configure columns
             var configureColumnsMenuItem = new ToolStripMenuItem();
             contextMenu.Items.Add(configureColumnsMenuItem);
 
