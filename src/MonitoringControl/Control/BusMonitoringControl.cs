@@ -224,8 +224,8 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
     /// </summary>
     private void RefreshTimerTick(object sender, EventArgs e)
     {
-      long ellapsed = stopWatch.ElapsedMilliseconds;
-      if (ellapsed > fpsFrame)
+      long elapsed = stopWatch.ElapsedMilliseconds;
+      if (elapsed > fpsFrame)
       {
         // Restarting here makes each statistics window start at the moment the previous one was
         // read, not at a fixed 2 s grid.
@@ -299,13 +299,13 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
       // keeps its old text.
       if (monitorController.MonitorState != MonitorState.Stopped && monitorController.DataProcessor.MonitoringStart != DateTime.MaxValue)
       {
-        var ellapsedTime = DateTime.Now - monitorController.DataProcessor.MonitoringStart;
+        var elapsedTime = DateTime.Now - monitorController.DataProcessor.MonitoringStart;
         // Hours come from TotalHours, so runs longer than a day keep counting, e.g. 25:03:07,
         // instead of wrapping to 01:03:07.
         monitoringTimeLabel.Text = string.Format("{0:00}:{1:00}:{2:00}",
-                                                 (int) ellapsedTime.TotalHours,
-                                                 ellapsedTime.Minutes,
-                                                 ellapsedTime.Seconds);
+                                                 (int) elapsedTime.TotalHours,
+                                                 elapsedTime.Minutes,
+                                                 elapsedTime.Seconds);
       }
       else if (monitorController.MonitorState == MonitorState.Stopped && monitorController.DataProcessor.MonitoringStop != DateTime.MinValue)
       {

@@ -80,7 +80,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
                 // identified by repetition and base cycle, so all their cycles map to one
                 // identifier.
                 if (internalDecoder.IsCycleRepetitionIdentifier(ref id))
-                    key = new FLX_Identifier(datagram.id, internalDecoder.GetCycleRepetition(ref id), internalDecoder.GetBaseCylce(ref id), datagram.channel);
+                    key = new FLX_Identifier(datagram.id, internalDecoder.GetCycleRepetition(ref id), internalDecoder.GetBaseCycle(ref id), datagram.channel);
                 else
                     key = new FLX_Identifier(datagram.id, datagram.cycleCount, datagram.channel);
                 identifiers[id] = key;
@@ -270,7 +270,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
             return !decoder.GetAbsSchedulingTiming(key).ChoiceCycleCounter;
         }
 
-        public byte GetBaseCylce(ref FLX_InternalIdentifier idtf)
+        public byte GetBaseCycle(ref FLX_InternalIdentifier idtf)
         {
             string key = GetKey(ref idtf);
             return (byte)decoder.GetAbsSchedulingTiming(key).Basecycle;
