@@ -81,7 +81,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Exp
     /// <param name="e"></param>
     /// <param name="offset"></param>
     /// <returns></returns>
-    public static MouseEventArgs TranslateMousEventArgs(MouseEventArgs e, Point offset)
+    public static MouseEventArgs TranslateMouseEventArgs(MouseEventArgs e, Point offset)
     {
       // Makes coordinates relative to the child; a point at (50,20) for a child at (40,10) becomes
       // (10,10).
@@ -95,7 +95,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Exp
       // While a child holds capture, it alone gets moves, even outside its bounds.
       if (IsCapturing)
       {
-        captureControl.MouseReciever.OnMouseMove(TranslateMousEventArgs(e, captureControl.Bounds.Location));
+        captureControl.MouseReciever.OnMouseMove(TranslateMouseEventArgs(e, captureControl.Bounds.Location));
       }
       else
       {
@@ -107,7 +107,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Exp
 
             if (cb.Contains(e.Location))
             {
-              c.MouseReciever.OnMouseMove(TranslateMousEventArgs(e, c.Bounds.Location));
+              c.MouseReciever.OnMouseMove(TranslateMouseEventArgs(e, c.Bounds.Location));
             }
 
           }
@@ -156,7 +156,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Exp
       if (IsCapturing)
       {
         // Capture ends on mouse up, after the captured child has seen the release.
-        captureControl.MouseReciever.OnMouseUp(TranslateMousEventArgs(e, captureControl.Bounds.Location));
+        captureControl.MouseReciever.OnMouseUp(TranslateMouseEventArgs(e, captureControl.Bounds.Location));
         ReleaseCapture(e);
       }
       else
@@ -168,7 +168,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Exp
           if (cb.Contains(e.Location))
           {
             if (c.MouseReciever != null)
-              c.MouseReciever.OnMouseUp(TranslateMousEventArgs(e, c.Bounds.Location));
+              c.MouseReciever.OnMouseUp(TranslateMouseEventArgs(e, c.Bounds.Location));
           }
         }
       }
@@ -190,7 +190,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Exp
           {
               if (c.Bounds.Contains(e.Location))
               {
-                  ContextMenuStrip contextMenu = c.OnContextMenu(TranslateMousEventArgs(e, c.Bounds.Location));
+                  ContextMenuStrip contextMenu = c.OnContextMenu(TranslateMouseEventArgs(e, c.Bounds.Location));
                   if ( contextMenu != null)
                   {
                       contextMenu.Show(this.parent, e.Location);
@@ -211,7 +211,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Exp
         {
           if (c.MouseReciever != null)
           {
-            c.MouseReciever.OnMouseDown(TranslateMousEventArgs(e, c.Bounds.Location));
+            c.MouseReciever.OnMouseDown(TranslateMouseEventArgs(e, c.Bounds.Location));
 
             // Any earlier capture is released first so its holder can get a leave.
             if (IsCapturing)

@@ -138,7 +138,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
 		private Point dragStart = Point.Empty;
 
 		private int draggedColumn = -1;
-		private int hotColumm = -1;
+		private int hotColumn = -1;
 		private int pressedColumn = -1;
 
         private readonly IHeaderRenderer stdHeaderRenderer;
@@ -237,7 +237,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
 			// A graphics object from the host is used only to measure the renderer's preferred
 			// height.
 			using(var g = host.CreateGraphics())
-				return new Size(width, this.HeaderRenderer.GetPreferedHeight(new GraphicsWrapper(g)));
+				return new Size(width, this.HeaderRenderer.GetPreferredHeight(new GraphicsWrapper(g)));
 		}
 
 		/// <summary>
@@ -252,7 +252,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
 			{
 				columns.RemoveAt(idx);
 				// The hot index may now be past the end or name another column.
-				hotColumm = -1;
+				hotColumn = -1;
 				return true;
 			}
 
@@ -265,7 +265,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
 		public void Clear()
 		{
 			columns.Clear();
-			hotColumm = -1;
+			hotColumn = -1;
 			this.host.Invalidate(this);
 		}
 
@@ -326,7 +326,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
 		{
 			// All positions below are in content coordinates. This lets them be compared directly
 			// with the results of GetCellRectangle and FindContainingCell.
-			e = Controls.TranslateMousEventArgs(e, new Point(-horizontalOffset, 0));
+			e = Controls.TranslateMouseEventArgs(e, new Point(-horizontalOffset, 0));
 
 			if(resizing) 
 			{
@@ -393,10 +393,10 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
 				CellInfo info;
 				if(FindContainingCell(e.Location, out info))
 				{
-					if(info.Position.X != hotColumm)
+					if(info.Position.X != hotColumn)
 					{
-						int oldHotColumn = hotColumm;
-						hotColumm = info.Position.X;
+						int oldHotColumn = hotColumn;
+						hotColumn = info.Position.X;
 
 						if(oldHotColumn >= 0)
 						{
@@ -421,8 +421,8 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
 				else
 				{
 					Cursor.Current = Cursors.Default;
-					int oldHotColumn = hotColumm;
-					hotColumm = -1;
+					int oldHotColumn = hotColumn;
+					hotColumn = -1;
 
 					if(oldHotColumn >= 0)
 					{
@@ -497,7 +497,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
         /// <param name="e">The <see cref="System.Windows.Forms.MouseEventArgs"/> instance containing the event data.</param>
 		public void OnMouseUp(MouseEventArgs e)
 		{
-			e = Controls.TranslateMousEventArgs(e, new Point(-horizontalOffset, 0));
+			e = Controls.TranslateMouseEventArgs(e, new Point(-horizontalOffset, 0));
 
 			if(dragging)
 			{
@@ -573,7 +573,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
 		{
 			if(e.Button == MouseButtons.Left) 
 			{
-				e = Controls.TranslateMousEventArgs(e, new Point(-horizontalOffset, 0));
+				e = Controls.TranslateMouseEventArgs(e, new Point(-horizontalOffset, 0));
 				
 				CellInfo info;
 				if(FindContainingCell(e.Location, out info))
@@ -614,12 +614,12 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
         /// <param name="e">The <see cref="EventArgs"/> instance containing the event data.</param>
         public void OnMouseLeave(EventArgs e)
         {
-            var oldHotColumm = this.hotColumm;
-            this.hotColumm = -1;
+            var oldHotColumn = this.hotColumn;
+            this.hotColumn = -1;
 
-            if (oldHotColumm >= 0)
+            if (oldHotColumn >= 0)
             {
-                Rectangle rect = this.GetCellRectangle(0, oldHotColumm);
+                Rectangle rect = this.GetCellRectangle(0, oldHotColumn);
                 rect.Offset(-this.horizontalOffset, 0);
                 this.host.Invalidate(this, rect);
             }
@@ -692,7 +692,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
                     cellRectangle, 
                     columns[column].Text,
                     textPadding, 
-                    column == hotColumm, 
+                    column == hotColumn, 
                     column == pressedColumn, 
                     columns[column].Mark
                     );
@@ -738,7 +738,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
                     rect,
                     columns[columnIndex].Text,
                     textPadding, 
-                    (columnIndex == hotColumm), 
+                    (columnIndex == hotColumn), 
                     (columnIndex == pressedColumn), 
                     columns[columnIndex].Mark
                     );

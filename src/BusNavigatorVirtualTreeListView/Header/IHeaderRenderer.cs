@@ -9,7 +9,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
         /// Draws one header cell, with hover, press and sort mark state.
         /// </summary>
         void RenderHeader(GraphicsWrapper g, Rectangle headerBounds, string text, int padding, bool hot, bool pressed, HeaderControl.SortMark sortMark);
-        int GetPreferedHeight(GraphicsWrapper g);
+        int GetPreferredHeight(GraphicsWrapper g);
     }
 
 }

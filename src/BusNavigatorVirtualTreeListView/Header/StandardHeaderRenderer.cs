@@ -71,7 +71,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
         /// Calculates a preferred height from the given GraphicsWrapper. This method
         /// is reasonably fast, so it can be called consistently.
         /// </summary>
-        public int GetPreferedHeight(GraphicsWrapper g)
+        public int GetPreferredHeight(GraphicsWrapper g)
         {
             // Font height plus PADDING on each side, rounded up; a height of 13.6 gives 18.
             return (int) Math.Ceiling(captionFont.GetHeight(g) + PADDING*2);

@@ -108,7 +108,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
             }
     }
 
-    public int GetPreferedHeight(GraphicsWrapper g)
+    public int GetPreferredHeight(GraphicsWrapper g)
     {
       // Height comes from the normal header part's text metrics only, so it assumes the renderers
       // are already set up.

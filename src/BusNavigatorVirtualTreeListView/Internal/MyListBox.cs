@@ -53,7 +53,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal
         /// Area last painted as a drop indicator, kept so it can be invalidated when the indicator
         /// moves or the drag leaves.
         /// </summary>
-        private Rectangle lastIndicatorRecr = Rectangle.Empty;
+        private Rectangle lastIndicatorRect = Rectangle.Empty;
 
         private int id;
 
@@ -162,10 +162,10 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal
         {
             // Repaints the old indicator area so the halftone bar drawn during DragOver is
             // removed.
-            if (!this.lastIndicatorRecr.IsEmpty)
+            if (!this.lastIndicatorRect.IsEmpty)
             {
-                this.Invalidate(this.lastIndicatorRecr);
-                this.lastIndicatorRecr = Rectangle.Empty;
+                this.Invalidate(this.lastIndicatorRect);
+                this.lastIndicatorRect = Rectangle.Empty;
             }
         }
 
@@ -470,7 +470,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal
         {
 	    this.mySelectedIndices.Clear();
 	    this.lastIndex = -1;
-            this.lastIndicatorRecr = Rectangle.Empty;
+            this.lastIndicatorRect = Rectangle.Empty;
             this.currentIndex = -1;
         }
 
@@ -526,18 +526,18 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal
                     var index = this.IndexFromPoint(this.PointToClient(new Point(e.X, e.Y)));
                     if (index >= 0)
                     {
-                        var recr = GetItemRectangle(index);
-                        var dropIndicatorRecr = GetIndicatorRect(recr, this.PointToClient(new Point(e.X, e.Y)));
+                        var itemRect = GetItemRectangle(index);
+                        var dropIndicatorRect = GetIndicatorRect(itemRect, this.PointToClient(new Point(e.X, e.Y)));
                         // Drawn only when the indicator position changes, because DragOver fires
                         // repeatedly while the mouse is still.
-                        if (dropIndicatorRecr != this.lastIndicatorRecr)
+                        if (dropIndicatorRect != this.lastIndicatorRect)
                         {
-                            if (!this.lastIndicatorRecr.IsEmpty)
+                            if (!this.lastIndicatorRect.IsEmpty)
                             {
-                                this.Invalidate(this.lastIndicatorRecr);
+                                this.Invalidate(this.lastIndicatorRect);
                             }
-                            this.lastIndicatorRecr = dropIndicatorRecr;
-                            NativeSysHeader32.DrawHalftoneBrush(this.Handle, this.Handle, dropIndicatorRecr);
+                            this.lastIndicatorRect = dropIndicatorRect;
+                            NativeSysHeader32.DrawHalftoneBrush(this.Handle, this.Handle, dropIndicatorRect);
                         }
                     }
                     // Move is allowed even over empty space below the items, where DragDrop
@@ -577,7 +577,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal
         private void ListBoxDD_DragDrop(object sender, DragEventArgs e)
         {
             // A drop raises no DragLeave, so the indicator is forgotten here for the next drag.
-            this.lastIndicatorRecr = Rectangle.Empty;
+            this.lastIndicatorRect = Rectangle.Empty;
             if (e.Data.GetDataPresent(this.format) && this.allowDrop)
             {
                 if (this.IsSelfDrop(e.Data) ? this.allowSelfDrop : true)
@@ -586,8 +586,8 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal
                     var index = this.IndexFromPoint(this.PointToClient(new Point(e.X, e.Y)));
                     if (index >= 0)
                     {
-                        var recr = GetItemRectangle(index);
-                        int dropIndex = GetDropIndex(recr, index, this.PointToClient(new Point(e.X, e.Y)));
+                        var itemRect = GetItemRectangle(index);
+                        int dropIndex = GetDropIndex(itemRect, index, this.PointToClient(new Point(e.X, e.Y)));
                         if (dropIndex == this.Items.Count)
                         {
                             for (int i = 0; i < data.Count; ++i)
