@@ -606,7 +606,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
     public void ReConfigure(ViewConfiguration c)
     {
       // These values are read from the old controller before it is disposed below.
-      Property? sortingPropety = monitorController.SubSystemBuilder.CurrentKernelBuilder.CurrentIndex;
+      Property? sortingProperty = monitorController.SubSystemBuilder.CurrentKernelBuilder.CurrentIndex;
       bool inverse = monitorController.Kernel.HasInverseComparer;
       serviceProvider.Clear();
       KernelViewMode mode = monitorController.CurrentViewMode;
@@ -614,7 +614,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
       KernelSubViewMode subViewMode = monitorController.SubSystemBuilder.SubViewMode;
       var defaultS = monitorController.DefaultSettings;
       DeInitializeController();
-      InitializeController(c, sortingPropety, inverse, defaultS);
+      InitializeController(c, sortingProperty, inverse, defaultS);
       handle.DelegateClient = monitorController.DataProcessor;
       
       toolStripStatusLabel5.Text = c.BufferSize.ToString();
