@@ -107,7 +107,7 @@ namespace torneTec.BusNavigator.MonitoringControl
         /// Returns 0 on success or the LogFileException error code; any other exception is
         /// rethrown.
         /// </summary>
-        public int SafeBuffer (string fileName)
+        public int SaveBuffer (string fileName)
         {
             try
             {

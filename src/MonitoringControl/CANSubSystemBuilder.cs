@@ -39,7 +39,7 @@ namespace torneTec.BusNavigator.MonitoringControl
             }
         }
 
-        public IBuffer CurrentLifeBuffer
+        public IBuffer CurrentLiveBuffer
         {
             get
             {
@@ -67,16 +67,16 @@ namespace torneTec.BusNavigator.MonitoringControl
             return this.kernelBuilder.LoadBuffer(fileName, sectionIndex);
         }
 
-        public int SafeBuffer(string fileName)
+        public int SaveBuffer(string fileName)
         {
-            return this.kernelBuilder.SafeBuffer(fileName);
+            return this.kernelBuilder.SaveBuffer(fileName);
         }
 
         public void Clear()
         {
             // The live buffer is cleared even while a snapshot is shown, and the kernel cache is
             // cleared as well.
-            this.CurrentLifeBuffer.Clear();
+            this.CurrentLiveBuffer.Clear();
             this.kernelBuilder.ClearCache();
         }
 
@@ -98,9 +98,9 @@ namespace torneTec.BusNavigator.MonitoringControl
         /// <summary>
         /// Returns the view to the static buffer of the processor and drops any snapshot in use.
         /// </summary>
-        public void SwitchToLifeBuffers()
+        public void SwitchToLiveBuffers()
         {
-            this.kernelBuilder.SwitchBuffer(this.CurrentLifeBuffer);
+            this.kernelBuilder.SwitchBuffer(this.CurrentLiveBuffer);
         }
         #endregion
 

@@ -142,7 +142,7 @@ namespace torneTec.BusNavigator.MonitoringControl
         /// <value>
         /// The current life buffer.
         /// </value>
-        public IBuffer CurrentLifeBuffer
+        public IBuffer CurrentLiveBuffer
         {
             get
             {
@@ -218,7 +218,7 @@ namespace torneTec.BusNavigator.MonitoringControl
         /// </summary>
         /// <param name="fileName">Name of the file.</param>
         /// <returns>error code (0 = okay)</returns>
-        public int SafeBuffer(string fileName)
+        public int SaveBuffer(string fileName)
         {
             try
             {
@@ -301,7 +301,7 @@ namespace torneTec.BusNavigator.MonitoringControl
         /// <summary>
         /// Switches to life buffers.
         /// </summary>
-        public void SwitchToLifeBuffers()
+        public void SwitchToLiveBuffers()
         {
             // Returns to the processor's frame buffer and the shared PDU buffer. The snapshot
             // clones are simply no longer referenced here.

@@ -89,7 +89,7 @@ namespace torneTec.BusNavigator.MonitoringControl
         /// Returns 0 on success or the LogFileException error code; any other exception reaches the
         /// caller.
         /// </summary>
-        public int SafeBuffer(string fileName)
+        public int SaveBuffer(string fileName)
         {
             try
             {

@@ -23,7 +23,7 @@ namespace torneTec.BusNavigator.MonitoringControl
             processor = new DataProcessor<LINDatagram>(size);
 
 
-            // The kernel builder starts on the processor's live buffer, which CurrentLifeBuffer
+            // The kernel builder starts on the processor's live buffer, which CurrentLiveBuffer
             // also returns.
             kernelBuilder = new LINKernelBuilder(processor.StaticBuffer, serviceProvider, parentNode, processor);
         }
@@ -37,7 +37,7 @@ namespace torneTec.BusNavigator.MonitoringControl
             get { return kernelBuilder; }
         }
 
-        public IBuffer CurrentLifeBuffer
+        public IBuffer CurrentLiveBuffer
         {
             get { return processor.StaticBuffer; }
         }
@@ -54,9 +54,9 @@ namespace torneTec.BusNavigator.MonitoringControl
             throw new NotSupportedException();
         }
 
-        public int SafeBuffer(string fileName)
+        public int SaveBuffer(string fileName)
         {
-            return kernelBuilder.SafeBuffer(fileName);
+            return kernelBuilder.SaveBuffer(fileName);
         }
 
         public int LoadBuffer(string fileName,int sectionIndex)
@@ -68,7 +68,7 @@ namespace torneTec.BusNavigator.MonitoringControl
         {
             // The live buffer is cleared first, then any buffer the kernel builder is currently
             // using.
-            CurrentLifeBuffer.Clear();
+            CurrentLiveBuffer.Clear();
             kernelBuilder.Clear();
         }
 
@@ -88,9 +88,9 @@ namespace torneTec.BusNavigator.MonitoringControl
            
         }
 
-        public void SwitchToLifeBuffers()
+        public void SwitchToLiveBuffers()
         {
-            kernelBuilder.SwitchBuffer(CurrentLifeBuffer);
+            kernelBuilder.SwitchBuffer(CurrentLiveBuffer);
         }
 
         public KernelSubViewMode SubViewMode

@@ -403,7 +403,7 @@ namespace Tests.Kernels
             if (!viewBeforeFrames)
                 controller.SwitchKernel(KernelViewMode.FreeView);
 
-            Assert.Equal(6, builder.CurrentLifeBuffer.Count);
+            Assert.Equal(6, builder.CurrentLiveBuffer.Count);
             Assert.Equal(Enumerable.Range(count - 6, 6).Select(n => Time(Frame(n))), Column(Property.OnlineTimestamp));
         }
     }

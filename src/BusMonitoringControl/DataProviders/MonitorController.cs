@@ -48,8 +48,8 @@ namespace torneTec.BusNavigator.BusMonitoringControl.DataProviders
             // oldest datagrams.
             if (isCyclic == false)
             {
-                this.subSystemBuilder.CurrentLifeBuffer.Mode = torneTec.BusNavigator.MonitoringControl.Common.BufferMode.Fix;
-                this.subSystemBuilder.CurrentLifeBuffer.Full += LifeDatagramBuffer_Full;
+                this.subSystemBuilder.CurrentLiveBuffer.Mode = torneTec.BusNavigator.MonitoringControl.Common.BufferMode.Fix;
+                this.subSystemBuilder.CurrentLiveBuffer.Full += LifeDatagramBuffer_Full;
             }
         }
 
@@ -123,7 +123,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.DataProviders
         /// <returns>the number datagrams which have been saved in to the file</returns>
         public int SaveToBuffer(string fileName)
         {
-            return subSystemBuilder.SafeBuffer(fileName);
+            return subSystemBuilder.SaveBuffer(fileName);
         }
         public void Pause()
         {
@@ -189,7 +189,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.DataProviders
             {
                 lock (subSystemBuilder.DataProcessor.SyncRoot)
                 {
-                    subSystemBuilder.SwitchToLifeBuffers();
+                    subSystemBuilder.SwitchToLiveBuffers();
 
                     // The sort direction is read before Dispose, because the new kernel has to
                     // keep it.
@@ -215,7 +215,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.DataProviders
             {
                 lock (subSystemBuilder.DataProcessor.SyncRoot)
                 {
-                    subSystemBuilder.SwitchToLifeBuffers();
+                    subSystemBuilder.SwitchToLiveBuffers();
                     bool inverse = kernel.HasInverseComparer;
                     kernel.Disconnect();
                     kernel.Connect();

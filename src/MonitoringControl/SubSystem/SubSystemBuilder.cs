@@ -18,14 +18,14 @@ namespace torneTec.BusNavigator.MonitoringControl.SubSystem
 
         IKernelBuilder CurrentKernelBuilder { get; }
 
-        IBuffer CurrentLifeBuffer { get;  }
+        IBuffer CurrentLiveBuffer { get;  }
 
         /// <summary>
         /// Freezes the current data into a snapshot buffer and makes it the active one;
-        /// SwitchToLifeBuffers returns to live data.
+        /// SwitchToLiveBuffers returns to live data.
         /// </summary>
         void CreateSnapshotAndSwapTo();
-        void SwitchToLifeBuffers();
+        void SwitchToLiveBuffers();
         void SwitchSubViewMode(KernelSubViewMode mode);
         void Clear();
 
@@ -34,6 +34,6 @@ namespace torneTec.BusNavigator.MonitoringControl.SubSystem
         /// this contract.
         /// </summary>
         int LoadBuffer(string fileName, int sectionIndex);
-        int SafeBuffer(string fileName);
+        int SaveBuffer(string fileName);
     }
 }
