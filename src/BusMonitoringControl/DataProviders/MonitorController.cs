@@ -49,7 +49,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.DataProviders
             if (isCyclic == false)
             {
                 this.subSystemBuilder.CurrentLiveBuffer.Mode = torneTec.BusNavigator.MonitoringControl.Common.BufferMode.Fix;
-                this.subSystemBuilder.CurrentLiveBuffer.Full += LifeDatagramBuffer_Full;
+                this.subSystemBuilder.CurrentLiveBuffer.Full += LiveDatagramBuffer_Full;
             }
         }
 
@@ -57,7 +57,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.DataProviders
         /// Raised by the live buffer, so it goes through Stop and the state request rather than
         /// calling StopInternal directly.
         /// </summary>
-        void LifeDatagramBuffer_Full(object sender, EventArgs e)
+        void LiveDatagramBuffer_Full(object sender, EventArgs e)
         {
             Stop();
         }
