@@ -137,10 +137,10 @@ namespace torneTec.BusNavigator.MonitoringControl
         }
 
         /// <summary>
-        /// Gets the current life buffer.
+        /// Gets the current live buffer.
         /// </summary>
         /// <value>
-        /// The current life buffer.
+        /// The current live buffer.
         /// </value>
         public IBuffer CurrentLiveBuffer
         {
@@ -214,7 +214,7 @@ namespace torneTec.BusNavigator.MonitoringControl
         }
 
         /// <summary>
-        /// Safes the buffer.
+        /// Saves the buffer.
         /// </summary>
         /// <param name="fileName">Name of the file.</param>
         /// <returns>error code (0 = okay)</returns>
@@ -299,7 +299,7 @@ namespace torneTec.BusNavigator.MonitoringControl
         }
 
         /// <summary>
-        /// Switches to life buffers.
+        /// Switches to live buffers.
         /// </summary>
         public void SwitchToLiveBuffers()
         {
