@@ -140,7 +140,7 @@ namespace Tests
         {
             var button = (ToolStripDropDownButton)Control.Controls.Find("toolStrip1", true).OfType<ToolStrip>().Single().Items["viewModeButton"];
             var item = button.DropDownItems[menuItemName];
-            typeof(BusMonitoringControl).GetMethod("toolStripDropDownButton1_DropDownItemClicked", BindingFlags.NonPublic | BindingFlags.Instance)
+            typeof(BusMonitoringControl).GetMethod("viewModeButton_DropDownItemClicked", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(Control, new object[] { button, new ToolStripItemClickedEventArgs(item) });
         }
 

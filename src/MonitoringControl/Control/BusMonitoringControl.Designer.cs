@@ -151,7 +151,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
       this.viewModeButton.Size = new System.Drawing.Size(115, 24);
       this.viewModeButton.Text = "<View Mode>";
       this.viewModeButton.ToolTipText = "Toggle View Mode";
-      this.viewModeButton.DropDownItemClicked += new System.Windows.Forms.ToolStripItemClickedEventHandler(this.toolStripDropDownButton1_DropDownItemClicked);
+      this.viewModeButton.DropDownItemClicked += new System.Windows.Forms.ToolStripItemClickedEventHandler(this.viewModeButton_DropDownItemClicked);
       // 
       // latestViewMenuItem
       // 
@@ -192,7 +192,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
       this.subViewModeButton.Text = "<SubView Mode>";
       this.subViewModeButton.ToolTipText = "Toggle Subview Mode";
       this.subViewModeButton.Visible = false;
-      this.subViewModeButton.DropDownItemClicked += new System.Windows.Forms.ToolStripItemClickedEventHandler(this.toolStripDropDownButton2_DropDownItemClicked);
+      this.subViewModeButton.DropDownItemClicked += new System.Windows.Forms.ToolStripItemClickedEventHandler(this.subViewModeButton_DropDownItemClicked);
       // 
       // frameSignalsButton
       // 
@@ -257,7 +257,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
       this.toolStripDropDownButton1.Name = "toolStripDropDownButton1";
       this.toolStripDropDownButton1.Size = new System.Drawing.Size(98, 24);
       this.toolStripDropDownButton1.Text = "Grow Mode";
-      this.toolStripDropDownButton1.DropDownItemClicked += new System.Windows.Forms.ToolStripItemClickedEventHandler(this.toolStripDropDownButton1_DropDownItemClicked_1);
+      this.toolStripDropDownButton1.DropDownItemClicked += new System.Windows.Forms.ToolStripItemClickedEventHandler(this.toolStripDropDownButton1_DropDownItemClicked);
       // 
       // headScrollingToolStripMenuItem
       // 

@@ -381,8 +381,8 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
       }
     }
 
-    private void toolStripDropDownButton1_DropDownItemClicked(object sender,
-                                                              ToolStripItemClickedEventArgs e)
+    private void viewModeButton_DropDownItemClicked(object sender,
+                                                ToolStripItemClickedEventArgs e)
     {
       // new ViewMode
       viewModeButton.Text = e.ClickedItem.Text;
@@ -437,7 +437,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
       monitorController.Pause();
     }
 
-    private void toolStripDropDownButton2_DropDownItemClicked(object sender, ToolStripItemClickedEventArgs e)
+    private void subViewModeButton_DropDownItemClicked(object sender, ToolStripItemClickedEventArgs e)
     {
       // Only the text is copied here. The image of the sub view button is left as it is.
       subViewModeButton.Text = e.ClickedItem.Text;
@@ -797,7 +797,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Control
     /// <summary>
     /// Handles the scroll mode drop-down. Only Head and Tail items exist, so any other item throws.
     /// </summary>
-    private void toolStripDropDownButton1_DropDownItemClicked_1(object sender, ToolStripItemClickedEventArgs e)
+    private void toolStripDropDownButton1_DropDownItemClicked(object sender, ToolStripItemClickedEventArgs e)
     {
       toolStripDropDownButton1.Text = e.ClickedItem.Text;
 
