@@ -79,7 +79,7 @@ namespace torneTec.BusNavigator.MonitoringControl
             FLX_PDUDatagramInternalDecoder flxPduDatagramInternalDecoder = new FLX_PDUDatagramInternalDecoder(ref flxDatagramInternalDecoder, flxDecoding);
 
             FLX_PDUSignalDecoder signalDecoder = new FLX_PDUSignalDecoder(ref flxDatagramInternalDecoder, flxDecoding);
-            FLX_PDUBridge pduDecoder = new FLX_PDUBridge(ref signalDecoder, flxDecoding, ref flxDatagramInternalDecoder, ref flxPduDatagramInternalDecoder);
+            FLX_PDUBridge pduBridge = new FLX_PDUBridge(ref signalDecoder, flxDecoding, ref flxDatagramInternalDecoder, ref flxPduDatagramInternalDecoder);
 
             // BusDataKernel part
             FLXDatagramDecoder datagramDecoder = new FLXDatagramDecoder(ref flxDatagramInternalDecoder, ref flxPduDatagramInternalDecoder, processor);
@@ -90,10 +90,10 @@ namespace torneTec.BusNavigator.MonitoringControl
             // These are registered before the kernel builders are created, and the kernel builders
             // receive this same service provider.
             this.serviceProvider.PutService(datagramPduDecoder);
-            this.serviceProvider.PutService(pduDecoder);
+            this.serviceProvider.PutService(pduBridge);
             this.serviceProvider.PutService<ISubViewModeInfo>(this);
 
-            converter = new FLXNConverter<IFLX_PDUBridge>(pduDecoder);
+            converter = new FLXNConverter<IFLX_PDUBridge>(pduBridge);
 
             // The bridge is created only for what its constructor connects between the frame
             // buffer and the PDU buffer. No reference to it is kept here.
