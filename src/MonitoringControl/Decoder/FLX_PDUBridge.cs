@@ -217,15 +217,15 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
             // method. A count of 0 gives an empty array, not null.
             int pduCount = GetPDUCount(ref d.value, pduType, 0);
 
-            FLX_PDUDatagram[] muxPDUDatas = new FLX_PDUDatagram[pduCount];
+            FLX_PDUDatagram[] pduDatas = new FLX_PDUDatagram[pduCount];
 
             // The index is cast to byte, so only the first 256 PDUs of a frame can be addressed.
             for (int d_idx = 0; d_idx < pduCount; d_idx++)
             {
-                muxPDUDatas[d_idx] = GetPDUData(d, key, pduType, (byte)d_idx, 0);
+                pduDatas[d_idx] = GetPDUData(d, key, pduType, (byte)d_idx, 0);
             }
 
-            return muxPDUDatas;
+            return pduDatas;
 
         }
 
