@@ -91,8 +91,7 @@ namespace torneTec.BusNavigator.MonitoringControl
         /// </summary>
         public void CreateSnapshotAndSwapTo()
         {
-            object clone = this.kernelBuilder.CurrentBuffer.Clone();
-            this.kernelBuilder.SwapBuffer((IBuffer)clone);
+            this.kernelBuilder.SwapBuffer((IBuffer)this.kernelBuilder.CurrentBuffer.Clone());
         }
 
         /// <summary>

@@ -83,8 +83,7 @@ namespace torneTec.BusNavigator.MonitoringControl
         {
             // The clone is the frozen snapshot. Later datagrams go into the live buffer and do not
             // appear in it.
-            object buffer = kernelBuilder.CurrentBuffer.Clone();
-            kernelBuilder.SwapBuffer((IBuffer)buffer);
+            kernelBuilder.SwapBuffer((IBuffer)kernelBuilder.CurrentBuffer.Clone());
            
         }
 
