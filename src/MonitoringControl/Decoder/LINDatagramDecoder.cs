@@ -196,7 +196,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
                                 (byte) sigBase.Length, false, true,
                                 torneTec.BusCodingLib.BitCountingType.Intel);
 
-                            var c = sig.AddCoding ("LIN linear coding", 0,
+                            var c = sig.AddCoding ("LIN linear coding", torneTec.BusCodingLib.BusCoding.BusCodingDataType.NONE,
                                 (uint) sigBase.Length, "");
 
                             // Scaled intervals take priority; the factor and offset are used only
@@ -234,7 +234,7 @@ namespace torneTec.BusNavigator.MonitoringControl.Decoder
                                 && sigDer.ValueNamePairs.Count > 0)
                             {
                                 torneTec.BusCodingLib.IBusCoding tc
-                                    = sig.AddCoding ("LIN text coding", 0,
+                                    = sig.AddCoding ("LIN text coding", torneTec.BusCodingLib.BusCoding.BusCodingDataType.NONE,
                                         (uint) sigBase.Length, "");
 
                                 foreach (var pair in sigDer.ValueNamePairs)
