@@ -50,7 +50,7 @@ namespace torneTec.BusNavigator.BusNavigatorDataStructures.Common
         {
             get
             {
-                INode<OrderStatisticValue<T>> pred = TreeMethods.PreDecessor(node);
+                INode<OrderStatisticValue<T>> pred = TreeMethods.Predecessor(node);
                 return pred != null && !pred.IsNil;
             }
         }
@@ -60,7 +60,7 @@ namespace torneTec.BusNavigator.BusNavigatorDataStructures.Common
             get
             {
                 // This may wrap a nil or null node; check HasPredecessor first.
-                return new SizedValue<T>(TreeMethods.PreDecessor(node));
+                return new SizedValue<T>(TreeMethods.Predecessor(node));
             }
         }
 

@@ -71,7 +71,7 @@ namespace torneTec.BusNavigator.DataStructures.BinaryTree
         /// <summary>
         /// Previous node in order, or null before the first one.
         /// </summary>
-        public static INode<T> PreDecessor<T>(this INode<T> x)
+        public static INode<T> Predecessor<T>(this INode<T> x)
         {
             if (!x.Left.IsNil)
             {

@@ -209,7 +209,7 @@ namespace torneTec.BusNavigator.DataStructures.RedBlackTree
             while (x != null && !x.IsNil)
             {
                 yield return x.Value;
-                x = TreeMethods.PreDecessor(x);
+                x = TreeMethods.Predecessor(x);
             }
         }
 
