@@ -273,10 +273,9 @@ namespace torneTec.BusNavigator.DataStructures.OrderStatisticTree
       // A fresh leaf has no children, so its total equals its own count.
       OrderStatisticValue<T> os = new OrderStatisticValue<T>(localCard, localCard, t);
       RedBlackTreeNode<OrderStatisticValue<T>> x = (RedBlackTreeNode<OrderStatisticValue<T>>)tree.Insert(fac, os, c);
-      RedBlackTreeNode<OrderStatisticValue<T>> xParent = x.Parent;
       // Every ancestor gains the new entry's count. This happens before the fixup reshapes the
       // tree, so the fixup starts from consistent totals.
-      for(RedBlackTreeNode<OrderStatisticValue<T>> runNode = xParent; runNode != null; runNode = runNode.Parent)
+      for(RedBlackTreeNode<OrderStatisticValue<T>> runNode = x.Parent; runNode != null; runNode = runNode.Parent)
       {
         runNode.Value = new OrderStatisticValue<T>(runNode.Value.LocalCard, runNode.Value.AggregatedCard + localCard, runNode.Value.Value);
       }
@@ -559,7 +558,6 @@ namespace torneTec.BusNavigator.DataStructures.OrderStatisticTree
       // whose payload takes z's place.
       RedBlackTreeNode<OrderStatisticValue<T>> y = z.Left.IsNil || z.Right.IsNil ? z : (RedBlackTreeNode<OrderStatisticValue<T>>)z.Successor();
       RedBlackTreeNode<OrderStatisticValue<T>> x = y.Left.IsNil ? y.Right : y.Left;
-      RedBlackTreeNode<OrderStatisticValue<T>> yParent = y.Parent;
       // z's count is saved before DeleteInternal, because afterwards z may hold y's payload.
       int zLocalCard = z.Value.LocalCard;
       tree.DeleteInternal(x, y, z);
