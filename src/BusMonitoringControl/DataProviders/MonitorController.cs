@@ -152,10 +152,10 @@ namespace torneTec.BusNavigator.BusMonitoringControl.DataProviders
         {
             // Copying the delegate first avoids a null call if the last handler unsubscribes
             // between the check and the call.
-            var p = InternalStateChanged;
-            if (p != null)
+            var handler = InternalStateChanged;
+            if (handler != null)
             {
-                p(null,args);
+                handler(null,args);
             }
         }
 
@@ -252,15 +252,15 @@ namespace torneTec.BusNavigator.BusMonitoringControl.DataProviders
         public event EventHandler StateChanged;
         public void InvokeStateChanged(EventArgs e)
         {
-            var p = StateChanged;
-            if (p != null)
-                p(this, e);
+            var handler = StateChanged;
+            if (handler != null)
+                handler(this, e);
         }
         private void InvokeKernelSwitched(EventArgs e)
         {
-            var p = KernelSwitched;
-            if (p != null)
-                p(this, e);
+            var handler = KernelSwitched;
+            if (handler != null)
+                handler(this, e);
         }
         public void SwitchKernel(KernelViewMode m)
         {
