@@ -330,30 +330,30 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
             } 
         }
 
-        private void InvokeElementAdded(int startIndex)
+        private void InvokeElementAdded(int index)
         {
             var handler = ElementAdded;
             if (handler != null)
             {
-                handler(this, startIndex);
+                handler(this, index);
             }
         }
 
-        private void InvokeElementReplaced(int startIndex)
+        private void InvokeElementReplaced(int index)
         {
             var handler = ElementReplaced;
             if (handler != null)
             {
-                handler(this, startIndex);
+                handler(this, index);
             }
         }
 
-        private void InvokeElementReplacing(int startIndex)
+        private void InvokeElementReplacing(int index)
         {
             var handler = ElementReplacing;
             if (handler != null)
             {
-                handler(this, startIndex);
+                handler(this, index);
             }
         }
 

@@ -62,8 +62,8 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated {
         /// the slot's current contents. After the replacement the index could no longer be located
         /// in its sorted position.
         /// </summary>
-        private void OnElementReplacing(object sender, int startindex) {
-            messages.Delete(startindex);
+        private void OnElementReplacing(object sender, int index) {
+            messages.Delete(index);
         }
 
         /// <summary>

@@ -81,8 +81,8 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated {
     /// Removes the old entry while the buffer still holds the old content, so the comparer can
     /// still locate it before the slot is overwritten.
     /// </summary>
-    private void OnElementReplacing(object sender, int startindex) {
-      messages.Delete(startindex);
+    private void OnElementReplacing(object sender, int index) {
+      messages.Delete(index);
     }
 
     /// <summary>

@@ -78,9 +78,9 @@ where  DecoderType : IFLX_PDUDatagramDecoder
         /// A replaced slot keeps its index but changes its content, so it is removed here while its
         /// old key still matches its place in the tree, then re-added in OnElementReplaced.
         /// </summary>
-        private void OnElementReplacing(object sender, int startindex)
+        private void OnElementReplacing(object sender, int index)
         {
-            messages.Delete(startindex);
+            messages.Delete(index);
         }
 
         /// <summary>

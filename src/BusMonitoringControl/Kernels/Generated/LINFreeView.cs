@@ -84,9 +84,9 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
         /// Runs before the slot is overwritten, so the tree can still find the old entry with the
         /// comparer over the old data and remove it.
         /// </summary>
-        private void OnElementReplacing(object sender, int startindex)
+        private void OnElementReplacing(object sender, int index)
         {
-            this.messages.Delete(startindex);
+            this.messages.Delete(index);
         }
 
 
