@@ -302,14 +302,14 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
                 parentLines.Add(it.HasNext);
                 if (sublevelTotalPosition > 0)
                 {
-                    IValueSupport vs2 = vs.GetNestedValueSupport(current.Value);
+                    IValueSupport nestedvs = vs.GetNestedValueSupport(current.Value);
                     // Moves position back to the message row's first child, so the recursion can
                     // skip the lines above startingPosition; an offset of 3 at position 100 gives
                     // 98.
                     int rest = sublevelTotalPosition - 1;
                     // The message row itself is above the visible range and is not emitted.
                     position = startingPosition - rest;
-                    HandleSubLineDataRecurse(result, vs2, startingPosition, parentLines, columns, level + 1, ref position, maxTotalPosition, provider);
+                    HandleSubLineDataRecurse(result, nestedvs, startingPosition, parentLines, columns, level + 1, ref position, maxTotalPosition, provider);
                 }
                 else
                 {
