@@ -215,7 +215,7 @@ namespace torneTec.BusNavigator.BusMonitoringControl.Data
         /// </summary>
         /// <remarks>
         /// Used to repopulate a buffer and maintain its chronology.
-        /// Eg. in StaticStaticBufferBridege or workspace loading process.
+        /// Eg. in StaticStaticBufferBridge or workspace loading process.
         /// </remarks>
         public int StartPosition
         {
