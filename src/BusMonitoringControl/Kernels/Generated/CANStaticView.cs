@@ -14,13 +14,13 @@ using torneTec.BusNavigator.BusMonitoringControl.Data;
 
 namespace torneTec.BusNavigator.BusMonitoringControl.Kernels.Generated
 {
+    /// <summary>
+    /// Static CAN view: rows are buffer indices in an order-statistic tree sorted by the
+    /// service comparer.
+    /// </summary>
     public partial class CANStaticView<DecoderType> : IKernel, IDisposable
         where  DecoderType : ICANDatagramDecoder
     {
-        /// <summary>
-        /// Static CAN view: rows are buffer indices in an order-statistic tree sorted by the
-        /// service comparer.
-        /// </summary>
         readonly IDataService<CANDatagram, DecoderType> service;
         CANDatagram[] directAccess;
         readonly DecoderType decoder;
