@@ -106,25 +106,24 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.InternalControl
 
         // Draws a brushrectangle halftoned, filling the rectangle completely.
         // NOTE: rect contains the desired location of the rectangle IN PARENT COORDINATES!
-        public static void DrawHalftoneBrush(IntPtr h, IntPtr parentHandle, Rectangle rectangle) {
-            IntPtr previousDC = h;
+        public static void DrawHalftoneBrush(IntPtr hWnd, IntPtr parentHandle, Rectangle rectangle) {
             // DCX_LOCKWINDOWUPDATE allows drawing even while window updates are locked during the
             // drag.
-            IntPtr hdc   = GetDCEx(new HandleRef(h, previousDC), NullHandleRef, DCX_CACHE | DCX_LOCKWINDOWUPDATE);
+            IntPtr hdc   = GetDCEx(new HandleRef(hWnd, hWnd), NullHandleRef, DCX_CACHE | DCX_LOCKWINDOWUPDATE);
 
             IntPtr hHalftoneBrush = CreateHalftoneHBRUSH();
-            IntPtr hOldBrush = SelectObject(new HandleRef(h, hdc), new HandleRef(null, hHalftoneBrush));
+            IntPtr hOldBrush = SelectObject(new HandleRef(hWnd, hdc), new HandleRef(null, hHalftoneBrush));
 
             // filling a rectangle with a brush is done with the PatBlast function in GDI land
             PatBlt(new HandleRef(parentHandle, hdc), rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height, PATINVERT);
 
             // The old brush has to be selected back before the halftone brush is deleted, because
             // a brush that is still selected into a DC cannot be freed.
-            SelectObject(new HandleRef(h, hdc), new HandleRef(null, hOldBrush));
+            SelectObject(new HandleRef(hWnd, hdc), new HandleRef(null, hOldBrush));
             DeleteObject(new HandleRef(null, hHalftoneBrush));
             // Every DC obtained from GetDCEx has to be released here, otherwise the cache entry
             // leaks.
-            ReleaseDC(new HandleRef(h, previousDC), new HandleRef(null, hdc));
+            ReleaseDC(new HandleRef(hWnd, hWnd), new HandleRef(null, hdc));
         }
     }
 }
