@@ -237,7 +237,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView
         /// </summary>
         private void BeginInvoke(Action method)
         {
-            base.BeginInvoke((Delegate)method);
+            base.BeginInvoke(method);
         }
         #endregion
 
