@@ -446,16 +446,16 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
         /// <summary>
         /// Called when a column is dropped.
         /// </summary>
-        /// <param name="i">The i.</param>
+        /// <param name="draggedIndex">Index of the dragged column.</param>
         /// <param name="columnIndex">Index of the column.</param>
-        protected virtual void OnColumnDropped(int i, int columnIndex)
+        protected virtual void OnColumnDropped(int draggedIndex, int columnIndex)
         {
             // columnIndex is an insertion slot in the range 0 to Count, as SetIndicator returns.
-            // It is not a target column. A slot equal to i means the column did not move.
-            if (i != columnIndex && columnIndex >= 0 && columnIndex <= columns.Count)
+            // It is not a target column. A slot equal to draggedIndex means the column did not move.
+            if (draggedIndex != columnIndex && columnIndex >= 0 && columnIndex <= columns.Count)
             {
-                var c = columns[i];
-                if (columnIndex < i)
+                var c = columns[draggedIndex];
+                if (columnIndex < draggedIndex)
                 {
                     columns.Remove(c);
                     columns.Insert(columnIndex, c);

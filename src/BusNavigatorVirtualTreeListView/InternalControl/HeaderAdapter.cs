@@ -367,13 +367,13 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.InternalControl
         /// <summary>
         /// Columns get dropped into header
         /// </summary>
-        /// <param name="i">Column that was dropped</param>
+        /// <param name="draggedIndex">Column that was dropped</param>
         /// <param name="columnIndex">New Position</param>
-        protected override void OnColumnDropped(int i, int columnIndex)
+        protected override void OnColumnDropped(int draggedIndex, int columnIndex)
         {
-            // i is the dragged column's current index and columnIndex is its target. The model's
+            // draggedIndex is the column's current index and columnIndex its target. The model's
             // ColumnMoved event updates the header through base.OnColumnDropped.
-            columnModel.Move(columnModel[i], columnIndex);
+            columnModel.Move(columnModel[draggedIndex], columnIndex);
         }
         # endregion
 
