@@ -6,10 +6,10 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.TableModel
     /// </summary>
     public struct ExtendedColumnEventArgs
     {
-        public ExtendedColumnEventArgs(int a, int b)
+        public ExtendedColumnEventArgs(int firstIndex, int secondIndex)
         {
-            firstIndex = a;
-            secondIndex = b;
+            this.firstIndex = firstIndex;
+            this.secondIndex = secondIndex;
         }
 
         private int firstIndex;
