@@ -199,7 +199,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Header
 		/// <summary>
 		/// Inserts a new column.
 		/// </summary>
-		/// <param name="index">The index. Use <code>VirtualTreeListView.0</code> as first column index.</param>
+		/// <param name="index">The index. Use <code>0</code> as first column index.</param>
 		/// <param name="text">The text.</param>
 		/// <param name="width">The width.</param>
 		/// <returns></returns>
