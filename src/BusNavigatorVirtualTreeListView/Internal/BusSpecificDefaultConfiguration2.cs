@@ -20,7 +20,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal
     {
         private readonly ViewSettings viewSettings;
         private readonly IColumnSource source;
-        private readonly ConfigureColumnsDialog columns;
+        private readonly ConfigureColumnsDialog columnsDialog;
 
         public BusSpecificDefaultConfiguration2(ViewSettings viewSettings, IColumnSource source)
         {
@@ -29,10 +29,10 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal
             List<int> shown = source.DefaultProperties.ToList();
             List<Item> left = source.AvailableProperties.Where(id => !shown.Contains(id)).Select(id => new Item(id, source.GetDisplayStringForProperty(id))).ToList();
             List<Item> right = shown.Select(id => new Item(id, source.GetDisplayStringForProperty(id))).ToList();
-            columns = new ConfigureColumnsDialog(left, right, left, right);
+            columnsDialog = new ConfigureColumnsDialog(left, right, left, right);
             // Only the panel with the two lists and the move buttons is taken over; the column dialog itself is
             // never shown, its Ok, Cancel and Default stay behind (the hosting dialog has its own).
-            Control lists = columns.Controls.Find("panel1", true)[0];
+            Control lists = columnsDialog.Controls.Find("panel1", true)[0];
             ClientSize = lists.Size;
             Controls.Add(lists);
         }
@@ -51,7 +51,7 @@ namespace torneTec.BusNavigator.BusNavigatorVirtualTreeListView.Internal
         private void WriteColumns()
         {
             List<ExternalColumnSettings> old = viewSettings.ConfiguredColumns.ToList();
-            List<int> chosen = columns.ConfiguredIDs.ToList();
+            List<int> chosen = columnsDialog.ConfiguredIDs.ToList();
             viewSettings.ConfiguredColumns = chosen.Concat(source.AvailableProperties.Except(chosen)).Select(id =>
             {
                 string name = Enum.GetName(typeof(Property), id);
