@@ -346,8 +346,8 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
 			}
 			// The group line is expandable only when it currently shows children. Its single
 			// ancestor flag says whether another group follows.
-			BusNavigatorVirtualTreeListView.DataModel.ILineData a = new LineData(propertyValues, null, current.Size > 1, true, new bool[] { current.HasSuccessor },current.HasPredecessor, current.HasSuccessor, 0);
-			result.Add(a);
+			BusNavigatorVirtualTreeListView.DataModel.ILineData line = new LineData(propertyValues, null, current.Size > 1, true, new bool[] { current.HasSuccessor },current.HasPredecessor, current.HasSuccessor, 0);
+			result.Add(line);
 			position++;
 		}
 
