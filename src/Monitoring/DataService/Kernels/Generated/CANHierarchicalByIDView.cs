@@ -429,12 +429,12 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
                 }
                 else
                 {
-                    Property? id = this.service.Indexee;
+                    Property? currentProp = this.service.Indexee;
                     // CalcSorting moves the column to its next state in the three-state cycle,
                     // updating both the sort property and the direction flag, and the groups are
                     // then re-sorted with the result.
-                    KernelHelper.CalcSorting(p, ref id, ref this.hasInverseComparer);
-                    SetSorting(id);
+                    KernelHelper.CalcSorting(p, ref currentProp, ref this.hasInverseComparer);
+                    SetSorting(currentProp);
                 }
             }
         }
@@ -451,10 +451,10 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated
                     return this.hasIdentifierInverseComparer ? SortOrder.Descending : SortOrder.Ascending;
                 }
 
-                Property? id = this.service.Indexee;
+                Property? currentProp = this.service.Indexee;
                 // Only the column the service is currently sorting by reports a direction; every
                 // other non-identifier column reports None.
-                if ((id != null) && (p == this.service.Indexee.Value))
+                if ((currentProp != null) && (p == this.service.Indexee.Value))
                 {
                     return this.hasInverseComparer ? SortOrder.Descending : SortOrder.Ascending;
                 }
