@@ -162,8 +162,8 @@ namespace torneTec.BusNavigator.Monitoring.DataService.Kernels.Generated {
         }
 
         /// <summary>
-        /// Identifier sorting only reorders groups and has only two states, so the order argument
-        /// is ignored and the group order is always flipped. Any other column resorts the messages
+        /// Identifier sorting only reorders groups and has only two states, so the group order is
+        /// flipped only when the requested order differs. Any other column resorts the messages
         /// inside every group with a comparer from the service.
         /// </summary>
         private void SortBy(Property property, SortOrder order) {
